@@ -1,0 +1,5 @@
+namespace Instrumentation
+{
+    using System.Windows.Forms;
+	using Microsoft.VisualC;
+}

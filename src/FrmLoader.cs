@@ -1,0 +1,114 @@
+using System;
+using System.Windows.Forms;
+using System.ComponentModel;
+
+using System.Drawing;
+
+namespace Instrumentation
+{
+	public partial class FrmLoader: IDisposable
+	{
+		private BackgroundWorker bw;
+		private FrmLoad frmLoad;
+
+		public FrmLoader()
+		{
+			// The worker starts as soon as this object is built. While frmLoad is null, every call
+			// below does nothing and the getters return false.
+			bw = new BackgroundWorker();
+			bw.WorkerSupportsCancellation = true;
+			bw.DoWork += new DoWorkEventHandler(bw_DoWork);
+			bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bw_RunWorkerCompleted);
+			bw.RunWorkerAsync();
+		}
+	
+		void CloseLoader()
+		{
+			if (frmLoad != null) {
+				// Invoke runs the call on the thread that owns the form and waits for it to
+				// return.
+				frmLoad.Invoke((Delegate)frmLoad.CloseLog);
+			}
+		}
+
+		private void bw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+		{
+			if (bw != null) {
+                if (bw != null) bw.Dispose();
+			}
+		}
+
+		public void AddLog(String sz)
+		{
+			if (frmLoad != null) {
+				object[] o = new object[] { sz };
+				frmLoad.Invoke((Delegate)frmLoad.AddLog, o);
+			}
+		}
+
+		public void Show(Form frmParent, bool fCancel, String sz, ContentAlignment ca)
+		{
+			if (frmLoad != null) {
+				// Without a parent form, an empty location and size are passed on.
+				object[] o = new object[] { sz, fCancel, (frmParent != null) ? frmParent.Location : Point.Empty, (frmParent != null) ? frmParent.Size : Size.Empty, ca };
+				frmLoad.Invoke((Delegate)frmLoad.ShowLog, o);
+			}
+		}
+
+		public void Show(Form frmParent, bool fCancel, String sz)
+		{
+			Show(frmParent, fCancel, sz, ContentAlignment.TopLeft);
+		}
+
+		public void Show(Form frmParent, String sz, ContentAlignment ca)
+		{
+			Show(frmParent, false, sz, ca);
+		}
+
+		public void Show(Form frmParent, String sz)
+		{
+			Show(frmParent, sz, ContentAlignment.TopLeft);
+		}
+
+		public bool Visible
+		{
+			set
+			{
+				if (frmLoad != null)
+				{
+					object[] o = new object[] { value };
+					frmLoad.Invoke((Delegate)frmLoad.VisibleLog, o);
+				}
+			}
+			get
+			{
+				return (frmLoad != null) ? (bool)frmLoad.Invoke((Delegate)frmLoad.IsVisibleLog) : false;
+			}
+		}
+
+		public void Hide()
+		{
+			// The last log line is written before the window is hidden.
+			AddLog("done");
+			Visible = false;
+		}
+
+		public bool Cancel()
+		{
+			return (frmLoad != null) ? (bool)frmLoad.Invoke((Delegate)frmLoad.CancelLog) : false;
+		}
+
+		protected virtual void Dispose(bool disposing)
+		{
+			if (disposing) {
+				CloseLoader();
+			}
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}

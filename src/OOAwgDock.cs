@@ -1,0 +1,53 @@
+using System.Windows.Forms;
+using ScopeWrapper;
+using System;
+namespace Instrumentation
+{
+    public partial class OOAwgDock : UCDock2
+    {
+        //UI Components
+        public UCAwg ucawg;
+
+        //Menu
+        public ToolStripMenuItem mnuW;
+
+        protected OOAwgControl AwgControl;
+
+        
+        public OOAwgDock(OOAwgControl AwgControl) : base("awg.plot.channel." + AwgControl.Channel)
+        {
+            try
+            {
+                // Channel is zero-based; channel 0 is shown as "Channel 1".
+                this.Title = "Channel " + (AwgControl.Channel + 1) + " (" + AwgControl.szPin + ")";
+                this.Text = this.Title;
+                this.mnuW = new ToolStripMenuItem(this.Title, null, OnMenuClick);
+
+                this.AwgControl = AwgControl;
+
+                //UCAwg
+                Utils.Helper.frmHelp = (Form)AwgControl.frmAwgs;
+                this.ucawg = new UCAwg(AwgControl);
+                // Cleared right after UCAwg is built, so the form setting serves only that
+                // construction; if the constructor throws, this line is skipped and the value
+                // stays set.
+                Utils.Helper.frmHelp = null;
+                base.Controls.Add(this.ucawg.splMain);
+			} catch (Exception)
+            {
+                // Releases what the base already allocated before rethrowing, since the caller
+                // never receives this instance to dispose.
+                base.Dispose(true);
+                throw;
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            // Cleanup runs only on explicit disposal; finally ensures the base still disposes if
+            // Cleanup throws.
+            if (disposing) { try { Cleanup(); } finally { base.Dispose(true); } return; }
+            base.Dispose(disposing);
+        }
+    }
+}
