@@ -17,7 +17,7 @@ namespace Instrumentation
         {
             get
             {
-                OOAnaChannel ch = (OOAnaChannel)base[i];
+                OOAnaChannel ch = (OOAnaChannel)get_Item(i);
                 return ch;
             }
         }
@@ -380,10 +380,9 @@ namespace Instrumentation
                 return channels.TriggerText(channels.Triggers);
             }
         }
-        public override string this[string sz]
+        public override string get_Text(string sz)
         {
-            get
-            {
+            
                 // Only "Clear" is handled: it resets every trigger and returns "1". Any other key
                 // returns "0".
                 if (OOBat.SzEq(sz, "Clear"))
@@ -395,7 +394,7 @@ namespace Instrumentation
                 else
                     return "0";
                 return "1";
-            }
+            
         }
         public override double BFunc(OOBatWrk wrk, string szCustom, string[] rg)
         {
@@ -461,7 +460,7 @@ namespace Instrumentation
         public OOAnaTrigger(OOAnaChannels channels)
         {
             Name = "Trigger";
-            Clock = new OOValue(OOBat.TValueStyle.Preset,OOBat.TPresetStep.StepNone,"","ana.trigger.clock", "Internal");
+            Clock = new OOValue(TValueStyle.Preset,TPresetStep.StepNone,"","ana.trigger.clock", "Internal");
             Clock.Name = "Clock";
             Clock.LName = Clock.Name;
             Clock.PresetAdd("Internal");

@@ -113,7 +113,7 @@ namespace Instrumentation
         /// Add appends to an existing key, giving a comma-joined value, where Set replaces it.
         /// Returns 0 when no configuration is open.
         /// </summary>
-        public int Add(String szKey, int i) { if (conf == null) return 0; int o; o = i; conf.AppSettings.Settings.Add(szKey, o.ToString(Culture)); return 1; }
+        public int Add(String szKey, int i) { if (conf == null) return 0; int o; o = i; AddValue(szKey, o.ToString(Culture)); return 1; }
         /// <summary>
         /// A font is spread over six keys, such as key.font.name and key.font.size.
         /// </summary>
@@ -198,7 +198,7 @@ namespace Instrumentation
             // result is one comma-joined list of at most maxitems entries.
             RemoveKey(szKey + ".items");
             for (int i = 0; i < cbo.Items.Count && i < maxitems; i++) 
-            conf.AppSettings.Settings.Add(szKey + ".items", cbo.Items[i].ToString());
+            AddValue(szKey + ".items", cbo.Items[i].ToString());
 	        return true;
         }
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -252,7 +252,7 @@ namespace Instrumentation
             {
                 int o;
                 o = rgVal[i];
-                conf.AppSettings.Settings.Add(szKey, o.ToString(Culture));
+                AddValue(szKey, o.ToString(Culture));
             }
             return true;
         }
@@ -267,7 +267,7 @@ namespace Instrumentation
             {
                 double o;
                 o = rgVal[i];
-                conf.AppSettings.Settings.Add(szKey, o.ToString(Culture));
+                AddValue(szKey, o.ToString(Culture));
             }
             return true;
         }
@@ -278,7 +278,7 @@ namespace Instrumentation
             if (conf == null) return false;
             
             RemoveKey(szKey);
-            for (i = 0; rgszVal != null && i < rgszVal.Count; i++) conf.AppSettings.Settings.Add(szKey, rgszVal[i]);
+            for (i = 0; rgszVal != null && i < rgszVal.Count; i++) AddValue(szKey, rgszVal[i]);
             return true;
         }
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -288,7 +288,7 @@ namespace Instrumentation
             if (conf == null) return false;
             
             RemoveKey(szKey);
-            for (i = 0; rgszVal != null && i < rgszVal.Length; i++) conf.AppSettings.Settings.Add(szKey, rgszVal[i]);
+            for (i = 0; rgszVal != null && i < rgszVal.Length; i++) AddValue(szKey, rgszVal[i]);
             return true;
         }
 

@@ -102,10 +102,9 @@ namespace Instrumentation
             Val.Value = 0;
         }
 
-        public override string this[string sz]
+        public override string get_Text(string sz)
         {
-            get
-            {
+            
                 if( SzEq(sz, "Read") )
                 {
                     // When the worker is not executing, Read is skipped and the getter falls
@@ -119,7 +118,7 @@ namespace Instrumentation
                 }
                 // Any other key, including an unknown one, answers "1".
                 return "1";
-            }
+            
         }
 
         #region IDisposable Members

@@ -1,5 +1,4 @@
 namespace Instrumentation
 {
     using System.Windows.Forms;
-	using Microsoft.VisualC;
 }

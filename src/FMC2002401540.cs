@@ -45,6 +45,16 @@ namespace Instrumentation {
                 return MaximumLimit;
             }
         }
+        /// <summary>
+        /// Only drops the link to the shared status block; the levels are the base's children.
+        /// </summary>
+        unsafe void ly() {
+            this.Sts = null;
+            this.Avg = null;
+            this.Min = null;
+            this.Max = null;
+        }
+
         protected override void Dispose(bool fDisposing) {
             if (fDisposing) {
                 try {
@@ -66,8 +76,30 @@ namespace Instrumentation {
             catch { base.Dispose(true); throw; }
         }
 
+        /// <summary>
+        /// One child per analog-in channel of the device, named C1, C2, ... with the average,
+        /// minimum and maximum levels read from the status block.
+        /// </summary>
+        public unsafe void CheckDevice() {
+            int cCh = *(byte*)OOControl.instinfo;
+            if (cCh > 4) cCh = 4;
+            while (BCount > cCh) {
+                OOBat o = get_B(BCount - 1);
+                BRem(o);
+                o.Dispose();
+            }
+            while (BCount < cCh) {
+                BAdd(new OOScopeCurrentChannel(Sts, BCount));
+            }
+        }
+
         unsafe void lz() {
             // Dropping the pointer releases the link to the shared block on dispose.
+            while (BCount > 0) {
+                OOBat o = get_B(BCount - 1);
+                BRem(o);
+                o.Dispose();
+            }
             this.Sts = null;
         }
 

@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using System.Media;
 using System.Drawing.Imaging;
-using e = Instrumentation.Enums.TOOLS;
-using t = Instrumentation.Enums.TOOLTYPE;
 using System.ComponentModel;
 
 namespace Instrumentation

@@ -1,9 +1,6 @@
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Property;
-using Property.Color;
-using Property.Waveforms;
 
 namespace Instrumentation
 {

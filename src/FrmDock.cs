@@ -31,6 +31,7 @@ namespace Instrumentation
 
 		public bool fDock = false;
 		private bool fMyJob;
+		private bool fFloat;
 
 		public DateTime minimized;
 
@@ -43,6 +44,7 @@ namespace Instrumentation
 			{
 				this.mgr = mgr;
                 this.fDock = fDock;
+                this.fFloat = fFloat;
                 // The header strip is created before InitializeComponent, because that method
                 // configures tsHeader but never creates it.
                 tsHeader = new ToolStrip2();
@@ -270,6 +272,346 @@ namespace Instrumentation
         private void FrmDock3_VisibleChanged(object sender, EventArgs e)
 		{
             
+		}
+
+		/* ------------------------------------------------------------ */
+		// A dock sits in pnlCenter in the document frame (fDock), in pnlTab in a floating frame
+		// (fFloat, one dock, no tabs), and in a page of the tab control otherwise.
+
+		public void Add(UCDock2 uc)
+		{
+			uc.Dock = DockStyle.Fill;
+			uc.EventTitle += pEventTitle;
+			uc.EventLeave += pEventLeave;
+			uc.EventEnter += pEventEnter;
+
+			if (fDock)
+			{
+				tab.Visible = false;
+				pnlTab.Visible = false;
+				pnlCenter.Controls.Add(uc);
+			}
+			else if (fFloat)
+			{
+				pnlCenter.Visible = false;
+				pnlTab.Controls.Add(uc);
+			}
+			else
+			{
+				TabPage page = new TabPage(uc.Title);
+				pnlCenter.Visible = false;
+				pnlTab.Visible = false;
+				page.Padding = new Padding(0);
+				page.Controls.Add(uc);
+				page.ControlRemoved += new ControlEventHandler(this.page_ControlRemoved);
+				tab.TabPages.Add(page);
+			}
+			tsHeader.Visible = !fDock;
+			OnEventTitle();
+		}
+
+		public List<UCDock2> GetDocks()
+		{
+			List<UCDock2> rguc = new List<UCDock2>();
+
+			foreach (Control ctl in pnlCenter.Controls)
+				if (ctl is UCDock2) rguc.Add((UCDock2)ctl);
+			foreach (Control ctl in pnlTab.Controls)
+				if (ctl is UCDock2) rguc.Add((UCDock2)ctl);
+			foreach (TabPage page in tab.TabPages)
+				if (page.Controls.Count != 0 && page.Controls[0] is UCDock2) rguc.Add((UCDock2)page.Controls[0]);
+			return rguc;
+		}
+
+		// The names (szCfg) of the docks, in tab order, as the dock manager saves them.
+		public string[] Docks()
+		{
+			List<UCDock2> rguc = GetDocks();
+			string[] rgsz = new string[rguc.Count];
+
+			for (int i = 0; i < rguc.Count; i++)
+				rgsz[i] = rguc[i].szCfg;
+			return rgsz;
+		}
+
+		// The dock shown on top: the selected tab, or the only dock of a document or floating frame.
+		public UCDock2 TopUCDock
+		{
+			get
+			{
+				if (pnlCenter.Controls.Count != 0) return pnlCenter.Controls[0] as UCDock2;
+				if (pnlTab.Controls.Count != 0) return pnlTab.Controls[0] as UCDock2;
+				// SelectedTab is not asked of an empty tab control: Mono throws there.
+				if (tab.SelectedIndex >= 0 && tab.SelectedIndex < tab.TabCount && tab.TabPages[tab.SelectedIndex].Controls.Count != 0)
+					return tab.TabPages[tab.SelectedIndex].Controls[0] as UCDock2;
+				return null;
+			}
+		}
+
+		public string TopDock
+		{
+			get
+			{
+				UCDock2 uc = TopUCDock;
+				return uc != null ? uc.szCfg : "";
+			}
+			set
+			{
+				foreach (TabPage page in tab.TabPages)
+					if (page.Controls.Count != 0 && page.Controls[0] is UCDock2 && ((UCDock2)page.Controls[0]).szCfg == value)
+						tab.SelectedTab = page;
+			}
+		}
+
+		// Closes a floating frame that has lost its dock; the docks' owners are not told again.
+		public void CloseEmpty()
+		{
+			if (fMyJob || IsDisposed || Disposing) return;
+			fMyJob = true;
+			Close();
+		}
+
+		private void DockRemoved(UCDock2 uc)
+		{
+			if (uc == null) return;
+			uc.EventTitle -= pEventTitle;
+			uc.EventLeave -= pEventLeave;
+			uc.EventEnter -= pEventEnter;
+			OnEventTitle();
+		}
+
+		private void ReleaseResources()
+		{
+			foreach (UCDock2 uc in GetDocks())
+			{
+				uc.EventTitle -= pEventTitle;
+				uc.EventLeave -= pEventLeave;
+				uc.EventEnter -= pEventEnter;
+			}
+			if (components != null)
+				components.Dispose();
+			mgr = null;
+		}
+
+		/* ------------------------------------------------------------ */
+
+		private void OnEventTitle()
+		{
+			UCDock2 uc;
+
+			foreach (TabPage page in tab.TabPages)
+				if (page.Controls.Count != 0 && page.Controls[0] is UCDock2)
+					page.Text = ((UCDock2)page.Controls[0]).Title;
+			uc = TopUCDock;
+			tslTitle.Text = uc != null ? uc.Title : "";
+			if (fFloat && uc != null)
+				this.Text = uc.Title;
+		}
+
+		private void OnEventEnter(object o)
+		{
+			tsHeader.BackColor = SystemColors.GradientActiveCaption;
+			tslTitle.BackColor = SystemColors.GradientActiveCaption;
+		}
+
+		private void OnEventLeave()
+		{
+			tsHeader.BackColor = SystemColors.GradientInactiveCaption;
+			tslTitle.BackColor = SystemColors.GradientInactiveCaption;
+		}
+
+		private void page_ControlRemoved(object sender, ControlEventArgs e)
+		{
+			TabPage page = (TabPage)sender;
+
+			int i = tab.TabPages.IndexOf(page);
+
+			// A page lives only as long as its dock; a neighbour comes to the front (Mono shows
+			// none by itself when the selected page goes).
+			page.ControlRemoved -= new ControlEventHandler(this.page_ControlRemoved);
+			tab.TabPages.Remove(page);
+			page.Dispose();
+			if (tab.TabCount != 0)
+			{
+				tab.SelectedIndex = -1;
+				tab.SelectedIndex = Math.Min(Math.Max(i, 0), tab.TabCount - 1);
+			}
+			DockRemoved(e.Control as UCDock2);
+		}
+
+		private void tab_Selected(object sender, TabControlEventArgs e)
+		{
+			UCDock2 uc = TopUCDock;
+
+			OnEventTitle();
+			if (uc != null && !UCDockManager.HotDrag)
+				uc.DoEnter();
+		}
+
+		private void tab_ControlAdded(object sender, ControlEventArgs e)
+		{
+			// A new page comes to the front.
+			if (e.Control is TabPage)
+				tab.SelectedTab = (TabPage)e.Control;
+		}
+
+		private void tab_MouseDown(object sender, MouseEventArgs e)
+		{
+			if (e.Button != MouseButtons.Left) return;
+			for (int i = 0; i < tab.TabCount; i++)
+				if (tab.GetTabRect(i).Contains(e.Location) && tab.TabPages[i].Controls.Count != 0)
+				{
+					dragPage = tab.TabPages[i].Controls[0] as UCDock2;
+					// A locked frame lets no dock be dragged away.
+					if (dragPage != null && !tsbLock.Checked && mgr != null)
+						mgr.BeginDrag(dragPage);
+				}
+		}
+
+		private void tab_MouseClick(object sender, MouseEventArgs e)
+		{
+			UCDock2 uc;
+
+			if (e.Button != MouseButtons.Right) return;
+			for (int i = 0; i < tab.TabCount; i++)
+				if (tab.GetTabRect(i).Contains(e.Location) && tab.TabPages[i].Controls.Count != 0)
+				{
+					uc = tab.TabPages[i].Controls[0] as UCDock2;
+					if (uc != null && uc.mnuContext != null)
+						uc.mnuContext.Show(tab, e.Location);
+				}
+		}
+
+		private void pnlCenter_ControlRemoved(object sender, ControlEventArgs e)
+		{
+			DockRemoved(e.Control as UCDock2);
+		}
+
+		private void pnlTab_ControlAdded(object sender, ControlEventArgs e)
+		{
+			tab.Visible = false;
+			pnlTab.Visible = true;
+			OnEventTitle();
+		}
+
+		private void pnlTab_ControlRemoved(object sender, ControlEventArgs e)
+		{
+			DockRemoved(e.Control as UCDock2);
+		}
+
+		private void tsHeader_Resize(object sender, EventArgs e)
+		{
+			// The title takes what the two buttons leave.
+			tslTitle.Width = Math.Max(0, tsHeader.Width - tsbClose.Width - tsbLock.Width - 12);
+		}
+
+		private void strHeader_MouseDown(object sender, MouseEventArgs e)
+		{
+			UCDock2 uc = TopUCDock;
+
+			if (uc == null) return;
+			if (e.Button == MouseButtons.Left)
+			{
+				uc.DoFocus();
+				// Dragging the header moves the dock on top.
+				if (!tsbLock.Checked && mgr != null)
+					mgr.BeginDrag(uc);
+			}
+			else if (e.Button == MouseButtons.Right && uc.mnuContext != null)
+				uc.mnuContext.Show(Control.MousePosition);
+		}
+
+		private void CloseClick(object sender, EventArgs e)
+		{
+			UCDock2 uc = TopUCDock;
+
+			if (uc != null)
+				uc.Close();
+		}
+
+		private void mnuOwner_Click(object sender, EventArgs e)
+		{
+			Form frm = mgr != null ? mgr.frmParent : this.Owner;
+
+			if (frm == null) return;
+			if (frm.WindowState == FormWindowState.Minimized)
+				frm.WindowState = FormWindowState.Normal;
+			frm.Activate();
+		}
+
+		private void FrmDock_ParentChanged(object sender, EventArgs e)
+		{
+			// Docked in the manager the frame is a plain child: no border and no menu of its own.
+			if (Parent != null)
+			{
+				FormBorderStyle = FormBorderStyle.None;
+				menuStrip1.Visible = false;
+			}
+			else
+				menuStrip1.Visible = true;
+		}
+
+		private void FrmDock3_Enter(object sender, EventArgs e)
+		{
+			UCDock2 uc = TopUCDock;
+
+			if (uc != null && !UCDockManager.HotDrag)
+				uc.DoEnter();
+		}
+
+		private void FrmDock_GotFocus(object sender, EventArgs e)
+		{
+			FrmDock3_Enter(sender, e);
+		}
+
+		private void FrmDock_DockChanged(object sender, EventArgs e)
+		{
+			if (Parent != null && Dock != DockStyle.Fill)
+				Dock = DockStyle.Fill;
+		}
+
+		private void FrmDock_DragOver(object sender, DragEventArgs e)
+		{
+			if (mgr != null)
+				mgr.DMDragOver(sender, e);
+		}
+
+		private void FrmDock_DragDrop(object sender, DragEventArgs e)
+		{
+			if (mgr != null)
+				mgr.DMDragDrop(sender, e);
+		}
+
+		private void FrmDock_GiveFeedback(object sender, GiveFeedbackEventArgs e)
+		{
+			e.UseDefaultCursors = true;
+		}
+
+		private void FrmDock_QueryContinueDrag(object sender, QueryContinueDragEventArgs e)
+		{
+			// Escape drops nothing and takes the shadows away.
+			if (e.EscapePressed)
+			{
+				e.Action = DragAction.Cancel;
+				if (mgr != null)
+					mgr.EndDrag();
+			}
+		}
+
+		private void FrmDock_FormClosing(object sender, FormClosingEventArgs e)
+		{
+			// Closing a floating frame by hand closes its docks; the manager's own closes don't.
+			if (fMyJob || e.CloseReason != CloseReason.UserClosing)
+				return;
+			fMyJob = true;
+			foreach (UCDock2 uc in GetDocks())
+				uc.Close();
+		}
+
+		private void FrmDock3_Resize(object sender, EventArgs e)
+		{
+			if (WindowState == FormWindowState.Minimized)
+				minimized = DateTime.Now;
 		}
 
 		protected override void Dispose( bool disposing )

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 
 using System.Drawing;
+using System.Threading;
 
 namespace Instrumentation
 {
@@ -10,6 +11,7 @@ namespace Instrumentation
 	{
 		private BackgroundWorker bw;
 		private FrmLoad frmLoad;
+		private ManualResetEvent evLoad = new ManualResetEvent(false);
 
 		public FrmLoader()
 		{
@@ -20,6 +22,8 @@ namespace Instrumentation
 			bw.DoWork += new DoWorkEventHandler(bw_DoWork);
 			bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bw_RunWorkerCompleted);
 			bw.RunWorkerAsync();
+			// The splash is up before start-up goes on, so no early call is lost.
+			evLoad.WaitOne();
 		}
 	
 		void CloseLoader()
@@ -28,6 +32,31 @@ namespace Instrumentation
 				// Invoke runs the call on the thread that owns the form and waits for it to
 				// return.
 				frmLoad.Invoke((Delegate)frmLoad.CloseLog);
+			}
+		}
+
+		/// <summary>
+		/// The splash gets its own STA thread with its own message loop, so it keeps painting while
+		/// the main thread is busy starting up. frmLoad is published only once the window handle
+		/// exists, because Invoke needs it.
+		/// </summary>
+		private void bw_DoWork(object sender, DoWorkEventArgs e)
+		{
+			Thread t = new Thread(new ThreadStart(RunLoad));
+			t.SetApartmentState(ApartmentState.STA);
+			t.IsBackground = true;
+			t.Name = "Loader";
+			t.Start();
+		}
+
+		void RunLoad()
+		{
+			try {
+				FrmLoad frm = new FrmLoad();
+				frm.HandleCreated += delegate { frmLoad = frm; evLoad.Set(); };
+				Application.Run(frm);
+			} finally {
+				evLoad.Set();
 			}
 		}
 
@@ -91,6 +120,13 @@ namespace Instrumentation
 			// The last log line is written before the window is hidden.
 			AddLog("done");
 			Visible = false;
+			// Mono's X11 driver reads the events of every window through one connection, so a
+			// second message loop left running takes events the main thread waits for, and the
+			// main thread hangs. The loader's loop ends once the splash is hidden.
+			if (frmLoad != null) {
+				frmLoad.Invoke(new MethodInvoker(Application.ExitThread));
+				frmLoad = null;
+			}
 		}
 
 		public bool Cancel()

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
-using OOServer.ParExtender;
 using Microsoft.Win32;
 using System.Net;
 using System.IO;
@@ -28,7 +27,15 @@ namespace Instrumentation
         FrmMainFeedback frmFeedback = new FrmMainFeedback();
         public FrmMain2()
         {
+            // InitializeComponent lays out the three instrument strips but does not create them.
+            tsAnalog = new ToolStrip();
+            tsDigital = new ToolStrip();
+            tsMore = new ToolStrip();
             InitializeComponent();
+            szTitle = Text;
+            Icon = Utils.imgList.DigiIcon;
+            tray.Icon = Utils.imgList.DigiIcon;
+            mnuWindow.DropDown = OOControl.ctxWindows;
         }
 
         /// <summary>

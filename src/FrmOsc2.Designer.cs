@@ -1,5 +1,3 @@
-using Diagram;
-using InteropLib;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -1073,6 +1071,7 @@ namespace Instrumentation
 
             this.pSave.LoadSettings(cfg2, szKey);
             mnuViewAnalyzer.Checked = this.pModel.pChannels.UseLog;
+            fLoaded = true;
         }
 
         public void LoadSettings(AppSettings cfg)
@@ -1152,7 +1151,9 @@ namespace Instrumentation
             if (pModel.DatCfgBuffers.Enabled)
             {
                 pModel.DatCfgBuffers.PresetClear();
-                pModel.pDatCfgPages.Update();
+                // The pages' own update (protected): buffer enables and the channels' data.
+                pModel.pDatCfgPages.DoEnables();
+                pModel.pChannels.SetDatCfg(pModel.pDatCfgPages.Selected);
             }
         }
 

@@ -13,7 +13,6 @@ namespace Instrumentation
         public OOScopeView pView;
         public OOMagMag rgMag;
         public FrmOsc2Select pSelect;
-        OOToolStripTools tsTools2;
         Control pnlPlot;
         Form frmParent;
 

@@ -58,7 +58,23 @@ namespace Instrumentation {
             }
         }
 
+        /// <summary>
+        /// Drops the decoded command and the nesting counters; the code text, source place and
+        /// jumps stay, so a line can be decoded again or reused for new code.
+        /// </summary>
+        public void Clear() {
+            if (this.cmd != null) {
+                this.cmd.Dispose();
+            }
+            this.cmd = null;
+            this.cIf = 0;
+            this.cLoop = 0;
+            this.cFunc = 0;
+            this.iNewDef = 0;
+        }
+
         private void DisposeManaged() {
+            Clear();
         }
 
         /// <summary>

@@ -129,6 +129,12 @@ namespace Instrumentation
 		public string Status
 		{
 			get { return szStatus; }
+			set
+			{
+				szStatus = value;
+				if (lblSts != null)
+					lblSts.Text = szStatus + ((string.IsNullOrEmpty(szStatus2)) ? "" : ("  |  " + szStatus2));
+			}
 		}
 
         public void ShowTip(Control ctrl, string sz, double s)
@@ -139,6 +145,16 @@ namespace Instrumentation
 			// Seconds become milliseconds, so 1.5 gives 1500. The tip opens at the control's
 			// bottom-right corner.
 			pTip.Show(sz, ctrl, ctrl.Width, ctrl.Height, (int)(s * 1000f));
+		}
+
+		/// <summary>
+		/// Drops the tips; the hover then does nothing more for its form.
+		/// </summary>
+		void ReleaseResources()
+		{
+			if (pTip != null)
+				pTip.Dispose();
+			frm = null;
 		}
 
 		protected virtual void Dispose(bool disposing)
@@ -155,6 +171,5 @@ namespace Instrumentation
 		}
 	}
 
-	public delegate void SimpleEventObject2(object value0, object value1);
 
 }

@@ -88,6 +88,10 @@ namespace Instrumentation
 		Parallel = 2,
 		Bus = 1,
 		Signal = 0,
+		/// <summary>
+		/// A plain single signal: the same value as Signal, the name OOAnaChannel tests for.
+		/// </summary>
+		None = 0,
 	}
 	public enum TLog {
 		Error = 1,
@@ -246,6 +250,11 @@ namespace Instrumentation
 		Write = 66,
 		IsFile = 58,
 		Add = 40,
+		/// <summary>
+		/// Format and Line come after END, with the first free values.
+		/// </summary>
+		Format = 96,
+		Line = 97,
 	}
 	public enum TPatFormat {
 		Vector = 3,

@@ -120,7 +120,7 @@ namespace Instrumentation
 	/// Delegate void SimpleEventFunc (int, string)
 	/// </summary>
 	
-	public unsafe delegate void SimpleEventFunc(int i, string* szData);
+	public delegate void SimpleEventFunc(int i, ref string szData);
 
 	/// <summary>
 	/// Delegate void DrawMethod (Graphics, Size)

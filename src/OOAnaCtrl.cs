@@ -277,7 +277,7 @@ namespace Instrumentation
             }
             // The block is cleared and stamped again on every call, so no trigger bits from an
             // earlier setup can carry over.
-            Buffers.Size = (Int32)OOControl.instinfo->cdatmax;
+            SetBufferSize((Int32)OOControl.instinfo->cdatmax);
 
             Module1.memset((IntPtr)pcfg, (int)0, (int)sizeof(_CFGLOG));
             pcfg->cb = (Int32)sizeof(_CFGLOG);
@@ -573,10 +573,9 @@ namespace Instrumentation
         }
 
         //---------------[Batch Object - Text]-------------+
-        public override string this[string sz]
+        public override string get_Text(string sz)
         {
-            get
-            {
+            
                 // The batch command "Run" starts a single capture, not repeated ones. No command
                 // takes effect unless the worker is executing.
                 if (OOBat.SzEq(sz, "Run"))          { if (wrk.Execute) Single(); }
@@ -602,7 +601,7 @@ namespace Instrumentation
                 }
 
                 return "1";
-            }
+            
         }
         protected override void Dispose(Boolean a)
         {

@@ -185,8 +185,8 @@ namespace Instrumentation
             }
 
             // Skipped when this node is the carrier; the loop starts at 1, so node 0 is never
-            // counted.
-            if (AwgControl.Advanced.Carrier != Node && OOControl.instinfo[AwgControl.Channel].fPoD)
+            // counted. fPoD is a flag of the device, the same for every channel.
+            if (AwgControl.Advanced.Carrier != Node && OOControl.instinfo->fPoD)
             {
                 for (i = 1; i < AwgControl.Advanced.Nodes.Length; i++)
                 {
@@ -224,6 +224,43 @@ namespace Instrumentation
 
             Node.TypeMode.Index = 2;
         }
+        /// <summary>
+        /// Opens the custom waveform editor on the node's selected waveform, or on a new one when
+        /// the list is empty.
+        /// </summary>
+        public void OnEditClick(object o, EventArgs e)
+        {
+            FrmAwgEdit.Edit(AwgControl, Node.Custom);
+        }
+
+        /// <summary>
+        /// In custom mode a waveform is read from a file into the node's list; a file that cannot
+        /// be used is refused with a message. In player mode the channel panel opens the file
+        /// for the player (EventPlayFileOpen).
+        /// </summary>
+        public void OnFileClick(object o, EventArgs e)
+        {
+            if (Node.TypeMode.Index == 1)
+            {
+                using (OpenFileDialog dlg = new OpenFileDialog())
+                {
+                    dlg.Filter = "Comma Separated Values (*.csv)|*.csv|Text files (*.txt)|*.txt|All files (*.*)|*.*";
+                    dlg.Title = "AWG - Open custom waveform";
+                    if (dlg.ShowDialog(FindForm()) != DialogResult.OK)
+                        return;
+                    string szErr = Node.Custom.PresetAddFile(dlg.FileName);
+                    if (szErr != null)
+                        MessageBox.Show(FindForm(), szErr, "AWG - " + Path.GetFileName(dlg.FileName), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                }
+            }
+            else if (Node.TypeMode.Index == 2)
+            {
+                SimpleEvent ev = EventPlayFileOpen;
+                if (ev != null)
+                    ev();
+            }
+        }
+
         public void OnRemoveClick(object o, EventArgs e)
         {
             if (Node.TypeMode.Index == 1)

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using Microsoft.VisualC;
 using Microsoft.CSharp;
 using System.Drawing;
 
@@ -64,7 +63,7 @@ namespace Instrumentation
 				// Sample buffer of 524288 bytes, which holds 65536 doubles. Custom waveforms are
 				// copied into it in OnEventConfig.
 				double* ptr = (double*)Module1.@new(524288u);
-				*(double**)(cfg + 110) = ptr;
+				*(int*)(cfg + 110) = (int)ptr;
 				*(int*)(cfg + 53) = 0;
 				pEventConfig = new SimpleEvent(OnEventConfig);
 				TypeMode = new OOValue(TValueStyle.Preset, TPresetStep.Step1, "", "awg.basic.typemode", "Standard");
@@ -333,12 +332,12 @@ namespace Instrumentation
 				{
 					*(int*)(cfg + 106) = Custom.Buffer[Custom.Index].Size;
 					// Copies Size doubles, which is 8 bytes each.
-					Module1.memcpy(*(void**)(cfg + 110), (void*)Custom.Buffer[Custom.Index].Data, (uint)(*(int*)(cfg + 106) * 8));
+					Module1.memcpy((void*)*(uint*)(cfg + 110), (void*)Custom.Buffer[Custom.Index].Data, (uint)(*(int*)(cfg + 106) * 8));
 				}
 				else
 				{
 					*(int*)(cfg + 106) = Custom.Size;
-					Module1.memset(*(void**)(cfg + 110), 0, (uint)(*(int*)(cfg + 106) * 8));
+					Module1.memset((void*)*(uint*)(cfg + 110), 0, (uint)(*(int*)(cfg + 106) * 8));
 				}
 			}
 			else if (Type.Text.StartsWith("Scope"))
@@ -468,6 +467,33 @@ namespace Instrumentation
 		Phase.LoadSettings(cfg, szKey + "phase");
 		twrr.LoadSettings(cfg, szKey);
 	}
+
+		/// <summary>
+		/// Frees the native block and its custom sample buffer, and the values this object built.
+		/// </summary>
+		private unsafe void ReleaseConfig()
+		{
+			if (pcfgawg != null)
+			{
+				Module1.delete(*(void**)((byte*)pcfgawg + 110));
+				Module1.delete((void*)pcfgawg);
+				pcfgawg = null;
+			}
+			OOAwgBasicNode[] rgNode = new OOAwgBasicNode[] { Frequency, Amplitude, Offset, Symmetry, Phase };
+			for (int i = 0; i < rgNode.Length; i++)
+			{
+				if (rgNode[i] != null)
+					rgNode[i].Dispose();
+			}
+			if (Custom != null)
+				Custom.Dispose();
+			if (twrr != null)
+				twrr.Dispose();
+			if (Type != null)
+				Type.Dispose();
+			if (TypeMode != null)
+				TypeMode.Dispose();
+		}
 
 		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{

@@ -177,6 +177,22 @@ namespace Instrumentation
             Max.LoadSettings(cfg, szKey + "max");
             Value.LoadSettings(cfg, szKey + "value");
         }
+        /// <summary>
+        /// Disposes the four values this node built.
+        /// </summary>
+        protected void DestroyNode()
+        {
+            if (Max != null)
+                Max.Dispose();
+            if (Min != null)
+                Min.Dispose();
+            if (Value != null)
+                Value.Dispose();
+            if (Slider != null)
+                Slider.Dispose();
+            Max = Min = Value = Slider = null;
+        }
+
         protected virtual void Dispose(bool fDisposing)
         {
             if (fDisposing)

@@ -1073,11 +1073,9 @@ namespace Instrumentation
 			}
 		}
 
-		[IndexerName("Text")]
-		public override string this[string sz]
+		public override string get_Text(string sz)
 		{
-			get
-			{
+			
 				if (SzEq(sz, "Run"))
 				{
 					if (wrk.Execute)
@@ -1115,7 +1113,7 @@ namespace Instrumentation
 				}
 				// Run, Stop, Wait and unknown commands return "1". Only State returns text.
 				return "1";
-			}
+			
 		}
 
 		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool isDisposing)

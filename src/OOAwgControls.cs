@@ -768,10 +768,9 @@ namespace Instrumentation
         /// and Wait polls every 1 ms until stopped or cancelled. Every command except State returns
         /// "1".
         /// </summary>
-        public override string this[string sz]
+        public override string get_Text(string sz)
         {
-            get
-            {
+            
                 string str;
                 if (OOBat.SzEq(sz, "Run"))
                 {
@@ -803,6 +802,60 @@ namespace Instrumentation
                 }
                 str = "1";
                 return str;
+            
+        }
+
+        /// <summary>
+        /// Detaches from the static device events and disposes the channels and the objects built
+        /// by the constructor.
+        /// </summary>
+        private void ng()
+        {
+            if (this.pEventDevice != null)
+            {
+                OOControl.EventDevice -= this.pEventDevice;
+                this.pEventDevice = null;
+            }
+            if (this.pEventMaster != null)
+            {
+                OOControl.EventMaster -= this.pEventMaster;
+                this.pEventMaster = null;
+            }
+            for (int i = 0; (this.AwgControl != null) && (i < this.AwgControl.Length); i++)
+            {
+                if (this.AwgControl[i] != null)
+                {
+                    this.AwgControl[i].Dispose();
+                    this.AwgControl[i] = null;
+                }
+            }
+            OODraw[] rgDraw = new OODraw[] { this.DrawBack, this.DrawAxis, this.DrawText, this.DrawCarrier, this.DrawAM, this.DrawFM, this.DrawOutput };
+            for (int i = 0; i < rgDraw.Length; i++)
+            {
+                if (rgDraw[i] != null)
+                {
+                    if (this.pEventColor != null)
+                    {
+                        rgDraw[i].EventColor -= this.pEventColor;
+                    }
+                    rgDraw[i].Dispose();
+                }
+            }
+            if (this.DrawStyle != null)
+            {
+                this.DrawStyle.Dispose();
+            }
+            if (this.EnableOutput != null)
+            {
+                this.EnableOutput.Dispose();
+            }
+            if (this.Sync != null)
+            {
+                this.Sync.Dispose();
+            }
+            if (this.State != null)
+            {
+                this.State.Dispose();
             }
         }
 

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using ScopeWrapper;
 using System;
 namespace Instrumentation
 {
@@ -39,6 +38,33 @@ namespace Instrumentation
                 // never receives this instance to dispose.
                 base.Dispose(true);
                 throw;
+            }
+        }
+
+        /// <summary>
+        /// The channel's Window menu item brings its panel forward.
+        /// </summary>
+        private void OnMenuClick(object o, EventArgs e)
+        {
+            DoFocus();
+        }
+
+        /// <summary>
+        /// Takes the menu item out of its menu and disposes it and the channel panel.
+        /// </summary>
+        private void Cleanup()
+        {
+            if (mnuW != null)
+            {
+                if (mnuW.Owner != null)
+                    mnuW.Owner.Items.Remove(mnuW);
+                mnuW.Dispose();
+                mnuW = null;
+            }
+            if (ucawg != null)
+            {
+                ucawg.Dispose();
+                ucawg = null;
             }
         }
 

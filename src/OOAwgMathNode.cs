@@ -290,5 +290,208 @@ namespace Instrumentation
 		/// One generator shared by all nodes. Every Rand leaf draws a new value on each evaluation.
 		/// </summary>
 		static public Random rnd = new Random();
+
+		/// <summary>
+		/// Parses the text that Text writes back into a tree. Each pair of parentheses raises the
+		/// Level of what it holds, so Text puts the parentheses back. Two-argument functions take
+		/// "( a" + list separator + "b )" and keep their arguments on their own level; the other
+		/// functions take one operand. Numbers use Utils.NumberFormat. Returns the root node, or
+		/// the error text when the expression is not valid.
+		/// </summary>
+		public static object Decode(string sz)
+		{
+			int i = 0;
+			if (sz == null || sz.Trim().Length == 0)
+				return "The expression is empty.";
+			try
+			{
+				OOAwgMathNode n = DecodeSum(sz, ref i, 0);
+				SkipSpace(sz, ref i);
+				if (i < sz.Length)
+					throw new FormatException("Unexpected '" + sz[i] + "' at position " + (i + 1) + ".");
+				return n;
+			}
+			catch (FormatException e)
+			{
+				return e.Message;
+			}
+		}
+
+		static void SkipSpace(string sz, ref int i)
+		{
+			while (i < sz.Length && char.IsWhiteSpace(sz[i]))
+				i++;
+		}
+
+		static OOAwgMathNode Join(TMathNodeOp op, OOAwgMathNode n1, OOAwgMathNode n2, int level)
+		{
+			OOAwgMathNode n = new OOAwgMathNode(level);
+			n.op = op;
+			n.N1 = n1;
+			n.N2 = n2;
+			if (n1 != null)
+				n1.NP = n;
+			n2.NP = n;
+			return n;
+		}
+
+		// sum := product { (+|-) product }
+		static OOAwgMathNode DecodeSum(string sz, ref int i, int level)
+		{
+			OOAwgMathNode n = DecodeProduct(sz, ref i, level);
+			while (true)
+			{
+				SkipSpace(sz, ref i);
+				if (i >= sz.Length || (sz[i] != '+' && sz[i] != '-'))
+					return n;
+				TMathNodeOp op = sz[i] == '+' ? TMathNodeOp.Add : TMathNodeOp.Sub;
+				i++;
+				n = Join(op, n, DecodeProduct(sz, ref i, level), level);
+			}
+		}
+
+		// product := unary { (*|/) unary }
+		static OOAwgMathNode DecodeProduct(string sz, ref int i, int level)
+		{
+			OOAwgMathNode n = DecodeUnary(sz, ref i, level);
+			while (true)
+			{
+				SkipSpace(sz, ref i);
+				if (i >= sz.Length || (sz[i] != '*' && sz[i] != '/'))
+					return n;
+				TMathNodeOp op = sz[i] == '*' ? TMathNodeOp.Mul : TMathNodeOp.Div;
+				i++;
+				n = Join(op, n, DecodeUnary(sz, ref i, level), level);
+			}
+		}
+
+		// unary := [+|-] unary | atom ; a minus before a constant negates it, otherwise it is 0 - x
+		static OOAwgMathNode DecodeUnary(string sz, ref int i, int level)
+		{
+			SkipSpace(sz, ref i);
+			if (i < sz.Length && sz[i] == '+')
+			{
+				i++;
+				return DecodeUnary(sz, ref i, level);
+			}
+			if (i < sz.Length && sz[i] == '-')
+			{
+				i++;
+				OOAwgMathNode n = DecodeUnary(sz, ref i, level);
+				if (n.op == TMathNodeOp.None && !double.IsNaN(n.value) && n.Level == level)
+				{
+					n.value = -n.value;
+					return n;
+				}
+				OOAwgMathNode zero = new OOAwgMathNode(level);
+				zero.value = 0;
+				return Join(TMathNodeOp.Sub, zero, n, level);
+			}
+			return DecodeAtom(sz, ref i, level);
+		}
+
+		// atom := ( sum ) | number | constant | X | Rand | function
+		static OOAwgMathNode DecodeAtom(string sz, ref int i, int level)
+		{
+			SkipSpace(sz, ref i);
+			if (i >= sz.Length)
+				throw new FormatException("An operand is missing at the end.");
+			char c = sz[i];
+			if (c == '(')
+			{
+				i++;
+				OOAwgMathNode n = DecodeSum(sz, ref i, level + 1);
+				Expect(sz, ref i, ")");
+				return n;
+			}
+			string szDec = Utils.NumberFormat.NumberFormat.NumberDecimalSeparator;
+			if (char.IsDigit(c) || sz.Substring(i).StartsWith(szDec))
+			{
+				int start = i;
+				while (i < sz.Length && (char.IsDigit(sz[i]) || sz.Substring(i).StartsWith(szDec)))
+					i += char.IsDigit(sz[i]) ? 1 : szDec.Length;
+				// exponent: e, an optional sign and digits
+				if (i < sz.Length && (sz[i] == 'e' || sz[i] == 'E'))
+				{
+					int j = i + 1;
+					if (j < sz.Length && (sz[j] == '+' || sz[j] == '-'))
+						j++;
+					if (j < sz.Length && char.IsDigit(sz[j]))
+					{
+						i = j;
+						while (i < sz.Length && char.IsDigit(sz[i]))
+							i++;
+					}
+				}
+				double d;
+				if (!double.TryParse(sz.Substring(start, i - start), System.Globalization.NumberStyles.Float, Utils.NumberFormat, out d))
+					throw new FormatException("'" + sz.Substring(start, i - start) + "' is not a number.");
+				OOAwgMathNode n = new OOAwgMathNode(level);
+				n.value = d;
+				return n;
+			}
+			if (char.IsLetter(c))
+			{
+				int start = i;
+				while (i < sz.Length && char.IsLetterOrDigit(sz[i]))
+					i++;
+				string szName = sz.Substring(start, i - start);
+				OOAwgMathNode n = new OOAwgMathNode(level);
+				for (int op = (int)TMathNodeOp.Min; op < opsz.Length; op++)
+				{
+					if (!string.Equals(szName, opsz[op], StringComparison.OrdinalIgnoreCase))
+						continue;
+					n.op = (TMathNodeOp)op;
+					if (n.op <= TMathNodeOp.Atan2)
+					{
+						Expect(sz, ref i, "(");
+						n.N1 = DecodeSum(sz, ref i, level);
+						SkipSpace(sz, ref i);
+						string szSep = Utils.NumberFormat.TextInfo.ListSeparator;
+						if (sz.Substring(i).StartsWith(szSep))
+							i += szSep.Length;
+						else if (i < sz.Length && (sz[i] == ',' || sz[i] == ';'))
+							i++;
+						else
+							throw new FormatException(opsz[op] + " needs two operands separated by '" + szSep + "'.");
+						n.N2 = DecodeSum(sz, ref i, level);
+						Expect(sz, ref i, ")");
+						n.N1.NP = n;
+					}
+					else
+					{
+						n.N2 = DecodeUnary(sz, ref i, level);
+					}
+					n.N2.NP = n;
+					return n;
+				}
+				if (string.Equals(szName, "X", StringComparison.OrdinalIgnoreCase))
+					n.valCh = -2;
+				else if (string.Equals(szName, "Rand", StringComparison.OrdinalIgnoreCase))
+					n.valCh = -3;
+				else if (string.Equals(szName, "PI", StringComparison.OrdinalIgnoreCase))
+					n.value = Math.PI;
+				else if (string.Equals(szName, "E", StringComparison.OrdinalIgnoreCase))
+					n.value = Math.E;
+				else if (string.Equals(szName, "Ln2", StringComparison.OrdinalIgnoreCase))
+					n.value = Ln2;
+				else if (string.Equals(szName, "Ln10", StringComparison.OrdinalIgnoreCase))
+					n.value = Ln10;
+				else if (string.Equals(szName, "Phi", StringComparison.OrdinalIgnoreCase))
+					n.value = Phi;
+				else
+					throw new FormatException("'" + szName + "' is not known.");
+				return n;
+			}
+			throw new FormatException("Unexpected '" + c + "' at position " + (i + 1) + ".");
+		}
+
+		static void Expect(string sz, ref int i, string szWhat)
+		{
+			SkipSpace(sz, ref i);
+			if (!sz.Substring(i).StartsWith(szWhat))
+				throw new FormatException("'" + szWhat + "' expected at position " + (i + 1) + ".");
+			i += szWhat.Length;
+		}
 	}
 }

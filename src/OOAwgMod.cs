@@ -131,7 +131,8 @@ namespace Instrumentation
         }
 
         private void txtPresetName_TextChanged(object sender, EventArgs e) {
-
+            // A preset needs a name.
+            button1.Enabled = txtPresetName.Text.Trim().Length != 0;
         }
     }    
     /// <summary>
@@ -276,11 +277,13 @@ namespace Instrumentation
         }
 
         private void btnRem_Click(object sender, EventArgs e) {
-
+            // Removes every selected entry, from the last one so the indices stay valid.
+            for (int i = lstPreset.SelectedIndices.Count - 1; i >= 0; i--)
+                lstPreset.Items.RemoveAt(lstPreset.SelectedIndices[i]);
         }
 
         private void btnClr_Click(object sender, EventArgs e) {
-
+            lstPreset.Items.Clear();
         }
     }    
 }

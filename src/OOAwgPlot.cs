@@ -208,7 +208,7 @@ namespace Instrumentation
                 // DisplayRange.
                 double d = Ctrl.DisplayStart.Value + Ctrl.DisplayRange.Value * i / 10;
 
-                s += Utils.NiceValue(d, 2 / ((Instrinfo*)(OOControl.instinfo.ToPointer()))->fNyquist, "s");
+                s += Utils.NiceValue(d, 2 / OOControl.instinfo->dSmpMaxAwg, "s");
 
                 // The tip is shown for 1 ms while inactive, then re-shown active for 5 s, so a new
                 // click moves it to the new grid line.

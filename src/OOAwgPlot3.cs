@@ -152,6 +152,35 @@ namespace Instrumentation
             DrawPlot(g, s.Width, s.Height);
         }
 
+        /// <summary>
+        /// The grid with the zero line, then the samples across the width: +1 at the top, -1 at
+        /// the bottom.
+        /// </summary>
+        protected unsafe void DrawPlot(Graphics g, int w, int h)
+        {
+            if (w < 2 || h < 2)
+                return;
+            Ctrl.DrawStyle.Apply(g);
+            for (int i = 1; i < 10; i++)
+            {
+                g.DrawLine(Ctrl.DrawAxis.pen3, w * i / 10f, 0, w * i / 10f, h);
+                g.DrawLine(i == 5 ? Ctrl.DrawAxis.pen : Ctrl.DrawAxis.pen3, 0, h * i / 10f, w, h * i / 10f);
+            }
+            int n = Buffer.Size;
+            if (n < 2 || Buffer.Data == null)
+                return;
+            if (rgPoints == null || rgPoints.Length != n)
+                rgPoints = new PointF[n];
+            for (int i = 0; i < n; i++)
+            {
+                double y = (1.0 - Buffer.Data[i]) * (h - 1) / 2.0;
+                if (y < -4 * h) y = -4 * h;
+                if (y > 5 * h) y = 5 * h;
+                rgPoints[i] = new PointF((float)(1.0 * i * (w - 1) / (n - 1)), (float)y);
+            }
+            g.DrawLines(Ctrl.DrawOutput.pen, rgPoints);
+        }
+
         protected void DrawTop(Graphics g, int w, int h)
         {
             Ctrl.DrawStyle.Apply(g);
@@ -450,6 +479,24 @@ namespace Instrumentation
             }
         }
         #endregion
+
+        /// <summary>
+        /// Detaches from the style and the buffer and disposes the undo snapshots.
+        /// </summary>
+        protected void ReleaseResources()
+        {
+            if (pEventStyle != null && Ctrl != null && Ctrl.DrawStyle != null)
+                Ctrl.DrawStyle.EventStyle -= pEventStyle;
+            pEventStyle = null;
+            if (Buffer != null)
+                Buffer.Event -= OnUpdate;
+            for (int i = 0; rgBuffer != null && i < rgBuffer.Length; i++)
+            {
+                if (rgBuffer[i] != null)
+                    rgBuffer[i].Dispose();
+            }
+            rgBuffer = null;
+        }
 
         protected override void Dispose(bool b)
         {

@@ -180,7 +180,7 @@ namespace Instrumentation
 			// Math is replaced only when decoding yields an OOAwgMathNode; otherwise the current
 			// expression stays.
 			if (o!=null && o.GetType()==typeof(OOAwgMathNode) ) Math=(OOAwgMathNode)o;
-			MathAuto=cfg.Set(szKey+"math.auto", true);
+			MathAuto=cfg.Get(szKey+"math.auto", true);
 
 			cfg.GetArray(szKey+"somevalues", SomeValues);
 			// An empty stored list is replaced by 20 values that alternate -1 with steps from -0.8
@@ -209,8 +209,8 @@ namespace Instrumentation
 				SomeValues.Add(-1);
 				SomeValues.Add(1);
 			}
-			mx1=cfg.Get(szKey+"math.x1", 0);
-			mx2=cfg.Get(szKey+"math.x2", 1);
+			mx1=cfg.Get(szKey+"math.x1", 0.0);
+			mx2=cfg.Get(szKey+"math.x2", 1.0);
 			Mode=cfg.Get(szKey+"mode", 0);
 		}
 
@@ -422,6 +422,19 @@ namespace Instrumentation
 		}
 
  		private Random rnd;
+
+		/// <summary>
+		/// Disposes the values built by the constructor.
+		/// </summary>
+		void ms()
+		{
+			OOValue[] rg = { Type, Symmetry, Phase, Start, Length, Value, Amplitude, Offset, FStart, FLength };
+			for (int i = 0; i < rg.Length; i++)
+			{
+				if (rg[i] != null)
+					rg[i].Dispose();
+			}
+		}
 
 // IDispose implementation
 

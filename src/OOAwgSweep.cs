@@ -39,6 +39,8 @@ namespace Instrumentation
                 AppExtern.memset(pcfgawg, 0, 228);
                 pcfgawg->cbSize = 228;
                 pcfgawg->idxver = 2;
+                // The carrier node is always on; the sweep and damp nodes follow their switches.
+                *(int*)((byte*)pcfgawg + 61) = 1;
                 // This is a sweep sample buffer of 65536 doubles (8 bytes each). Only
                 // cSweepSamples = 1 is declared here.
                 var buffsweep = (double*)AppExtern.@new((1 << 16) * sizeof(double)); // 512kB
@@ -335,6 +337,27 @@ namespace Instrumentation
             DampTime.LoadSettings(cfg, szKey + "damp.time");
             twrr.LoadSettings(cfg, szKey);
         }
+        /// <summary>
+        /// Frees the native block and its sweep buffer, and the values this object built.
+        /// </summary>
+        private unsafe void mu()
+        {
+            if (pcfgawg != null)
+            {
+                Module1.delete((void*)pcfgawg->rgSweept);
+                Module1.delete(pcfgawg);
+                pcfgawg = null;
+            }
+            OOValue[] rgValue = new OOValue[] { Type, Frequency, Amplitude, Offset, Symmetry, Phase, Sweep, SweepFrequency, SweepTime, Damp, DampAmplitude, DampTime };
+            for (int i = 0; i < rgValue.Length; i++)
+            {
+                if (rgValue[i] != null)
+                    rgValue[i].Dispose();
+            }
+            if (twrr != null)
+                twrr.Dispose();
+        }
+
         protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // The base object is disposed even if mu() throws.

@@ -166,6 +166,22 @@ namespace Instrumentation
 			Replay.LoadSettings(cfg, szKey + "repeat");
 		}
 
+		/// <summary>
+		/// Disposes the four values this object built.
+		/// </summary>
+		void DisposeManaged()
+		{
+			if (TrigSource != null)
+				TrigSource.Dispose();
+			if (DelayTime != null)
+				DelayTime.Dispose();
+			if (RunTime != null)
+				RunTime.Dispose();
+			if (Replay != null)
+				Replay.Dispose();
+			Event = null;
+		}
+
 		protected override void Dispose([MarshalAs(UnmanagedType.U1)]bool a)
 		{
 			if (a == true)

@@ -521,6 +521,16 @@ namespace Instrumentation {
 			}
 		}
 
+    /// <summary>
+    /// Drops the tree's references. Children are not disposed here: each owner disposes the
+    /// members it created.
+    /// </summary>
+    private void ReleaseManaged() {
+      Child = null;
+      Cmd = null;
+      EventEnabled = null;
+    }
+
     protected virtual void Dispose(bool disposing) {
       if (disposing) ReleaseManaged();
     }

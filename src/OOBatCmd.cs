@@ -423,7 +423,7 @@ namespace Instrumentation {
                             if (i != 0) {
                                 sz = (sz + ", ");
                             }
-                            sz = (sz + Func.Locals.get_Item(i).Key);
+                            sz = (sz + Func.Locals[i].Key);
                         }
                         sz += ")";
                     } else if (TOp.Function == op) {
@@ -696,9 +696,9 @@ namespace Instrumentation {
                             if (obj.szValue.StartsWith("\"") || obj.szValue.StartsWith("'")) {
                             } else if (Double.IsNaN(d2 = OOBatCmd.Parse(brgs[letter]))) {
                                 // find local variables
-                                if (ctx.Funcs.Locals != null && (var = ctx.Funcs.Locals.get_Item(brgs[letter])) != null) {
+                                if (ctx.Funcs.Locals != null && (var = ctx.Funcs.Locals[brgs[letter]]) != null) {
                                     obj.bVar = var;
-                                } else if ((var = ctx.Funcs.Globals.get_Item(brgs[letter])) != null) {
+                                } else if ((var = ctx.Funcs.Globals[brgs[letter]]) != null) {
                                     obj.bVar = var;
                                 } else if (obj.DecodeBat()) {
                                 } else {
@@ -781,6 +781,20 @@ namespace Instrumentation {
             }
             return parsed;
         }
+        /// <summary>
+        /// Disposes the operand nodes and drops the links into the script's state.
+        /// </summary>
+        private void DisposeManaged() {
+            for (int i = 0; N != null && i < N.Length && N[i] != null; ++i) {
+                N[i].Dispose();
+                N[i] = null;
+            }
+            NP = null;
+            bVar = null;
+            bParam = null;
+            Func = null;
+        }
+
         /// <summary>
         /// With fDisposing false nothing is released.
         /// </summary>

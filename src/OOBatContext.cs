@@ -215,6 +215,25 @@ namespace Instrumentation
         #endregion "defines"
 
         /// <summary>
+        /// Empties what a build fills: the functions, defines, errors and include lists. The
+        /// variables stay listed; their values are cleared.
+        /// </summary>
+        public void Clear()
+        {
+            for (int i = 0; i < this.rg.Count; i++)
+            {
+                this.rg[i].Dispose();
+            }
+            this.rg.Clear();
+            this.Defs.Clear();
+            this.Errors.Clear();
+            this.Includes.Clear();
+            this.Included.Clear();
+            this.Locals = null;
+            this.Globals.Reset();
+        }
+
+        /// <summary>
         /// Clears variable values only; the functions, defines, errors and include lists stay.
         /// </summary>
         public void Reset()
@@ -296,7 +315,7 @@ namespace Instrumentation
         /// </summary>
         public OOBatWrk wrk = null;
 
-        public TTab Tabs = null;
+        public TTab Tabs;
         public OOScopeControl scope = null;
         public OOPwrAcq pwr = null;
         public OOAwgControls awgs = null;
@@ -482,6 +501,30 @@ namespace Instrumentation
         private void OnSaveSeparator()
         {
             this.wrk.SaveSeparator = this.SaveSeparator.Text;
+        }
+
+        /// <summary>
+        /// Disposes the script's own instrument models and its worker.
+        /// </summary>
+        private void ReleaseResources()
+        {
+            IDisposable[] rg = { scope, pwr, awgs, ana, pat, sio, spectrum, dev, State, RunMode, SaveX, SaveSeparator, Config };
+            foreach (IDisposable d in rg)
+            {
+                if (d != null)
+                    d.Dispose();
+            }
+            scope = null; pwr = null; awgs = null; ana = null; pat = null; sio = null; spectrum = null; dev = null;
+            State = null; RunMode = null; SaveX = null; SaveSeparator = null; Config = null;
+            batTop = null;
+            if (wrk != null)
+            {
+                if (wrk.wrk != null)
+                    wrk.wrk.ProgressChanged -= wrk_ProgressChanged;
+                wrk.Dispose();
+                wrk = null;
+            }
+            EventStyle = null;
         }
 
         protected virtual void Dispose(bool disposing)

@@ -300,6 +300,12 @@ namespace Instrumentation {
             }
         }
         /// <summary>
+        /// Adds a document with the next free default name.
+        /// </summary>
+        public void PresetAdd() {
+            PresetAdd((String)null);
+        }
+        /// <summary>
         /// Returns a name that is not empty and not already taken. A free name comes back
         /// unchanged. Otherwise the lowest free number is appended: with {Bat1, Bat2}, an empty
         /// input gives "Bat3". An empty input never gives plain "Bat".
@@ -370,6 +376,34 @@ namespace Instrumentation {
         public Boolean fRun;
         public OOBatLine line1;
         public Boolean fBuild;
+
+        /// <summary>
+        /// Stops a running script and lets go of the device events, the documents and the context.
+        /// </summary>
+        void DisposeManaged() {
+            if (pEventDevice != null)
+                OOControl.EventDevice -= pEventDevice;
+            if (pEventMaster != null)
+                OOControl.EventMaster -= pEventMaster;
+            if (ctx != null) {
+                IfBusyStop();
+                if (ctx.wrk != null && ctx.wrk.wrk != null) {
+                    ctx.wrk.wrk.DoWork -= new DoWorkEventHandler(wrk_DoWork);
+                    ctx.wrk.wrk.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(wrk_RunWorkerCompleted);
+                }
+            }
+            for (int i = 0; Docs != null && i < Docs.Count; i++)
+                Docs[i].Dispose();
+            if (Docs != null)
+                Docs.Clear();
+            Doc = null;
+            if (line1 != null)
+                line1.Dispose();
+            line1 = null;
+            if (ctx != null)
+                ctx.Dispose();
+            ctx = null;
+        }
 
         protected override void Dispose([MarshalAs(UnmanagedType.U1)] Boolean disposing) { 
             if (!disposing) {

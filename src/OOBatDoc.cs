@@ -249,6 +249,69 @@ namespace Instrumentation
 
         }
 
+        /// <summary>
+        /// A name for a variable, function or define: letters, digits and underscore (compared in
+        /// lower case), not starting with a digit, and no operator word. A bad name is reported as
+        /// a build error on line i.
+        /// </summary>
+        Boolean CheckName(int i, String szName) {
+            Boolean f = !String.IsNullOrEmpty(szName) && !Char.IsDigit(szName[0]);
+            if (f) {
+                foreach (Char c in szName.ToLowerInvariant()) {
+                    if (szNameAccept.IndexOf(c) < 0) {
+                        f = false;
+                        break;
+                    }
+                }
+            }
+            if (f && OOBatCmd.GetTop(szName) > 0)
+                f = false;
+            if (!f)
+                BuildError(i, "", "Invalid name \"" + szName + "\"");
+            return f;
+        }
+
+        /// <summary>
+        /// Runs the built document from its first line on the worker thread. Exit ends the run
+        /// normally and logs its text; an error is logged with the file and line where it
+        /// happened. Returns false after an error or a stop request.
+        /// </summary>
+        public Boolean Run() {
+            String sz = null;
+            FuncStack.Clear();
+            CmdLine = -1;
+            fdebug = ctx.RunMode != null && ctx.RunMode.Index == 0;
+            fStepOver = false;
+            BreakStepOver = false;
+            BreakStepInto = false;
+            pCode = -1;
+            pStack = 0;
+            pSrcFile = null;
+            try {
+                Func(0, ref sz);
+            } catch (ExitException e) {
+                if (!String.IsNullOrEmpty(e.szExit))
+                    ctx.wrk.LLog(TLog.Info, "Exit: " + e.szExit);
+            } catch (Exception e) {
+                String szAt = "";
+                if (CmdLine >= 0 && CmdLine < Count)
+                    szAt = "file: \"" + this[CmdLine].srcFile + "\" line: " + (this[CmdLine].line + 1) + Environment.NewLine + "\t";
+                ctx.wrk.LLog(TLog.Error, szAt + e.Message);
+            }
+            CmdLine = -1;
+            ctx.wrk.Execute = false;
+            return ctx.wrk.Errors == 0 && !ctx.wrk.wrk.CancellationPending;
+        }
+
+        void DisposeManaged() {
+            for (int i = 0; i < lines.Count; i++)
+                lines[i].Dispose();
+            lines.Clear();
+            if (Funcs != null)
+                Funcs.Dispose();
+            EventBreak = null;
+        }
+
         public void AddDig() {
             if (ctx.pat != null) {
                 ctx.pat.Channels.Clear();

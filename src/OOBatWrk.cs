@@ -132,6 +132,22 @@ namespace Instrumentation
 			}
 		}
 
+		/// <summary>
+		/// Frees the worker and drops the handlers.
+		/// </summary>
+		private void DisposeManaged()
+		{
+			if (this.wrk != null)
+			{
+				this.wrk.Dispose();
+				this.wrk = null;
+			}
+			this.EventLog = null;
+			this.EventBuild = null;
+			this.EventDebug = null;
+			this.WriteBat = null;
+		}
+
 		protected virtual void Dispose(bool disposing)
 		{
 			if (disposing)

@@ -43,6 +43,8 @@ namespace Instrumentation
         public unsafe OOCals()
         {
             this.dinstinfo = (_DINSTINFO*)Module1.@new(24396u);
+            // A copy of the connected device's information, read by the model's List.
+            Module1.memcpy(this.dinstinfo, OOControl.dinstinfo, 24396u);
         }
 
         public OOCalsRVGO[] CalibList
@@ -217,6 +219,16 @@ namespace Instrumentation
             if (disposing) {
                 pg();
             }
+        }
+
+        /// <summary>
+        /// Frees the copy of the device information; the calibration blocks are freed by the model
+        /// class that allocated them.
+        /// </summary>
+        private unsafe void pg()
+        {
+            Module1.delete(dinstinfo);
+            dinstinfo = null;
         }
 
         public void Dispose() {

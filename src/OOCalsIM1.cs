@@ -76,6 +76,19 @@ namespace Instrumentation
             }
         }
 
+        /// <summary>
+        /// Frees both calibration blocks and clears the base class's view of them.
+        /// </summary>
+        private unsafe void pj()
+        {
+            Module1.delete(pcal);
+            Module1.delete(pcalOrg);
+            pcal = null;
+            pcalOrg = null;
+            vcal = null;
+            vcalOrg = null;
+        }
+
         protected override void Dispose(bool argDisposing)
         {
             if (argDisposing)

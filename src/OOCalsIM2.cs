@@ -142,6 +142,19 @@ namespace Instrumentation
             }
         }
 
+        /// <summary>
+        /// Frees both calibration blocks and clears the base class's view of them.
+        /// </summary>
+        private unsafe void pk()
+        {
+            Module1.delete(pcal);
+            Module1.delete(pcalOrg);
+            pcal = null;
+            pcalOrg = null;
+            vcal = null;
+            vcalOrg = null;
+        }
+
         protected override void Dispose(bool argDisposing)
         {
             if (argDisposing)

@@ -447,7 +447,7 @@ public partial class OOTsAwgPlot2 : OOTsAutoHideLabels
 /// </summary>
 public abstract class UCToolPages : TabControl
 {
-  abstract protected void CloseTab(int i);
+  protected virtual void CloseTab(int i) { }
 
   protected Bitmap imgClose;
   protected bool FirstClose;
@@ -685,6 +685,66 @@ public partial class MenuHelp : ToolStripMenuItem
       Dispose(true);
       throw;
     }
+  }
+
+  void mnuHelpHelp_Click(object sender, EventArgs e) {
+    Utils.Helper.Show(szkey);
+  }
+
+  /// <summary>
+  /// The "?" mode: the cursor turns into a question mark and the next click in the window shows
+  /// the help tip of the control under it instead of acting on it.
+  /// </summary>
+  void mnuHelpButton_Click(object sender, EventArgs e) {
+    if(pHelpMouseDown != null)
+      return;
+    pHelpMouseDown = OnHelpMouseDown;
+    frm.MouseDown += pHelpMouseDown;
+    frm.Cursor = Cursors.Help;
+    frm.Capture = true;
+  }
+
+  MouseEventHandler pHelpMouseDown;
+
+  void OnHelpMouseDown(object sender, MouseEventArgs e) {
+    HelpModeEnd();
+    // The deepest visible child under the click.
+    Point p = frm.PointToScreen(e.Location);
+    Control ctrl = frm;
+    Control child;
+    while((child = ctrl.GetChildAtPoint(ctrl.PointToClient(p), GetChildAtPointSkip.Invisible)) != null)
+      ctrl = child;
+    if(ctrl != frm)
+      Utils.Helper.ShowTip(frm, ctrl);
+  }
+
+  void HelpModeEnd() {
+    if(pHelpMouseDown == null)
+      return;
+    frm.MouseDown -= pHelpMouseDown;
+    pHelpMouseDown = null;
+    frm.Capture = false;
+    frm.Cursor = Cursors.Default;
+  }
+
+  void mnuHelpTips_CheckedChanged(object sender, EventArgs e) {
+    help.TipActive = mnuHelpTips.Checked;
+  }
+
+  void mnuHelpBrowse_Click(object sender, EventArgs e) {
+  }
+
+  void mnuHelpDigi_Click(object sender, EventArgs e) {
+    Utils.GoToHomePage();
+  }
+
+  void mnuHelpAbout_Click(object sender, EventArgs e) {
+    using(FrmAbout frmAbout = new FrmAbout())
+      frmAbout.ShowDialog(frm);
+  }
+
+  void ReleaseResources() {
+    HelpModeEnd();
   }
 
   protected override void Dispose(bool disposing) {

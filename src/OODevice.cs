@@ -142,13 +142,13 @@ namespace Instrumentation {
         } /* OODeviceTrigs.OODeviceTrigs */
 
         /* -------------------------------------------------------- */
-        public override /* volatile */ double this[string sz] {
-            get {
+        public override double get_Value(string sz) {
+            
                 // Count reports how many trigger slots are currently exposed, not the fixed array
                 // length of 4.
                 if (SzEq(sz,"Count")) return BCount;
                 return Double.NaN;
-            } // get
+             // get
         } /* OODeviceTrigs.this */
     } /* OODeviceTrigs */
 
@@ -240,8 +240,8 @@ namespace Instrumentation {
         } /* OODevice.get_Text */
 
         /* -------------------------------------------------------- */
-        public override /* volatile */ unsafe double this[string sz] {
-            get {
+        public override unsafe double get_Value(string sz) {
+            
                 // Numeric form of the switch follows the flag, 1 when fUSBPower is nonzero, unlike
                 // the inverted text.
                 if (SzEq(sz, "Switch")) return (0 != OOControl.stsinst->fUSBPower) ? 1 : 0;
@@ -250,8 +250,14 @@ namespace Instrumentation {
                 if (SzEq(sz, "Temperature")) return OOControl.stsinst->Temp;
                 // NaN tells the caller the name is not a numeric command of this object.
                 return Double.NaN;
-            } // get
+             // get
         } /* OODevice.this */
+
+        /* -------------------------------------------------------- */
+        private void pv() {
+            // The same delegate instance that the constructor attached is detached.
+            OOControl.EventDevice -= this.pEventDevice;
+        } /* OODevice.pv */
 
         /* -------------------------------------------------------- */
         private void DisposeCore(bool a) {

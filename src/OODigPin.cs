@@ -55,6 +55,14 @@ namespace Instrumentation {
         }
 
 
+        protected void raise_EventView() {
+            if (EventView != null) EventView();
+        }
+
+        protected void raise_EventConfig() {
+            if (EventConfig != null) EventConfig();
+        }
+
         protected override void Dispose(bool a) {
             if (a) {
                 try {

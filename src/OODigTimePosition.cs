@@ -24,7 +24,7 @@ namespace Instrumentation {
         /// Recomputes the step and precision from the current base; in division mode the limits
         /// stay fixed and only a refresh is done.
         /// </summary>
-        public void OnRange() {
+        public unsafe void OnRange() {
             if(DivMode) {
                 Update();
             } else {
@@ -34,9 +34,9 @@ namespace Instrumentation {
                 if (szCfg.StartsWith("pat.")) {
                     // The step is never finer than one period at the lowest output rate for "pat"
                     // keys, or the lowest input rate otherwise.
-                    Small = Math.Max(Small, 1.0 / OOControl.instinfo.minAnalogOutFrequency);
+                    Small = Math.Max(Small, 1.0 / OOControl.instinfo->minAnalogOutFrequency);
                 } else {
-                    Small = Math.Max(Small, 1.0 / OOControl.instinfo.minAnalogInFrequency);
+                    Small = Math.Max(Small, 1.0 / OOControl.instinfo->minAnalogInFrequency);
                 }
                 // Reapplies the stored real limits with the new step, so seconds-mode limits
                 // survive a round trip through division mode.

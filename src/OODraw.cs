@@ -167,6 +167,21 @@ namespace Instrumentation
             LoadSettings(cfg, szCfg);
         }
 
+        /// <summary>
+        /// Leaves the style's event and frees the brush and pens.
+        /// </summary>
+        void ReleaseResources()
+        {
+            if (DrawStyle != null && pEventStyle != null)
+                DrawStyle.EventStyle -= pEventStyle;
+            pEventStyle = null;
+            EventColor = null;
+            if (brush != null) { brush.Dispose(); brush = null; }
+            if (pen != null) { pen.Dispose(); pen = null; }
+            if (pen2 != null) { pen2.Dispose(); pen2 = null; }
+            if (pen3 != null) { pen3.Dispose(); pen3 = null; }
+        }
+
         protected virtual void Dispose(bool disposing)
         {
             if (disposing)

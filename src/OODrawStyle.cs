@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Text;
 using System.Drawing.Drawing2D;
-using AD2;
 
 namespace Instrumentation
 {

@@ -48,6 +48,10 @@ namespace Instrumentation {
 			SB.Append(sz);
 			return true;
 		}
+    void ReleaseManaged() {
+			SB = null;
+			SZ = null;
+		}
     protected virtual void Dispose(bool disposing) {
       if (disposing) ReleaseManaged();
     }

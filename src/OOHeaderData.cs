@@ -167,6 +167,81 @@ namespace Instrumentation {
 	}
 
 	/// <summary>
+	/// Reads a table in the layout this class writes: "#key&lt;separator&gt;value" comment lines,
+	/// then header lines (those before the first all-number line), then one line per sample. A
+	/// null culture means the current one; a null separator is found in the first table line (the
+	/// culture's list separator, tab, ';' or ','). Scale holds each column's unit scale (FindScale
+	/// of its last header line); Data keeps the numbers as written. A missing cell reads as 0.
+	/// </summary>
+	public static OOHeaderData Open(string szFile, CultureInfo Culture, string szListSeparator) {
+		string[] rgLines;
+		List<string[]> rgHead = new List<string[]>();
+		List<double[]> rgData = new List<double[]>();
+		Dictionary<string, string> rgComments = new Dictionary<string, string>();
+		int cColumns = 0;
+
+		if (Culture == null) Culture = CultureInfo.CurrentCulture;
+		rgLines = System.IO.File.ReadAllLines(szFile);
+
+		foreach (string szLine in rgLines) {
+			string sz = szLine.Trim();
+			if (sz.Length == 0 || sz[0] == '#') continue;
+			if (szListSeparator == null) {
+				foreach (string s in new string[] { Culture.TextInfo.ListSeparator, "\t", ";", "," }) {
+					if (sz.Contains(s)) { szListSeparator = s; break; }
+				}
+			}
+			break;
+		}
+		if (szListSeparator == null) szListSeparator = Culture.TextInfo.ListSeparator;
+
+		foreach (string szLine in rgLines) {
+			string sz = szLine.Trim();
+			if (sz.Length == 0) continue;
+			if (sz[0] == '#') {
+				int k = sz.IndexOf(szListSeparator, 1);
+				string szKey = (k < 0) ? sz.Substring(1) : sz.Substring(1, k - 1);
+				string szVal = (k < 0) ? "" : sz.Substring(k + szListSeparator.Length);
+				rgComments[szKey.Trim()] = szVal.Trim();
+				continue;
+			}
+			string[] rgs = sz.Split(new string[] { szListSeparator }, StringSplitOptions.None);
+			double[] rgd = new double[rgs.Length];
+			bool fNumbers = true;
+			for (int i = 0; i < rgs.Length; i++) {
+				string s = rgs[i].Trim().Trim('"');
+				if (s.Length == 0) { rgd[i] = 0; continue; }
+				if (!double.TryParse(s, NumberStyles.Float, Culture, out rgd[i])) { fNumbers = false; break; }
+			}
+			if (rgs.Length > cColumns) cColumns = rgs.Length;
+			if (fNumbers) rgData.Add(rgd);
+			else if (rgData.Count == 0) {
+				for (int i = 0; i < rgs.Length; i++) rgs[i] = rgs[i].Trim().Trim('"');
+				rgHead.Add(rgs);
+			}
+			else throw new Exception("Data error in line: " + sz);
+		}
+		if (cColumns == 0 || rgData.Count == 0) throw new Exception("No data in file: " + szFile);
+
+		OOHeaderData od = new OOHeaderData(cColumns, rgHead.Count, rgData.Count);
+		od.Culture = Culture;
+		od.szListSeparator = szListSeparator;
+		od.FileColumns = cColumns;
+		od.FileDatas = rgData.Count;
+		foreach (KeyValuePair<string, string> c in rgComments) od.Comments[c.Key] = c.Value;
+		for (int c = 0; c < cColumns; c++) {
+			for (int h = 0; h < rgHead.Count; h++)
+				od.Header[c, h] = (c < rgHead[h].Length) ? rgHead[h][c] : "";
+			od.Scale[c] = (rgHead.Count > 0) ? FindScale(od.Header[c, rgHead.Count - 1]) : 1.0;
+			for (int r = 0; r < rgData.Count; r++)
+				od.Data[c, r] = (c < rgData[r].Length) ? rgData[r][c] : 0.0;
+		}
+		od.Range = od.Datas;
+		od.DoMMOA();
+		return od;
+	}
+
+	/// <summary>
 	/// Matches may overlap, because the next search starts one past the last hit: "aaa" holds "aa"
 	/// twice.
 	/// </summary>
@@ -275,6 +350,11 @@ namespace Instrumentation {
                     pd[x1] = dOut;
 		}
 	}
+
+  void ReleaseManaged() {
+    EventUpdate = null;
+    if (Comments != null) Comments.Clear();
+  }
 
   protected virtual void Dispose(bool disposing) {
     if (disposing) ReleaseManaged();

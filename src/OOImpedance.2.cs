@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using System.Drawing;
-using WaveForms.Interop;
 using System.ComponentModel; 
 using System.Drawing.Design;
 

@@ -128,7 +128,7 @@ namespace Instrumentation
 				else if( OOBat.SzEq( value, TextOff ) || OOBat.SzEq( value, "off" ) || OOBat.SzEq( value, "no" ) || OOBat.SzEq( value, "false" ) || OOBat.SzEq( value, "0" ) )
 					Checked = false;
 				else if( OOBat.SzEq( value, TextInd ) )
-					Indeterminate = false;
+					Indeterminate = true;
 			}
 		}
 

@@ -45,6 +45,10 @@ namespace Instrumentation {
             if (btn != null) {
                 btn.Click += new EventHandler(btn_Click);
             }
+            this.btn = btn;
+            // The view's own entry in the window menu; Show gives it its text.
+            mnuW = new ToolStripMenuItem();
+            mnuW.Click += new EventHandler(mnuWindow_Click);
         }
 
         public Boolean Enable {
@@ -57,9 +61,11 @@ namespace Instrumentation {
                 if (value != Enable) {
                     if (value) {
                         Show();
+                        DoDock();
                     }
                     else {
                         Hide();
+                        DoUndock();
                     }
                 }
             }

@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using Common;
 
 namespace Instrumentation {
 public partial class OOOsc2Channel : Panel {

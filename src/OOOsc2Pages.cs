@@ -11,7 +11,7 @@ namespace Instrumentation {
             AutoSize = false;
             Dock = DockStyle.Top;
             Margin = new Padding(1);
-            Padding = new Padding(0);
+            Padding = new System.Drawing.Point(0, 0);
             Alignment = TabAlignment.Top;
             AutoSize = false;
             Multiline = false;

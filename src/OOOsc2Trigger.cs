@@ -181,7 +181,7 @@ namespace Instrumentation {
         /// <summary>
         /// True only when the layout has more than the default six columns.
         /// </summary>
-        public bool Compact { get { return ColumnCount > 6; } }
+        public bool Compact { get { return ColumnCount > 6; } set { SetCompact(value); } }
 
         protected override void Dispose(bool disposing) {
             if (disposing) {

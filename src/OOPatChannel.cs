@@ -113,7 +113,7 @@ namespace Instrumentation {
     /// One pattern generator channel. It holds the pattern kind and its parameters, the prefill
     /// settings, and a 16-step undo ring for the hand-edited buffer.
     /// </summary>
-    public class OOPatChannel : OODigChannel {
+    public partial class OOPatChannel : OODigChannel {
         public OOPatType       PatType;
         public OOPatOutput     Output;
         public OOPatIdle       Idle;
@@ -790,6 +790,7 @@ namespace Instrumentation {
                     WalkDir = null;
                     WalkLen = null;
                     unsafe {
+                        FreeData();
                         pdat = null;
                     }
                     rgCustom = null;

@@ -127,7 +127,7 @@ namespace Instrumentation
         }
 
         [System.Runtime.CompilerServices.IndexerName("Pats")]
-        public new OOPatChannel this[int i] { get { return (OOPatChannel)base[i]; } }
+        public new OOPatChannel this[int i] { get { return (OOPatChannel)get_Item(i); } }
 
 
         public override OODigChannel NewChannel()

@@ -499,11 +499,9 @@ namespace Instrumentation
 
 		#region "scripting"
 
-		[System.Runtime.CompilerServices.IndexerName("Text")]
-		public override string this[string sz]
+		public override string get_Text(string sz)
 		{
-			get
-			{
+			
 				// Each command acts only when the worker is executing. Otherwise it just returns
 				// its value.
 				if (SzEq(sz, "Run"))
@@ -534,7 +532,7 @@ namespace Instrumentation
 
 				// Commands other than State return "1".
 				return "1";
-			}
+			
 		}
 		#endregion
 

@@ -417,6 +417,7 @@ namespace Instrumentation
         protected override void OnResize(EventArgs e)
         {
             base.OnResize(e);
+            DoAnaLayout();
         }
 
         // **********************************************************************
@@ -442,6 +443,7 @@ namespace Instrumentation
         // *********************************************************************
         protected virtual void MouseMove(Object o, int x, int y)
         {
+            DoDragView(o, x, y);
         }
 
         // **********************************************************************

@@ -182,7 +182,7 @@ namespace Instrumentation
       DrawPlot(g, w, h, pView.pChannels.ChannelOrder);
     }
 
-    protected override void DrawTop(Graphics g, Int32 w, Int32 h)
+    protected override unsafe void DrawTop(Graphics g, Int32 w, Int32 h)
     {
       double dTime, dmTime;
 

@@ -1,5 +1,4 @@
 using Instrumentation;
-using OmniTrace;
 using System;
 using System.Drawing;
 using System.Windows.Forms;

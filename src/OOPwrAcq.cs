@@ -438,13 +438,12 @@ namespace Instrumentation {
 
 #region COMMAND INTERFACE
 
-        [System.Runtime.CompilerServices.IndexerName("Text")]
-        public override string this[String sz] {
-			get {
+        public override string get_Text(string sz) {
+			
 				// Обработчик команды для OOPWR
 				if(wrk.Execute && SzEq(sz, "Sample")) tmrAcq_Tick(null, null);
 				return "1";
-			}
+			
 		}
 
 #endregion

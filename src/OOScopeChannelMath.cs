@@ -71,7 +71,7 @@ namespace Instrumentation
             if (Offset != null)
                 Offset.SetDatCfg(pDatCfg);
 
-            _EventData();
+            raise_EventData();
         }
 
         public void SetMath(OOScopeChannel pChannelA, OOScopeChannel pChannelB, int iOp)
@@ -109,7 +109,7 @@ namespace Instrumentation
 
         public override void OnEventSampleMode()
         {
-            _EventConfig();
+            raise_EventConfig();
         }
 
         void OnMathMode()
@@ -126,7 +126,7 @@ namespace Instrumentation
         {
             if (pDatCfg == null)
             {
-                _EventData();
+                raise_EventData();
                 return;
             }
 
@@ -136,31 +136,31 @@ namespace Instrumentation
             {
                 if (rgData != null)
                 {
-                    Dll.delete(rgData);
+                    Module1.delete(rgData);
                     rgData = null;
                 }
 
                 if (rgMin != null)
                 {
-                    Dll.delete(rgMin);
+                    Module1.delete(rgMin);
                     rgMin = null;
                 }
 
                 if (rgMax != null)
                 {
-                    Dll.delete(rgMax);
+                    Module1.delete(rgMax);
                     rgMax = null;
                 }
 
                 // A zero size leaves rgData null rather than allocating an empty native block.
                 if (pDatCfg.Size != 0)
                 {
-                    rgData = (double*)Dll.@new((uint)(sizeof(double) * pDatCfg.Size));
+                    rgData = (double*)Module1.@new((uint)(sizeof(double) * pDatCfg.Size));
                     if (MathMode.Index != 0)
                     {
                         for (int i = 0; i < pDatCfg.Size; i++)
                         {
-                            rgData[i] = CustomFunction.Data(RGChannel, ChannelTime, i);
+                            rgData[i] = CustomFunction.Data(RGChannel, (OOScopeChannelTime)ChannelTime, i);
                         }
                     }
                     else
@@ -176,7 +176,7 @@ namespace Instrumentation
                     Precision = Math.Min(pChannelA.Precision, pChannelB.Precision);
             }
 
-            _EventData();
+            raise_EventData();
         }
 
         /// <summary>
@@ -250,11 +250,11 @@ namespace Instrumentation
                 }
             }
             else if (rga != null)
-                Dll.memcpy(rg, rga, s * sizeof(double));
+                Module1.memcpy(rg, rga, (uint)(s * sizeof(double)));
             else if (rgb != null)
-                Dll.memcpy(rg, rgb, s * sizeof(double));
+                Module1.memcpy(rg, rgb, (uint)(s * sizeof(double)));
             else
-                Dll.memset(rg, 0, s * sizeof(double));
+                Module1.memset(rg, 0, (uint)(s * sizeof(double)));
         }
 
         /// <summary>
@@ -331,7 +331,8 @@ namespace Instrumentation
 
         /// <summary>
         /// Handlers are detached before the buffers are freed so a late event cannot compute into
-        /// released memory.
+        /// released memory. Range and Offset were created here and are freed here; the rest
+        /// belongs to the base.
         /// </summary>
         protected override void Dispose(bool bDis)
         {
@@ -339,69 +340,49 @@ namespace Instrumentation
             {
                 if (bDis)
                 {
-                    Utils.ReplaceEvent<SimpleEvent>(ref MathMode.Event, OnMathMode);
-                    Utils.ReplaceEvent<SimpleEvent>(ref EventChannelMode, OnEventSampleMode);
+                    if (MathMode != null)
+                    {
+                        MathMode.Event -= OnMathMode;
+                        MathMode.Dispose();
+                        MathMode = null;
+                    }
 
                     if (rgData != null)
                     {
-                        Dll.delete(rgData);
+                        Module1.delete(rgData);
                         rgData = null;
                     }
 
                     if (rgMin != null)
                     {
-                        Dll.delete(rgMin);
+                        Module1.delete(rgMin);
                         rgMin = null;
                     }
 
                     if (rgMax != null)
                     {
-                        Dll.delete(rgMax);
+                        Module1.delete(rgMax);
                         rgMax = null;
                     }
 
                     if (Offset != null)
                     {
-                        Offset.Enabled = true;
-                        Offset.EventConfig = null;
-                        Offset.EventData = null;
-                        Offset.Dispose(true);
+                        Offset.Event -= DoEventConfig;
+                        Offset.Dispose();
                         Offset = null;
-                    }
-
-                    if (SampleMode != null)
-                    {
-                        SampleMode.Enabled = false;
-                        SampleMode.Free = false;
-                        SampleMode.Event = null;
-                        SampleMode.EventConfig = null;
-                        SampleMode.EventData = null;
-                        SampleMode.Text = "";
-                        SampleMode.Dispose();
-                        SampleMode = null;
                     }
 
                     if (Range != null)
                     {
-                        Range.Enabled = false;
-                        Range.Event = null;
-                        Range.EventConfig = null;
-                        Range.EventData = null;
-                        Range.Dispose(true);
+                        Range.Event -= DoEventConfig;
+                        Range.Dispose();
                         Range = null;
                     }
 
-                    if (Enabled != null)
-                    {
-                        Enabled.Enabled = false;
-                        Enabled.Free = false;
-                        Enabled.Event = null;
-                        Enabled.EventConfig = null;
-                        Enabled.EventData = null;
-                        Enabled.Text = "";
-                        Enabled.Dispose();
-                        Enabled = null;
-                    }
+                    pChannelA = null;
+                    pChannelB = null;
+                    RGChannel = null;
+                    iCustomFunction = null;
                 }
             }
             finally

@@ -57,7 +57,7 @@ namespace Instrumentation
 
         public override void OnEventSampleMode()
         {
-            _EventConfig();
+            raise_EventConfig();
         }
 
         /// <summary>
@@ -113,51 +113,158 @@ namespace Instrumentation
             base.SaveSettings(cfg, szKey);
         }
 
+        /// <summary>
+        /// Copies the present waveform of the real or math channel called name: its own copy of
+        /// the acquisition (configuration and time data, which RefTime then shows) and of the
+        /// channel's samples, with the source's scale, units and precision. A name that matches
+        /// no channel, or a channel without data, leaves the reference as it was.
+        /// </summary>
+        public void SetChannel(string name)
+        {
+            OOScopeChannel src = null;
+            if (RealChannels != null)
+                src = RealChannels[name];
+            if (src == null && MathChannels != null)
+                src = MathChannels[name];
+            if (src == null || src.pDatCfg == null || src.rgData == null)
+                return;
+            OOScopeDatCfg dc = src.pDatCfg.Clone(false);
+            if (dc == null)
+                return;
+
+            FreeData();
+            pDatCfg = dc;
+            SrcName = src.Name;
+            rgData = CopyData(src.rgData, dc.Size);
+            if (src.rgMin != null)
+                rgMin = CopyData(src.rgMin, dc.SizeMinMax);
+            if (src.rgMax != null)
+                rgMax = CopyData(src.rgMax, dc.SizeMinMax);
+            Precision = src.Precision;
+            Units = src.Units;
+            Range.Value = src.Range.Value;
+            Offset.VValue = src.Offset.VValue;
+            AcqFilter = src.AcqFilterReal;
+            RefTime.SetDatCfg(pDatCfg);
+            raise_EventData();
+            DoEventConfig();
+        }
+
+        static double* CopyData(double* rg, int n)
+        {
+            if (n <= 0)
+                return null;
+            double* p = (double*)Module1.@new((uint)(n * sizeof(double)));
+            Module1.memcpy(p, rg, (uint)(n * sizeof(double)));
+            return p;
+        }
+
+        /// <summary>
+        /// Frees the copied samples and the copy of the acquisition.
+        /// </summary>
+        void FreeData()
+        {
+            if (RefTime != null)
+                RefTime.SetDatCfg(null);
+            if (rgData != null)
+            {
+                Module1.delete(rgData);
+                rgData = null;
+            }
+            if (rgMin != null)
+            {
+                Module1.delete(rgMin);
+                rgMin = null;
+            }
+            if (rgMax != null)
+            {
+                Module1.delete(rgMax);
+                rgMax = null;
+            }
+            if (pDatCfg != null)
+            {
+                pDatCfg.Dispose();
+                pDatCfg = null;
+            }
+        }
+
+        /// <summary>
+        /// Reads back what SaveSettings wrote: the copy of the acquisition and the samples.
+        /// </summary>
+        public override void LoadSettings(AppSettings cfg, string szKey, AppSettings cfgValue, AppSettings cfgStyle)
+        {
+            string szCh = szKey + ".channel." + Name;
+            FreeData();
+            SrcName = cfg.Get(szCh + ".source", "");
+            OOScopeDatCfg dc = new OOScopeDatCfg(null);
+            if (dc.LoadSettings(cfg, szCh + ".datcfg"))
+            {
+                pDatCfg = dc;
+                Precision = cfg.Get(szCh + ".precision", Precision);
+                rgData = (double*)Module1.@new((uint)(pDatCfg.Size * sizeof(double)));
+                Module1.memset(rgData, 0, (uint)(pDatCfg.Size * sizeof(double)));
+                OOScopeDatCfg.LoadArray(cfg, szCh + ".data", rgData, pDatCfg.Size);
+                if (cfg.GetArray(szCh + ".mindata") != null && pDatCfg.SizeMinMax > 0)
+                {
+                    rgMin = (double*)Module1.@new((uint)(pDatCfg.SizeMinMax * sizeof(double)));
+                    OOScopeDatCfg.LoadArray(cfg, szCh + ".mindata", rgMin, pDatCfg.SizeMinMax);
+                }
+                if (cfg.GetArray(szCh + ".maxdata") != null && pDatCfg.SizeMinMax > 0)
+                {
+                    rgMax = (double*)Module1.@new((uint)(pDatCfg.SizeMinMax * sizeof(double)));
+                    OOScopeDatCfg.LoadArray(cfg, szCh + ".maxdata", rgMax, pDatCfg.SizeMinMax);
+                }
+                RefTime.SetDatCfg(pDatCfg);
+            }
+            else
+            {
+                dc.Dispose();
+            }
+            Units = cfg.Get(szCh + ".units", "V");
+            base.LoadSettings(cfg, szKey, cfgValue, cfgStyle);
+            raise_EventData();
+        }
+
         protected override void Dispose(bool bDis)
         {
             try
             {
                 if (bDis)
                 {
+                    if (RefTime != null)
+                        RefTime.EventConfig -= DoEventConfig;
+                    FreeData();
+                    if (ViewOnVisible != null)
+                    {
+                        ViewOnVisible.Dispose();
+                        ViewOnVisible = null;
+                    }
+                    if (ViewOnFull != null)
+                    {
+                        ViewOnFull.Dispose();
+                        ViewOnFull = null;
+                    }
+                    if (RefTime != null)
+                    {
+                        RefTime.Dispose();
+                        RefTime = null;
+                    }
+
                     if (Offset != null)
                     {
-                        Offset.Enabled = true;
-                        Offset.EventConfig = null;
-                        Offset.EventData = null;
-                        Offset.Dispose(true);
+                        Offset.Event -= DoEventConfig;
+                        Offset.Dispose();
                         Offset = null;
                     }
 
                     if (Range != null)
                     {
-                        Range.Enabled = false;
-                        Range.Event = null;
-                        Range.EventConfig = null;
-                        Range.EventData = null;
-                        Range.Dispose(true);
+                        Range.Event -= DoEventConfig;
+                        Range.Dispose();
                         Range = null;
                     }
-
-                    if (SampleMode != null)
-                    {
-                        SampleMode.Enabled = false;
-                        SampleMode.Free = false;
-                        SampleMode.Event = null;
-                        SampleMode.EventConfig = null;
-                        SampleMode.EventData = null;
-                        SampleMode.Dispose();
-                    }
-
-                    if (Enabled != null)
-                    {
-                        Enabled.Enabled = false;
-                        Enabled.Free = false;
-                        Enabled.Event = null;
-                        Enabled.EventConfig = null;
-                        Enabled.EventData = null;
-                        Enabled.Dispose();
-                        Enabled = null;
-                    }
+                    RealChannels = null;
+                    MathChannels = null;
                 }
             }
             finally

@@ -1385,6 +1385,48 @@ namespace Instrumentation
             }
         }
 
+        /// <summary>
+        /// The value of one of the commands added in the constructor, as text; an unknown name
+        /// gives null.
+        /// </summary>
+        public string get_Measure(string sz)
+        {
+            double d;
+            if (SzEq(sz, "LimitLow")) d = LimitLow;
+            else if (SzEq(sz, "LimitHigh")) d = LimitHigh;
+            else if (SzEq(sz, "Offset")) d = PhyOffset;
+            else if (SzEq(sz, "Range")) d = PhyRange;
+            else if (SzEq(sz, "Resolution")) d = pChannel.Precision;
+            else if (SzEq(sz, "Average")) d = Average;
+            else if (SzEq(sz, "Minimum")) d = Minimum;
+            else if (SzEq(sz, "Maximum")) d = Maximum;
+            else if (SzEq(sz, "Pk2Pk")) d = Peak2Peak;
+            else if (SzEq(sz, "Middle")) d = Middle;
+            else if (SzEq(sz, "High")) d = High;
+            else if (SzEq(sz, "Low")) d = Low;
+            else if (SzEq(sz, "Amplitude")) d = Amplitude;
+            else if (SzEq(sz, "DCRMS")) d = DCRMS;
+            else if (SzEq(sz, "ACRMS")) d = ACRMS;
+            else if (SzEq(sz, "Cycles")) d = Cycles;
+            else if (SzEq(sz, "AvgFrequency")) d = Frequency;
+            else if (SzEq(sz, "MinFrequency")) d = MinFrequency;
+            else if (SzEq(sz, "MaxFrequency")) d = MaxFrequency;
+            else if (SzEq(sz, "AvgPosDuty")) d = PosDuty;
+            else if (SzEq(sz, "MinPosDuty")) d = MinPosDuty;
+            else if (SzEq(sz, "MaxPosDuty")) d = MaxPosDuty;
+            else if (SzEq(sz, "AvgNegDuty")) d = NegDuty;
+            else if (SzEq(sz, "MinNegDuty")) d = MinNegDuty;
+            else if (SzEq(sz, "MaxNegDuty")) d = MaxNegDuty;
+            else if (SzEq(sz, "AvgRiseTime")) d = RiseTime;
+            else if (SzEq(sz, "MinRiseTime")) d = MinRiseTime;
+            else if (SzEq(sz, "MaxRiseTime")) d = MaxRiseTime;
+            else if (SzEq(sz, "AvgFallTime")) d = FallTime;
+            else if (SzEq(sz, "MinFallTime")) d = MinFallTime;
+            else if (SzEq(sz, "MaxFallTime")) d = MaxFallTime;
+            else return null;
+            return d.ToString();
+        }
+
         [System.Runtime.CompilerServices.SpecialName]
         override public string get_Text(string sz)
         {
@@ -1405,19 +1447,15 @@ namespace Instrumentation
                     {
                         ViewOnOrg.EventView -= pEventViewOnOrg;
                     }
-                    // This object disposes the time base and the channel passed in, so the caller
-                    // must not go on using them.
-                    if (pTime != null) 
-                        pTime.Dispose();
-                    if (pChannel != null) 
-                        pChannel.Dispose();
-                    if (FftView!=null) 
+                    // The FFT view and the selection are this object's own only for a reference
+                    // channel; otherwise they belong to the view mode.
+                    if (FftView!=null && ViewOnOrg != null) 
                         FftView.Dispose();
                     if (pHist != null)
                         pHist.Dispose();
                     if (Fft != null)
                         Fft.Dispose();
-                    if (ViewOnSelection != null)
+                    if (ViewOnSelection != null && ViewOnOrg != null)
                         ViewOnSelection.Dispose();
                 }
                 finally

@@ -402,7 +402,7 @@ namespace Instrumentation
             // Each real channel re-evaluates its enabled state against the new configuration.
             for (int i = 0; i < RealChannels.Count; i++)
             {
-                RealChannels[i].DoEnabled();
+                ((OOScopeChannelReal)RealChannels[i]).DoEnabled();
             }
 
             MathChannels.SetDatCfg(pDatCfg);
@@ -1195,17 +1195,17 @@ namespace Instrumentation
             DoEventColor();
         }
 
-        public void DoEventDevice()
+        public unsafe void DoEventDevice()
         {
             Int32 i;
             string sz = "", szn = "";
 
             // Trims or grows the real channel list to the device's analog input count, removing
             // from the end.
-            while (OOControl.instinfo.nAin < this.RealChannels.Count) { this.RealChannels[this.RealChannels.Count - 1].Remove(); }
-            while (OOControl.instinfo.nAin > this.RealChannels.Count) { this.RealChannels.Add(); }
+            while (OOControl.instinfo->nAin < this.RealChannels.Count) { this.RealChannels[this.RealChannels.Count - 1].Remove(); }
+            while (OOControl.instinfo->nAin > this.RealChannels.Count) { this.RealChannels.Add(); }
 
-            for (i = 0; i < this.RealChannels.Count; i++) { this.RealChannels[i].OnEventAttenuation(); }
+            for (i = 0; i < this.RealChannels.Count; i++) { ((OOScopeChannelReal)this.RealChannels[i]).OnEventAttenuation(); }
 
             // The selected trigger type is kept by text and restored after the preset list is
             // rebuilt.
@@ -1216,9 +1216,9 @@ namespace Instrumentation
             TriggerType.BlockEvents = true;
 
             TriggerType.PresetClear();
-            if (OOControl.instinfo.fTrigEdge != 0) { TriggerType.PresetAdd(OOScopeValueTriggerType.szSimple); TriggerType.PresetAdd(OOScopeValueTriggerType.szEdge); }
-            if (OOControl.instinfo.fTrigPulse != 0) { TriggerType.PresetAdd(OOScopeValueTriggerType.szPulse); }
-            if (OOControl.instinfo.fTrigTrans != 0) { TriggerType.PresetAdd(OOScopeValueTriggerType.szTrans); }
+            if (OOControl.instinfo->fTrigEdge != 0) { TriggerType.PresetAdd(OOScopeValueTriggerType.szSimple); TriggerType.PresetAdd(OOScopeValueTriggerType.szEdge); }
+            if (OOControl.instinfo->fTrigPulse != 0) { TriggerType.PresetAdd(OOScopeValueTriggerType.szPulse); }
+            if (OOControl.instinfo->fTrigTrans != 0) { TriggerType.PresetAdd(OOScopeValueTriggerType.szTrans); }
 
             TriggerType.BlockEvents = false;
 
@@ -1231,7 +1231,7 @@ namespace Instrumentation
 
             TriggerMode.BlockEvents = true;
             TriggerMode.PresetClear();
-            if (OOControl.instinfo.fTrigEdge != 0) { TriggerMode.PresetAdd(OOScopeValueTriggerMode.szNormal); TriggerMode.PresetAdd(OOScopeValueTriggerMode.szAuto); }
+            if (OOControl.instinfo->fTrigEdge != 0) { TriggerMode.PresetAdd(OOScopeValueTriggerMode.szNormal); TriggerMode.PresetAdd(OOScopeValueTriggerMode.szAuto); }
             // "None" is always offered. Normal and Auto are offered only when the device supports
             // edge triggering.
             TriggerMode.PresetAdd(OOScopeValueTriggerMode.szNone); 
@@ -1249,13 +1249,13 @@ namespace Instrumentation
         private bool iUseLog;
         private bool iLogUseScopeClock;
 
-        public bool UseLog
+        public unsafe bool UseLog
         {
             get
             {
                 // Reading this property clears the flag when a connected device has no logging
                 // support, and that raises a configuration change from inside the getter.
-                if (OOControl.IsConnected && OOControl.instinfo.fLog == 0) { UseLog = false; }
+                if (OOControl.IsConnected && OOControl.instinfo->fLog == 0) { UseLog = false; }
                 return iUseLog;
             }
             set

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Threading;
 using System.Runtime.CompilerServices;
 using System.Drawing.Drawing2D;
+using static Module1;
 namespace Instrumentation
 {
 	//---------------------------------------------------------------------------
@@ -791,9 +792,8 @@ namespace Instrumentation
 			}
 		}
 
-		[IndexerName("Text")]
-		public override string this[string szk] {
-			get {
+		public override string get_Text(string szk) {
+			
 				// Run from a script performs a single capture, the same as Single.
 				if (OOBat.SzEq("Run", szk) || OOBat.SzEq("Single", szk)) {
 					if (wrk.Execute) {
@@ -820,7 +820,7 @@ namespace Instrumentation
 					return State.Text;
 				}
 				return "1";
-			}
+			
 		}
 
 		protected override void Dispose(bool disposing){ 

@@ -488,9 +488,9 @@ namespace Instrumentation
             // and the min and max arrays hold SizeMinMax entries.
             for (i = 0; i < NCh; i = i + 1)
             {
-                cfg.SetArray(string.Concat(szCfg, ".rgddata.", i), *(int*)((byte*)pDat + 60 + i * 52), *(int*)((byte*)pDat + 8));
-                cfg.SetArray(string.Concat(szCfg, ".rgdmax.", i), *(int*)((byte*)pDat + 60 + i * 52 + 8), *(int*)((byte*)pDat + 12));
-                cfg.SetArray(string.Concat(szCfg, ".rgdmin.", i), *(int*)((byte*)pDat + 60 + i * 52 + 4), *(int*)((byte*)pDat + 12));
+                cfg.SetArray(string.Concat(szCfg, ".rgddata.", i), (double*)*(int*)((byte*)pDat + 60 + i * 52), *(int*)((byte*)pDat + 8));
+                cfg.SetArray(string.Concat(szCfg, ".rgdmax.", i), (double*)*(int*)((byte*)pDat + 60 + i * 52 + 8), *(int*)((byte*)pDat + 12));
+                cfg.SetArray(string.Concat(szCfg, ".rgdmin.", i), (double*)*(int*)((byte*)pDat + 60 + i * 52 + 4), *(int*)((byte*)pDat + 12));
             }
             if (pLogDat != null)
             {
@@ -501,8 +501,7 @@ namespace Instrumentation
                 cfg.Set(string.Concat(szCfg, ".logdat.info.dwAfter"), *(int*)((byte*)pLogDat + 25));
                 cfg.Set(string.Concat(szCfg, ".logdat.info.fNoise"), (int)*((byte*)pLogDat + 16));
                 cfg.Set(string.Concat(szCfg, ".logdat.info.hzBase"), *(int*)((byte*)pLogDat + 21));
-                cfg.SetArray(string.Concat(szCfg, ".logdat.rgdwData"), *(int*)((byte*)pLogDat + 53), *(int*)((byte*)pLogDat + 49));
-                cfg.SetArray(string.Concat(szCfg, ".logdat.rgdwData"), *(int*)((byte*)pLogDat + 53), *(int*)((byte*)pLogDat + 49));
+                cfg.SetArray(string.Concat(szCfg, ".logdat.rgdwData"), (uint*)*(int*)((byte*)pLogDat + 53), *(int*)((byte*)pLogDat + 49));
             }
             return;
         }

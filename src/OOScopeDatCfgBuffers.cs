@@ -23,7 +23,7 @@ namespace Instrumentation
         int sizelog;
 
         public unsafe OOScopeDatCfgBuffers(OOScopeChannels pChannels, int count, int nch, int size)
-            : base(OOValue.TValueStyle.Preset, "", "osc.buffer", "")
+            : base(TValueStyle.Preset, "", "osc.buffer", "")
         {
             this.Name = "Buffer";
             this.Min = 0;

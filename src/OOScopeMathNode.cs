@@ -578,6 +578,249 @@ namespace Instrumentation {
         }
 
         /// <summary>
+        /// Parses a formula as Text writes it, or as typed: + - * / with the usual precedence,
+        /// brackets, unary minus, numbers in Utils.NumberFormat, the names C1..C4 (channels), x
+        /// (position), t (time), Rand, PI, E, Ln2, Ln10, Phi, the binary functions Min, Max, Pow,
+        /// Rem, Log and Atan2 written "Max ( a ; b )" (the list separator, ';' or ',' between the
+        /// operands), and the unary functions Abs .. Atan written before their operand. Level is
+        /// the bracket depth, so Text writes the brackets back where they were. Returns the root
+        /// node, or for a formula that cannot be read a string that says why; it never throws.
+        /// </summary>
+        public static object Decode(string sz) {
+            if (sz == null || sz.Trim().Length == 0)
+                return "The formula is empty.";
+            MathReader rd = new MathReader(sz);
+            OOScopeMathNode n = rd.Sum(0);
+            if (n == null)
+                return rd.szError;
+            rd.Skip();
+            if (rd.i < sz.Length)
+                return "Unexpected '" + sz.Substring(rd.i) + "' at position " + (rd.i + 1) + ".";
+            return n;
+        }
+
+        private class MathReader {
+            public string sz;
+            public int i;
+            public string szError;
+            private System.Globalization.CultureInfo ci;
+
+            public MathReader(string sz) {
+                this.sz = sz;
+                this.i = 0;
+                this.ci = Utils.NumberFormat;
+                if (this.ci == null)
+                    this.ci = System.Globalization.CultureInfo.InvariantCulture;
+            }
+
+            public void Skip() {
+                while (i < sz.Length && char.IsWhiteSpace(sz[i]))
+                    i++;
+            }
+
+            private bool Take(char c) {
+                Skip();
+                if (i < sz.Length && sz[i] == c) {
+                    i++;
+                    return true;
+                }
+                return false;
+            }
+
+            private OOScopeMathNode Fail(string szWhy) {
+                if (szError == null)
+                    szError = szWhy;
+                return null;
+            }
+
+            private static OOScopeMathNode Join(TMathNodeOp op, OOScopeMathNode n1, OOScopeMathNode n2, int level) {
+                OOScopeMathNode n = new OOScopeMathNode(level);
+                n.op = op;
+                n.N1 = n1;
+                n.N2 = n2;
+                if (n1 != null)
+                    n1.NP = n;
+                if (n2 != null)
+                    n2.NP = n;
+                return n;
+            }
+
+            // sum := product { ('+' | '-') product }
+            public OOScopeMathNode Sum(int level) {
+                OOScopeMathNode n = Product(level);
+                while (n != null) {
+                    if (Take('+'))
+                        n = Join(TMathNodeOp.Add, n, Product(level), level);
+                    else if (Take('-'))
+                        n = Join(TMathNodeOp.Sub, n, Product(level), level);
+                    else
+                        break;
+                    if (n.N2 == null)
+                        return null;
+                }
+                return n;
+            }
+
+            // product := unary { ('*' | '/') unary }
+            private OOScopeMathNode Product(int level) {
+                OOScopeMathNode n = Unary(level);
+                while (n != null) {
+                    if (Take('*'))
+                        n = Join(TMathNodeOp.Mul, n, Unary(level), level);
+                    else if (Take('/'))
+                        n = Join(TMathNodeOp.Div, n, Unary(level), level);
+                    else
+                        break;
+                    if (n.N2 == null)
+                        return null;
+                }
+                return n;
+            }
+
+            // unary := '-' unary | '+' unary | primary; a negated constant stays a constant, any
+            // other negation is written as ( 0 - a ) one level deeper.
+            private OOScopeMathNode Unary(int level) {
+                if (Take('-')) {
+                    OOScopeMathNode a = Unary(level + 1);
+                    if (a == null)
+                        return null;
+                    if (a.op == TMathNodeOp.None && !double.IsNaN(a.value)) {
+                        a.value = -a.value;
+                        a.Level = level;
+                        return a;
+                    }
+                    OOScopeMathNode zero = new OOScopeMathNode(level + 1);
+                    zero.value = 0;
+                    return Join(TMathNodeOp.Sub, zero, a, level + 1);
+                }
+                if (Take('+'))
+                    return Unary(level);
+                return Primary(level);
+            }
+
+            private OOScopeMathNode Primary(int level) {
+                Skip();
+                if (i >= sz.Length)
+                    return Fail("The formula ends where a value is expected.");
+                char c = sz[i];
+                if (c == '(') {
+                    i++;
+                    OOScopeMathNode n = Sum(level + 1);
+                    if (n == null)
+                        return null;
+                    if (!Take(')'))
+                        return Fail("A ')' is missing at position " + (i + 1) + ".");
+                    return n;
+                }
+                if (char.IsDigit(c) || c == '.' || sz.Substring(i).StartsWith(ci.NumberFormat.NumberDecimalSeparator))
+                    return Number(level);
+                if (char.IsLetter(c) || c == '_')
+                    return Name(level);
+                return Fail("Unexpected '" + c + "' at position " + (i + 1) + ".");
+            }
+
+            private OOScopeMathNode Number(int level) {
+                string szDec = ci.NumberFormat.NumberDecimalSeparator;
+                int iFirst = i;
+                while (i < sz.Length && char.IsDigit(sz[i]))
+                    i++;
+                if (string.Compare(sz, i, szDec, 0, szDec.Length) == 0 && i + szDec.Length <= sz.Length) {
+                    i += szDec.Length;
+                    while (i < sz.Length && char.IsDigit(sz[i]))
+                        i++;
+                }
+                else if (i < sz.Length && sz[i] == '.' && szDec != ".") {
+                    i++;
+                    while (i < sz.Length && char.IsDigit(sz[i]))
+                        i++;
+                }
+                if (i < sz.Length && (sz[i] == 'e' || sz[i] == 'E')) {
+                    int iE = i + 1;
+                    if (iE < sz.Length && (sz[iE] == '+' || sz[iE] == '-'))
+                        iE++;
+                    if (iE < sz.Length && char.IsDigit(sz[iE])) {
+                        i = iE;
+                        while (i < sz.Length && char.IsDigit(sz[i]))
+                            i++;
+                    }
+                }
+                string szNum = sz.Substring(iFirst, i - iFirst);
+                double d;
+                if (!double.TryParse(szNum, System.Globalization.NumberStyles.Float, ci, out d)
+                    && !double.TryParse(szNum, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d))
+                    return Fail("'" + szNum + "' is not a number.");
+                OOScopeMathNode n = new OOScopeMathNode(level);
+                n.value = d;
+                return n;
+            }
+
+            private OOScopeMathNode Name(int level) {
+                int iFirst = i;
+                while (i < sz.Length && (char.IsLetterOrDigit(sz[i]) || sz[i] == '_'))
+                    i++;
+                string szName = sz.Substring(iFirst, i - iFirst);
+                OOScopeMathNode n = new OOScopeMathNode(level);
+
+                if (szName.Length >= 2 && (szName[0] == 'C' || szName[0] == 'c')) {
+                    int iCh;
+                    if (int.TryParse(szName.Substring(1), System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out iCh)) {
+                        if (iCh < 1 || iCh > 4)
+                            return Fail("There is no channel " + szName + ".");
+                        n.valCh = iCh - 1;
+                        return n;
+                    }
+                }
+                if (OOBat.SzEq(szName, "x")) { n.valCh = -2; return n; }
+                if (OOBat.SzEq(szName, "Rand")) { n.valCh = -3; return n; }
+                if (OOBat.SzEq(szName, "t")) { n.valCh = -4; return n; }
+                if (OOBat.SzEq(szName, "PI")) { n.value = Math.PI; return n; }
+                if (OOBat.SzEq(szName, "E")) { n.value = Math.E; return n; }
+                if (OOBat.SzEq(szName, "Ln2")) { n.value = Ln2; return n; }
+                if (OOBat.SzEq(szName, "Ln10")) { n.value = Ln10; return n; }
+                if (OOBat.SzEq(szName, "Phi")) { n.value = Phi; return n; }
+
+                for (int iOp = (int)TMathNodeOp.Min; iOp < opsz.Length; iOp++) {
+                    if (!OOBat.SzEq(szName, opsz[iOp]))
+                        continue;
+                    TMathNodeOp op = (TMathNodeOp)iOp;
+                    if (op < TMathNodeOp.Abs) {
+                        // Binary function: both operands inside one pair of brackets, at the
+                        // function's own level, as Text writes them.
+                        if (!Take('('))
+                            return Fail("A '(' is expected after " + szName + ".");
+                        OOScopeMathNode a = Sum(level);
+                        if (a == null)
+                            return null;
+                        if (!TakeSeparator())
+                            return Fail(szName + " takes two values separated by '" + ci.TextInfo.ListSeparator + "'.");
+                        OOScopeMathNode b = Sum(level);
+                        if (b == null)
+                            return null;
+                        if (!Take(')'))
+                            return Fail("A ')' is missing after the values of " + szName + ".");
+                        return Join(op, a, b, level);
+                    }
+                    // Unary function: applies to the value that follows it.
+                    OOScopeMathNode arg = Unary(level);
+                    if (arg == null)
+                        return null;
+                    return Join(op, null, arg, level);
+                }
+                return Fail("Unknown name '" + szName + "' at position " + (iFirst + 1) + ".");
+            }
+
+            private bool TakeSeparator() {
+                Skip();
+                string szSep = ci.TextInfo.ListSeparator;
+                if (!string.IsNullOrEmpty(szSep) && string.Compare(sz, i, szSep, 0, szSep.Length) == 0) {
+                    i += szSep.Length;
+                    return true;
+                }
+                return Take(';') || Take(',');
+            }
+        }
+
+        /// <summary>
         /// Splices n in above t: n takes t's slot under t's old parent, and t becomes n's left
         /// operand. n.N2 is left as it was. If t had no parent, n becomes the new root and the
         /// caller must hold on to it. t.NP has to be copied into n before it is overwritten on the

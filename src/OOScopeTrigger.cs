@@ -83,9 +83,9 @@ namespace Instrumentation
                 v = "" + NiceName + ":  ";
                 for (int i = 0; i < BCount; i++)
                 {
-                    if (((OOValue)B(i)).Enabled)
+                    if (((OOValue)get_B(i)).Enabled)
                     {
-                        v = v + B(i).LName + ": " + ((OOValue)B(i)).Text + ", ";
+                        v = v + get_B(i).LName + ": " + ((OOValue)get_B(i)).Text + ", ";
                     }
 
                 }

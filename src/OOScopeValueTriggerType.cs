@@ -3,7 +3,7 @@ using System.ComponentModel;
 
 namespace Instrumentation;
 
-public class OOScopeValueTriggerType : OOScopeValue
+public partial class OOScopeValueTriggerType : OOScopeValue
 {
 	public static string szSimple = "Simple";
 

@@ -652,9 +652,8 @@ namespace Instrumentation
             for(int i = 0; i < HLText.Length; i++) { HLPoint[i].X = -1; HLPoint[i].Y = 0; HLText[i] = null; }
         }
 
-        [System.Runtime.CompilerServices.IndexerName("Text")]
-        public override string this[string szk] {
-            get {
+        public override string get_Text(string szk) {
+            
                 // Script commands run only when the worker is executing; without that they do
                 // nothing and return "1" or the current state.
                 if(SzEq("Run", szk) || SzEq("Single", szk)) {
@@ -680,7 +679,7 @@ namespace Instrumentation
                 }
 
                 return "1";
-            }
+            
         }
 
         protected override void Dispose(bool disposing) {

@@ -975,19 +975,19 @@ namespace Instrumentation
 		}
 		#endregion
 		#region External
-		public override string this[string sz] {
-			get {
+		public override string get_Text(string sz) {
+			
 				return MeasureText(sz) ;
-			}
+			
 		}
 		/// <summary>
 		/// The value is parsed back from the formatted text, so it carries the display rounding and
 		/// units.
 		/// </summary>
-		public override double Value(string sz) {
-			return Utils.ParseValue(this[sz]) ;
+		public override double get_Value(string sz) {
+			return Utils.ParseValue(get_Text(sz)) ;
 		}
-		public override double BData(int i) {
+		public override double get_BData(int i) {
 
 			if(null != DMag 
 				&& i>=0 

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -88,6 +88,21 @@ namespace Instrumentation
             try
             {
                 Init(Style, TPresetStep.Step125, Type, szCfg, szDef);
+                fSuccess = true;
+            }
+            finally
+            {
+                if (!fSuccess)
+                    base.Dispose(true);
+            }
+        }
+
+        public OOValue(TValueStyle Style, TPresetStep Step, string szCfg, string szDef)
+        {
+            bool fSuccess = false;
+            try
+            {
+                Init(Style, Step, "", szCfg, szDef);
                 fSuccess = true;
             }
             finally
@@ -200,8 +215,17 @@ namespace Instrumentation
                     dValEnabled = Value;
                 else if (EnableLoad)
                     Value = dValEnabled;
-                RaiseEvent(EventEnabled);
+                DoEventEnabled();
             }
+        }
+
+        /// <summary>
+        /// The style lives in OOBat's field, so OOBat.set_Value sees the Preset style as well.
+        /// </summary>
+        protected TValueStyle fc
+        {
+            get { return fStyle; }
+            set { fStyle = value; }
         }
 
         public TValueStyle Style
@@ -378,6 +402,273 @@ namespace Instrumentation
 
                 return "";
             }
+            set
+            {
+                double d = 0, p = 0;
+                string sz = (value == null) ? "" : value.Trim();
+
+                // Empty text, such as a missing setting with no default, leaves the value as it is.
+                if (sz.Length == 0)
+                    return;
+
+                // The special text selects the special value in every style.
+                if (!string.IsNullOrEmpty(SpecialText) && SzEq(sz, SpecialText))
+                {
+                    Value = SpecialValue;
+                    return;
+                }
+
+                // A bus value is read back in the notation the getter writes.
+                if (Bus != null)
+                {
+                    if (!ParseBus(sz, ref d))
+                        throw new Exception("Invalid value: " + sz);
+                    Value = d;
+                    return;
+                }
+
+                // In Preset style the entry is chosen by its text. Text that matches no entry
+                // leaves the value as it is, so a saved choice the list no longer offers is skipped.
+                if (fc == TValueStyle.Preset)
+                {
+                    for (int i = 0; i < Preset.Count; i++)
+                    {
+                        if (SzEq(Preset[i], sz))
+                        {
+                            Index = i;
+                            return;
+                        }
+                    }
+                    return;
+                }
+
+                if (!ParseValue(sz, Type, fc, ref d, ref p, Culture))
+                    throw new Exception("Invalid value: " + sz);
+                Value = d;
+            }
+        }
+
+        /// <summary>
+        /// Reads a number as NiceValue writes it: an optional sign ("+/-" or "±" for the PlusMinus
+        /// style), the number, an optional metric prefix and the unit, and "/div" for PerDivision.
+        /// Both '.' and the culture's decimal separator are accepted. prec receives the step of
+        /// the last digit given, so "1.25 ms" gives 1.25e-3 and 1e-5.
+        /// </summary>
+        public static bool ParseValue(string sz, string szExt, TValueStyle style, ref double d, ref double prec, CultureInfo Culture)
+        {
+            if (string.IsNullOrEmpty(sz))
+                return false;
+
+            NumberFormatInfo nfi = (Culture != null ? Culture : CultureInfo.CurrentCulture).NumberFormat;
+            string szDec = nfi.NumberDecimalSeparator;
+            string s = sz.Trim();
+            int i = 0, cFrac = 0;
+            bool fFrac = false, fDigit = false;
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+
+            if (s.StartsWith("+/-") || s.StartsWith("+-"))
+                s = s.Substring(s[1] == '/' ? 3 : 2).TrimStart();
+            else if (s.StartsWith("\u00B1"))
+                s = s.Substring(1).TrimStart();
+
+            if (i < s.Length && (s[i] == '-' || s[i] == '+'))
+                sb.Append(s[i++]);
+
+            for (; i < s.Length; i++)
+            {
+                if (char.IsDigit(s[i]))
+                {
+                    sb.Append(s[i]);
+                    fDigit = true;
+                    if (fFrac)
+                        cFrac++;
+                }
+                else if (!fFrac && (s[i] == '.' || string.CompareOrdinal(s, i, szDec, 0, szDec.Length) == 0))
+                {
+                    sb.Append('.');
+                    fFrac = true;
+                    if (s[i] != '.')
+                        i += szDec.Length - 1;
+                }
+                else
+                    break;
+            }
+            if (!fDigit)
+                return false;
+
+            // An exponent counts only when digits follow it, so "2 e" is not read as 2e0.
+            int iExp = 0;
+            if (i < s.Length && (s[i] == 'e' || s[i] == 'E'))
+            {
+                int j = i + 1;
+                if (j < s.Length && (s[j] == '-' || s[j] == '+'))
+                    j++;
+                if (j < s.Length && char.IsDigit(s[j]))
+                {
+                    int k = j;
+                    while (k < s.Length && char.IsDigit(s[k]))
+                        k++;
+                    iExp = int.Parse(s.Substring(i + 1, k - i - 1), CultureInfo.InvariantCulture);
+                    i = k;
+                }
+            }
+
+            double dNum;
+            if (!double.TryParse(sb.ToString(), NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out dNum))
+                return false;
+
+            string szRest = s.Substring(i).Trim();
+            if (szRest.EndsWith("/div", StringComparison.OrdinalIgnoreCase))
+                szRest = szRest.Substring(0, szRest.Length - 4).Trim();
+
+            double dMul;
+            if (!ParseUnit(szRest, szExt, out dMul))
+                return false;
+
+            dMul *= Math.Pow(10, iExp);
+            d = dNum * dMul;
+            prec = Math.Pow(10, -cFrac) * dMul;
+            return true;
+        }
+
+        /// <summary>
+        /// The multiplier of the text after the number: a metric prefix before the unit, the unit
+        /// alone, or nothing. Time also reads min, h/hr and day.
+        /// </summary>
+        static bool ParseUnit(string sz, string szExt, out double dMul)
+        {
+            const string szPrefix = "pnum\u00B5kKMGT";
+            double[] rgMul = { 1e-12, 1e-9, 1e-6, 1e-3, 1e-6, 1e3, 1e3, 1e6, 1e9, 1e12 };
+            bool fTime = (szExt == "s" || szExt == "sec");
+
+            dMul = 1;
+            if (sz.Length == 0)
+                return true;
+
+            if (!string.IsNullOrEmpty(szExt))
+            {
+                if (sz == szExt || SzEq(sz, szExt))
+                    return true;
+                if (sz.EndsWith(szExt) || sz.EndsWith(szExt, StringComparison.OrdinalIgnoreCase))
+                {
+                    string szp = sz.Substring(0, sz.Length - szExt.Length).Trim();
+                    int k = (szp.Length == 1) ? szPrefix.IndexOf(szp[0]) : -1;
+                    if (k >= 0)
+                    {
+                        dMul = rgMul[k];
+                        return true;
+                    }
+                }
+            }
+
+            if (fTime)
+            {
+                string szl = sz.ToLowerInvariant();
+                if (szl == "s" || szl == "sec" || szl == "secs") { dMul = 1; return true; }
+                if (szl == "min" || szl == "mins") { dMul = 60; return true; }
+                if (szl == "h" || szl == "hr" || szl == "hrs" || szl == "hour" || szl == "hours") { dMul = 3600; return true; }
+                if (szl == "day" || szl == "days") { dMul = 86400; return true; }
+            }
+
+            // A prefix with no unit, as in "10k".
+            if (sz.Length == 1 && szPrefix.IndexOf(sz[0]) >= 0)
+            {
+                dMul = rgMul[szPrefix.IndexOf(sz[0])];
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Reads a bus code as OODigBus.ToText writes it: "b" binary, "h" or "0x" hexadecimal, "v"
+        /// vector, otherwise a decimal number in the bus format, scaled by the bus LSB. A trailing
+        /// " (OS)" or " (OD)" is ignored and Z pins read as 0.
+        /// </summary>
+        bool ParseBus(string sz, ref double d)
+        {
+            int cb = Bus.PinsCount;
+            int lsb = Bus.LSB;
+            ulong mask = (cb >= 32) ? 0xFFFFFFFFUL : ((1UL << cb) - 1);
+            ulong code = 0;
+            int k;
+
+            k = sz.IndexOf(" (");
+            if (k > 0)
+                sz = sz.Substring(0, k).Trim();
+            if (sz.Length == 0)
+                return false;
+
+            char c0 = char.ToLowerInvariant(sz[0]);
+            if (cb <= 1 && sz.Length == 1 && (c0 == '0' || c0 == '1' || c0 == 'z'))
+            {
+                d = (c0 == '1') ? 1 : 0;
+                return true;
+            }
+
+            if (c0 == 'b' || c0 == 'v')
+            {
+                string s = sz.Substring(1).Replace(".", "").Replace(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, "");
+                if (s.Length == 0)
+                    return false;
+                foreach (char c in s)
+                {
+                    code <<= 1;
+                    if (c == '1')
+                        code |= 1;
+                    else if (c != '0' && c != 'Z' && c != 'z')
+                        return false;
+                }
+                // Binary text carries LSB zeros after the pins; a vector is written in pin order.
+                if (c0 == 'b' && lsb > 0)
+                    code >>= lsb;
+                if (c0 == 'v')
+                    code = Utils.xtal(Bus.Endianness == 1, cb, (uint)(code & mask));
+            }
+            else if (c0 == 'h' || (sz.Length > 2 && c0 == '0' && (sz[1] == 'x' || sz[1] == 'X')))
+            {
+                string s = sz.Substring(c0 == 'h' ? 1 : 2);
+                string szDec = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+                int p = s.IndexOf(szDec);
+                int cSep = szDec.Length;
+                if (p < 0) { p = s.IndexOf('.'); cSep = 1; }
+                string szWhole = (p < 0) ? s : s.Substring(0, p);
+                string szFrac = (p < 0) ? "" : s.Substring(p + cSep);
+                double x = 0, f = 1.0 / 16;
+                ulong w = 0;
+                if (szWhole.Length > 0 && !ulong.TryParse(szWhole, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out w))
+                    return false;
+                x = w;
+                foreach (char c in szFrac)
+                {
+                    int n = Uri.IsHexDigit(c) ? Convert.ToInt32(c.ToString(), 16) : -1;
+                    if (n < 0)
+                        return false;
+                    x += n * f;
+                    f /= 16;
+                }
+                code = (ulong)Math.Round(x * Math.Pow(2, -lsb));
+            }
+            else
+            {
+                double x;
+                if (!double.TryParse(sz, NumberStyles.Float, CultureInfo.CurrentCulture, out x) &&
+                    !double.TryParse(sz, NumberStyles.Float, CultureInfo.InvariantCulture, out x))
+                    return false;
+                bool fNeg = sz.StartsWith("-");
+                ulong m = (ulong)Math.Round(Math.Abs(x) * Math.Pow(2, -lsb));
+                ulong sign = (cb >= 1) ? (1UL << (cb - 1)) : 0;
+                if (!fNeg)
+                    code = m;
+                else if (Bus.Format == TPatFormat.DecimalSigned)
+                    code = sign | m;
+                else if (Bus.Format == TPatFormat.DecimalOnes)
+                    code = ~m;
+                else
+                    code = (ulong)(-(long)m);
+            }
+
+            d = code & mask;
+            return true;
         }
 
         public virtual string NiceValue(double dValue, TValueStyle style, string szExt, CultureInfo Culture)
@@ -937,6 +1228,29 @@ namespace Instrumentation
             RaiseEvent(EventPreset);
         }
 
+        protected void raise_EventPreset()
+        {
+            RaiseEvent(EventPreset);
+        }
+
+        static void RaiseEvent(SimpleEvent ev)
+        {
+            if (ev != null)
+                ev();
+        }
+
+        static void RaiseEvent(SimpleEventObject ev, object o)
+        {
+            if (ev != null)
+                ev(o);
+        }
+
+        static void RaiseEvent(SimpleEventString ev, string sz)
+        {
+            if (ev != null)
+                ev(sz);
+        }
+
         protected virtual void Update()
         {
         }
@@ -997,6 +1311,12 @@ namespace Instrumentation
                 RaiseEvent(EventPreset);
             if (!BlockEvents)
                 RaiseEvent(EventPresetObject, this);
+        }
+
+        public virtual void PresetRemove(int i)
+        {
+            if (rgPreset != null && i >= 0 && i < rgPreset.Count)
+                PresetRemove(rgPreset[i]);
         }
 
         public virtual void PresetRemove(string sz)
@@ -1243,6 +1563,17 @@ namespace Instrumentation
 
                 PresetAdd("External " + (i + 1));
             }
+        }
+
+        /// <summary>
+        /// Lets go of the bus that SetBus subscribed to.
+        /// </summary>
+        void Destroy()
+        {
+            if (Bus != null && pEventBus != null)
+                Bus.Event -= pEventBus;
+            pEventBus = null;
+            Bus = null;
         }
 
         protected override void Dispose(bool fDisposing)

@@ -3,6 +3,9 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 
 namespace Instrumentation
 {
@@ -11,6 +14,122 @@ namespace Instrumentation
 		public BindingList<OOAwgBuffer> Buffer;
 
 		protected int iSize;
+
+		public OOValueAwg(string szCfg)
+			: base(szCfg)
+		{
+			bool fSuccess = false;
+			try
+			{
+				Buffer = new BindingList<OOAwgBuffer>();
+				// Every custom waveform of this value holds this many samples.
+				iSize = 4096;
+				Name = "Custom";
+				LName = Name;
+				fSuccess = true;
+			}
+			finally
+			{
+				if (!fSuccess)
+					base.Dispose(true);
+			}
+		}
+
+		/// <summary>
+		/// Reads a custom waveform from a CSV or text file, one sample per line. Lines starting with
+		/// # and the header lines before the first number are skipped. With two or more columns the
+		/// second is used when the first is a time column or there is no header. The samples are
+		/// stretched to -1..1 and resampled to Size. Returns null on success, otherwise the reason
+		/// the file was refused.
+		/// </summary>
+		public unsafe string PresetAddFile(string szFile)
+		{
+			List<double> rg = new List<double>();
+			string[] rgHeader = null;
+			int col = -1;
+			int line = 0;
+			double d;
+			if (Preset.Count >= 16)
+				return "The list already holds 16 custom waveforms. Remove one first.";
+			try
+			{
+				char sep = OOAwgPlayer.FindSeparator(szFile);
+				using (StreamReader sr = new StreamReader(szFile))
+				{
+					string sz;
+					while ((sz = sr.ReadLine()) != null)
+					{
+						line++;
+						sz = sz.Trim();
+						if (sz.Length == 0 || sz.StartsWith("#"))
+							continue;
+						string[] rgsz = OOAwgPlayer.SplitLine(sz, sep);
+						if (col < 0)
+						{
+							if (!OOAwgPlayer.ParseNumber(rgsz[0], out d))
+							{
+								rgHeader = rgsz;
+								continue;
+							}
+							col = (rgsz.Length > 1 && (rgHeader == null || rgHeader[0].StartsWith("time", StringComparison.OrdinalIgnoreCase))) ? 1 : 0;
+						}
+						if (col >= rgsz.Length || !OOAwgPlayer.ParseNumber(rgsz[col], out d) || double.IsNaN(d) || double.IsInfinity(d))
+							return "Line " + line + " does not hold a valid number.";
+						rg.Add(d);
+					}
+				}
+			}
+			catch (Exception e)
+			{
+				return e.Message;
+			}
+			if (rg.Count < 2)
+				return "The file holds no waveform samples.";
+
+			OOAwgBuffer pFile = new OOAwgBuffer(rg.Count);
+			for (int i = 0; i < rg.Count; i++)
+				pFile.Data[i] = rg[i];
+			OOAwgBuffer p = pFile.Clone(Size);
+			pFile.Dispose();
+			p.DoNorm();
+			p.RawName = Path.GetFileNameWithoutExtension(szFile);
+			PresetAdd(p);
+			return null;
+		}
+
+		/// <summary>
+		/// Writes the selected waveform, one sample per line after a # line with its name and size.
+		/// fUS picks '.' and ','; otherwise the current culture is used. fTab separates with tabs.
+		/// The separator in the # line lets PresetAddFile tell a decimal comma from a separator.
+		/// </summary>
+		public unsafe void SaveFile(string szFile, bool fUS, bool fTab)
+		{
+			if (Index < 0 || Index >= Buffer.Count)
+				return;
+			CultureInfo ci = fUS ? CultureInfo.InvariantCulture : CultureInfo.CurrentCulture;
+			OOAwgBuffer p = Buffer[Index];
+			using (StreamWriter sw = new StreamWriter(szFile))
+			{
+				sw.WriteLine("#" + p.Name + (fTab ? "\t" : (fUS ? "," : ci.TextInfo.ListSeparator)) + p.Size);
+				for (int i = 0; i < p.Size; i++)
+					sw.WriteLine(p.Data[i].ToString("R", ci));
+			}
+		}
+
+		/// <summary>
+		/// Disposes the buffers.
+		/// </summary>
+		void DisposeManaged()
+		{
+			if (Buffer == null)
+				return;
+			for (int i = 0; i < Buffer.Count; i++)
+			{
+				if (Buffer[i] != null)
+					Buffer[i].Dispose();
+			}
+			Buffer.Clear();
+		}
 
 		public void PresetAdd(OOAwgBuffer p)
 		{
@@ -190,10 +309,9 @@ namespace Instrumentation
 			PresetAdd(new OOAwgBuffer(Size));
 		}
 
-		public override string this[string sz]
+		public override string get_Text(string sz)
 		{
-			get
-			{
+			
 				if (SzEq(sz, "Normalize"))
 				{
 					Buffer[0].DoNorm();
@@ -202,7 +320,7 @@ namespace Instrumentation
 				}
 				else
 					return "False";
-			}
+			
 		}
 
 		protected override void Dispose([MarshalAs(UnmanagedType.U1)]bool a)

@@ -126,6 +126,29 @@ namespace Instrumentation {
       }
     }
 
+    // The zoom view draws the channels over the selection, with its time and level rulers.
+    protected override void DrawPlot(Graphics g, Int32 w, Int32 h) {
+      base.DrawPlot(g, w, h);
+      DrawPlot(g, w, h, pView.pChannels.ChannelOrder);
+    }
+
+    protected override void DrawBottom(Graphics g, Int32 w, Int32 h) {
+      int dxl = pnlLeft.Width;
+      g.TranslateTransform(dxl, 0);
+      w -= dxl + pnlRight.Width;
+      if(w < 2) return;
+      Utils.DrawRuler(g, 1, w, h, pView.pChannels.DrawStyle.PlotFont, pView.pChannels.DrawText.brush,
+        ViewMode.ViewOn.TimeFirst, ViewMode.ViewOn.TimeLast, "s");
+    }
+
+    protected override void DrawLeft(Graphics g, Int32 w, Int32 h) {
+      OOScopeChannel c = pView.pChannels.FrontChannel;
+      if(c == null) return;
+      OOScopeChannelView cv = ViewMode[c.Name];
+      if(cv == null) return;
+      Utils.DrawRuler(g, 0, w, h, pView.pChannels.DrawStyle.PlotFont, c.DrawText.brush, cv.LevelTop, cv.LevelBottom, c.Units);
+    }
+
     public override void SaveSettings(AppSettings cfg, string szKey) {
       base.SaveSettings(cfg, szKey);
     }

@@ -119,6 +119,38 @@ namespace Instrumentation {
                 tmrStick.Start();
         }
 
+        /// <summary>
+        /// A disposed form leaves the list and loses the handlers Add gave it; a snap still
+        /// pending for it is dropped.
+        /// </summary>
+        static void FrmDisposed(Object sender, EventArgs e) {
+
+            Form frm = (Form) sender;
+
+            rgfrm.Remove(frm);
+
+            frm.Move      -= emove;
+            frm.MouseUp   -= emouseup;
+            frm.Resize    -= esize;
+            frm.ResizeEnd -= esizeend;
+            frm.Activated -= eactivate;
+            frm.Disposed  -= edisposed;
+
+            if (frmStick == frm) {
+                tmrStick.Stop();
+                frmStick = null;
+            }
+        }
+        /// <summary>
+        /// Another form coming to the front ends a snap still pending for the previous one.
+        /// </summary>
+        static void FrmActivated(Object sender, EventArgs e) {
+
+            if (frmStick != null && frmStick != sender && tmrStick.Enabled) {
+                tmrStick.Stop();
+            }
+        }
+
         static void tmrStickTick(Object sender, EventArgs e) {
 
             Form        frmMainBest = null;

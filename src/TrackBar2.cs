@@ -52,6 +52,54 @@ namespace Instrumentation
             }
         }
 
+        /// <summary>
+        /// With visual styles the control paints itself: the track, the ticks and the thumb,
+        /// drawn hot under the mouse, pressed while held and disabled when the control is.
+        /// Without them the native control paints.
+        /// </summary>
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            if (!VisualStyleRenderer.IsSupported)
+            {
+                base.OnPaint(e);
+                return;
+            }
+
+            Graphics g = e.Graphics;
+            bool fH = Orientation == Orientation.Horizontal;
+            TrackBarThumbState ts = !Enabled ? TrackBarThumbState.Disabled :
+                ThumbDown ? TrackBarThumbState.Pressed :
+                ThumbHot ? TrackBarThumbState.Hot : TrackBarThumbState.Normal;
+            Size szThumb = fH ? TrackBarRenderer.GetBottomPointingThumbSize(g, ts) : TrackBarRenderer.GetRightPointingThumbSize(g, ts);
+            int range = Math.Max(1, Maximum - Minimum);
+            int cTicks = range / Math.Max(1, TickFrequency) + 1;
+
+            using (SolidBrush b = new SolidBrush(BackColor))
+                g.FillRectangle(b, ClientRectangle);
+
+            if (fH)
+            {
+                TrackRect = new Rectangle(szThumb.Width / 2, Height / 2 - 2, Math.Max(1, Width - szThumb.Width), 4);
+                int x = TrackRect.Left + (int)((long)(Value - Minimum) * TrackRect.Width / range) - szThumb.Width / 2;
+                ThumbRect = new Rectangle(x, (Height - szThumb.Height) / 2, szThumb.Width, szThumb.Height);
+                TrackBarRenderer.DrawHorizontalTrack(g, TrackRect);
+                if (TickStyle != TickStyle.None && ThumbRect.Bottom + 4 <= Height)
+                    TrackBarRenderer.DrawHorizontalTicks(g, new Rectangle(TrackRect.Left, ThumbRect.Bottom, TrackRect.Width, 4), cTicks, EdgeStyle.Raised);
+                TrackBarRenderer.DrawBottomPointingThumb(g, ThumbRect, ts);
+            }
+            else
+            {
+                // Vertical bars have their maximum at the top.
+                TrackRect = new Rectangle(Width / 2 - 2, szThumb.Height / 2, 4, Math.Max(1, Height - szThumb.Height));
+                int y = TrackRect.Bottom - (int)((long)(Value - Minimum) * TrackRect.Height / range) - szThumb.Height / 2;
+                ThumbRect = new Rectangle((Width - szThumb.Width) / 2, y, szThumb.Width, szThumb.Height);
+                TrackBarRenderer.DrawVerticalTrack(g, TrackRect);
+                if (TickStyle != TickStyle.None && ThumbRect.Right + 4 <= Width)
+                    TrackBarRenderer.DrawVerticalTicks(g, new Rectangle(ThumbRect.Right, TrackRect.Top, 4, TrackRect.Height), cTicks, EdgeStyle.Raised);
+                TrackBarRenderer.DrawRightPointingThumb(g, ThumbRect, ts);
+            }
+        }
+
         protected override void OnValueChanged(EventArgs e)
         {
             base.OnValueChanged(e);

@@ -218,6 +218,100 @@ namespace Instrumentation
 
         }
 
+        /// <summary>
+        /// The slider follows the node's 0..1000 track value.
+        /// </summary>
+        private void OnEventSlider()
+        {
+            int i = (int)Math.Round(Value.Slider.Value);
+            if (i < scb.Minimum)
+                i = scb.Minimum;
+            if (i > scb.Maximum)
+                i = scb.Maximum;
+            if (scb.Value != i)
+                scb.Value = i;
+        }
+
+        private void OnEventSliderMinMax()
+        {
+            scb.Minimum = (int)Value.Slider.Min;
+            scb.Maximum = (int)Value.Slider.Max;
+            OnEventSlider();
+        }
+
+        /// <summary>
+        /// The range boxes and the slider are usable only while the value is; the check box shows
+        /// the node's Checked state, which LoadSettings may have changed.
+        /// </summary>
+        private void OnEventEnabled()
+        {
+            bool f = Value.Value.Enabled;
+            scb.Enabled = f;
+            if (cboMax != null)
+                cboMax.Enabled = f;
+            if (cboMin != null)
+                cboMin.Enabled = f;
+            if (chk.Checked != Value.Checked)
+                chk.Checked = Value.Checked;
+        }
+
+        private void OnEventValue()
+        {
+            OnEventSlider();
+        }
+
+        /// <summary>
+        /// Unchecked, the parameter shrinks to its check box: the range boxes and the slider are
+        /// hidden and the column in the parent table becomes as narrow as the check box. Also
+        /// called when the panel is put into its table.
+        /// </summary>
+        private void chk_CheckedChanged(object sender, EventArgs e)
+        {
+            if (Value == null)
+                return;
+            Value.Checked = chk.Checked;
+            scb.Visible = chk.Checked;
+            tableLayoutPanel1.Visible = chk.Checked;
+            if (cboMax != null)
+                cboMax.Visible = chk.Checked;
+            if (cboMin != null)
+                cboMin.Visible = chk.Checked;
+            if (cboValue != null)
+                cboValue.Visible = chk.Checked;
+            TableLayoutPanel p = tlp.Parent as TableLayoutPanel;
+            if (p != null)
+            {
+                int col = p.GetColumn(tlp);
+                if (col >= 0 && col < p.ColumnStyles.Count)
+                {
+                    if (chk.Checked)
+                    {
+                        p.ColumnStyles[col].SizeType = SizeType.Percent;
+                        p.ColumnStyles[col].Width = 16.5F;
+                    }
+                    else
+                    {
+                        p.ColumnStyles[col].SizeType = SizeType.Absolute;
+                        p.ColumnStyles[col].Width = chk.Height + 4;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Keeps the tick marks about 8 pixels apart.
+        /// </summary>
+        private void tlp_Resize(object sender, EventArgs e)
+        {
+            int h = Math.Max(scb.Height, 1);
+            scb.TickFrequency = Math.Max(1, (scb.Maximum - scb.Minimum) * 8 / h);
+        }
+
+        private void scb_Scroll(object sender, EventArgs e)
+        {
+            Value.Slider.Value = scb.Value;
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing)

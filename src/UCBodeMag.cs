@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Ini;
 using System.Resources;
 using System.Security.Cryptography;
 using System.Runtime.InteropServices;

@@ -14,6 +14,11 @@ namespace Instrumentation {
 
         private string szTitle;
 
+        // Where UCDockManager.Add was asked to place the dock, kept so the manager can place it
+        // again when a restored layout leaves it out.
+        public string szDockStyle, szDockStyle2;
+        public DockStyle dockStyle, dockStyle2;
+
         public UCDock2(string szCfg) {
 
             // If a step below throws, the finally block disposes the partly built panel.

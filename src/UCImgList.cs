@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -8,6 +9,8 @@ namespace Instrumentation
     {
         public Icon DigiIcon;
         public Image AdiLogo, TiLogo, NiLogo;
+        public Icon FentetorIcon, VelroVia;
+        public Image ObvaNor;
 
         /// <summary>
         /// The logos are copied from the designer panels, which exist only to carry the images; on
@@ -20,6 +23,10 @@ namespace Instrumentation
             AdiLogo = pnlAdi.BackgroundImage;
             TiLogo = pnlTI.BackgroundImage;
             NiLogo = pnlNI.BackgroundImage;
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(UCImgList));
+            FentetorIcon = (Icon)resources.GetObject("FentetorIcon");
+            VelroVia = (Icon)resources.GetObject("VelroVia");
+            ObvaNor = (Image)resources.GetObject("ObvaNor");
         } catch(Exception e) { MessageBox.Show((debug.get_line(new System.Diagnostics.StackTrace(e, true))).ToString(), "Application error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error); return; } }
 
         /// <summary>

@@ -61,6 +61,37 @@ namespace Instrumentation {
                 return ucDock != null;
             }
             set {
+                // Show or Hide runs only on a real change. The base builds the Window menu entry
+                // before Show, hands the dock Show made to the dock manager, and undoes both on Hide.
+                if (value == Enable) return;
+                if (value) {
+                    mnuW = new ToolStripMenuItem(szCfgMag);
+                    mnuW.Click += this.mnuWindow_Click;
+                    if (mnuWindow != null) mnuWindow.DropDownItems.Add(mnuW);
+                    Show();
+                    if (ucDock == null) {
+                        if (mnuWindow != null) mnuWindow.DropDownItems.Remove(mnuW);
+                        mnuW.Dispose();
+                        mnuW = null;
+                        return;
+                    }
+                    // A dock closed or disposed by its window turns the panel off.
+                    ucDock.Disposed += this.mnuDockClose;
+                    dockmanager.Add(ucDock, szDockStye, szDockStye2, dockStyle, dockStyle2);
+                    Shown();
+                }
+                else {
+                    Hide();
+                    UCDock2 uc = ucDock;
+                    ucDock = null;
+                    uc.Disposed -= this.mnuDockClose;
+                    uc.Close();
+                    if (!uc.IsDisposed && !uc.Disposing) uc.Dispose();
+                    if (mnuWindow != null) mnuWindow.DropDownItems.Remove(mnuW);
+                    mnuW.Dispose();
+                    mnuW = null;
+                    OnEventClose(this);
+                }
             }
         }
 
@@ -104,14 +135,14 @@ namespace Instrumentation {
             IsConfigLoad = true;
             // With szKey "Main" and szCfgMag "Mag" the key is "Main.Mag.enabled"; a missing entry
             // restores the panel as off.
-            Enable = cfg.Get<bool>(szKey + "." + szCfgMag + ".enabled", false);
+            Enable = cfg.Get(szKey + "." + szCfgMag + ".enabled", false);
 
             IsConfigLoad = false;
         }
         
         protected virtual void Dispose(bool disposing) {
             if (disposing) {
-                va();
+                Close();
             }
         }
 

@@ -224,6 +224,108 @@ namespace Instrumentation
 			Value = ValueUser;
 		}
 
+		/// <summary>
+		/// Puts the slider (Track, 0..1000) where the value lies between Minimum and Maximum. A
+		/// value outside that span leaves the slider at the nearer end.
+		/// </summary>
+		protected void DoTrack()
+		{
+			if (Track == null || Minimum == null || Maximum == null || fMyEvent)
+			{
+				return;
+			}
+			double span = Maximum.Value - Minimum.Value;
+			double pos = (span > 0.0) ? ((Value - Minimum.Value) * 1000.0 / span) : 0.0;
+			fMyEvent = true;
+			try
+			{
+				Track.Value = pos;
+			}
+			finally
+			{
+				fMyEvent = false;
+			}
+		}
+
+		/// <summary>
+		/// The slider moved: the value takes the same place between Minimum and Maximum.
+		/// </summary>
+		private void OnEventTrack()
+		{
+			if (fMyEvent)
+			{
+				return;
+			}
+			fMyEvent = true;
+			try
+			{
+				Value = Minimum.Value + (Maximum.Value - Minimum.Value) * Track.Value / 1000.0;
+			}
+			finally
+			{
+				fMyEvent = false;
+			}
+		}
+
+		/// <summary>
+		/// The slider's lower end moved. Maximum is kept at or above it, and the slider is placed
+		/// again.
+		/// </summary>
+		private void OnEventMin()
+		{
+			if (Maximum.Value < Minimum.Value)
+			{
+				Maximum.Value = Minimum.Value;
+			}
+			DoTrack();
+		}
+
+		/// <summary>
+		/// The slider's upper end moved. Minimum is kept at or below it, and the slider is placed
+		/// again.
+		/// </summary>
+		private void OnEventMax()
+		{
+			if (Minimum.Value > Maximum.Value)
+			{
+				Minimum.Value = Maximum.Value;
+			}
+			DoTrack();
+		}
+
+		/// <summary>
+		/// After a new range, the slider is placed against the new Minimum and Maximum.
+		/// </summary>
+		private void OnEventMinMax()
+		{
+			DoTrack();
+		}
+
+		/// <summary>
+		/// Unhooks and disposes the three values this object created.
+		/// </summary>
+		private void gx()
+		{
+			if (Maximum != null)
+			{
+				Maximum.Event -= OnEventMax;
+				Maximum.Dispose();
+				Maximum = null;
+			}
+			if (Minimum != null)
+			{
+				Minimum.Event -= OnEventMin;
+				Minimum.Dispose();
+				Minimum = null;
+			}
+			if (Track != null)
+			{
+				Track.Event -= OnEventTrack;
+				Track.Dispose();
+				Track = null;
+			}
+		}
+
 		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			if (disposing)
@@ -577,11 +679,11 @@ namespace Instrumentation
 		}
 	}
 
-	public class OOPatFreq : OOValueMinMax
+	public unsafe class OOPatFreq : OOValueMinMax
 	{
 		private OOPatType PatType;
 
-		public OOPatFreq(OOPatType PatType) : base("Frequency", TValueStyle.Full, TPresetStep.Step125, "Hz", 0.1, OOControl.instinfo.PatternFrequencyMax, 0.1, "pat.freq", "1kHz")
+		public OOPatFreq(OOPatType PatType) : base("Frequency", TValueStyle.Full, TPresetStep.Step125, "Hz", 0.1, OOControl.instinfo->PatternFrequencyMax, 0.1, "pat.freq", "1kHz")
 		{
 			bool flag = false;
 			try
@@ -610,8 +712,8 @@ namespace Instrumentation
 		public void OnConfig()
 		{
 			double value;
-			double num = OOControl.instinfo.PatternFrequencyMax;
-			value = OOControl.instinfo.PatternFrequencyMin;
+			double num = OOControl.instinfo->PatternFrequencyMax;
+			value = OOControl.instinfo->PatternFrequencyMin;
 			// When the instrument reports zero, fixed limits of 100 MHz and 0.1 Hz are used in
 			// their place.
 			if (num == 0.0)
@@ -983,6 +1085,33 @@ namespace Instrumentation
 	{
 		public OOPatType PatType;
 
+		/// <summary>
+		/// The direction of the Walking patterns, chosen by name like the prefill shift direction.
+		/// </summary>
+		public OOPatWalkDir(OOPatType PatType) : base("Direction", TValueStyle.Preset, TPresetStep.StepNone, "", 0.0, 1.0, 1.0, "pat.walk.dir", "Right")
+		{
+			bool flag = false;
+			try
+			{
+				this.PatType = PatType;
+				Max = -1.0;
+				PresetAdd("Right");
+				PresetAdd("Left");
+				ValueUser = 0.0;
+				Value = 0.0;
+				PatType.Event += OnConfig;
+				OnConfig();
+				flag = true;
+			}
+			finally
+			{
+				if (!flag)
+				{
+					base.Dispose(true);
+				}
+			}
+		}
+
 		private void ReleaseReferences()
 		{
 			PatType = null;
@@ -1068,6 +1197,40 @@ namespace Instrumentation
 			{
 				base.Dispose(false);
 			}
+		}
+	}
+
+	/// <summary>
+	/// The number of samples in a Custom pattern. Its range follows the buffer the output type
+	/// allows (OOPatChannel.DoPatOutput), and the prefill and view ranges follow its value.
+	/// </summary>
+	public class OOPatSize : OOValue
+	{
+		public OOPatSize() : base(TValueStyle.Full, TPresetStep.Step124, "", "pat.buffersize", "1024")
+		{
+			bool flag = false;
+			try
+			{
+				Name = "Size";
+				Precision = 1.0;
+				MinMax(1.0, 1024.0, 1.0);
+				ValueUser = 1024.0;
+				Value = 1024.0;
+				flag = true;
+			}
+			finally
+			{
+				if (!flag)
+				{
+					base.Dispose(true);
+				}
+			}
+		}
+
+		public void Clone(OOPatSize p)
+		{
+			Value = p.Value;
+			ValueUser = p.ValueUser;
 		}
 	}
 

@@ -32,6 +32,45 @@ namespace Instrumentation
             bool ret = Update(Index, szDevice);
             return ret;
         }
+
+        /// <summary>
+        /// Writes this instance's record (process id, index, device) to the file named by the
+        /// index. The file stays open for the life of the process, so the record is rewritten in
+        /// place and a new index moves the record to a new file.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static bool Update(int index, string szDevice)
+        {
+            try
+            {
+                if (ProcessFile != null && index != Index)
+                {
+                    string szOld = ProcessFile.Name;
+                    ProcessFile.Dispose();
+                    ProcessFile = null;
+                    File.Delete(szOld);
+                }
+                if (ProcessFile == null)
+                {
+                    Directory.CreateDirectory(szPDir);
+                    ProcessFile = new FileStream(szPDir + index + ".txt", FileMode.Create, FileAccess.Write, FileShare.Read);
+                }
+                Index = index;
+                byte[] rgb = System.Text.Encoding.UTF8.GetBytes(System.Diagnostics.Process.GetCurrentProcess().Id + Environment.NewLine + index + Environment.NewLine + szDevice + Environment.NewLine);
+                ProcessFile.SetLength(0);
+                ProcessFile.Write(rgb, 0, rgb.Length);
+                ProcessFile.Flush();
+                return true;
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return false;
+            }
+        }
     }
     /// end OOProcess
 }

@@ -49,7 +49,7 @@ public partial class OOAwgModNode: OOBat
 	    String DefaultFrequency;
 
 	    // allocate sufficient buffer for custom himode
-	    this.pcfgawgnode->pdataCustom=(double*)Marshal.AllocHGlobal(524288).ToPointer();
+	    this.pcfgawgnode->pdataCustom=(double*)Module1.@new(524288u);
 
 	    if(fCarrier)
 		DefaultFrequency="50 kHz";
@@ -67,7 +67,7 @@ public partial class OOAwgModNode: OOBat
 		BAdd(Enabled);
 	    }
 
-	    TypeMode=new OOValue(OOValue.TValueStyle.Preset, "",
+	    TypeMode=new OOValue(TValueStyle.Preset, "",
 		    szCfg+".typemode", "Standard");
 	    TypeMode.Name="Type";
 	    TypeMode.LName=TypeMode.Name;
@@ -78,7 +78,7 @@ public partial class OOAwgModNode: OOBat
 	    }
 	    BAdd(TypeMode);
 
-	    Type=new OOValue(OOValue.TValueStyle.Preset, "", szCfg+".type", szSine);
+	    Type=new OOValue(TValueStyle.Preset, "", szCfg+".type", szSine);
 	    Type.Name="Standard";
 	    Type.LName=Type.Name;
 	    Type.PresetAdd(szSine);
@@ -92,8 +92,8 @@ public partial class OOAwgModNode: OOBat
 	    Custom=new OOValueAwg(szCfg+".custom");
 	    BAdd(Custom);
 
-	    Frequency=new OOValue(OOValue.TValueStyle.Full,
-		    OOValue.TPresetStep.Step125, "Hz", szCfg+".frequency",
+	    Frequency=new OOValue(TValueStyle.Full,
+		    TPresetStep.Step125, "Hz", szCfg+".frequency",
 		    DefaultFrequency);
 	    Frequency.Name="Frequency";
 	    Frequency.LName=Frequency.Name;
@@ -106,13 +106,13 @@ public partial class OOAwgModNode: OOBat
 	    BAdd(Frequency);
 
 	    if(fCarrier) {
-		Amplitude=new OOValue(OOValue.TValueStyle.Full,
-			OOValue.TPresetStep.Step1, "V", szCfg+".amplitude", "4 V");
+		Amplitude=new OOValue(TValueStyle.Full,
+			TPresetStep.Step1, "V", szCfg+".amplitude", "4 V");
 		Amplitude.MinMax(0.0, 5.0, 0.05, 0.001);
 		Amplitude.Value=3.3;
 	    } else {
-		Amplitude=new OOValue(OOValue.TValueStyle.Full,
-			OOValue.TPresetStep.Step1, "%", szCfg+".amplitude", "50 %");
+		Amplitude=new OOValue(TValueStyle.Full,
+			TPresetStep.Step1, "%", szCfg+".amplitude", "50 %");
 		Amplitude.MinMax(0.0, 200.0, 10, 0.001);
 		Amplitude.Value=50.0;
 	    }
@@ -121,13 +121,13 @@ public partial class OOAwgModNode: OOBat
 	    BAdd(Amplitude);
 
 	    if(fCarrier) {
-		Offset=new OOValue(OOValue.TValueStyle.Full,
-			OOValue.TPresetStep.Step1, "V", szCfg+".offset", "0 V");
+		Offset=new OOValue(TValueStyle.Full,
+			TPresetStep.Step1, "V", szCfg+".offset", "0 V");
 		Offset.MinMax(-5.0, 5.0, 0.1, 0.001);
 		Offset.Value=0.0;
 	    } else {
-		Offset=new OOValue(OOValue.TValueStyle.Full,
-			OOValue.TPresetStep.Step1, "%", szCfg+".offset", "0 %");
+		Offset=new OOValue(TValueStyle.Full,
+			TPresetStep.Step1, "%", szCfg+".offset", "0 %");
 		Offset.MinMax(-200.0, 200.0, 10, 0.001);
 		Offset.Value=0.0;
 	    }
@@ -135,7 +135,7 @@ public partial class OOAwgModNode: OOBat
 	    Offset.LName=Offset.Name;
 	    BAdd(Offset);
 
-	    Phase=new OOValue(OOValue.TValueStyle.Full, OOValue.TPresetStep.StepSmall,
+	    Phase=new OOValue(TValueStyle.Full, TPresetStep.StepSmall,
 		    "deg", szCfg+".phase", "0 deg");
 	    Phase.Name="Phase";
 	    Phase.LName=Phase.Name;
@@ -143,7 +143,7 @@ public partial class OOAwgModNode: OOBat
 	    Phase.Value=0;
 	    BAdd(Phase);
 
-	    Symmetry=new OOValue(OOValue.TValueStyle.Full, OOValue.TPresetStep.StepSmall,
+	    Symmetry=new OOValue(TValueStyle.Full, TPresetStep.StepSmall,
 		    "%", szCfg+".symmetry", "50 %");
 	    Symmetry.Name="Symmetry";
 	    Symmetry.LName=Symmetry.Name;
@@ -320,6 +320,20 @@ public partial class OOAwgModNode: OOBat
 	Enabled.LoadSettings(cfg, szKey+"enabled");
     }
 
+    // frees the custom sample buffer and the values built by the constructor
+    unsafe void FreeResources()
+    {
+	if(pcfgawgnode!=null) {
+	    Module1.delete((void*)pcfgawgnode->pdataCustom);
+	    pcfgawgnode->pdataCustom=null;
+	}
+	OOValue[] rgValue={ Enabled, TypeMode, Type, Custom, Frequency, Amplitude, Offset, Phase, Symmetry };
+	for(int i=0; i<rgValue.Length; i++) {
+	    if(rgValue[i]!=null)
+		rgValue[i].Dispose();
+	}
+    }
+
     override unsafe protected void Dispose(bool fDisposing)
     {
 	if(fDisposing)
@@ -452,6 +466,21 @@ public partial class OOAwgMod: OOBat
 	Carrier.LoadSettings(cfg, szKey+"carrier");
 	AM.LoadSettings(cfg, szKey+"am");
 	FM.LoadSettings(cfg, szKey+"fm");
+    }
+
+    // frees the nodes and the native block
+    unsafe void FreeResources()
+    {
+	for(int i=0; Nodes!=null && i<Nodes.Length; i++) {
+	    if(Nodes[i]!=null)
+		Nodes[i].Dispose();
+	}
+	if(twrr!=null)
+	    twrr.Dispose();
+	if(pcfgawg!=null) {
+	    Marshal.FreeHGlobal((IntPtr)pcfgawg);
+	    pcfgawg=null;
+	}
     }
 
     override unsafe protected void Dispose(bool fDisposing)

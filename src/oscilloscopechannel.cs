@@ -126,7 +126,7 @@ namespace Instrumentation
                 // constructor default.
                 AcqFilter = (TAcqFilter)((CON*)pDatCfg.pCfgCur)->C[iCh].eFilt;
             }
-            else cData = rgData = rgMin = rgMax = 0;
+            else { cData = 0; rgData = rgMin = rgMax = null; }
             double vOffset = double.NaN;
             if (pDatCfg != null && pDatCfg.pCfgCur != null && iCh >= 0)
                 vOffset = ((CON*)pDatCfg.pCfgCur)->C[iCh].vOffset;

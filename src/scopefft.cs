@@ -96,7 +96,7 @@ namespace Instrumentation
 			dB.PresetAdd("Voltage (RMS)");
 			dB.PresetAdd("dBV (1V RMS)");
 			dB.PresetAdd("dBu (775mV RMS)")	;
-			if( Zenlatra.Utils.ZenlatraTheHun )
+			if( Utils.AttilaTheHun )
 				dB.PresetAdd("dBFS");
 			dB.Event += UpdatedB;
 
@@ -279,7 +279,7 @@ namespace Instrumentation
 		public double MaxFreq
 		{ get { return ViewOn.ChannelTime.TimeBase.RealFreq * FftConfig.Size2 / (double)FftConfig.Samples / 2.0; } }
 
-		public override void SaveSettings(Zenlatra.AppSettings cfg, string szKey)
+		public override void SaveSettings(AppSettings cfg, string szKey)
 		{
 			FftPos.SaveSettings(cfg, szKey+".position");
 			FftZoom.SaveSettings(cfg, szKey+".zoom");
@@ -295,7 +295,7 @@ namespace Instrumentation
 			cfg.Set(szKey+".components", Components);
 			cfg.Set(szKey+".configpanel", ConfigPanel);
 		}
-		public override void LoadSettings(Zenlatra.AppSettings cfg, string szKey)
+		public override void LoadSettings(AppSettings cfg, string szKey)
 		{
 			FftPos.LoadSettings(cfg, szKey+".position");
 			FftZoom.LoadSettings(cfg, szKey+".zoom");

@@ -1,0 +1,274 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using System.Net;
+using Mono.Options;
+
+namespace Instrumentation
+{
+    public partial class FrmMain2
+    {
+        /// <summary>
+        /// The caption given by the designer; the device name is added to it while connected.
+        /// </summary>
+        string szTitle;
+        /// <summary>
+        /// The workspace files named on the command line.
+        /// </summary>
+        List<string> rgszStartFiles;
+
+        /* ---------------------------------------------------------------- */
+        /* start and end                                                    */
+        /* ---------------------------------------------------------------- */
+
+        private void FrmMain2_Shown(object sender, EventArgs e)
+        {
+            // Every argument that is no option names a workspace to open.
+            rgszStartFiles = new OptionSet().Parse(args != null ? args : new string[0]);
+
+            if (OOControl.IsNotConnected)
+                OOControl.SelectDevice();
+
+            Items = new OOInstItems(tsAnalog, tsDigital, btnMore, mnuInstruments, mnuTary, toolStripSeparator8, mnuTrayMore);
+            AddInstruments();
+
+            pEventPower = new PowerModeChangedEventHandler(PowerEvent);
+            SystemEvents.PowerModeChanged += pEventPower;
+
+            tmrStatus_Tick(null, null);
+            tmrStatus.Start();
+
+            Utils.frmLoader.Hide();
+        }
+
+        private void FrmMain2_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            // A window that refuses to close keeps the program running.
+            if (Items != null && !Items.CloseAll())
+            {
+                e.Cancel = true;
+                return;
+            }
+            tmrStatus.Stop();
+            Stick.SaveSettings(Utils.cfgLast);
+            Utils.cfgLast.Save();
+            if (pEventPower != null)
+            {
+                SystemEvents.PowerModeChanged -= pEventPower;
+                pEventPower = null;
+            }
+            tray.Visible = false;
+        }
+
+        /// <summary>
+        /// The form's Dispose runs this before the base class; the designer components (tray icon,
+        /// timer, tool tip) are released here.
+        /// </summary>
+        private void DisposeManaged()
+        {
+            if (pEventPower != null)
+            {
+                SystemEvents.PowerModeChanged -= pEventPower;
+                pEventPower = null;
+            }
+            if (frmFeedback != null) frmFeedback.Dispose();
+            if (frmDeviceSettings != null) frmDeviceSettings.Dispose();
+            if (components != null) components.Dispose();
+        }
+
+        /* ---------------------------------------------------------------- */
+        /* device status                                                    */
+        /* ---------------------------------------------------------------- */
+
+        /// <summary>
+        /// Shows the device state in the status bar, the title and the tray. They are rewritten only
+        /// when the state differs from the last tick; the first tick always writes them.
+        /// </summary>
+        private void tmrStatus_Tick(object sender, EventArgs e)
+        {
+            bool fNC = OOControl.IsNotConnected;
+            bool fON = !OOControl.IsOff;
+            bool fClockOK = OOControl.IsClockOK;
+
+            if (!ftmrStatus || fNC != prevNC || fON != prevON || fClockOK != prevClockOK)
+            {
+                ftmrStatus = true;
+                prevNC = fNC;
+                prevON = fON;
+                prevClockOK = fClockOK;
+
+                if (fNC)
+                {
+                    lblSts.Text = "Not Connected";
+                    mnuTrayCon.Text = "Connected to: none";
+                    Text = szTitle;
+                }
+                else
+                {
+                    string szDevice = OOControl.DeviceName + " SN:" + OOControl.DeviceSN;
+                    string sz = "Connected to " + szDevice;
+                    if (!fON) sz += "  |  Device is OFF";
+                    else if (!fClockOK) sz += "  |  Clock or Vio failure";
+                    lblSts.Text = sz;
+                    mnuTrayCon.Text = "Connected to: " + szDevice;
+                    Text = szTitle + " - " + szDevice;
+                }
+                tray.Text = Text;
+                mnuTrayTitle.Text = Text;
+            }
+            UpdateTitle();
+        }
+
+        /* ---------------------------------------------------------------- */
+        /* window, tray, menu                                               */
+        /* ---------------------------------------------------------------- */
+
+        private void FrmMain2_Resize(object sender, EventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Alt pressed and released alone shows or hides the menu bar; any other key in between
+        /// (an Alt shortcut) cancels that.
+        /// </summary>
+        private void FrmMain2_KeyDown(object sender, KeyEventArgs e)
+        {
+            fAlt = (e.KeyCode == Keys.Menu);
+        }
+
+        private void FrmMain2_KeyUp(object sender, KeyEventArgs e)
+        {
+            if (fAlt && e.KeyCode == Keys.Menu)
+                mnuStrip.Visible = !mnuStrip.Visible;
+            fAlt = false;
+        }
+
+        private void chkShowToolbar_CheckedChanged(object sender, EventArgs e)
+        {
+            pnlTools.Visible = chkShowToolbar.Checked;
+        }
+
+        /// <summary>
+        /// A left click on the tray icon brings the main window back; the right button opens the
+        /// tray menu.
+        /// </summary>
+        private void tray_Click(object sender, EventArgs e)
+        {
+            MouseEventArgs me = e as MouseEventArgs;
+            if (me != null && me.Button != MouseButtons.Left)
+                return;
+            if (WindowState == FormWindowState.Minimized)
+                WindowState = FormWindowState.Normal;
+            Activate();
+        }
+
+        private void mnuTary_ItemClicked(object sender, ToolStripItemClickedEventArgs e)
+        {
+            if (e.ClickedItem == mnuTrayExit)
+            {
+                mnuTary.Close();
+                Close();
+            }
+        }
+
+        private void mnuExit_Click(object sender, EventArgs e)
+        {
+            Close();
+        }
+
+        /* ---------------------------------------------------------------- */
+        /* help                                                             */
+        /* ---------------------------------------------------------------- */
+
+        private void btnHelp_Click(object sender, EventArgs e)
+        {
+            Utils.Helper.Show("main");
+        }
+
+        private void mnuHelpHelp_Click(object sender, EventArgs e)
+        {
+            Utils.Helper.Show("main");
+        }
+
+
+        private void btnAbout_Click(object sender, EventArgs e)
+        {
+            using (FrmAbout frm = new FrmAbout())
+                frm.ShowDialog(this);
+        }
+
+        /* ---------------------------------------------------------------- */
+        /* handlers whose jobs come with their own issues                   */
+        /* ---------------------------------------------------------------- */
+
+        private void mnuHelpBrowse_Click(object sender, EventArgs e)
+        {
+        }
+
+        private void btnOpen_Click(object sender, EventArgs e)
+        {
+        }
+
+        private void btnSave_Click(object sender, EventArgs e)
+        {
+        }
+
+        private void FrmMain2_DragOver(object sender, DragEventArgs e)
+        {
+        }
+
+        private void FrmMain2_DragDrop(object sender, DragEventArgs e)
+        {
+        }
+
+        private void mnuDevice_Click(object sender, EventArgs e)
+        {
+        }
+
+        private void mnuDeviceSettings_Click(object sender, EventArgs e)
+        {
+        }
+
+        private void btnTrigPC_Click(object sender, EventArgs e)
+        {
+        }
+
+        private void btnSettings_Click(object sender, EventArgs e)
+        {
+        }
+
+        private void btnFeedback_Click(object sender, EventArgs e)
+        {
+        }
+
+        private void btnSys_Click(object sender, EventArgs e)
+        {
+        }
+
+        private void btnUpdate_Click(object sender, EventArgs e)
+        {
+        }
+
+        private void mnuCheckUpdates_Click(object sender, EventArgs e)
+        {
+        }
+
+        private void workUpdate_DoWork(object sender, DoWorkEventArgs e)
+        {
+        }
+
+        private void workUpdate_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+        }
+
+        private void wc_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
+        {
+        }
+
+        private void wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
+        {
+        }
+    }
+}

@@ -1,0 +1,65 @@
+namespace Instrumentation
+{
+    using System;
+    using System.Windows.Forms;
+
+    public partial class OOMagicCbo
+    {
+        /// <summary>
+        /// Binds the box and the (hidden) slider to v. Passing null unbinds both.
+        /// </summary>
+        public void SetValue(OOValue v)
+        {
+            Value = v;
+            cbo.SetValue(v);
+            track.SetValue(v);
+            DoSize();
+        }
+
+        private void OnEventDrawStyle()
+        {
+            if (DrawStyle != null && DrawStyle.Font != null)
+            {
+                Font = DrawStyle.Font;
+            }
+            DoSize();
+        }
+
+        /// <summary>
+        /// A box docked left takes the whole width, or half of it while the slider is shown.
+        /// </summary>
+        private void DoSize()
+        {
+            if (cbo == null || track == null)
+            {
+                return;
+            }
+            if (idxAnyHorizontalVertical == 1)
+            {
+                int w = track.Visible ? Width / 2 : Width;
+                if (cbo.Width != w)
+                {
+                    cbo.Width = w;
+                }
+            }
+        }
+
+        private void Destroy()
+        {
+            if (DrawStyle != null && pEventDrawStyle != null)
+            {
+                DrawStyle.EventStyle -= pEventDrawStyle;
+            }
+            if (cbo != null)
+            {
+                cbo.SetValue(null);
+            }
+            if (track != null)
+            {
+                track.SetValue(null);
+            }
+            Value = null;
+            DrawStyle = null;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Instrumentation
+{
+	public partial class UCDigToolbar
+	{
+		void OnDispose()
+		{
+			if (btnHelp != null)
+				btnHelp.Click -= OnHelp;
+		}
+	}
+}
