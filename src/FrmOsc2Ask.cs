@@ -34,7 +34,7 @@ namespace Instrumentation {
                 // The order follows the items: design, channels, data, views, location.
                 lstCfgSave.SetItemChecked(0, cfg.Get("osc.load.design", true));
                 lstCfgSave.SetItemChecked(1, cfg.Get("osc.load.channels", true));
-                lstCfgSave.SetItemChecked(2, cfg.Get("osc.load.data", true));
+                lstCfgSave.SetItemChecked(2, cfg.Get("osc.load.acqutisition", true));
                 lstCfgSave.SetItemChecked(3, cfg.Get("osc.load.view", true));
                 lstCfgSave.SetItemChecked(4, cfg.Get("osc.load.location", true));
                 fSuccess = true;
@@ -142,7 +142,7 @@ namespace Instrumentation {
             cfg.Set("osc.load.default", lstCfgLoad.GetItemChecked(0));
             cfg.Set("osc.load.design", lstCfgSave.GetItemChecked(0));
             cfg.Set("osc.load.channels", lstCfgSave.GetItemChecked(1));
-            cfg.Set("osc.load.data", lstCfgSave.GetItemChecked(2));
+            cfg.Set("osc.load.acqutisition", lstCfgSave.GetItemChecked(2));
             cfg.Set("osc.load.view", lstCfgSave.GetItemChecked(3));
             cfg.Set("osc.load.location", lstCfgSave.GetItemChecked(4));
             cfg.Set("osc.load.ask", !chkDontAsk.Checked);
