@@ -109,8 +109,8 @@ namespace Instrumentation
             bool bDone = false;
             try
             {
-                this.Text = szPre + szText;
                 this.InitializeComponent();
+                this.Text = szPre + szText;
                 mnuWindow.DropDown = OOControl.ctxWindows;
                 mnuW = new ToolStripMenuItem(szText);
                 OOControl.ctxWindows.Items.Add(mnuW);

@@ -154,6 +154,12 @@ namespace Instrumentation
                 ucDockManager.Dispose();
                 ucDockManager = null;
             }
+            // The bars, strips and plots let go of the model as they are disposed, so they go
+            // before it.
+            for (int i = Controls.Count - 1; i >= 0; i--)
+            {
+                Controls[i].Dispose();
+            }
             if (pModel != null)
             {
                 pModel.Dispose();

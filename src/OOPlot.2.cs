@@ -249,6 +249,11 @@ namespace Instrumentation
                 return;
             Color c = pView.pChannels.DrawBack.color;
             pnlPlot.BackColor = c;
+            // The rulers sit on the plot background too, and do not take the splitter's colour.
+            pnlLeft.BackColor = c;
+            pnlRight.BackColor = c;
+            pnlTop.BackColor = c;
+            pnlBottom.BackColor = c;
             if (tstrip != null)
                 tstrip.BackColor = pnlTop.BackColor;
             if (splInt != null)

@@ -526,6 +526,11 @@ namespace Instrumentation
                 return false;
 
             dMul *= Math.Pow(10, iExp);
+            // The text of PerDivision is a tenth of the value, that of PlusMinus half of it.
+            if (style == TValueStyle.PerDivision)
+                dMul *= 10;
+            else if (style == TValueStyle.PlusMinus)
+                dMul *= 2;
             d = dNum * dMul;
             prec = Math.Pow(10, -cFrac) * dMul;
             return true;

@@ -72,6 +72,9 @@ namespace Instrumentation
 					g.FillRectangle(this.bClear, 0, 0, size.Width, size.Height);
 					this.fClear = false;
 				}
+				// The buffer's graphics lives on between paints: a transform a draw method set
+				// (the rulers move their origin) must not add up.
+				g.ResetTransform();
 				if (this.DrawStyle != null)
 				{
 					this.DrawStyle.Apply(g);

@@ -231,12 +231,17 @@ namespace Instrumentation
         }
 
         /// <summary>
-        /// The text of an OOValue: three decimals in the value's own scale, trailing zeros
-        /// dropped, "/div" after the unit for PerDivision and a leading "±" for PlusMinus. A null
-        /// culture means NumberFormat.
+        /// The text of an OOValue, whose value is the full span of the screen: three decimals in
+        /// the value's own scale, trailing zeros dropped; PerDivision shows a tenth of it (10
+        /// divisions) with "/div", PlusMinus half of it with a leading "±". A null culture means
+        /// NumberFormat.
         /// </summary>
         public static string NiceValue(double v, TValueStyle style, string szExt, CultureInfo ci)
         {
+            if (style == TValueStyle.PerDivision)
+                v /= 10;
+            else if (style == TValueStyle.PlusMinus)
+                v /= 2;
             string sz = SzValue(v, 0, 3, true, szExt, ci);
             if (style == TValueStyle.PerDivision)
                 sz += "/div";

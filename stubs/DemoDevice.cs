@@ -799,12 +799,15 @@ namespace Instrumentation
 			int n = pdat->cSamples;
 			if (n <= 0) return;
 			double hz = OscHz, sTrig = D(oscCfg, 298);
+			// The trigger sits in the middle of the samples shown (display count @322); the
+			// buffer's extra samples follow them.
+			int cDisplay = I(oscCfg, 322) > 0 ? Math.Min(I(oscCfg, 322), n) : n;
 			for (int ch = 0; ch < OscChannels(pdat); ch++) {
 				double* rg = pdat->rgdc[ch].rgddata;
 				if (rg == null || I(oscCfg, 8 + ch * 69) == 0) continue;
 				int cSub = SubSamples(ch, hz);
 				for (int i = 0; i < n; i++)
-					rg[i] = Sample(ch, oscTrigT + (i - n / 2) / hz + sTrig, cSub, hz);
+					rg[i] = Sample(ch, oscTrigT + (i - cDisplay / 2) / hz + sTrig, cSub, hz);
 				FillMinMax(pdat, ch, n);
 			}
 			pdat->cntValid = n;
