@@ -45,6 +45,19 @@ public class ScopeTests
         return tr.tsChannels.Controls.OfType<OOOsc2Channel>().First(s => s.pChannel == ch);
     }
 
+    /// <summary>The box of the window that edits v.</summary>
+    static ComboBox2 Box(Control root, OOValue v)
+    {
+        foreach (Control c in root.Controls)
+        {
+            ComboBox2 cbo = c as ComboBox2;
+            if (cbo != null && cbo.Value == v) return cbo;
+            cbo = Box(c, v);
+            if (cbo != null) return cbo;
+        }
+        return null;
+    }
+
     /// <summary>Chooses an entry of a value's drop-down as the user does.</summary>
     static void Pick(ComboBox2 cbo, string sz)
     {
@@ -69,6 +82,21 @@ public class ScopeTests
         App.Ui(() => Item(f, "mnuEditSingle").PerformClick());
         Assert.True(App.WaitFor(() => !m.IsRunning, 5000), "no capture");
         Assert.Equal(ACQ2.Done, m.acqStatus);
+    }
+
+    static OOMagMag Mags(FrmOsc2 f) { return App.Field<OOMagMags>(f, "MagMags")[0]; }
+
+    static OOToolStripTools Tools(FrmOsc2 f) { return App.Field<OOToolStripTools>(f, "tsTools"); }
+
+    static TreeNode Find(TreeNodeCollection nodes, string szName)
+    {
+        foreach (TreeNode n in nodes)
+        {
+            if (n.Name == szName && n.Nodes.Count == 0) return n;
+            TreeNode r = Find(n.Nodes, szName);
+            if (r != null) return r;
+        }
+        return null;
     }
 
     static double[] Data(OOScopeChannel ch)
@@ -103,5 +131,143 @@ public class ScopeTests
             App.Ui(() => { f1.Close(); if (f2 != null) f2.Close(); });
         }
         App.Ui(() => Assert.DoesNotContain(OOControl.ctxWindows.Items.Cast<ToolStripItem>(), i => i.Text == "Scope 1"));
+    }
+
+    [Fact]
+    public void RunShowsTheDemoSineStopHoldsItSingleTakesOneCapture()
+    {
+        FrmOsc2 f = Open();
+        OOScopeControl m = Model(f);
+        try
+        {
+            OOScopeChannel c1 = App.Ui(() => m.pChannels[0]);
+            App.Ui(() =>
+            {
+                // The rulers' texts: 1 V/div and 1 ms/div are 10 V and 10 ms across the screen.
+                Assert.Equal("1 V/div", c1.Range.Text);
+                Assert.Equal(10, c1.Range.Value);
+                Assert.Equal("1 ms/div", m.pChannels.ChannelTime.TimeBase.Text);
+                Assert.Equal(0.01, m.pChannels.ChannelTime.TimeBase.Value, 9);
+                App.Field<OOOsc2ButtonRun>(App.Field<OOOsc2Trigger>(f, "tsTrigger"), "btnRun").PerformClick();
+                Assert.True(m.IsRunning);
+            });
+            Assert.True(App.WaitFor(() => c1.ValidSamples > 0, 5000), "Run shows no capture");
+            string szFirst = App.Ui(() => m.Selected.SzTime);
+            Assert.True(App.WaitFor(() => m.Selected.SzTime != szFirst, 5000), "Run takes no further captures");
+            App.Ui(() =>
+            {
+                OOScopeChannelTime ct = m.pChannels.ChannelTime;
+                Assert.Equal(-0.005, ct.TimeOf(0), 6);
+                Assert.Equal(0.005, ct.TimeOf(ct.Display), 6);
+                Item(f, "mnuEditStop").PerformClick();
+                Assert.False(m.IsRunning);
+            });
+            double[] rg = Data(c1);
+            // One period of 1 kHz at 800 kHz is 800 samples; the sine of 1 V crosses 0 V rising
+            // at the trigger in the middle.
+            Assert.InRange(rg.Max(), 0.95, 1.05);
+            Assert.InRange(rg.Min(), -1.05, -0.95);
+            int iTrig = App.Ui(() => m.pChannels.ChannelTime.Display / 2);
+            Assert.InRange(rg[iTrig], -0.05, 0.05);
+            Assert.True(rg[iTrig + 200] > 0.9 && rg[iTrig - 200] < -0.9);
+            string szStop = App.Ui(() => m.Selected.SzTime);
+            App.Wait(100);
+            Assert.Equal(szStop, App.Ui(() => m.Selected.SzTime));
+
+            Single(f);
+            string szSingle = App.Ui(() => m.Selected.SzTime);
+            Assert.NotEqual(szStop, szSingle);
+            App.Wait(100);
+            Assert.Equal(szSingle, App.Ui(() => m.Selected.SzTime));
+        }
+        finally { Close(f); }
+    }
+
+    [Fact]
+    public void TriggerLevelMovesTheCapturedWave()
+    {
+        FrmOsc2 f = Open();
+        OOScopeControl m = Model(f);
+        try
+        {
+            foreach (double v in new[] { 0.5, -0.5 })
+            {
+                App.Ui(() => Type(Box(f, m.pChannels.TriggerLevel), v.ToString(CultureInfo.CurrentCulture) + " V"));
+                Assert.Equal(v, App.Ui(() => m.pChannels.TriggerLevel.Value), 6);
+                Single(f);
+                double[] rg = Data(App.Ui(() => m.pChannels[0]));
+                int iTrig = App.Ui(() => m.pChannels.ChannelTime.Display / 2);
+                // The trigger is the rising crossing of the level (within its hysteresis).
+                Assert.InRange(rg[iTrig], v - 0.15, v + 0.15);
+                Assert.True(rg[iTrig + 20] > rg[iTrig - 20]);
+            }
+        }
+        finally { Close(f); }
+    }
+
+    [Fact]
+    public void NormalTriggerWaitsArmedAutoAndNoneComplete()
+    {
+        FrmOsc2 f = Open();
+        OOScopeControl m = Model(f);
+        try
+        {
+            // A level above the 1 V sine is never crossed.
+            App.Ui(() =>
+            {
+                m.pChannels.TriggerLevel.Value = 2;
+                m.pChannels.TriggerMode.Text = OOScopeValueTriggerMode.szNormal;
+                Item(f, "mnuEditSingle").PerformClick();
+            });
+            App.Wait(300);
+            App.Ui(() =>
+            {
+                Assert.True(m.IsRunning);
+                Assert.Equal(ACQ2.Armed, m.acqStatus);
+                m.Stop();
+                m.AutoTimeout = 0.1;
+                m.pChannels.TriggerMode.Text = OOScopeValueTriggerMode.szAuto;
+            });
+            Single(f);
+            App.Ui(() =>
+            {
+                m.pChannels.TriggerMode.Text = OOScopeValueTriggerMode.szNone;
+            });
+            Single(f);
+        }
+        finally { Close(f); }
+    }
+
+    [Fact]
+    public void MeasurementsViewReportsFrequencyAndPeakToPeak()
+    {
+        FrmOsc2 f = Open();
+        try
+        {
+            Single(f);
+            App.Ui(() =>
+            {
+                // The view opens with its add window while its list is empty.
+                Tools(f).btnMeasure.PerformClick();
+                UCOsc2Measurements uc = ((OOPlotMeasure)Mags(f).magMeasure.ucDock).ucMeasure;
+                FrmOsc2MeasureAdd add = App.Field<FrmOsc2MeasureAdd>(uc, "frmAdd");
+                Assert.True(add.Visible);
+                add.cboChannel.SelectedIndex = 1;
+                TreeView tree = add.treeType;
+                foreach (string sz in new[] { "Peak to Peak", "Frequency Avg." })
+                {
+                    tree.SelectedNode = Find(tree.Nodes, sz);
+                    App.Field<ToolStripButton>(add, "btnAdd").PerformClick();
+                }
+                add.Close();
+                Assert.Equal(2, uc.dgv.Rows.Count);
+                Assert.Equal("C1", uc.dgv.Rows[0].Cells[UCOsc2Measurements.ColCh].Value);
+                Assert.InRange(Num((string)uc.dgv.Rows[0].Cells[UCOsc2Measurements.ColValue].Value), 1.95, 2.05);
+                string szHz = (string)uc.dgv.Rows[1].Cells[UCOsc2Measurements.ColValue].Value;
+                Assert.EndsWith("Hz", szHz);
+                Assert.InRange(Num(szHz), 990, 1010);
+            });
+        }
+        finally { Close(f); }
     }
 }
