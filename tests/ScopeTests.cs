@@ -1,0 +1,273 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Instrumentation;
+using Xunit;
+
+/// <summary>
+/// The oscilloscope as the main window opens it: FrmOsc2 over OOScopeControl and the demo device.
+/// Each test starts from the factory settings (Settings › Load Defaults), sets channel 1's demo
+/// signal to a 1 kHz sine of 1 V amplitude (2 V peak to peak) through its channel strip, and
+/// closes its window at the end.
+/// </summary>
+public class ScopeTests
+{
+    /* ---- helpers ---- */
+
+    static FrmOsc2 Open()
+    {
+        FrmOsc2 f = (FrmOsc2)App.Open("Scope");
+        App.Ui(() =>
+        {
+            Item(f, "loadDefaultsToolStripMenuItem").PerformClick();
+            OOOsc2Channel strip = Strip(f, 0);
+            Pick(App.Field<UCTSCboLbl>(strip, "cboDemoType").cbo.cbo, "Sine");
+            Pick(App.Field<UCTSCboLbl>(strip, "cboDemoFreq").cbo.cbo, "1 kHz");
+            Pick(App.Field<UCTSCboLbl>(strip, "cboDemoAmp").cbo.cbo, "1 V");
+            Pick(App.Field<UCTSCboLbl>(strip, "cboDemoNoise").cbo.cbo, "0 %");
+        });
+        return f;
+    }
+
+    static void Close(Form f) { App.Ui(() => f.Close()); }
+
+    static OOScopeControl Model(FrmOsc2 f) { return App.Field<OOScopeControl>(f, "pModel"); }
+
+    static ToolStripMenuItem Item(Form f, string szName) { return App.Field<ToolStripMenuItem>(f, szName); }
+
+    static OOOsc2Channel Strip(FrmOsc2 f, int iCh)
+    {
+        OOScopeChannel ch = Model(f).pChannels[iCh];
+        OOOsc2Trigger tr = App.Field<OOOsc2Trigger>(f, "tsTrigger");
+        return tr.tsChannels.Controls.OfType<OOOsc2Channel>().First(s => s.pChannel == ch);
+    }
+
+    /// <summary>The box of the window that edits v.</summary>
+    static ComboBox2 Box(Control root, OOValue v)
+    {
+        foreach (Control c in root.Controls)
+        {
+            ComboBox2 cbo = c as ComboBox2;
+            if (cbo != null && cbo.Value == v) return cbo;
+            cbo = Box(c, v);
+            if (cbo != null) return cbo;
+        }
+        return null;
+    }
+
+    /// <summary>Chooses an entry of a value's drop-down as the user does.</summary>
+    static void Pick(ComboBox2 cbo, string sz)
+    {
+        int i = cbo.Items.IndexOf(sz);
+        Assert.True(i >= 0, sz + " is not offered: " + string.Join("|", cbo.Items.Cast<object>()));
+        cbo.SelectedIndex = i;
+    }
+
+    /// <summary>Types a text into a value's box and presses Enter.</summary>
+    static void Type(ComboBox2 cbo, string sz)
+    {
+        cbo.Focus();
+        cbo.Text = sz;
+        typeof(ComboBox2).GetField("fdirty", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(cbo, true);
+        typeof(ComboBox2).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(cbo, new object[] { new KeyEventArgs(Keys.Enter) });
+    }
+
+    /// <summary>Presses Single and waits for the capture.</summary>
+    static void Single(FrmOsc2 f)
+    {
+        OOScopeControl m = Model(f);
+        App.Ui(() => Item(f, "mnuEditSingle").PerformClick());
+        Assert.True(App.WaitFor(() => !m.IsRunning, 5000), "no capture");
+        Assert.Equal(ACQ2.Done, m.acqStatus);
+    }
+
+    static OOMagMag Mags(FrmOsc2 f) { return App.Field<OOMagMags>(f, "MagMags")[0]; }
+
+    static OOToolStripTools Tools(FrmOsc2 f) { return App.Field<OOToolStripTools>(f, "tsTools"); }
+
+    static TreeNode Find(TreeNodeCollection nodes, string szName)
+    {
+        foreach (TreeNode n in nodes)
+        {
+            if (n.Name == szName && n.Nodes.Count == 0) return n;
+            TreeNode r = Find(n.Nodes, szName);
+            if (r != null) return r;
+        }
+        return null;
+    }
+
+    static double[] Data(OOScopeChannel ch)
+    {
+        return App.Ui(() => Enumerable.Range(0, ch.ValidSamples).Select(i => ch[i]).ToArray());
+    }
+
+    /// <summary>The first number of a value text such as "2.01 V" or "1.000 kHz".</summary>
+    static double Num(string sz) { return Utils.ParseValue(sz); }
+
+    /* ---- jobs ---- */
+
+    [Fact]
+    public void ScopeButtonOpensScopeInWindowListAndFileNewOpensAnother()
+    {
+        FrmOsc2 f1 = (FrmOsc2)App.Open("Scope");
+        Form f2 = null;
+        try
+        {
+            App.Ui(() =>
+            {
+                Assert.Equal("Scope 1", f1.Text);
+                Assert.Contains(OOControl.ctxWindows.Items.Cast<ToolStripItem>(), i => i.Text == "Scope 1");
+                Item(f1, "mnuFileNew").PerformClick();
+                f2 = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Text == "Scope 2");
+                Assert.NotNull(f2);
+                Assert.IsType<FrmOsc2>(f2);
+            });
+        }
+        finally
+        {
+            App.Ui(() => { f1.Close(); if (f2 != null) f2.Close(); });
+        }
+        App.Ui(() => Assert.DoesNotContain(OOControl.ctxWindows.Items.Cast<ToolStripItem>(), i => i.Text == "Scope 1"));
+    }
+
+    [Fact]
+    public void RunShowsTheDemoSineStopHoldsItSingleTakesOneCapture()
+    {
+        FrmOsc2 f = Open();
+        OOScopeControl m = Model(f);
+        try
+        {
+            OOScopeChannel c1 = App.Ui(() => m.pChannels[0]);
+            App.Ui(() =>
+            {
+                // The rulers' texts: 1 V/div and 1 ms/div are 10 V and 10 ms across the screen.
+                Assert.Equal("1 V/div", c1.Range.Text);
+                Assert.Equal(10, c1.Range.Value);
+                Assert.Equal("1 ms/div", m.pChannels.ChannelTime.TimeBase.Text);
+                Assert.Equal(0.01, m.pChannels.ChannelTime.TimeBase.Value, 9);
+                App.Field<OOOsc2ButtonRun>(App.Field<OOOsc2Trigger>(f, "tsTrigger"), "btnRun").PerformClick();
+                Assert.True(m.IsRunning);
+            });
+            Assert.True(App.WaitFor(() => c1.ValidSamples > 0, 5000), "Run shows no capture");
+            string szFirst = App.Ui(() => m.Selected.SzTime);
+            Assert.True(App.WaitFor(() => m.Selected.SzTime != szFirst, 5000), "Run takes no further captures");
+            App.Ui(() =>
+            {
+                OOScopeChannelTime ct = m.pChannels.ChannelTime;
+                Assert.Equal(-0.005, ct.TimeOf(0), 6);
+                Assert.Equal(0.005, ct.TimeOf(ct.Display), 6);
+                Item(f, "mnuEditStop").PerformClick();
+                Assert.False(m.IsRunning);
+            });
+            double[] rg = Data(c1);
+            // One period of 1 kHz at 800 kHz is 800 samples; the sine of 1 V crosses 0 V rising
+            // at the trigger in the middle.
+            Assert.InRange(rg.Max(), 0.95, 1.05);
+            Assert.InRange(rg.Min(), -1.05, -0.95);
+            int iTrig = App.Ui(() => m.pChannels.ChannelTime.Display / 2);
+            Assert.InRange(rg[iTrig], -0.05, 0.05);
+            Assert.True(rg[iTrig + 200] > 0.9 && rg[iTrig - 200] < -0.9);
+            string szStop = App.Ui(() => m.Selected.SzTime);
+            App.Wait(100);
+            Assert.Equal(szStop, App.Ui(() => m.Selected.SzTime));
+
+            Single(f);
+            string szSingle = App.Ui(() => m.Selected.SzTime);
+            Assert.NotEqual(szStop, szSingle);
+            App.Wait(100);
+            Assert.Equal(szSingle, App.Ui(() => m.Selected.SzTime));
+        }
+        finally { Close(f); }
+    }
+
+    [Fact]
+    public void TriggerLevelMovesTheCapturedWave()
+    {
+        FrmOsc2 f = Open();
+        OOScopeControl m = Model(f);
+        try
+        {
+            foreach (double v in new[] { 0.5, -0.5 })
+            {
+                App.Ui(() => Type(Box(f, m.pChannels.TriggerLevel), v.ToString(CultureInfo.CurrentCulture) + " V"));
+                Assert.Equal(v, App.Ui(() => m.pChannels.TriggerLevel.Value), 6);
+                Single(f);
+                double[] rg = Data(App.Ui(() => m.pChannels[0]));
+                int iTrig = App.Ui(() => m.pChannels.ChannelTime.Display / 2);
+                // The trigger is the rising crossing of the level (within its hysteresis).
+                Assert.InRange(rg[iTrig], v - 0.15, v + 0.15);
+                Assert.True(rg[iTrig + 20] > rg[iTrig - 20]);
+            }
+        }
+        finally { Close(f); }
+    }
+
+    [Fact]
+    public void NormalTriggerWaitsArmedAutoAndNoneComplete()
+    {
+        FrmOsc2 f = Open();
+        OOScopeControl m = Model(f);
+        try
+        {
+            // A level above the 1 V sine is never crossed.
+            App.Ui(() =>
+            {
+                m.pChannels.TriggerLevel.Value = 2;
+                m.pChannels.TriggerMode.Text = OOScopeValueTriggerMode.szNormal;
+                Item(f, "mnuEditSingle").PerformClick();
+            });
+            App.Wait(300);
+            App.Ui(() =>
+            {
+                Assert.True(m.IsRunning);
+                Assert.Equal(ACQ2.Armed, m.acqStatus);
+                m.Stop();
+                m.AutoTimeout = 0.1;
+                m.pChannels.TriggerMode.Text = OOScopeValueTriggerMode.szAuto;
+            });
+            Single(f);
+            App.Ui(() =>
+            {
+                m.pChannels.TriggerMode.Text = OOScopeValueTriggerMode.szNone;
+            });
+            Single(f);
+        }
+        finally { Close(f); }
+    }
+
+    [Fact]
+    public void MeasurementsViewReportsFrequencyAndPeakToPeak()
+    {
+        FrmOsc2 f = Open();
+        try
+        {
+            Single(f);
+            App.Ui(() =>
+            {
+                // The view opens with its add window while its list is empty.
+                Tools(f).btnMeasure.PerformClick();
+                UCOsc2Measurements uc = ((OOPlotMeasure)Mags(f).magMeasure.ucDock).ucMeasure;
+                FrmOsc2MeasureAdd add = App.Field<FrmOsc2MeasureAdd>(uc, "frmAdd");
+                Assert.True(add.Visible);
+                add.cboChannel.SelectedIndex = 1;
+                TreeView tree = add.treeType;
+                foreach (string sz in new[] { "Peak to Peak", "Frequency Avg." })
+                {
+                    tree.SelectedNode = Find(tree.Nodes, sz);
+                    App.Field<ToolStripButton>(add, "btnAdd").PerformClick();
+                }
+                add.Close();
+                Assert.Equal(2, uc.dgv.Rows.Count);
+                Assert.Equal("C1", uc.dgv.Rows[0].Cells[UCOsc2Measurements.ColCh].Value);
+                Assert.InRange(Num((string)uc.dgv.Rows[0].Cells[UCOsc2Measurements.ColValue].Value), 1.95, 2.05);
+                string szHz = (string)uc.dgv.Rows[1].Cells[UCOsc2Measurements.ColValue].Value;
+                Assert.EndsWith("Hz", szHz);
+                Assert.InRange(Num(szHz), 990, 1010);
+            });
+        }
+        finally { Close(f); }
+    }
+}
