@@ -87,6 +87,13 @@ namespace Instrumentation
         }
 
         /// <summary>
+        /// Mono's window Region only clips the window's painting and does not shape it, so there
+        /// the box would hide the plot under it; the handles on the plot's edges show the
+        /// selection instead.
+        /// </summary>
+        static readonly bool fShaped = Type.GetType("Mono.Runtime") == null;
+
+        /// <summary>
         /// Shown while its window is shown and, for a zoom window, while that window is.
         /// </summary>
         private void OnParentVisible(object o, EventArgs e)
@@ -95,9 +102,9 @@ namespace Instrumentation
                 return;
             bool f = frmParent.Visible && frmParent.WindowState != FormWindowState.Minimized &&
                 pnlParent.Visible && (frmZoom == null || (frmZoom.Visible && frmZoom.WindowState != FormWindowState.Minimized));
-            if (Visible != f)
+            if (Visible != (f && fShaped))
             {
-                Visible = f;
+                Visible = f && fShaped;
                 // Shown again, the box is placed before anything else.
                 if (f)
                 {

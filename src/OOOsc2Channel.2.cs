@@ -82,8 +82,10 @@ public partial class OOOsc2Channel {
       if (this.ctrlMath != null) {
          if (fMath) {
             if (!this.tlp.Controls.Contains(this.ctrlMath)) {
+               // The math row is one line high, like offset and range (the panel of the math
+               // control has no preferred size of its own).
                this.tlp.RowCount = 4;
-               this.tlp.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+               this.tlp.RowStyles.Add(new RowStyle(SizeType.Absolute, this.pChannels.DrawStyle.Font.Height + 10));
                this.tlp.Controls.Add(this.ctrlMath, 0, 3);
                this.ctrlMath.Dock = DockStyle.Fill;
             }
@@ -218,8 +220,10 @@ public partial class OOOsc2Channel {
       this.tsOpt.Font = f;
       this.tsOpt.Height = f.Height + 8;
       int h = this.tsOpt.Height + 2 * (f.Height + 10) + this.Padding.Vertical;
-      if (this.ctrlMath != null && this.tlp.Controls.Contains(this.ctrlMath))
-         h += this.ctrlMath.PreferredSize.Height;
+      if (this.ctrlMath != null && this.tlp.Controls.Contains(this.ctrlMath)) {
+         this.tlp.RowStyles[3].Height = f.Height + 10;
+         h += f.Height + 10;
+      }
       this.Height = h;
       if (this.EventSize != null) this.EventSize();
    }

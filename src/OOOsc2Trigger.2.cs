@@ -77,6 +77,8 @@ namespace Instrumentation {
         }
 
         void OnMathMnuClick(object o, ToolStripItemClickedEventArgs e) {
+            // The channel menu holding this one as a submenu closes with it (Mono leaves it open).
+            mnuChannel.Close();
             pModel.pChannels.MathChannels.Add(e.ClickedItem.Text == "Custom");
         }
 
@@ -95,6 +97,7 @@ namespace Instrumentation {
         }
 
         void OnRefMnuClick(object o, ToolStripItemClickedEventArgs e) {
+            mnuChannel.Close();
             pModel.pChannels.RefChannels.Add(e.ClickedItem.Text);
         }
 

@@ -408,10 +408,13 @@ namespace Instrumentation
         }
 
         /// <summary>
-        /// Text of a ruler label: the value to a thousandth of the step, trailing zeros dropped.
+        /// Text of a ruler label: the value to a tenth of the step, trailing zeros dropped.
         /// </summary>
         static string SzRuler(double v, double step, string szUnit)
         {
+            // A label reads to a tenth of a division, so a range that is off by a sample still
+            // reads -5 ms, 0 s, 5 ms.
+            v = NiceValue(v, Math.Abs(step) / 10);
             if (Math.Abs(v) < Math.Abs(step) * 1e-6)
                 v = 0;
             return SzValue(v, Math.Abs(step) / 1000, 3, true, szUnit, null).TrimEnd();
