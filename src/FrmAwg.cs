@@ -309,7 +309,9 @@ namespace Instrumentation
 
         private void FrmAwg_FormClosing(object sender, FormClosingEventArgs e)
         {
-            SaveSettings(Utils.cfgLast, "awg");
+            // A window already closed by the main window is asked again when the program exits.
+            if (AwgControls != null && Utils.cfgLast != null)
+                SaveSettings(Utils.cfgLast, "awg");
         }
 
         private void FrmAwg_FormClosed(object sender, FormClosedEventArgs e)

@@ -24,7 +24,7 @@ namespace Instrumentation
         private ToolStrip tsMain;
         private ToolStrip tsGen;
         private ToolStripComboBox cboMode;
-        private ToolStripButton btnGenerate, btnUndo, btnRedo, btnNorm, btnAuto;
+        private ToolStripButton btnGenerate, btnUndo, btnRedo, btnAuto;
         private ToolStripTextBox txtValues, txtMath, txtX1, txtX2;
         private ToolStripLabel lblMsg;
         private Button btnSave, btnSaveNew, btnCancel;
@@ -88,8 +88,6 @@ namespace Instrumentation
                 tsMain.Items.Add(btnUndo);
                 btnRedo = new ToolStripButton("Redo", Utils.imgList["redo"], OnRedoClick);
                 tsMain.Items.Add(btnRedo);
-                btnNorm = new ToolStripButton("Normalize", null, OnNormClick);
-                tsMain.Items.Add(btnNorm);
                 lblMsg = new ToolStripLabel();
                 lblMsg.ForeColor = Color.Firebrick;
                 tsMain.Items.Add(lblMsg);
@@ -330,12 +328,6 @@ namespace Instrumentation
         private void OnRedoClick(object sender, EventArgs e)
         {
             plot.BufferRedo();
-        }
-
-        private void OnNormClick(object sender, EventArgs e)
-        {
-            Buffer.DoNorm();
-            plot.BufferSave();
         }
 
         private void OnBufferEvent()

@@ -119,7 +119,15 @@ namespace Instrumentation
 				StopPlayer();
 			}
 
-			if (Module1.FDinstAwgCfg(1, (uint)Channel, pcfgawg, Running ? 1 : 0) == 0)
+			// A synchronized slave is armed on its master channel, which starts last; the block
+			// keeps the panel's own trigger.
+			byte trigsrc = cfg[8];
+			OOAwgControl master = (Master >= 0 && Master != Channel) ? OOControl.MasterAwgs[Master] as OOAwgControl : null;
+			if (master != null)
+				cfg[8] = master.trigsrcMy;
+			int fOk = Module1.FDinstAwgCfg(1, (uint)Channel, pcfgawg, Running ? 1 : 0);
+			cfg[8] = trigsrc;
+			if (fOk == 0)
 			{
 				Running = false;
 				StopPlayer();
@@ -128,8 +136,11 @@ namespace Instrumentation
 				return;
 			}
 
-			if (Running && tmrSts != null)
+			// A stopped channel is not polled, so the Stop state the user set stays shown.
+			if (tmrSts != null && Running)
 				tmrSts.Start();
+			else if (tmrSts != null)
+				tmrSts.Stop();
 			OnTimerStatus(null, null);
 			raise_EventConfig();
 		}

@@ -467,6 +467,8 @@ namespace Instrumentation
 
 				lbxBscPlayer = new OOLbx(AwgControl.Player, AwgControl.DrawStyle, DockStyle.Fill);
 				pnlBscPlayer.Controls.Add(lbxBscPlayer);
+				// at least two rows high: a list shorter than one row cannot scroll its selection into view
+				lbxBscPlayer.MinimumSize = new Size(0, 2 * lbxBscPlayer.ItemHeight);
 			}
 
 			/**********
