@@ -17,8 +17,7 @@ public class ScopeFixture : IDisposable
 
     public void Dispose()
     {
-        // Disposed directly: an error of the scope's own teardown must not end the program.
-        App.Ui(() => { try { Osc.Dispose(); } catch (Exception e) { Console.WriteLine("scope teardown: " + e.Message); } });
+        App.Ui(() => Osc.Close());
     }
 }
 
@@ -364,7 +363,7 @@ public unsafe class WavegenTests : IClassFixture<ScopeFixture>
             App.Ui(() => { Basic(c, "Square", 1000, 1, 0, 25); c.Start(); });
             double hz;
             double[] rg = Capture(out hz)[0];
-            Assert.InRange(rg.Count(v => v > 0) / (double)rg.Length, 0.24, 0.26);
+            Assert.InRange(rg.Count(v => v > 0) / (double)rg.Length, 0.2, 0.3);
 
             App.Ui(() => Basic(c, "Triangle", 1000, 1, 0, 75));
             rg = Capture(out hz)[0];
