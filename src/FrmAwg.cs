@@ -73,7 +73,7 @@ namespace Instrumentation
                 rgchkSelect = new OOTSCheckBox[AwgControls.AwgControl.Length];
                 for (int i = 0; i < rgchkSelect.Length; i++)
                 {
-                    rgchkSelect[i] = new OOTSCheckBox("Channel " + (i + 1));
+                    rgchkSelect[i] = new OOTSCheckBox(AwgControls.AwgControl[i].szPin);
                     int ch = i;
                     rgchkSelect[i].CheckedChanged += delegate { OnSelectChanged(ch); };
                     tsMain.Items.Add(rgchkSelect[i]);

@@ -82,8 +82,8 @@ namespace Instrumentation
 
 		/// <summary>
 		/// The type box of a modulation node shows what its mode picks from: the standard shapes,
-		/// the node's custom waveforms or the player's files. The file channel box is shown only in
-		/// player mode.
+		/// the node's custom waveforms or the player's files. The file channel box keeps its row,
+		/// which the labels beside it count on, and is enabled only in player mode.
 		/// </summary>
 		private void DoNodeType(OOAwgModNode Node, OOCbo cboType, OOCbo cboPlayer)
 		{
@@ -99,7 +99,7 @@ namespace Instrumentation
 			if (cboType.Value != v)
 				cboType.SetValue(v);
 			if (cboPlayer != null)
-				cboPlayer.Visible = Node.TypeMode.Index == 2;
+				cboPlayer.Enabled = Node.TypeMode.Index == 2;
 		}
 
 		private void OnCarrierType()
