@@ -28,8 +28,10 @@ namespace Instrumentation
             // Every argument that is no option names a workspace to open.
             rgszStartFiles = new OptionSet().Parse(args != null ? args : new string[0]);
 
+            // The device is started as DeviceStart does it: the first configuration resumes the
+            // clock that Init marked stopped, then the device is opened.
             if (OOControl.IsNotConnected)
-                OOControl.SelectDevice();
+                OOControl.DeviceStart(true);
 
             Items = new OOInstItems(tsAnalog, tsDigital, btnMore, mnuInstruments, mnuTary, toolStripSeparator8, mnuTrayMore);
             AddInstruments();

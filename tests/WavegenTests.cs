@@ -344,6 +344,17 @@ public unsafe class WavegenTests : IClassFixture<ScopeFixture>
                 Assert.False(c.Running || c2.Running);
                 Assert.True(double.IsNaN(DemoDevice.AwgOutput(1, DemoDevice.Now)));
             });
+
+            // Independent, with both selected: both wait for one PC trigger
+            App.Ui(() =>
+            {
+                frm.AwgControls.Sync.Text = "Independent";
+                App.Field<OOTSChkBtn>(frm, "btnRun").btn.PerformClick();
+            });
+            Assert.True(App.WaitFor(() => c.State.Text == "Running" && c2.State.Text == "Running", 2000), "states " + App.Ui(() => c.State.Text + " " + c2.State.Text));
+            rg = Capture(out hz);
+            foreach (int i in Rising(rg[0], 0))
+                Assert.InRange(rg[1][i], 0.98, 1.0);
         }
         finally
         {
