@@ -126,7 +126,7 @@ namespace Instrumentation
 		/// from acquisitions of the present signals: the channels are first opened to their full
 		/// range, the time base is stepped by decades until the strongest signal shows between 2
 		/// and 40 periods, then each channel is fitted to its peak-to-peak and the trigger is put
-		/// on the strongest channel at its middle level. The scope is left running.
+		/// on the strongest channel at its middle level, in Auto mode. The scope is left running.
 		/// </summary>
 		public void AutoSet() {
 			int i, iTry;
@@ -146,8 +146,9 @@ namespace Instrumentation
 				ch.Range.Value = ch.Range.Max;
 				ch.Offset.VValue = 0;
 			}
-			if (pChannels.TriggerMode.Preset.Contains(OOScopeValueTriggerMode.szAuto)) {
-				pChannels.TriggerMode.Text = OOScopeValueTriggerMode.szAuto;
+			// The trial captures take no trigger, so a level off the signals costs no waiting.
+			if (pChannels.TriggerMode.Preset.Contains(OOScopeValueTriggerMode.szNone)) {
+				pChannels.TriggerMode.Text = OOScopeValueTriggerMode.szNone;
 			}
 			pTime.TimePosition.VValue = 0;
 
@@ -196,6 +197,9 @@ namespace Instrumentation
 			if (iTrig >= 0) {
 				pChannels.TriggerChannel.Index = iTrig;
 				pChannels.TriggerLevel.Value = (rgMax[iTrig] + rgMin[iTrig]) / 2d;
+			}
+			if (pChannels.TriggerMode.Preset.Contains(OOScopeValueTriggerMode.szAuto)) {
+				pChannels.TriggerMode.Text = OOScopeValueTriggerMode.szAuto;
 			}
 			Run();
 		}

@@ -160,6 +160,9 @@ namespace Instrumentation
                 View.pChannels.EventChannelRemove -= pEventRemove;
                 View.pChannels.EventColor -= pEventColor;
             }
+            // The grid clears its selection as it goes, which would start the highlight timer
+            // again after the timers are gone.
+            dgv.SelectionChanged -= dataGridView1_SelectionChanged;
             if (components != null)
                 components.Dispose();
             View = null;

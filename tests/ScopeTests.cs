@@ -270,4 +270,210 @@ public class ScopeTests
         }
         finally { Close(f); }
     }
+
+    [Fact]
+    public void ViewsShowTheSameCapture()
+    {
+        FrmOsc2 f = Open();
+        OOScopeControl m = Model(f);
+        try
+        {
+            Single(f);
+            double[] rg = Data(App.Ui(() => m.pChannels[0]));
+            App.Ui(() =>
+            {
+                OOToolStripTools ts = Tools(f);
+                OOMagMag mag = Mags(f);
+
+                // XY: C1 against C2, the samples of the capture.
+                ts.btnXY.PerformClick();
+                OOPlotXY xy = (OOPlotXY)mag.magXYs[0].ucDock;
+                xy.mnuContext.Close();
+                OOHeaderData hdXY = xy.ToText(CultureInfo.InvariantCulture);
+                int first = (int)Math.Round(m.rgView[0].ViewVisible.ViewOn.SampleFirst);
+                Assert.Equal("C1 (V)", hdXY.Header[0, 0]);
+                Assert.Equal(rg[first + 100], hdXY.Data[0, 100]);
+
+                // FFT: the strongest bin of C1 is its 1 kHz.
+                ts.btnFft.PerformClick();
+                OOScopeChannelFft fft = ((OOPlotFft)mag.magFft.ucDock).ViewMode["C1"].Fft;
+                double[] rgFft = fft.Data;
+                int iMax = Array.IndexOf(rgFft, rgFft.Max());
+                Assert.InRange(fft.Idx2Hz(iMax), 900, 1100);
+
+                // Zoom: the selection of the main view, here its whole width.
+                ts.btnTime.PerformClick();
+                OOPlot zoom = (OOPlot)mag.magZoom.ucDock;
+                Assert.InRange(zoom.ViewMode["C1"].Peak2Peak, 1.95, 2.05);
+
+                // Cursors: the time cursors at -1.25 ms and 1.25 ms read the sine's -1 V and 1 V.
+                Item(f, "mnuViewCursor").PerformClick();
+                OOPlotXT xt = mag.dockTime;
+                xt.rgCursor[0].dPos = 0.375;
+                xt.rgCursor[1].dPos = 0.625;
+                typeof(OOPlot).GetMethod("DoRuler", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(xt, new object[] { xt.rgCursor[1] });
+                DataGridView dgvCur = App.Field<DataGridView>(mag.magCursor.ucDock, "dgv");
+                DataGridViewRow rowC1 = dgvCur.Rows.Cast<DataGridViewRow>().First(r => (string)r.HeaderCell.Value == "C1");
+                DataGridViewRow rowT = dgvCur.Rows.Cast<DataGridViewRow>().First(r => (string)r.HeaderCell.Value == "Time");
+                Assert.InRange(Num((string)rowC1.Cells[0].Value), -1.05, -0.95);
+                Assert.InRange(Num((string)rowC1.Cells[1].Value), 0.95, 1.05);
+                Assert.InRange(Num((string)rowT.Cells[2].Value), 2.49e-3, 2.51e-3);
+
+                // Data: one row per sample shown, C1 in the third column.
+                ts.btnData.PerformClick();
+            });
+            App.Wait(200);
+            App.Ui(() =>
+            {
+                DataGridView dgv = ((OOPlotData)Mags(f).magData.ucDock).ucData.dgv;
+                int first = (int)Math.Round(m.rgView[0].ViewVisible.ViewOn.SampleFirst);
+                Assert.Equal((int)Math.Round(m.rgView[0].ViewVisible.ViewOn.SampleRange), dgv.RowCount);
+                Assert.Equal(rg[first + 10], double.Parse((string)dgv.Rows[10].Cells[2].Value, CultureInfo.CurrentCulture), 3);
+            });
+        }
+        finally { Close(f); }
+    }
+
+    [Fact]
+    public void MathChannelC1Times2DoublesChannel1()
+    {
+        FrmOsc2 f = Open();
+        OOScopeControl m = Model(f);
+        try
+        {
+            OOScopeChannel math = App.Ui(() =>
+            {
+                // Add Channel › Add Mathematic Channel › Custom, then the formula in its strip.
+                OOOsc2Trigger tr = App.Field<OOOsc2Trigger>(f, "tsTrigger");
+                typeof(OOOsc2Trigger).GetMethod("OnMathMnuClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(tr, new object[] { tr.mnuMath, new ToolStripItemClickedEventArgs(tr.mnuMath.Items[1]) });
+                OOScopeChannel ch = m.pChannels.MathChannels[0];
+                OOCtrlMath ctrl = App.Field<OOCtrlMath>(Strip(f, m.pChannels.IndexOf(ch)), "ctrlMath");
+                App.Field<Button>(ctrl, "btnMode").PerformClick();
+                App.Field<TextBox>(ctrl, "txtFormula").Text = "C1*2";
+                typeof(OOCtrlMath).GetMethod("DoFormulaKey", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(ctrl, new object[] { null, new KeyEventArgs(Keys.Enter) });
+                Assert.Equal("C1 * 2", ((OOScopeChannelMath)ch).CustomFunction.Text.Trim());
+                return ch;
+            });
+            Single(f);
+            double[] rg1 = Data(App.Ui(() => m.pChannels[0]));
+            double[] rgM = Data(math);
+            for (int i = 0; i < rg1.Length; i += 97)
+                Assert.Equal(2 * rg1[i], rgM[i], 9);
+        }
+        finally { Close(f); }
+    }
+
+    [Fact]
+    public void SavedProjectOpensWithItsChannels()
+    {
+        string sz = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".oscprj");
+        FrmOsc2 f = Open();
+        OOScopeControl m = Model(f);
+        try
+        {
+            OOOsc2Save save = App.Field<OOOsc2Save>(f, "pSave");
+            App.Ui(() =>
+            {
+                m.pChannels.MathChannels.Add(true);
+                m.pChannels[0].Offset.VValue = 1.5;
+                m.pChannels[1].Enabled = false;
+            });
+            Single(f);
+            double[] rg = Data(App.Ui(() => m.pChannels[0]));
+            App.Ui(() =>
+            {
+                Assert.True(save.SaveProject(sz));
+                Item(f, "loadDefaultsToolStripMenuItem").PerformClick();
+                Assert.Equal(0, m.pChannels.MathChannels.Count);
+                Assert.NotEqual(1.5, m.pChannels[0].Offset.VValue);
+                save.DoOpen(sz);
+                Assert.Equal(1, m.pChannels.MathChannels.Count);
+                Assert.Equal(1.5, m.pChannels[0].Offset.VValue);
+                Assert.False(m.pChannels[1].Enabled);
+                Assert.True(m.pChannels[0].Enabled);
+            });
+            // The acquisition comes back with the project.
+            Assert.Equal(rg, Data(App.Ui(() => m.pChannels[0])));
+        }
+        finally { Close(f); File.Delete(sz); }
+    }
+
+    [Fact]
+    public void ExportWritesTheSamplesToCsv()
+    {
+        string szDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(szDir);
+        FrmOsc2 f = Open();
+        OOScopeControl m = Model(f);
+        try
+        {
+            Single(f);
+            double[] rg = Data(App.Ui(() => m.pChannels[0]));
+            App.Ui(() => Item(f, "mnuFileExport").PerformClick());
+            // The dialog opens modal from a timer; its loop runs these steps.
+            Assert.True(App.WaitFor(() => Application.OpenForms.OfType<FrmOsc2Save>().Any(x => x.Visible), 3000), "no export dialog");
+            App.Ui(() =>
+            {
+                FrmOsc2Save dlg = Application.OpenForms.OfType<FrmOsc2Save>().First();
+                App.Field<ComboBox>(dlg, "cboDir").Text = szDir;
+                App.Field<ComboBox>(dlg, "cboFile").Text = "c.csv";
+                App.Field<Button>(dlg, "btnSave").PerformClick();
+            });
+            Assert.True(App.WaitFor(() => !Application.OpenForms.OfType<FrmOsc2Save>().Any(x => x.Visible), 3000));
+            string[] rgsz = File.ReadAllLines(Path.Combine(szDir, "c.csv")).Where(x => !x.StartsWith("#")).ToArray();
+            Assert.Equal("Time (s),C1 (V),C2 (V),C3 (V),C4 (V)", rgsz[0]);
+            int first = App.Ui(() => (int)Math.Round(m.rgView[0].ViewVisible.ViewOn.SampleFirst));
+            Assert.Equal(App.Ui(() => (int)Math.Round(m.rgView[0].ViewVisible.ViewOn.SampleRange)), rgsz.Length - 1);
+            string[] rgCol = rgsz[1 + 50].Split(',');
+            Assert.Equal(rg[first + 50], double.Parse(rgCol[1], CultureInfo.InvariantCulture), 9);
+        }
+        finally { Close(f); Directory.Delete(szDir, true); }
+    }
+
+    [Fact]
+    public void AutoSetFitsTimeBaseRangeAndTrigger()
+    {
+        FrmOsc2 f = Open();
+        OOScopeControl m = Model(f);
+        try
+        {
+            App.Ui(() =>
+            {
+                for (int i = 1; i < 4; i++) m.pChannels[i].Enabled = false;
+                m.pChannels[0].Range.Text = "5 V/div";
+                m.pChannels[0].Offset.VValue = 4;
+                m.pChannels.ChannelTime.TimeBase.Text = "100 us/div";
+                m.pChannels.TriggerLevel.Value = 3;
+                App.Field<OOOsc2Trigger>(f, "tsTrigger").btnAuto.PerformClick();
+            });
+            Assert.True(App.WaitFor(() => m.IsRunning, 5000));
+            App.Ui(() =>
+            {
+                // Two periods of 1 kHz, the 2 V swing on 0.5 V/div centred, the level in the middle.
+                Assert.Equal("200 us/div", m.pChannels.ChannelTime.TimeBase.Text);
+                Assert.Equal("500 mV/div", m.pChannels[0].Range.Text);
+                Assert.InRange(m.pChannels[0].Offset.VValue, -0.1, 0.1);
+                Assert.Equal(0, m.pChannels.TriggerChannel.Index);
+                Assert.InRange(m.pChannels.TriggerLevel.Value, -0.1, 0.1);
+                m.Stop();
+            });
+        }
+        finally { Close(f); }
+    }
+
+    [Fact]
+    public void ClosingSavesTheSettingsTheNextScopeOpensWith()
+    {
+        FrmOsc2 f = Open();
+        App.Ui(() => Model(f).pChannels[0].Offset.VValue = 2.5);
+        Close(f);
+        f = (FrmOsc2)App.Open("Scope");
+        try
+        {
+            App.Ui(() => Assert.Equal(2.5, Model(f).pChannels[0].Offset.VValue));
+        }
+        finally { Close(f); }
+    }
 }
