@@ -13,11 +13,17 @@ namespace Instrumentation
             VerticalScrollBar.VisibleChanged += VerticalScrollBar_VisibleChanged;
         }
 
+        /// <summary>
+        /// Mono's grid hides the bar again on each paint, and showing it again paints the grid
+        /// again, so there the bar is left to the grid.
+        /// </summary>
+        static readonly bool fMono = Type.GetType("Mono.Runtime") != null;
+
         private void VerticalScrollBar_VisibleChanged(object sender, EventArgs e)
         {
             // When the grid hides the bar, it is placed down the right edge, starting 1 pixel from
             // the top, and shown again in front of the cells.
-            if (Visible && !VerticalScrollBar.Visible)
+            if (Visible && !VerticalScrollBar.Visible && !fMono)
             {
                 int w = VerticalScrollBar.Width;
                 VerticalScrollBar.Location = new System.Drawing.Point(ClientRectangle.Width - w, 1);
