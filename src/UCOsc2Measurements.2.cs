@@ -141,7 +141,8 @@ namespace Instrumentation
 
         static string Duty(double d)
         {
-            return (double.IsNaN(d) || double.IsInfinity(d)) ? "" : Utils.NiceValue(d, 0.01, "%");
+            // The duty is a fraction of the period, as the overshoots are.
+            return (double.IsNaN(d) || double.IsInfinity(d)) ? "" : Utils.NiceValue(100 * d, 0.01, "%");
         }
 
         static string Freq(double d)

@@ -239,7 +239,7 @@ public class ScopeTests
     }
 
     [Fact]
-    public void MeasurementsViewReportsFrequencyAndPeakToPeak()
+    public void MeasurementsViewReportsFrequencyPeakToPeakAndDuty()
     {
         FrmOsc2 f = Open();
         try
@@ -254,18 +254,23 @@ public class ScopeTests
                 Assert.True(add.Visible);
                 add.cboChannel.SelectedIndex = 1;
                 TreeView tree = add.treeType;
-                foreach (string sz in new[] { "Peak to Peak", "Frequency Avg." })
+                foreach (string sz in new[] { "Peak to Peak", "Frequency Avg.", "Pos Duty Avg." })
                 {
+                    if (sz == "Pos Duty Avg.")
+                        add.cboChannel.SelectedIndex = 2;
                     tree.SelectedNode = Find(tree.Nodes, sz);
                     App.Field<ToolStripButton>(add, "btnAdd").PerformClick();
                 }
                 add.Close();
-                Assert.Equal(2, uc.dgv.Rows.Count);
+                Assert.Equal(3, uc.dgv.Rows.Count);
                 Assert.Equal("C1", uc.dgv.Rows[0].Cells[UCOsc2Measurements.ColCh].Value);
                 Assert.InRange(Num((string)uc.dgv.Rows[0].Cells[UCOsc2Measurements.ColValue].Value), 1.95, 2.05);
                 string szHz = (string)uc.dgv.Rows[1].Cells[UCOsc2Measurements.ColValue].Value;
                 Assert.EndsWith("Hz", szHz);
                 Assert.InRange(Num(szHz), 990, 1010);
+                // Channel 2's demo rectangle is high half of each period.
+                Assert.Equal("C2", uc.dgv.Rows[2].Cells[UCOsc2Measurements.ColCh].Value);
+                Assert.InRange(Num((string)uc.dgv.Rows[2].Cells[UCOsc2Measurements.ColValue].Value), 48, 52);
             });
         }
         finally { Close(f); }
@@ -473,6 +478,69 @@ public class ScopeTests
         try
         {
             App.Ui(() => Assert.Equal(2.5, Model(f).pChannels[0].Offset.VValue));
+        }
+        finally { Close(f); }
+    }
+
+    /* ---- rules ---- */
+
+    [Fact]
+    public void MeasurementsOfSineAndRectangle()
+    {
+        FrmOsc2 f = Open();
+        OOScopeControl m = Model(f);
+        try
+        {
+            // Channel 2's demo rectangle: 500 Hz between -1 V and 1 V, half of each period high.
+            App.Ui(() => Pick(App.Field<UCTSCboLbl>(Strip(f, 1), "cboDemoNoise").cbo.cbo, "0 %"));
+            Single(f);
+            App.Ui(() =>
+            {
+                OOScopeViewMode vm = m.rgView[0].ViewVisible;
+                OOScopeChannelView sine = vm["C1"], rect = vm["C2"];
+                Assert.InRange(sine.ACRMS, 0.70, 0.715);
+                Assert.InRange(sine.Average, -0.01, 0.01);
+                Assert.InRange(sine.Cycles, 9, 11);
+                Assert.InRange(sine.Period, 0.99e-3, 1.01e-3);
+
+                Assert.InRange(rect.High, 0.99, 1.01);
+                Assert.InRange(rect.Low, -1.01, -0.99);
+                Assert.InRange(rect.Amplitude, 0.99, 1.01);
+                Assert.InRange(rect.Middle, -0.01, 0.01);
+                Assert.InRange(rect.DCRMS, 0.99, 1.01);
+                Assert.InRange(rect.Frequency, 495, 505);
+                Assert.InRange(rect.PosDuty, 0.49, 0.51);
+                Assert.InRange(rect.RiseTime, 0, 5e-6);
+            });
+        }
+        finally { Close(f); }
+    }
+
+    [Fact]
+    public void BadFormulaIsRefusedAndTheChannelKeepsItsOwn()
+    {
+        Assert.IsType<string>(OOScopeMathNode.Decode("C1 * (2"));
+        Assert.IsType<string>(OOScopeMathNode.Decode("C1 2"));
+        Assert.IsType<string>(OOScopeMathNode.Decode(""));
+        Assert.IsType<OOScopeMathNode>(OOScopeMathNode.Decode("Max(C1; -C2) / 2 + Abs C3"));
+
+        FrmOsc2 f = Open();
+        OOScopeControl m = Model(f);
+        try
+        {
+            App.Ui(() =>
+            {
+                OOScopeChannelMath ch = m.pChannels.MathChannels.Add(true);
+                string szBefore = ch.CustomFunction.Text;
+                OOCtrlMath ctrl = App.Field<OOCtrlMath>(Strip(f, m.pChannels.IndexOf(ch)), "ctrlMath");
+                App.Field<Button>(ctrl, "btnMode").PerformClick();
+                TextBox txt = App.Field<TextBox>(ctrl, "txtFormula");
+                txt.Text = "C1 *";
+                typeof(OOCtrlMath).GetMethod("DoFormulaKey", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(ctrl, new object[] { null, new KeyEventArgs(Keys.Enter) });
+                Assert.Equal(szBefore, ch.CustomFunction.Text);
+                Assert.True(txt.Visible);
+            });
         }
         finally { Close(f); }
     }
