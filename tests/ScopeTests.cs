@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -66,13 +65,23 @@ public class ScopeTests
         cbo.SelectedIndex = i;
     }
 
+    /// <summary>Calls a handler of o that the user's input would run.</summary>
+    static void Call(object o, string szName, params object[] rg)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            System.Reflection.MethodInfo mi = t.GetMethod(szName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+            if (mi != null) { mi.Invoke(o, rg); return; }
+        }
+        throw new MissingMethodException(szName);
+    }
+
     /// <summary>Types a text into a value's box and presses Enter.</summary>
     static void Type(ComboBox2 cbo, string sz)
     {
-        cbo.Focus();
         cbo.Text = sz;
-        typeof(ComboBox2).GetField("fdirty", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(cbo, true);
-        typeof(ComboBox2).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(cbo, new object[] { new KeyEventArgs(Keys.Enter) });
+        Call(cbo, "OnTextUpdate", EventArgs.Empty);
+        Call(cbo, "OnKeyDown", new KeyEventArgs(Keys.Enter));
     }
 
     /// <summary>Presses Single and waits for the capture.</summary>
@@ -316,7 +325,7 @@ public class ScopeTests
                 OOPlotXT xt = mag.dockTime;
                 xt.rgCursor[0].dPos = 0.375;
                 xt.rgCursor[1].dPos = 0.625;
-                typeof(OOPlot).GetMethod("DoRuler", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(xt, new object[] { xt.rgCursor[1] });
+                Call(xt, "DoRuler", xt.rgCursor[1]);
                 DataGridView dgvCur = App.Field<DataGridView>(mag.magCursor.ucDock, "dgv");
                 DataGridViewRow rowC1 = dgvCur.Rows.Cast<DataGridViewRow>().First(r => (string)r.HeaderCell.Value == "C1");
                 DataGridViewRow rowT = dgvCur.Rows.Cast<DataGridViewRow>().First(r => (string)r.HeaderCell.Value == "Time");
@@ -350,14 +359,12 @@ public class ScopeTests
             {
                 // Add Channel › Add Mathematic Channel › Custom, then the formula in its strip.
                 OOOsc2Trigger tr = App.Field<OOOsc2Trigger>(f, "tsTrigger");
-                typeof(OOOsc2Trigger).GetMethod("OnMathMnuClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .Invoke(tr, new object[] { tr.mnuMath, new ToolStripItemClickedEventArgs(tr.mnuMath.Items[1]) });
+                Call(tr, "OnMathMnuClick", tr.mnuMath, new ToolStripItemClickedEventArgs(tr.mnuMath.Items[1]));
                 OOScopeChannel ch = m.pChannels.MathChannels[0];
                 OOCtrlMath ctrl = App.Field<OOCtrlMath>(Strip(f, m.pChannels.IndexOf(ch)), "ctrlMath");
                 App.Field<Button>(ctrl, "btnMode").PerformClick();
                 App.Field<TextBox>(ctrl, "txtFormula").Text = "C1*2";
-                typeof(OOCtrlMath).GetMethod("DoFormulaKey", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .Invoke(ctrl, new object[] { null, new KeyEventArgs(Keys.Enter) });
+                Call(ctrl, "DoFormulaKey", null, new KeyEventArgs(Keys.Enter));
                 Assert.Equal("C1 * 2", ((OOScopeChannelMath)ch).CustomFunction.Text.Trim());
                 return ch;
             });
@@ -536,8 +543,7 @@ public class ScopeTests
                 App.Field<Button>(ctrl, "btnMode").PerformClick();
                 TextBox txt = App.Field<TextBox>(ctrl, "txtFormula");
                 txt.Text = "C1 *";
-                typeof(OOCtrlMath).GetMethod("DoFormulaKey", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .Invoke(ctrl, new object[] { null, new KeyEventArgs(Keys.Enter) });
+                Call(ctrl, "DoFormulaKey", null, new KeyEventArgs(Keys.Enter));
                 Assert.Equal(szBefore, ch.CustomFunction.Text);
                 Assert.True(txt.Visible);
             });
