@@ -347,7 +347,14 @@ namespace Instrumentation
 		}
 
 		public void DoTimerTick(object o, EventArgs e) {
-			DoState(ACQ.None);
+			// The next tick counts from the end of this one: Mono fires an overdue timer before
+			// the window's other events, so a poll longer than the interval kept it from painting.
+			tmrAcq.Stop();
+			try {
+				DoState(ACQ.None);
+			} finally {
+				if (tmrAcq != null) tmrAcq.Start();
+			}
 		}
 
 		public void OnConfigChange() {
