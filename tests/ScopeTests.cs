@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -66,13 +65,23 @@ public class ScopeTests
         cbo.SelectedIndex = i;
     }
 
+    /// <summary>Calls a handler of o that the user's input would run.</summary>
+    static void Call(object o, string szName, params object[] rg)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            System.Reflection.MethodInfo mi = t.GetMethod(szName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+            if (mi != null) { mi.Invoke(o, rg); return; }
+        }
+        throw new MissingMethodException(szName);
+    }
+
     /// <summary>Types a text into a value's box and presses Enter.</summary>
     static void Type(ComboBox2 cbo, string sz)
     {
-        cbo.Focus();
         cbo.Text = sz;
-        typeof(ComboBox2).GetField("fdirty", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(cbo, true);
-        typeof(ComboBox2).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(cbo, new object[] { new KeyEventArgs(Keys.Enter) });
+        Call(cbo, "OnTextUpdate", EventArgs.Empty);
+        Call(cbo, "OnKeyDown", new KeyEventArgs(Keys.Enter));
     }
 
     /// <summary>Presses Single and waits for the capture.</summary>
@@ -239,7 +248,7 @@ public class ScopeTests
     }
 
     [Fact]
-    public void MeasurementsViewReportsFrequencyAndPeakToPeak()
+    public void MeasurementsViewReportsFrequencyPeakToPeakAndDuty()
     {
         FrmOsc2 f = Open();
         try
@@ -254,18 +263,23 @@ public class ScopeTests
                 Assert.True(add.Visible);
                 add.cboChannel.SelectedIndex = 1;
                 TreeView tree = add.treeType;
-                foreach (string sz in new[] { "Peak to Peak", "Frequency Avg." })
+                foreach (string sz in new[] { "Peak to Peak", "Frequency Avg.", "Pos Duty Avg." })
                 {
+                    if (sz == "Pos Duty Avg.")
+                        add.cboChannel.SelectedIndex = 2;
                     tree.SelectedNode = Find(tree.Nodes, sz);
                     App.Field<ToolStripButton>(add, "btnAdd").PerformClick();
                 }
                 add.Close();
-                Assert.Equal(2, uc.dgv.Rows.Count);
+                Assert.Equal(3, uc.dgv.Rows.Count);
                 Assert.Equal("C1", uc.dgv.Rows[0].Cells[UCOsc2Measurements.ColCh].Value);
                 Assert.InRange(Num((string)uc.dgv.Rows[0].Cells[UCOsc2Measurements.ColValue].Value), 1.95, 2.05);
                 string szHz = (string)uc.dgv.Rows[1].Cells[UCOsc2Measurements.ColValue].Value;
                 Assert.EndsWith("Hz", szHz);
                 Assert.InRange(Num(szHz), 990, 1010);
+                // Channel 2's demo rectangle is high half of each period.
+                Assert.Equal("C2", uc.dgv.Rows[2].Cells[UCOsc2Measurements.ColCh].Value);
+                Assert.InRange(Num((string)uc.dgv.Rows[2].Cells[UCOsc2Measurements.ColValue].Value), 48, 52);
             });
         }
         finally { Close(f); }
@@ -311,7 +325,7 @@ public class ScopeTests
                 OOPlotXT xt = mag.dockTime;
                 xt.rgCursor[0].dPos = 0.375;
                 xt.rgCursor[1].dPos = 0.625;
-                typeof(OOPlot).GetMethod("DoRuler", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(xt, new object[] { xt.rgCursor[1] });
+                Call(xt, "DoRuler", xt.rgCursor[1]);
                 DataGridView dgvCur = App.Field<DataGridView>(mag.magCursor.ucDock, "dgv");
                 DataGridViewRow rowC1 = dgvCur.Rows.Cast<DataGridViewRow>().First(r => (string)r.HeaderCell.Value == "C1");
                 DataGridViewRow rowT = dgvCur.Rows.Cast<DataGridViewRow>().First(r => (string)r.HeaderCell.Value == "Time");
@@ -345,14 +359,12 @@ public class ScopeTests
             {
                 // Add Channel › Add Mathematic Channel › Custom, then the formula in its strip.
                 OOOsc2Trigger tr = App.Field<OOOsc2Trigger>(f, "tsTrigger");
-                typeof(OOOsc2Trigger).GetMethod("OnMathMnuClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .Invoke(tr, new object[] { tr.mnuMath, new ToolStripItemClickedEventArgs(tr.mnuMath.Items[1]) });
+                Call(tr, "OnMathMnuClick", tr.mnuMath, new ToolStripItemClickedEventArgs(tr.mnuMath.Items[1]));
                 OOScopeChannel ch = m.pChannels.MathChannels[0];
                 OOCtrlMath ctrl = App.Field<OOCtrlMath>(Strip(f, m.pChannels.IndexOf(ch)), "ctrlMath");
                 App.Field<Button>(ctrl, "btnMode").PerformClick();
                 App.Field<TextBox>(ctrl, "txtFormula").Text = "C1*2";
-                typeof(OOCtrlMath).GetMethod("DoFormulaKey", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .Invoke(ctrl, new object[] { null, new KeyEventArgs(Keys.Enter) });
+                Call(ctrl, "DoFormulaKey", null, new KeyEventArgs(Keys.Enter));
                 Assert.Equal("C1 * 2", ((OOScopeChannelMath)ch).CustomFunction.Text.Trim());
                 return ch;
             });
@@ -473,6 +485,68 @@ public class ScopeTests
         try
         {
             App.Ui(() => Assert.Equal(2.5, Model(f).pChannels[0].Offset.VValue));
+        }
+        finally { Close(f); }
+    }
+
+    /* ---- rules ---- */
+
+    [Fact]
+    public void MeasurementsOfSineAndRectangle()
+    {
+        FrmOsc2 f = Open();
+        OOScopeControl m = Model(f);
+        try
+        {
+            // Channel 2's demo rectangle: 500 Hz between -1 V and 1 V, half of each period high.
+            App.Ui(() => Pick(App.Field<UCTSCboLbl>(Strip(f, 1), "cboDemoNoise").cbo.cbo, "0 %"));
+            Single(f);
+            App.Ui(() =>
+            {
+                OOScopeViewMode vm = m.rgView[0].ViewVisible;
+                OOScopeChannelView sine = vm["C1"], rect = vm["C2"];
+                Assert.InRange(sine.ACRMS, 0.70, 0.715);
+                Assert.InRange(sine.Average, -0.01, 0.01);
+                Assert.InRange(sine.Cycles, 9, 11);
+                Assert.InRange(sine.Period, 0.99e-3, 1.01e-3);
+
+                Assert.InRange(rect.High, 0.99, 1.01);
+                Assert.InRange(rect.Low, -1.01, -0.99);
+                Assert.InRange(rect.Amplitude, 0.99, 1.01);
+                Assert.InRange(rect.Middle, -0.01, 0.01);
+                Assert.InRange(rect.DCRMS, 0.99, 1.01);
+                Assert.InRange(rect.Frequency, 495, 505);
+                Assert.InRange(rect.PosDuty, 0.49, 0.51);
+                Assert.InRange(rect.RiseTime, 0, 5e-6);
+            });
+        }
+        finally { Close(f); }
+    }
+
+    [Fact]
+    public void BadFormulaIsRefusedAndTheChannelKeepsItsOwn()
+    {
+        Assert.IsType<string>(OOScopeMathNode.Decode("C1 * (2"));
+        Assert.IsType<string>(OOScopeMathNode.Decode("C1 2"));
+        Assert.IsType<string>(OOScopeMathNode.Decode(""));
+        Assert.IsType<OOScopeMathNode>(OOScopeMathNode.Decode("Max(C1; -C2) / 2 + Abs C3"));
+
+        FrmOsc2 f = Open();
+        OOScopeControl m = Model(f);
+        try
+        {
+            App.Ui(() =>
+            {
+                OOScopeChannelMath ch = m.pChannels.MathChannels.Add(true);
+                string szBefore = ch.CustomFunction.Text;
+                OOCtrlMath ctrl = App.Field<OOCtrlMath>(Strip(f, m.pChannels.IndexOf(ch)), "ctrlMath");
+                App.Field<Button>(ctrl, "btnMode").PerformClick();
+                TextBox txt = App.Field<TextBox>(ctrl, "txtFormula");
+                txt.Text = "C1 *";
+                Call(ctrl, "DoFormulaKey", null, new KeyEventArgs(Keys.Enter));
+                Assert.Equal(szBefore, ch.CustomFunction.Text);
+                Assert.True(txt.Visible);
+            });
         }
         finally { Close(f); }
     }
