@@ -47,36 +47,7 @@ namespace Instrumentation {
         /// the custom buffer with its undo steps. Name, pins and look stay this channel's own.
         /// </summary>
         public void Clone( OOPatChannel p ) {
-            // The type goes first: its event rebuilds Param before the values are copied.
-            PatType.Value = p.PatType.Value;
-            Output.Value = p.Output.Value;
-            Idle.Value = p.Idle.Value;
-            Freq.Clone( p.Freq );
-            Duty.Clone( p.Duty );
-            Phase.Clone( p.Phase );
-            PatValue.Clone( p.PatValue );
-            WalkDir.Clone( p.WalkDir );
-            WalkLen.Clone( p.WalkLen );
-            Number.Clone( p.Number );
-            BufferSize.Clone( p.BufferSize );
-            PreType.Value = p.PreType.Value;
-            PreStart.Value = p.PreStart.Value;
-            PreLength.Value = p.PreLength.Value;
-            PreNumber.Value = p.PreNumber.Value;
-            PreRandInit.Value = p.PreRandInit.Value;
-            PreConstant.Value = p.PreConstant.Value;
-            PreOutput.Value = p.PreOutput.Value;
-            PrePulseInit.Value = p.PrePulseInit.Value;
-            PrePulseLow.Value = p.PrePulseLow.Value;
-            PrePulseHigh.Value = p.PrePulseHigh.Value;
-            PreShiftDir.Value = p.PreShiftDir.Value;
-            for( int i = 0; i < rgCustom.Length; i++ ) {
-                Array.Copy( p.rgCustom[i],  rgCustom[i],  Math.Min( p.rgCustom[i].Length, rgCustom[i].Length ) );
-                Array.Copy( p.rgCustomZ[i], rgCustomZ[i], Math.Min( p.rgCustomZ[i].Length, rgCustomZ[i].Length ) );
-            }
-            uCustom = p.uCustom;
-            cCustom = p.cCustom;
-            fCustom = p.fCustom;
+            CopyPattern( p );
             DoEventConfig();
         }
 

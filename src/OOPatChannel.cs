@@ -592,6 +592,48 @@ namespace Instrumentation {
             DoEventConfig();
         }
 
+        /// <summary>
+        /// The pattern of p: type, output, idle, the parameters, the prefill settings and the
+        /// custom buffer with its undo steps.
+        /// </summary>
+        void CopyPattern( OOPatChannel p ) {
+            // PatType is copied before the parameters. Its event rebuilds Param and the
+            // enabled flags, and the copied values are then written into the controls.
+            PatType.Value = p.PatType.Value;
+            Output.Value = p.Output.Value;
+            Idle.Value = p.Idle.Value;
+            Freq.Clone( p.Freq );
+            Duty.Clone( p.Duty );
+            Phase.Clone( p.Phase );
+            PatValue.Clone( p.PatValue );
+            WalkDir.Clone( p.WalkDir );
+            WalkLen.Clone( p.WalkLen );
+            Number.Clone( p.Number );
+            BufferSize.Clone( p.BufferSize );
+            PreType.Value = p.PreType.Value;
+            PreStart.Value = p.PreStart.Value;
+            PreLength.Value = p.PreLength.Value;
+            PreNumber.Value = p.PreNumber.Value;
+            PreRandInit.Value = p.PreRandInit.Value;
+            PreConstant.Value = p.PreConstant.Value;
+            PreOutput.Value = p.PreOutput.Value;
+            PrePulseInit.Value = p.PrePulseInit.Value;
+            PrePulseLow.Value = p.PrePulseLow.Value;
+            PrePulseHigh.Value = p.PrePulseHigh.Value;
+            PreShiftDir.Value = p.PreShiftDir.Value;
+            // Copies all 16 undo slots, each limited to the shorter of the two lengths, so
+            // buffers of different sizes cannot overrun.
+            for( int i = 0; i < rgCustom.Length; i++ ) {
+                Array.Copy( p.rgCustom[i],  rgCustom[i],  Math.Min( p.rgCustom[i].Length, rgCustom[i].Length ) );
+                Array.Copy( p.rgCustomZ[i], rgCustomZ[i], Math.Min( p.rgCustomZ[i].Length, rgCustomZ[i].Length ) );
+            }
+            // The ring counters are copied last, so they point into buffers that are already
+            // filled.
+            uCustom = p.uCustom;
+            cCustom = p.cCustom;
+            fCustom = p.fCustom;
+        }
+
         public override void DoClone( OODigPin chd, bool fStatic ) {
             OOPatChannel p = null;
             // The base clone always runs in static mode before the channel-specific fields are
@@ -619,43 +661,9 @@ namespace Instrumentation {
                     for( int i = 0; i < p.Pins.Count; i++ )
                         Pins[i].DoClone( p.Pins[i], true );
                 }
-                // PatType is copied before the parameters. Its event rebuilds Param and the
-                // enabled flags, and the copied values are then written into the controls.
-                PatType.Value = p.PatType.Value;
-                Output.Value = p.Output.Value;
-                Idle.Value = p.Idle.Value;
-                Freq.Clone( p.Freq );
-                Duty.Clone( p.Duty );
-                Phase.Clone( p.Phase );
-                PatValue.Clone( p.PatValue );
-                WalkDir.Clone( p.WalkDir );
-                WalkLen.Clone( p.WalkLen );
-                Number.Clone( p.Number );
-                BufferSize.Clone( p.BufferSize );
-                PreType.Value = p.PreType.Value;
-                PreStart.Value = p.PreStart.Value;
-                PreLength.Value = p.PreLength.Value;
-                PreNumber.Value = p.PreNumber.Value;
-                PreRandInit.Value = p.PreRandInit.Value;
-                PreConstant.Value = p.PreConstant.Value;
-                PreOutput.Value = p.PreOutput.Value;
-                PrePulseInit.Value = p.PrePulseInit.Value;
-                PrePulseLow.Value = p.PrePulseLow.Value;
-                PrePulseHigh.Value = p.PrePulseHigh.Value;
-                PreShiftDir.Value = p.PreShiftDir.Value;
+                CopyPattern( p );
                 ShowStart.Value = p.ShowStart.Value;
                 ShowLength.Value = p.ShowLength.Value;
-                // Copies all 16 undo slots, each limited to the shorter of the two lengths, so
-                // buffers of different sizes cannot overrun.
-                for( int i = 0; i < rgCustom.Length; i++ ) {
-                    Array.Copy( p.rgCustom[i],  rgCustom[i],  Math.Min( p.rgCustom[i].Length, rgCustom[i].Length ) );
-                    Array.Copy( p.rgCustomZ[i], rgCustomZ[i], Math.Min( p.rgCustomZ[i].Length, rgCustomZ[i].Length ) );
-                }
-                // The ring counters are copied last, so they point into buffers that are already
-                // filled.
-                uCustom = p.uCustom;
-                cCustom = p.cCustom;
-                fCustom = p.fCustom;
                 DoPinNames();
             }
         }
