@@ -43,7 +43,7 @@ using System.Runtime.InteropServices;
 
 namespace Instrumentation
 {
-	public static unsafe class DemoDevice
+	public static unsafe partial class DemoDevice
 	{
 		/* ---- device ---- */
 		const int cAin = 4, cAwg = 2, cPins = 16, cPwr = 9;
