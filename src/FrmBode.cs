@@ -217,7 +217,7 @@ namespace Instrumentation
 			OOBodeTab t = Bode.Tabs[0];
 			string sz = Bode.State.Text;
 			if (t != null && t.NSteps > 0)
-				sz += "   step " + t.CSteps + " of " + t.NSteps;
+				sz += "   step " + (fRun ? Bode.StepIndex + 1 : t.CSteps) + " of " + t.NSteps;
 			if (fRun && Bode.hzLast > 0)
 				sz += "   " + Utils.NiceValue(Bode.hzLast, Bode.hzLast / 1000, "Hz");
 			helpHover.Status = sz;

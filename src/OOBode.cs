@@ -101,7 +101,7 @@ namespace Instrumentation
 		private unsafe byte* pcfgawg, pstsawg, pcfgosc, pstsosc, pdatosc;
 		private unsafe double*[] rgpData;
 		private Timer tmrRun;
-		private int iStep, tickStep;
+		private int iStep, tickStep, msAcq;
 		private bool fAcquire, fRunning;
 		private SimpleEventObject pEventMaster;
 		private SimpleEvent pEventDevice;
@@ -282,6 +282,9 @@ namespace Instrumentation
 
 		public bool IsRunning { get { return fRunning; } }
 
+		/// <summary>The step being measured.</summary>
+		public int StepIndex { get { return iStep; } }
+
 		public TColorTheme ColorTheme
 		{
 			get { return iColorTheme; }
@@ -423,6 +426,9 @@ namespace Instrumentation
 				Fail();
 				return;
 			}
+			// The capture takes cSamples / hz; the status is asked for once it can be done.
+			msAcq = (int)(1000.0 * cSamples / hz);
+			tickStep = Environment.TickCount;
 			fAcquire = true;
 		}
 
@@ -446,6 +452,7 @@ namespace Instrumentation
 				if (Environment.TickCount - tickStep >= Settle) StartAcquire();
 				return;
 			}
+			if (Environment.TickCount - tickStep < msAcq) return;
 			_DATOSC* pdat = (_DATOSC*)pdatosc;
 			if (Module1.FDinstOscSts(1, (_STSOSC*)pstsosc, pdat) == 0)
 			{
@@ -458,11 +465,13 @@ namespace Instrumentation
 			OOBodeTab t = Tabs[0];
 			if (iStep >= t.NSteps)
 			{
-				// Run repeats the sweep with the settings of the time.
-				t.BodeFreqStart = FreqStart.Value;
-				t.BodeFreqStop = FreqStop.Value;
-				if (t.NSteps != (int)Steps.Value) t.Prepare(Channel.Length, (int)Steps.Value);
-				t.Clear();
+				// Run repeats the sweep, over the last one while the settings are the same.
+				if (t.BodeFreqStart != FreqStart.Value || t.BodeFreqStop != FreqStop.Value || t.NSteps != (int)Steps.Value)
+				{
+					t.BodeFreqStart = FreqStart.Value;
+					t.BodeFreqStop = FreqStop.Value;
+					t.Prepare(Channel.Length, (int)Steps.Value);
+				}
 				iStep = 0;
 			}
 			StartStep();
@@ -491,7 +500,7 @@ namespace Instrumentation
 				t.BodeMag[c][iStep] = 20 * Math.Log10(rgMag[c]);
 				t.BodePhase[c][iStep] = c == 0 ? 0 : Wrap(rgPh[c] - rgPh[0]);
 			}
-			t.CSteps = iStep + 1;
+			t.CSteps = Math.Max(t.CSteps, iStep + 1);
 			ComputeImpedance(t, iStep);
 			Spectrum(rgw);
 			raise_EventStatus();

@@ -610,11 +610,39 @@ public class UCBodeTabs : OOToolPages2
   public UCBodeTabs(OOValue Bode) : base(Bode) {
     try {
       FirstClose = false;
+      SizeMode = TabSizeMode.Fixed;
+      ItemSize = new Size(110, 20);
     }
     catch {
       Dispose(true);
       throw;
     }
+  }
+
+  /// <summary>
+  /// Each tab shows its name and, except the first (the live sweep), the close image.
+  /// </summary>
+  protected override void OnDrawItem(DrawItemEventArgs e) {
+    Rectangle r = GetTabRect(e.Index);
+    TextRenderer.DrawText(e.Graphics, TabPages[e.Index].Text, Font, r, ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
+    if(e.Index > 0 || FirstClose)
+      e.Graphics.DrawImage(imgClose, r.Right - 14, r.Top + (r.Height - 12) / 2);
+  }
+
+  protected override void OnMouseUp(MouseEventArgs e) {
+    base.OnMouseUp(e);
+    for(int i = FirstClose ? 0 : 1; i < TabCount; i++) {
+      Rectangle r = GetTabRect(i);
+      if(r.Contains(e.Location) && e.X >= r.Right - 14) {
+        CloseTab(i);
+        return;
+      }
+    }
+  }
+
+  protected override void CloseTab(int i) {
+    if(pValue != null)
+      pValue.PresetRemove(i);
   }
 
   void ReleaseResources() {

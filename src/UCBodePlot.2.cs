@@ -88,7 +88,7 @@ namespace Instrumentation
 			Font f = Bode.DrawStyle.PlotFont;
 			for (int i = 0; i <= 10; i++)
 			{
-				string sz = Utils.NiceValue(top - range * i / 10, range / 1000, szUnit);
+				string sz = Utils.NiceValue(top - range * i / 10, range / 100, szUnit);
 				SizeF sf = g.MeasureString(sz, f);
 				float y = (float)(1.0 * (h - 1) * i / 10) - sf.Height / 2;
 				y = Math.Max(0, Math.Min(h - sf.Height, y));
@@ -123,9 +123,17 @@ namespace Instrumentation
 
 		public static Pen PenOf(OOBode Bode, int c, int n)
 		{
-			Pen pen = n == 0 ? Bode.Channel[c].Draw.pen : Bode.Channel[c].Draw.pen2;
-			pen.Width = (float)Bode.DrawStyle.LineWidth;
-			return pen;
+			// The snapshot is drawn wider and faint under the live sweep.
+			OODraw d = Bode.Channel[c].Draw;
+			if (n == 0)
+			{
+				d.pen.Width = (float)Bode.DrawStyle.LineWidth;
+				return d.pen;
+			}
+			d.pen3.Color = Color.FromArgb(96, d.Color);
+			d.pen3.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
+			d.pen3.Width = (float)(3 * Bode.DrawStyle.LineWidth);
+			return d.pen3;
 		}
 	}
 
