@@ -87,6 +87,7 @@ namespace Instrumentation
 
 		// The last step: its frequency, sample rate and samples per channel, and their spectra.
 		public double hzLast, hzAcqLast;
+		private double hzStep;
 		public double[][] rgdLast, rgdFftMag, rgdFftPhase;
 
 		private TColorTheme iColorTheme;
@@ -383,7 +384,7 @@ namespace Instrumentation
 			*(double*)(n + 37) = 0.5;
 			*(int*)(pcfgawg + 114) = 0;            // no FM, no AM
 			*(int*)(pcfgawg + 167) = 0;
-			hzLast = hz;
+			hzStep = hz;
 			if (Module1.FDinstAwgCfg(1, (uint)AwgChannel, (_CFGAWG*)pcfgawg, 1) == 0)
 			{
 				Fail();
@@ -396,7 +397,7 @@ namespace Instrumentation
 		/// <summary>Captures MinPeriod periods (or more, at whole clock divisions) on every channel.</summary>
 		unsafe void StartAcquire()
 		{
-			double hzWant = hzLast * cSamples / Math.Max(1, MinPeriod);
+			double hzWant = hzStep * cSamples / Math.Max(1, MinPeriod);
 			double hz = hzClock / Math.Max(1, Math.Ceiling(hzClock / hzWant));
 			double range = 2.5 * Math.Max(0.001, Math.Abs(Amplitude.Value));
 			for (int c = 0; c < 4; c++)
@@ -482,6 +483,7 @@ namespace Instrumentation
 		{
 			OOBodeTab t = Tabs[0];
 			int n = Math.Min(pdat->cntValid, cSamples);
+			hzLast = hzStep;
 			hzAcqLast = pdat->hzAcq;
 			double[] rgw = WindowCoefficients(Window, n);
 			rgdLast = new double[Channel.Length][];
