@@ -276,12 +276,19 @@ namespace Instrumentation
 			SaveSettings(cfg, "bode");
 		}
 
+		/// <summary>
+		/// At start the options may choose the default settings instead of last time's; location
+		/// and views load only where the options keep them.
+		/// </summary>
 		public void LoadSettings(AppSettings cfg, string szKey)
 		{
+			if (cfg == Utils.cfgLast && Utils.cfgLast.Get("bode.load.default", false))
+				cfg = Utils.cfgDefault;
 			AppSettings apsub = Utils.WhichSettings(cfg, "bode.load.location", true);
 			Size sz = new Size((int)(Utils.pdpi * 1000), (int)(Utils.pdpi * 700));
 			Utils.LoadConfigWindow(this, apsub, szKey, sz);
 			Bode.LoadSettings(cfg);
+			apsub = Utils.WhichSettings(cfg, "bode.load.view", true);
 			foreach (UCMag m in new UCMag[] { Mags.magTime, Mags.magFFT, Mags.magNyquist, Mags.magNichols, Mags.magRX })
 				m.LoadSettings(apsub, szKey);
 			ucDockManager.LoadSettings(apsub, szKey);

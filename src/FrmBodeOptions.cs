@@ -125,6 +125,90 @@ namespace Instrumentation
             }
         }
 
+        /* ---------------------------------------------------------------- */
+        static readonly string[] rgszCfgSave = { "bode.load.design", "bode.load.settings", "bode.load.view", "bode.load.data", "bode.load.location" };
+
+        /// <summary>
+        /// The configuration page shows what is loaded at start: the defaults or last time's
+        /// settings, and which parts of them.
+        /// </summary>
+        private void LoadSettings(AppSettings cfg)
+        {
+            this.fmychange = true;
+            bool fDef = cfg.Get("bode.load.default", false);
+            this.lstCfgLoad.SetItemChecked(0, fDef);
+            this.lstCfgLoad.SetItemChecked(1, !fDef);
+            for (int i = 0; i < rgszCfgSave.Length; i++)
+            {
+                this.lstCfgSave.SetItemChecked(i, cfg.Get(rgszCfgSave[i], true));
+            }
+            this.fmychange = false;
+        }
+
+        /// <summary>
+        /// The two load choices exclude each other, so exactly one stays checked.
+        /// </summary>
+        private void lstCfgLoad_ItemCheck(object sender, ItemCheckEventArgs e)
+        {
+            if (this.fmychange)
+            {
+                return;
+            }
+            this.fmychange = true;
+            this.lstCfgLoad.SetItemChecked(e.Index == 0 ? 1 : 0, e.NewValue != CheckState.Checked);
+            Utils.cfgLast.Set("bode.load.default", e.Index == 0 ? e.NewValue == CheckState.Checked : e.NewValue != CheckState.Checked);
+            this.fmychange = false;
+        }
+
+        private void lstCfgSave_ItemCheck(object sender, ItemCheckEventArgs e)
+        {
+            if (this.fmychange)
+            {
+                return;
+            }
+            Utils.cfgLast.Set(rgszCfgSave[e.Index], e.NewValue == CheckState.Checked);
+        }
+
+        private void chkCfgAsk_CheckedChanged(object sender, System.EventArgs e)
+        {
+            Utils.cfgLast.Set("bode.load.ask", this.chkCfgAsk.Checked);
+        }
+
+        /// <summary>
+        /// A change of style or colour elsewhere is shown on the pages.
+        /// </summary>
+        private void OnEventDisplay()
+        {
+            this.pgdGeneral.Refresh();
+            this.pgdDisplay.Refresh();
+            this.pgdColors.Refresh();
+        }
+
+        /// <summary>
+        /// Reset sets the selected property of the grid the menu was opened on back to its
+        /// default.
+        /// </summary>
+        private void mnuReset_Click(object sender, System.EventArgs e)
+        {
+            PropertyGrid pgd = this.cms.SourceControl as PropertyGrid;
+            if (pgd == null || pgd.SelectedGridItem == null)
+            {
+                return;
+            }
+            pgd.ResetSelectedProperty();
+            Bode.DrawStyle.DoEventStyle();
+        }
+
+        private void btnHelp_Click(object sender, System.EventArgs e)
+        {
+            Utils.Helper.Show("bode.options");
+        }
+
+        private void FrmBodeOptions_Shown(object sender, System.EventArgs e)
+        {
+            this.pgdGeneral.Refresh();
+        }
+
         private void InitializeComponent()
         {
             this.components = new Container();

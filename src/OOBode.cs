@@ -650,20 +650,26 @@ namespace Instrumentation
 			Tabs.SaveSettings(cfg);
 		}
 
+		/// <summary>
+		/// Design, settings and data load from the saved settings or, where the options leave
+		/// that part out, from the defaults.
+		/// </summary>
 		public void LoadSettings(AppSettings cfg)
 		{
+			AppSettings cfg2 = Utils.WhichSettings(cfg, "bode.load.design", true);
+			Window = (TFftWindow)cfg2.Get("bode.window", (int)TFftWindow.Flat_Top);
+			MinPeriod = cfg2.Get("bode.minperiod", 4);
+			Settle = cfg2.Get("bode.settle", 10);
+			DrawStyle.LoadSettings(cfg2);
+			ColorTheme = (TColorTheme)cfg2.Get("bode.theme", 0);
+			DrawBack.LoadSettings(cfg2);
+			DrawAxis.LoadSettings(cfg2);
+			DrawText.LoadSettings(cfg2);
+			cfg2 = Utils.WhichSettings(cfg, "bode.load.settings", true);
 			foreach (OOValue v in new OOValue[] { FreqStop, FreqStart, Steps, Amplitude, Offset, MagTop, MagRange, PhaseTop, PhaseRange, NyquistGain, ImpMode, ImpVI, ImpR, ImpScaleX, ImpScaleR, Reference })
-				v.LoadSettings(cfg);
-			Window = (TFftWindow)cfg.Get("bode.window", (int)TFftWindow.Flat_Top);
-			MinPeriod = cfg.Get("bode.minperiod", 4);
-			Settle = cfg.Get("bode.settle", 10);
-			iColorTheme = (TColorTheme)cfg.Get("bode.theme", 0);
-			DrawStyle.LoadSettings(cfg);
-			DrawBack.LoadSettings(cfg);
-			DrawAxis.LoadSettings(cfg);
-			DrawText.LoadSettings(cfg);
-			foreach (OOBodeChannel c in Channel) c.LoadSettings(cfg);
-			Tabs.LoadSettings(cfg);
+				v.LoadSettings(cfg2);
+			foreach (OOBodeChannel c in Channel) c.LoadSettings(cfg2);
+			Tabs.LoadSettings(Utils.WhichSettings(cfg, "bode.load.data", true));
 			OnEventDevice();
 			raise_EventStatus();
 		}
