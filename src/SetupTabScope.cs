@@ -176,6 +176,9 @@ namespace Instrumentation
                     pnlTop.MouseMove -= new System.Windows.Forms.MouseEventHandler(this.MouseMove);
                     pnlTop.MouseDown -= new System.Windows.Forms.MouseEventHandler(this.MouseDown);
                     pnlTop.MouseUp -= new System.Windows.Forms.MouseEventHandler(this.MouseUp);
+                    Bode.DrawStyle.EventStyle -= pEventStyle;
+                    Bode.EventConfig -= pEventUpdate;
+                    Bode.EventStatus -= pEventStatus;
                 }
                 finally
                 {
@@ -423,6 +426,9 @@ namespace Instrumentation
                     pnlTop.MouseMove -= new System.Windows.Forms.MouseEventHandler(this.MouseMove);
                     pnlTop.MouseDown -= new System.Windows.Forms.MouseEventHandler(this.MouseDown);
                     pnlTop.MouseUp -= new System.Windows.Forms.MouseEventHandler(this.MouseUp);
+                    Bode.DrawStyle.EventStyle -= pEventStyle;
+                    Bode.EventConfig -= pEventUpdate;
+                    Bode.EventStatus -= pEventStatus;
                 }
                 finally
                 {
@@ -672,6 +678,11 @@ namespace Instrumentation
                     pnlTop.MouseMove -= new System.Windows.Forms.MouseEventHandler(this.MouseMove);
                     pnlTop.MouseDown -= new System.Windows.Forms.MouseEventHandler(this.MouseDown);
                     pnlTop.MouseUp -= new System.Windows.Forms.MouseEventHandler(this.MouseUp);
+                    Bode.DrawStyle.EventStyle -= pEventStyle;
+                    Bode.EventConfig -= pEventUpdate;
+                    Bode.EventStatus -= pEventUpdate;
+                    Bode.EventHL -= pEventUpdate;
+                    Bode.EventImp -= pEventUpdate;
                 }
                 finally
                 {
