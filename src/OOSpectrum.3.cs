@@ -233,4 +233,70 @@ namespace Instrumentation
         		}
 		}
 
+	/// <summary>
+	/// The trace colours as one expandable list: a colour descriptor per trace.
+	/// </summary>
+	public class OOSpectrumPropColorss: ICustomTypeDescriptor {
+		OOSpectrum Ctrl;
+		OOSpectrumPropColor[] rg;
+
+		public OOSpectrumPropColorss( OOSpectrum Ctrl ) {
+			this.Ctrl = Ctrl;
+			this.rg = new OOSpectrumPropColor[ Ctrl.Channel.Length ];
+			for( int i = 0; i < rg.Length; i++ )
+				rg[i] = new OOSpectrumPropColor( Ctrl, Ctrl.Channel[i] );
+			}
+
+		public virtual AttributeCollection GetAttributes() { 
+			return TypeDescriptor.GetAttributes( this, true );
+			}
+
+		public virtual string GetClassName() { 
+			return TypeDescriptor.GetClassName( this, true ); 
+			}
+
+		public virtual string GetComponentName() { 
+			return TypeDescriptor.GetComponentName( this, true ); 
+			}
+
+		public virtual TypeConverter GetConverter() { 
+			return TypeDescriptor.GetConverter( this, true ); 
+			}
+
+		public virtual EventDescriptor GetDefaultEvent() { 
+			return TypeDescriptor.GetDefaultEvent( this, true ); 
+			}
+
+		public virtual PropertyDescriptor GetDefaultProperty() { 
+			return TypeDescriptor.GetDefaultProperty( this, true ); 
+			}
+
+		public virtual object GetEditor( Type t ) { 
+			return TypeDescriptor.GetEditor( this, t, true ); 
+			}
+
+		public virtual EventDescriptorCollection GetEvents( Attribute[] t ) { 
+			return TypeDescriptor.GetEvents( this, t, true ); 
+			}
+
+		public virtual EventDescriptorCollection GetEvents() { 
+			return TypeDescriptor.GetEvents( this, true ); 
+			}
+
+		public virtual PropertyDescriptorCollection GetProperties( Attribute[] t ) {	
+			return new PropertyDescriptorCollection( rg );
+			}
+
+		public virtual PropertyDescriptorCollection GetProperties() {	
+			return TypeDescriptor.GetProperties( this, true );
+			}
+
+		public virtual object GetPropertyOwner( PropertyDescriptor pd ) { 
+			return this; 
+			}
+
+		public override string ToString() { 
+			return "";
+			}
+		}
 	}

@@ -473,6 +473,19 @@ namespace Instrumentation
             get{
                 return iColorTheme;
             }
+            set{
+                // A theme row gives back, text, grid and the four trace colours; Custom keeps the
+                // colours as they are.
+                iColorTheme = value;
+                int t = (int)value;
+                if(t < 0 || t >= rgColorTheme.GetLength(0)) return;
+                Conf.DrawBack.Color = rgColorTheme[t, 0];
+                Conf.DrawText.Color = rgColorTheme[t, 1];
+                Conf.DrawAxis.Color = rgColorTheme[t, 2];
+                for(int i = 0; i < Channel.Length; i++)
+                    Channel[i].Draw.Color = rgColorTheme[t, i % 4 + 3];
+                Conf.DrawStyle.DoEventStyle();
+            }
         }
 
         void DoTrack() { /// track

@@ -119,13 +119,13 @@ namespace Instrumentation
 		/// Rebuilds the channel presets for the current device. "Hold" comes first, and the
 		/// previous text is restored afterwards.
 		/// </summary>
-		public void OnEventDevice() {
+		public unsafe void OnEventDevice() {
 
 			string sz ;
 			sz = Channel.Text ;
 			Channel.PresetClear() ;
 			Channel.PresetAdd("Hold") ;
-			for(int i = 0; i < OOControl.instinfo[0]; i++)
+			for(int i = 0; i < OOControl.instinfo->vin; i++)
 			Channel.PresetAdd(""+(i+1)) ;
 			Channel.Text = sz ;
 		}
@@ -920,20 +920,20 @@ namespace Instrumentation
 			SaveSettings(cfg, "spectrum.channel"+Index) ;
 		}
 
-		public override void LoadSettings(AppSettings cfg, string sz) {
+		public override unsafe void LoadSettings(AppSettings cfg, string sz) {
 
 			sz += "." ; 
 
 			AppSettings c = Utils.WhichSettings(cfg, "spectrum.load.channels", true) ;
 			// By default, only channels the device actually has are shown and enabled.
-			Checked    = c.Get    (sz+"show",			(Index < OOControl.instinfo[0]));
-			Enabled    = c.Get    (sz+"Enabled",		(Index < OOControl.instinfo[0]));
+			Checked    = c.Get    (sz+"show",			(Index < OOControl.instinfo->vin));
+			Enabled    = c.Get    (sz+"Enabled",		(Index < OOControl.instinfo->vin));
 			Order      = c.Get    (sz+"order",			Index			  );
 			WindowNENBW= c.Get    (sz+"WindowNENBW",	0.0		  );
 
 			// The default source channel wraps, so channels beyond the device count map back onto
 			// existing inputs.
-			Channel    .szDef = ""+((Index % OOControl.instinfo[0]) + 1) ;
+			Channel    .szDef = ""+((Index % OOControl.instinfo->vin) + 1) ;
 			Channel    . LoadSettings(c, sz+"channel"     );
 
 			Window     .szDef= Window.Preset[(int) Conf.DefWindow] ;
