@@ -465,6 +465,8 @@ namespace Instrumentation
 			DAvg     = src.DAvg == null ? null : (double[]) src.DAvg.Clone() ;
 			CAvg     = src.CAvg ;
 			fMeasured = false ;
+			WindowBeta.Value = src.WindowBeta.Value ;
+			Window.Index     = src.Window.Index ;
 		}
 
 		/// <summary>Reads what SaveData stored and recomputes the measurements on it.</summary>

@@ -318,7 +318,8 @@ namespace Instrumentation
 		/// <summary>Each new row gets its marker on the plot.</summary>
 		void dgv_RowsAdded(object o, DataGridViewRowsAddedEventArgs e)
 		{
-			for(int i = e.RowIndex; i < e.RowIndex + e.RowCount && i < dgv.RowCount; i++) {
+			// Every row without its marker: Mono reports a wrong first index when the new-row line is off.
+			for(int i = 0; i < dgv.RowCount; i++) {
 				DataGridViewRow row = dgv.Rows[i];
 				if(row.Tag != null) continue;
 				UCSpectrumMarker uc = new UCSpectrumMarker(dgv, pnlPlot, Ctrl, row);
@@ -467,6 +468,10 @@ namespace Instrumentation
 			dgv.ReadOnly = !btnEdit.Checked;
 			colTrack.ReadOnly = true;
 			UpdateCount();
+			// Mono keeps the new-row line as a plain row when adding rows is turned off.
+			if(!dgv.AllowUserToAddRows)
+				for(int i = dgv.RowCount - 1; i >= 0; i--)
+					if(dgv.Rows[i].Tag == null || dgv.Rows[i].Cells[colType.Index].Value == null) dgv.Rows.RemoveAt(i);
 		}
 
 		void btnHide_CheckedChanged(object o, EventArgs e)

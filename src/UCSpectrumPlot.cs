@@ -339,15 +339,16 @@ namespace Instrumentation {
             OnUpdate();
         }
 
-        /// <summary>The largest input range of the shown traces, the vertical full scale.</summary>
+        /// <summary>The vertical full scale: twice the largest sample of the shown traces, to 1-2-5.</summary>
         double Range {
             get {
                 double r = 0;
                 for (int i = 0; i < Ctrl.Channel.Length; i++) {
                     OOSpectrumChannel ch = Ctrl.Channel[i];
-                    if (ch.Checked && ch.Enabled && ch.DTime != null) r = Math.Max(r, ch.Range);
+                    if (!ch.Checked || !ch.Enabled || ch.DTime == null) continue;
+                    for (int k = 0; k < ch.NTime; k++) r = Math.Max(r, Math.Abs(ch.DTime[k]));
                 }
-                return r > 0 ? r : 1;
+                return r > 0 ? 2 * Utils.Find125(r * 1.1) : 1;
             }
         }
 
@@ -399,8 +400,8 @@ namespace Instrumentation {
             if (s <= 0) return;
             int wp = pnlPlot.Width, dx = pnlLeft.Width;
             using (Brush b = new SolidBrush(Ctrl.Conf.DrawText.Color)) {
-                for (int i = 0; i <= 10; i += 2) {
-                    string sz = Utils.NiceValue(s * i / 10, s / 1000, "s");
+                for (int i = 0; i <= 10; i += 5) {
+                    string sz = Utils.NiceValue(s * i / 10, s / 100, "s");
                     SizeF sf = g.MeasureString(sz, Ctrl.Conf.DrawStyle.Font);
                     float fx = Math.Max(0, Math.Min(w - sf.Width, (float)(dx + (wp - 1) * i / 10.0 - sf.Width / 2)));
                     g.DrawString(sz, Ctrl.Conf.DrawStyle.Font, b, fx, 2);
