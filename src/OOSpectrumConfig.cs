@@ -1366,8 +1366,8 @@ namespace Instrumentation
 
         /// <summary>
         /// Load order matters: FreqLimit and Algorithm come first so that later frequency values
-        /// land after the limit and algorithm are set, and MagRef and MagRange load before MagUnits
-        /// and MagTop so the unit change sees the reference already in place.
+        /// land after the limit and algorithm are set, and MagRef loads before MagUnits, and MagUnits
+        /// before MagRange and MagTop, so the unit change sees the reference already in place.
         /// </summary>
         public override void LoadSettings(AppSettings c)
         {
@@ -1387,10 +1387,10 @@ namespace Instrumentation
             FreqSamples.LoadSettings(c);      // auto
             FreqTrack.LoadSettings(c);
             MagRef.LoadSettings(c);
-            MagRange.LoadSettings(c);
-            // MagUnits loads after MagRef and MagRange and before MagTop, so any unit conversion
-            // it triggers runs before the saved top level is applied in the new units.
+            // MagUnits loads after MagRef and before MagRange and MagTop, so any unit conversion
+            // it triggers runs before the saved range and top, written in the new units, are read.
             MagUnits.LoadSettings(c);
+            MagRange.LoadSettings(c);
             MagTop.LoadSettings(c);
             // Missing keys fall back to the Hann window and Average sampling; the stored ints are
             // cast back without range checks.

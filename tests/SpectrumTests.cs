@@ -101,6 +101,33 @@ public class SpectrumTests
     }
 
     [Fact]
+    public void ClosingSavesTheSettingsTheNextSpectrumOpensWith()
+    {
+        FrmSpectrum frm = Open();
+        App.Ui(() =>
+        {
+            frm.Spectrum.Conf.FreqLimit.Index = 2;
+            frm.Spectrum.Conf.MagUnits.Text = "dBu";
+            frm.Spectrum.Channel[1].Window.Text = "Blackman Harris";
+            frm.Mags.measure.Enable = true;
+        });
+        Close(frm);
+        frm = (FrmSpectrum)App.Open("Spectrum");
+        try
+        {
+            App.Ui(() =>
+            {
+                Assert.Equal(2, frm.Spectrum.Conf.FreqLimit.Index);
+                Assert.Equal("dBu", frm.Spectrum.Conf.MagUnits.Text);
+                Assert.Equal("Blackman Harris", frm.Spectrum.Channel[1].Window.Text);
+                Assert.True(frm.Mags.measure.Enable);
+                frm.Mags.measure.Enable = false;
+            });
+        }
+        finally { Close(frm); }
+    }
+
+    [Fact]
     public void CaptureTakesRateAndLengthFromFrequencySettingsAndSharesInputsWithScope()
     {
         FrmSpectrum frm = Open();
