@@ -154,7 +154,7 @@ namespace Instrumentation {
                 pg.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                 if (c.FreqScale.Index == 0 || c.FreqStart.Value <= 0) {
                     for (int i = 0; i <= 10; i++) {
-                        float x = (float)(W * i / 10 - ox);
+                        float x = (float)(w * i / 10.0);
                         g.DrawLine(pg, x, 0, x, h);
                     }
                 } else {
@@ -169,7 +169,7 @@ namespace Instrumentation {
                 }
                 int n = LevelDivs;
                 for (int i = 0; i <= n; i++) {
-                    float y = (float)(H * i / n - oy);
+                    float y = (float)(h * i / (double)n);
                     g.DrawLine(pg, 0, y, w, y);
                 }
             }
@@ -228,12 +228,11 @@ namespace Instrumentation {
             int wp = pnlPlot.Width;
             View(wp, pnlPlot.Height, out W, out H, out ox, out oy);
             int dx = pnlLeft.Width;
-            double hzStep = Math.Abs(c.FreqStop.Value - c.FreqStart.Value) / 10;
+            double hzStep = Math.Abs(c.X2Hz(wp + ox, W) - c.X2Hz(ox, W)) / 10;
             using (Brush b = new SolidBrush(c.DrawText.Color)) {
-                for (int i = 0; i <= 10; i += 2) {
-                    double x = W * i / 10 - ox;
-                    if (x < 0 || x > wp) continue;
-                    double hz = c.X2Hz(W * i / 10, W);
+                for (int i = 0; i <= 10; i += wp < 450 ? 5 : 2) {
+                    double x = wp * i / 10.0;
+                    double hz = c.X2Hz(x + ox, W);
                     string sz = Utils.NiceValue(hz, Math.Max(hzStep / 100, 1e-6), "Hz");
                     SizeF s = g.MeasureString(sz, c.DrawStyle.Font);
                     float fx = (float)(dx + x - s.Width / 2);
@@ -249,13 +248,15 @@ namespace Instrumentation {
             g.Clear(c.DrawBack.Color);
             double W, H, ox, oy;
             View(pnlPlot.Width, pnlPlot.Height, out W, out H, out ox, out oy);
-            int n = LevelDivs, dy = pnlPlot.Top - Top;
+            int n = LevelDivs;
+            // every line that has room for its label
+            int step = Math.Max(1, (int)Math.Ceiling(c.DrawStyle.Font.Height * 1.3 * n / Math.Max(1.0, pnlPlot.Height)));
             using (Brush b = new SolidBrush(c.DrawText.Color)) {
-                for (int i = 0; i <= n; i++) {
-                    double y = H * i / n - oy;
-                    if (y < -1 || y > pnlPlot.Height + 1) continue;
-                    string sz = c.MagRange.Enabled ? Math.Round(F2U((double)i / n), 3) + " " + c.Units
-                        : Utils.NiceValue(F2U((double)i / n), Math.Max(1e-9, c.MagTop.Value / 1000), c.Units);
+                for (int i = 0; i <= n; i += step) {
+                    double y = pnlPlot.Height * i / (double)n;
+                    double u = F2U((y + oy) / H);
+                    string sz = c.MagRange.Enabled ? Math.Round(u, 3) + " " + c.Units
+                        : Utils.NiceValue(u, Math.Max(1e-9, c.MagTop.Value / 1000), c.Units);
                     SizeF s = g.MeasureString(sz, c.DrawStyle.Font);
                     float fy = (float)(y - s.Height / 2);
                     fy = Math.Max(0, Math.Min(h - s.Height, fy));
@@ -272,17 +273,31 @@ namespace Instrumentation {
         /* ---- mouse ---- */
 
         protected new void MouseMove(object o, MouseEventArgs e) {
+            if (o == pnlPlot) DoDrag(e);
             if (o != pnlPlot || chkHotTrack == null || !chkHotTrack.Checked) return;
             HideHL();
             ShowPointsX(new BindingList<HT>(), e.X, e.Y);
             StartTimerHL();
         }
 
+        /// <summary>In a zoom view a left drag moves the part shown, as dragging its box on the main plot does.</summary>
         protected new void MouseDown(object o, MouseEventArgs e) {
-            if (o == pnlPlot && e.Button == MouseButtons.Left) HideHL();
+            if (o != pnlPlot || e.Button != MouseButtons.Left) return;
+            HideHL();
+            if (Selection != null) { ddrag = e.X; ddrag2 = e.Y; }
         }
 
         protected new void MouseUp(object o, MouseEventArgs e) {
+            ddrag = -1; ddrag2 = -1;
+        }
+
+        void DoDrag(MouseEventArgs e) {
+            if (Selection == null || ddrag < 0 || e.Button != MouseButtons.Left || pnlPlot.Width < 2 || pnlPlot.Height < 2) return;
+            PointF p = Selection.Pos;
+            p.X -= (float)((e.X - ddrag) / pnlPlot.Width * Selection.Siz.Width);
+            p.Y -= (float)((e.Y - ddrag2) / pnlPlot.Height * Selection.Siz.Height);
+            ddrag = e.X; ddrag2 = e.Y;
+            Selection.SetLocSize(p, Selection.Siz);
         }
 
         /* ---- highlight ---- */
