@@ -352,9 +352,9 @@ namespace Instrumentation
 		}
 		public void TransmitPos()
 		{
-			// The position is measured relative to the panel's offset, then divided by the panel
-			// size to get fractions.
-			Point p = new Point(Left - pnlMain.Left, Top - pnlMain.Top);
+			// The position is measured in the panel's client area (OnLocation places the box from
+			// it), then divided by the panel size to get fractions.
+			Point p = pnlMain.PointToClient(Location);
             SetLocSize(new PointF((float)p.X / (float)pnlMain.Width, (float)p.Y / (float)pnlMain.Height),
 				new SizeF((float)Width / (float)pnlMain.Width, (float)Height / (float)pnlMain.Height));
 		}
