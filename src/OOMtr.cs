@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 
 using System.ComponentModel.Design;
+using System.Runtime.InteropServices;
 
 namespace Instrumentation
 {
@@ -262,4 +263,130 @@ namespace Instrumentation
 			   	}
         		}
 		}
+		// Wrapper class for colors
+	public class OOMtrPropColor : PropertyDescriptor
+	{
+
+	    // reference to our grid object for which we are changing styles
+	    public DataGridView dgv;
+	    // reference to our control object to raise events
+	    public OOMtrCtrl Ctrl;
+	    // index of the row
+	    public int idx;
+	    // constructor
+	    public OOMtrPropColor(OOMtrCtrl Ctrl, DataGridView dgv, int idx) : base(dgv.Rows[idx].Cells[0].Value.ToString(), null)
+	    {
+	        // save our references for access later
+	        this.Ctrl = Ctrl;
+	        this.dgv = dgv;
+	        this.idx = idx;
+	    }
+	    #region CustomPropertyDescriptor_Properties
+	    // the component type is the type of this descriptor
+	    public override System.Type ComponentType
+	    {
+	        // The descriptor's own type is reported as the component type, because the value lives
+	        // in the grid row rather than in a component.
+	        get
+	        {
+	            Type ComponentType = default;
+	            ComponentType = this.GetType();
+	            return ComponentType;
+	        }
+
+	    }
+
+	    // we will always allow editing
+	    public override bool IsReadOnly
+	    {
+	        [return: MarshalAs(UnmanagedType.U1)]
+	        get
+	        {
+	            bool IsReadOnly = default;
+	            IsReadOnly = false;
+	            return IsReadOnly;
+	        }
+
+	    }
+
+	    // the value is a color
+	    public override System.Type PropertyType
+	    {
+	        get
+	        {
+	            Type PropertyType = default;
+	            PropertyType = typeof(Color);
+	            return PropertyType;
+	        }
+
+	    }
+	    #endregion
+	    #region CustomPropertyDescriptor_Functions
+	    // get the editor for the value
+	    public override object GetEditor(Type editorBaseType)
+	    {
+	        // This adds nothing to the base lookup, so the standard editor for Color is used.
+	        object GetEditor = default;
+	        // call our base implementation
+	        GetEditor = base.GetEditor(editorBaseType);
+	        return GetEditor;
+	    }
+
+	    // get the value for this style
+	    public override object GetValue(object o)
+	    {
+	        object GetValue = default;
+	        // The row colour is the back colour of the cell in the "colColor" column. The object
+	        // argument is ignored.
+	        GetValue = this.dgv.Rows[idx].Cells["colColor"].Style.BackColor;
+	        return GetValue;
+	    }
+
+	    // set the value of this style
+	    public override void SetValue(object o, object v)
+	    {
+	        // Values that are not a Color are ignored without any error.
+	        if (v.GetType() == typeof(Color))
+	        {
+	            bool changed = default;
+	            // The change is checked before the assignment, so DoEventColor fires only when the
+	            // colour really differs. Setting the same colour twice raises no event.
+	            changed = this.dgv.Rows[idx].Cells["colColor"].Style.BackColor != (Color)v;
+	            this.dgv.Rows[idx].Cells["colColor"].Style.BackColor = (Color)v;
+	            if (changed)
+	                Ctrl.DoEventColor();
+	        }
+	    }
+
+	    // reset the value of this style to the row header's back color
+	    public override void ResetValue(object o)
+	    {
+	        // Reset goes through SetValue so that the change check and the event still apply. The
+	        // row header's back colour serves as the default.
+	        this.SetValue(null, this.dgv.Rows[idx].HeaderCell.Style.BackColor);
+	    }
+
+	    // can this value be reset - true always for style properties
+	    [return: MarshalAs(UnmanagedType.U1)]
+	    public override bool CanResetValue(object o)
+	    {
+	        // The grid offers Reset for every row colour.
+	        bool CanResetValue = default;
+	        CanResetValue = true;
+	        return CanResetValue;
+	    }
+
+	    // should this value be serialized - always false for style
+	    // properties
+	    [return: MarshalAs(UnmanagedType.U1)]
+	    public override bool ShouldSerializeValue(object o)
+	    {
+	        // Returning false keeps the grid from showing the value in bold as modified, and keeps
+	        // designers from persisting it.
+	        bool ShouldSerializeValue = default;
+	        ShouldSerializeValue = false;
+	        return ShouldSerializeValue;
+	    }
+	    #endregion
 	}
+}

@@ -289,6 +289,10 @@ namespace Instrumentation {
 					rdVMTR.BAdd(rdVMTR3);
 					rdVMTR4 = new OOPwrRead("4", "V", (double*)((byte*)pstspwr + 1032));
 					rdVMTR.BAdd(rdVMTR4);
+				Reading.BAdd(rdVPP);
+				Reading.BAdd(rdVPN);
+				Reading.BAdd(rdVCC);
+				Reading.BAdd(rdVMTR);
 
 				// Обработчики событий
 				pEventConfig = OnEventConfig;
@@ -351,11 +355,18 @@ namespace Instrumentation {
 			get { 
 				return(TPwrColorTheme) (iColorTheme); 
 			}
+			set {
+				SetColorTheme(value);
+			}
 		}
 
 		public bool InactiveReadings {
 			get { 
 				return iInactiveReadings; 
+			}
+			set {
+				iInactiveReadings = value;
+				raise_EventAcq();
 			}
 		}
 

@@ -29,15 +29,15 @@ namespace Instrumentation
 
                 string b;
 
-                // The negated radio carries the On text and the other the Off text, so each label
+                // The negated radio carries the Off text and the other the On text, so each label
                 // names the state that clicking it selects.
                 if (fNegate)
                 {
-                    b = Logic.TextOn;
+                    b = Logic.TextOff;
                 }
                 else
                 {
-                    b = Logic.TextOff;
+                    b = Logic.TextOn;
                 }
 
                 Text = b;
@@ -50,11 +50,11 @@ namespace Instrumentation
 
                     if (fNegate)
                     {
-                        a = Logic.TextOn;
+                        a = Logic.TextOff;
                     }
                     else
                     {
-                        a = Logic.TextOff;
+                        a = Logic.TextOn;
                     }
 
                     Text = a;

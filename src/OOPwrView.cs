@@ -86,7 +86,16 @@ namespace Instrumentation
             Remove(this[i]);
         }
 
-        public Boolean AutoScale { get { return iAutoScale; } }
+        public Boolean AutoScale
+        {
+            get { return iAutoScale; }
+            set
+            {
+                iAutoScale = value;
+                for (int i = 0; i < Count; i++) this[i].AutoScale = value;
+                raise_EventChannels();
+            }
+        }
         private OOPwrAcq pAcq;
         private SimpleEvent pEventAcq;
         private BindingList<OOPwrChannel> rgChannel;
