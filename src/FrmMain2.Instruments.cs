@@ -16,6 +16,7 @@ namespace Instrumentation
             itemOsc = Items.Add("Scope", "inst.osc", tsAnalog, (szPre, szText) => { FrmOsc2 frm = new FrmOsc2(szPre, szText); frm.LoadSettings(Utils.cfgLast); frm.EventNew += delegate { Items.New(itemOsc); }; return frm; });
             Items.Add("Wavegen", "inst.awg", tsAnalog, (szPre, szText) => new FrmAwg(szPre, szText));
             Items.Add("Supplies", "inst.pwr", tsAnalog, (szPre, szText) => { FrmPwr frm = new FrmPwr(szPre, szText); frm.LoadSettings(Utils.cfgLast); return frm; });
+            Items.Add("Voltmeter", "inst.mtr", null, (szPre, szText) => { FrmMtr frm = new FrmMtr(szPre, szText); frm.LoadSettings(Utils.cfgLast, "mtr"); return frm; });
         }
     }
 }

@@ -88,6 +88,10 @@ namespace Instrumentation
             {
                 return iColorTheme;
             }
+            set
+            {
+                SetColorTheme(value);
+            }
         }
 
         public Int32 AcqInterval
