@@ -113,8 +113,8 @@ namespace Instrumentation {
          Bitmap   bmp  = null;
          bool success = false;
          try {
-            this.Text = szPre + szText;
             this.InitializeComponent();
+            this.Text = szPre + szText;
 
             mnuWindow.DropDown = OOControl.ctxWindows;
             mnuW = new ToolStripMenuItem(szText);

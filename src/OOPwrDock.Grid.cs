@@ -111,6 +111,10 @@ namespace Instrumentation {
         }
 
         private void ReleaseResources() {
+            // The grid goes after the view: its selection and value events must not reach the
+            // released channels.
+            dgv.SelectionChanged -= new EventHandler(SelectionChanged);
+            dgv.CellValueChanged -= new DataGridViewCellEventHandler(OnCellValueChanged);
             if (tmrEdit != null) {
                 tmrEdit.Stop();
                 tmrEdit.Dispose();
