@@ -306,11 +306,19 @@ namespace Instrumentation
                     page.Controls.Add(pgd);
                     tab.TabPages.Add(page);
                 }
+                Button btnOk = new Button();
+                btnOk.Text = "OK";
+                btnOk.DialogResult = DialogResult.OK;
+                btnOk.Dock = DockStyle.Bottom;
+                frm.AcceptButton = btnOk;
+                frm.CancelButton = btnOk;
+                frm.Controls.Add(btnOk);
                 frm.Text = "Options";
                 frm.Icon = Utils.imgList.DigiIcon;
                 frm.ClientSize = new Size(360, 400);
                 frm.StartPosition = FormStartPosition.CenterParent;
                 frm.Controls.Add(tab);
+                tab.BringToFront();
                 frm.ShowDialog(this);
                 Utils.DelIco(frm);
             }

@@ -72,7 +72,7 @@ namespace Instrumentation
 			lst.Items.Clear();
 			for (int i = 0; i < dock.View.Count; i++)
 			{
-				lst.Items.Add(dock.View[i].Label, true);
+				lst.Items.Add(dock.View[i].Label + " (" + dock.View[i].Ext + ")", true);
 			}
 		}
 

@@ -116,6 +116,15 @@ namespace Instrumentation
 			}
 		}
 
+		/// <summary>
+		/// Mono looks up the window's menu shortcuts from the drop-down the picker sits in, which
+		/// is no Form, and fails: keys typed in the picker stay in it.
+		/// </summary>
+		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+		{
+			return false;
+		}
+
 		private void OnOpChanged(object o, EventArgs e)
 		{
 			cboChannel2.Enabled = cboOp.SelectedIndex > 0;
