@@ -97,6 +97,7 @@ namespace Instrumentation {
          PwrAcq.SaveSettings(cfg);
          PwrMag.SaveSettings(cfg);
          cfg.Set("pwr.view.status", mnuViewStatus.Checked);
+         cfg.Set("pwr.view.trackbars", mnuTrackBars.Checked);
       }
 
       public void LoadSettings(AppSettings cfg) {
@@ -106,6 +107,8 @@ namespace Instrumentation {
          PwrAcq.LoadSettings(cfg);
          PwrMag.LoadSettings(cfg);
          mnuViewStatus.Checked = apsub.Get("pwr.view.status", true);
+         mnuTrackBars.Checked = apsub.Get("pwr.view.trackbars", true);
+         mnuTrackBars_CheckedChanged(null, null);
          OnEventConfig();
       }
 
@@ -208,7 +211,13 @@ namespace Instrumentation {
          PwrAcq.InactiveReadings = mnuOffReadings.Checked;
       }
 
+      /// <summary>
+      /// The sliders beside the voltage, current and reference boxes.
+      /// </summary>
       private void mnuTrackBars_CheckedChanged(object sender, EventArgs e) {
+         foreach(OOMagicCbo cbo in new OOMagicCbo[] { cboAdjPV, cboAdjPA, cboAdjNV, cboAdjNA, cboRef1, cboRef2 }) {
+            cbo.TrackVisible = mnuTrackBars.Checked;
+         }
       }
 
       private void mnuViewStatus_CheckedChanged(object sender, EventArgs e) {

@@ -16,6 +16,22 @@ namespace Instrumentation
             DoSize();
         }
 
+        /// <summary>
+        /// Shows or hides the slider beside the box.
+        /// </summary>
+        public bool TrackVisible
+        {
+            get { return fTrackVisible; }
+            set
+            {
+                fTrackVisible = value;
+                track.Visible = value;
+                DoSize();
+            }
+        }
+
+        private bool fTrackVisible;
+
         private void OnEventDrawStyle()
         {
             if (DrawStyle != null && DrawStyle.Font != null)
