@@ -51,13 +51,19 @@ public unsafe class SuppliesTests
             Assert.Equal("Supplies 1", frm.Text);
             Assert.Contains(OOControl.ctxWindows.Items.Cast<ToolStripItem>(), it => it.Text == "Supplies 1");
             acq.AdjPV.Text = "3.5 V";
+            App.Field<Button>(frm, "btnPlot").PerformClick();
         });
+        int cPlot = App.Ui(() => App.Field<OOPwrMag>(frm, "PwrMag").Count);
         Close(frm);
         Assert.DoesNotContain(App.Ui(() => OOControl.ctxWindows.Items.Cast<ToolStripItem>().Select(it => it.Text).ToArray()), sz => sz == "Supplies 1");
         frm = Open(out acq);
         try
         {
             Assert.Equal(3.5, App.Ui(() => acq.AdjPV.Value));
+            // the plot comes back with its channels
+            OOPwrMag mag = App.Field<OOPwrMag>(frm, "PwrMag");
+            Assert.Equal(cPlot, App.Ui(() => mag.Count));
+            Assert.Equal(6, App.Ui(() => mag[cPlot - 1].View.Count));
         }
         finally { Close(frm); }
     }
