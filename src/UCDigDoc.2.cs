@@ -61,6 +61,8 @@ namespace Instrumentation {
 	    fRows = true;
 	    try {
 		dgv.SuspendLayout();
+		// Mono's grid moves the current cell out of each removed row and fails on it: none is current.
+		dgv.CurrentCell = null;
 		while (dgv.Rows.Count > 1)
 		    dgv.Rows.RemoveAt(dgv.Rows.Count - 1);
 		UnhookValues();

@@ -37,7 +37,7 @@ namespace Instrumentation
 				for (int i = 0; i < ColumnCount; i++)
 				{ ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 20)); }
 				RowCount = 1;
-				RowStyles.Add(new ColumnStyle(SizeType.Percent, 100));
+				RowStyles.Add(new RowStyle(SizeType.Percent, 100));
 
 				this.Size = new Size(800, 60);
 			
@@ -100,6 +100,42 @@ namespace Instrumentation
 				if (!fDone)
 					base.Dispose(true);
 			}
+		}
+
+		// the rows follow the font: the labels above, the combo boxes below
+		void OnDrawStyle()
+		{
+			System.Drawing.Font f = ctrl.Channels.DrawStyle.Font;
+			if (f == null)
+				return;
+			rh = f.Height + 8;
+			Height = System.Math.Max(Utils.dpi * 50 / 96, 2 * rh + Padding.Vertical);
+			btnRun.Font = f;
+		}
+
+		// the button shows Stop while the generator runs
+		void OnEventStatus()
+		{
+			btnRun.SetWhich(!ctrl.Running);
+		}
+
+		void OnRunClick(object o, System.EventArgs e)
+		{
+			ctrl.RunStop();
+			OnEventStatus();
+		}
+
+		void OnDispose()
+		{
+			if (ctrl == null)
+				return;
+			if (pEventDrawStyle != null && ctrl.Channels != null)
+				ctrl.Channels.DrawStyle.EventStyle -= pEventDrawStyle;
+			if (pEventStatus != null)
+				ctrl.EventStatus -= pEventStatus;
+			pEventDrawStyle = null;
+			pEventStatus = null;
+			ctrl = null;
 		}
 
 		protected override void Dispose(bool d)

@@ -1,0 +1,219 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Instrumentation;
+using Xunit;
+
+/// <summary>
+/// The patterns window: opened from the main window, driven through OOPatCtrl as the window joins
+/// it, and checked on the demo device's logic inputs (what the analyzer and the scope read).
+/// </summary>
+public class PatternTests
+{
+    /* ---- helpers ---- */
+
+    static FrmPat Open() { return (FrmPat)App.Open("Patterns"); }
+
+    static void Close(FrmPat frm) { App.Ui(() => frm.Close()); }
+
+    static OOPatChannel Signal(FrmPat frm, int pin, string szType, double hz)
+    {
+        return App.Ui(() =>
+        {
+            OOPatChannel ch = (OOPatChannel)frm.ctrl.Channels.Insert(-1, pin);
+            ch.PatType.Text = szType;
+            ch.Freq.Value = hz;
+            return ch;
+        });
+    }
+
+    static OOPatChannel Bus(FrmPat frm, int[] rgPin, string szType, double hz)
+    {
+        return App.Ui(() =>
+        {
+            OOPatChannel ch = (OOPatChannel)frm.ctrl.Channels.InsertBus(-1);
+            foreach (int pin in rgPin)
+                ch.Insert(-1, pin);
+            ch.PatType.Text = szType;
+            ch.Freq.Value = hz;
+            return ch;
+        });
+    }
+
+    /// <summary>The Run/Stop button of the trigger panel.</summary>
+    static void ClickRun(FrmPat frm)
+    {
+        App.Ui(() => App.Field<OOBtn>(frm.ucTrigger, "btnRun").PerformClick());
+    }
+
+    static string State(FrmPat frm) { return App.Ui(() => frm.ctrl.State.Text); }
+
+    /// <summary>n samples of the logic pins, dt apart, over the last n * dt seconds.</summary>
+    static uint[] Sample(double dt, int n)
+    {
+        return App.Ui(() =>
+        {
+            double t0 = DemoDevice.Now - n * dt;
+            uint[] rg = new uint[n];
+            for (int i = 0; i < n; i++)
+                rg[i] = DemoDevice.DigitalIn(t0 + i * dt);
+            return rg;
+        });
+    }
+
+    static int[] Bits(uint[] rg, int pin) { return rg.Select(v => (int)((v >> pin) & 1)).ToArray(); }
+
+    static int Rising(int[] rg, int from)
+    {
+        for (int i = Math.Max(1, from); i < rg.Length; i++)
+            if (rg[i] == 1 && rg[i - 1] == 0) return i;
+        return -1;
+    }
+
+    /// <summary>The values of the bus on the given pins (first = LSB), one per step, read in the middle of each step.</summary>
+    static int[] Steps(uint[] rg, int[] rgPin, int perStep, int c)
+    {
+        Func<uint, int> val = v => rgPin.Select((p, i) => (int)((v >> p) & 1) << i).Sum();
+        int start = 1;
+        while (start < rg.Length && val(rg[start]) == val(rg[start - 1])) start++;
+        int[] rgv = new int[c];
+        for (int k = 0; k < c; k++)
+            rgv[k] = val(rg[start + perStep / 2 + k * perStep]);
+        return rgv;
+    }
+
+    /* ---- jobs ---- */
+
+    [Fact]
+    public void OpenListsTheWindowAndKeepsItsSettings()
+    {
+        FrmPat frm = Open();
+        Assert.StartsWith("Patterns ", App.Ui(() => frm.Text));
+        Assert.Equal("Ready", State(frm));
+        Assert.Contains(App.Ui(() => OOControl.ctxWindows.Items.Cast<ToolStripItem>().Select(i => i.Text).ToList()), s => s.StartsWith("Patterns"));
+        App.Ui(() => { frm.ctrl.Trigger.Wait.Value = 0.002; frm.ctrl.Channels.Insert(-1, 5); });
+        Close(frm);
+
+        frm = Open();
+        try
+        {
+            Assert.Equal(0.002, App.Ui(() => frm.ctrl.Trigger.Wait.Value), 6);
+            Assert.Equal(5, App.Ui(() => frm.ctrl.Channels[0].Pin));
+        }
+        finally
+        {
+            App.Ui(() => { frm.ctrl.Trigger.Wait.Value = 0; frm.ctrl.Channels.Clear(); });
+            Close(frm);
+        }
+    }
+
+    [Fact]
+    public void RunDrivesClockAndCounterOnTheLogicInputsAndStopReturnsToIdle()
+    {
+        FrmPat frm = Open();
+        try
+        {
+            App.Ui(() => frm.ctrl.Channels.Clear());
+            OOPatChannel clk = Signal(frm, 0, "Clock", 1000);
+            OOPatChannel cnt = Bus(frm, new[] { 1, 2, 3 }, "Binary Counter", 1000);
+            App.Ui(() => { clk.Idle.Text = "High"; cnt.Idle.Text = "Low"; });
+            ClickRun(frm);
+            Assert.True(App.WaitFor(() => frm.ctrl.State.Text == "Running", 2000));
+            App.Wait(30);
+
+            uint[] rg = Sample(1e-5, 2000);            // 20 ms
+            int[] b0 = Bits(rg, 0);
+            int r1 = Rising(b0, 1), r2 = Rising(b0, r1 + 1);
+            Assert.InRange(r2 - r1, 99, 101);           // 1 ms period
+            Assert.InRange(b0.Skip(r1).Take(1000).Sum(), 490, 510);
+
+            int[] rgv = Steps(rg, new[] { 1, 2, 3 }, 100, 12);
+            for (int k = 1; k < rgv.Length; k++)
+                Assert.Equal((rgv[k - 1] + 1) % 8, rgv[k]);
+
+            ClickRun(frm);
+            Assert.Equal("Stop", State(frm));
+            uint v = Sample(1e-3, 1)[0];
+            Assert.Equal(1u, v & 0xF);                   // clock idles high, counter low
+        }
+        finally
+        {
+            App.Ui(() => frm.ctrl.Channels.Clear());
+            Close(frm);
+        }
+    }
+
+    /* ---- rules ---- */
+
+    [Fact]
+    public void EachPatternTypeGivesItsBitsOverTime()
+    {
+        FrmPat frm = Open();
+        try
+        {
+            App.Ui(() => frm.ctrl.Channels.Clear());
+            OOPatChannel a = Signal(frm, 0, "Clock", 1000);
+            OOPatChannel b = Signal(frm, 1, "Clock", 1000);
+            App.Ui(() => { a.Duty.Value = 25; b.Duty.Value = 25; b.Phase.Value = 90; });
+            Signal(frm, 2, "Random", 100000);
+            int[] rgJ = { 3, 4, 5 }, rgG = { 6, 7, 8 }, rgW = { 9, 10, 11, 12 };
+            Bus(frm, rgJ, "Johnson Counter", 1000);
+            Bus(frm, rgG, "Gray Counter", 1000);
+            OOPatChannel w = Bus(frm, rgW, "Walking 1", 1000);
+            App.Ui(() => { w.WalkLen.Value = 1; w.WalkDir.Text = "Left"; });
+            App.Ui(() => frm.ctrl.Run());
+            App.Wait(30);
+            uint[] rg = Sample(1e-5, 2000);
+
+            int[] ba = Bits(rg, 0), bb = Bits(rg, 1);
+            int ra = Rising(ba, 1);
+            Assert.InRange(ba.Skip(ra).Take(1000).Sum(), 240, 260);      // 25 % duty
+            int rb = Rising(bb, ra);
+            Assert.InRange((rb - ra + 100) % 100, 74, 76);              // 90 degrees: a quarter period apart
+
+            Assert.InRange(Bits(rg, 2).Take(200).Sum(), 20, 180);          // random is not constant
+
+            int[] j = Steps(rg, rgJ, 100, 12);
+            int[] rgJohnson = { 0, 1, 3, 7, 6, 4 };
+            int ij = Array.IndexOf(rgJohnson, j[0]);
+            for (int k = 0; k < j.Length; k++)
+                Assert.Equal(rgJohnson[(ij + k) % 6], j[k]);
+
+            int[] g = Steps(rg, rgG, 100, 12);
+            Func<int, int> fromGray = x => { int n = 0; for (; x != 0; x >>= 1) n ^= x; return n; };
+            for (int k = 1; k < g.Length; k++)
+                Assert.Equal((fromGray(g[k - 1]) + 1) % 8, fromGray(g[k]));
+
+            int[] wk = Steps(rg, rgW, 100, 8);
+            for (int k = 1; k < wk.Length; k++)
+            {
+                Assert.Contains(wk[k], new[] { 1, 2, 4, 8 });
+                Assert.Equal(wk[k - 1] == 8 ? 1 : wk[k - 1] << 1, wk[k]);
+            }
+        }
+        finally
+        {
+            App.Ui(() => { frm.ctrl.Stop(true); frm.ctrl.Channels.Clear(); });
+            Close(frm);
+        }
+    }
+
+    [Fact]
+    public void ZeroFrequencyIsHeldAtTheMinimum()
+    {
+        FrmPat frm = Open();
+        try
+        {
+            OOPatChannel clk = Signal(frm, 0, "Clock", 1000);
+            App.Ui(() => clk.Freq.Value = 0);
+            Assert.True(App.Ui(() => clk.Freq.Value) > 0);
+            App.Ui(() => frm.ctrl.Run());
+            Assert.True(App.WaitFor(() => frm.ctrl.State.Text == "Running", 2000));
+        }
+        finally
+        {
+            App.Ui(() => { frm.ctrl.Stop(true); frm.ctrl.Channels.Clear(); });
+            Close(frm);
+        }
+    }
+}
