@@ -47,12 +47,12 @@ namespace Instrumentation
             this.pcfg = (_CFGSIO*)Utils.Instance.@new(16);
             Utils.Instance.memset(this.pcfg, 0, 16);
             *(int*)this.pcfg = 16;
-            *(int*)((int)this.pcfg + 4) = 2;
+            *(int*)((byte*)this.pcfg + 4) = 2;
 
             this.psts = (_STSSIO*)Utils.Instance.@new(16);
             Utils.Instance.memset(this.psts, 0, 16);
             *(int*)this.psts = 16;
-            *(int*)((int)this.psts + 4) = 2;
+            *(int*)((byte*)this.psts + 4) = 2;
 
             Bus = new OODigBus();            
             this.OE = new OOSioNumber(Bus, "OE");
@@ -119,6 +119,84 @@ namespace Instrumentation
                 // Any other key, including an unknown one, answers "1".
                 return "1";
             
+        }
+
+        /// <summary>
+        /// Sends output enable and value to the device and takes the static I/O for this
+        /// instance; the other instruments are told when it changes hands.
+        /// </summary>
+        public unsafe void Write()
+        {
+            if (OOControl.StopAll || pcfg == null)
+                return;
+            pcfg->fsOE = (uint)OE.Value;
+            pcfg->fsOut = (uint)Val.Value;
+            bool fEvent = OOControl.MasterSio != this;
+            OOControl.MasterSio = this;
+            if (fEvent)
+                OOControl.DoEventMaster(this);
+            Module1.FDinstSioCfg(1, pcfg);
+        }
+
+        /// <summary>
+        /// Reads the levels of the pins into State and returns them.
+        /// </summary>
+        public unsafe uint Read()
+        {
+            if (psts == null || Module1.FDinstSioSts(1, psts) == 0)
+                return 0;
+            State.Value = psts->fsIn;
+            return psts->fsIn;
+        }
+
+        // the bus follows the device's digital lines; the outputs are sent again
+        unsafe void OnEventDevice()
+        {
+            Bus.PinsCount = OOControl.IsConnected ? OOControl.dinstinfo->cPatternLines : 0;
+            SimpleEvent ev = EventConfig;
+            if (ev != null)
+                ev();
+            if (OOControl.MasterSio == null || OOControl.MasterSio == this)
+                Write();
+        }
+
+        // another instrument took the static I/O or gave it back: the view shows it
+        void OnEventMaster(object o)
+        {
+            if (o == this)
+                return;
+            SimpleEvent ev = EventView;
+            if (ev != null)
+                ev();
+        }
+
+        // unhooks the events, releases the device if this instance holds it and frees the blocks
+        unsafe void DtorOnly()
+        {
+            if (pEventDevice != null)
+                OOControl.EventDevice -= pEventDevice;
+            pEventDevice = null;
+            if (pEventMaster != null)
+                OOControl.EventMaster -= pEventMaster;
+            pEventMaster = null;
+            OE.Event -= pEventConfig;
+            Val.Event -= pEventConfig;
+            if (OOControl.MasterSio == this)
+            {
+                Module1.FDinstSioCfg(1, 0);
+                OOControl.MasterSio = null;
+                OOControl.DoEventMaster(this);
+            }
+            if (pcfg != null)
+                Module1.delete(pcfg);
+            pcfg = null;
+            if (psts != null)
+                Module1.delete(psts);
+            psts = null;
+            OE.Dispose();
+            Val.Dispose();
+            State.Dispose();
+            frm = null;
         }
 
         #region IDisposable Members

@@ -16,6 +16,7 @@ namespace Instrumentation
             itemOsc = Items.Add("Scope", "inst.osc", tsAnalog, (szPre, szText) => { FrmOsc2 frm = new FrmOsc2(szPre, szText); frm.LoadSettings(Utils.cfgLast); frm.EventNew += delegate { Items.New(itemOsc); }; return frm; });
             Items.Add("Wavegen", "inst.awg", tsAnalog, (szPre, szText) => new FrmAwg(szPre, szText));
             Items.Add("Patterns", "inst.dsg", tsDigital, (szPre, szText) => new FrmPat(szPre, szText));
+            Items.Add("Static I/O", "inst.sio", tsDigital, (szPre, szText) => new FrmSio(szPre, szText));
         }
     }
 }

@@ -121,6 +121,32 @@ namespace Instrumentation
 
         }
 
+        /// <summary>
+        /// Builds the segments in the order DisplaySegment reads them: a (top), b and c (right), d
+        /// (bottom), e (lower left), g (middle) at index 5, f (upper left) at index 6, then the
+        /// decimal point.
+        /// </summary>
+        private void PositionSegmentControls()
+        {
+            global::System.Drawing.Point[] rgpt = {
+                new global::System.Drawing.Point(15, 6), new global::System.Drawing.Point(38, 11),
+                new global::System.Drawing.Point(38, 38), new global::System.Drawing.Point(15, 61),
+                new global::System.Drawing.Point(7, 38), new global::System.Drawing.Point(15, 34),
+                new global::System.Drawing.Point(7, 11), new global::System.Drawing.Point(48, 58) };
+            for (int i = 0; i < rgpt.Length; i++)
+            {
+                global::System.Windows.Forms.Control ctl;
+                if (i == 7)
+                    ctl = new global::Instrumentation.UCSDIO7SegDisplayDecimalPoint();
+                else if (i == 0 || i == 3 || i == 5)
+                    ctl = new global::Instrumentation.UCSDIO7SegDisplayHSegment();
+                else
+                    ctl = new global::Instrumentation.UCSDIO7SegDisplayVSegment();
+                ctl.Location = rgpt[i];
+                this.Controls.Add(ctl);
+            }
+        }
+
         private void DisposeComponents()
         {
             if (this.components != null)

@@ -18,6 +18,17 @@ namespace Instrumentation {
 
     public class UCSDIOBitCtrl : UserControl
     {
+        /// <summary>The control types under the names the channel panel uses (FDIOCTRLTPECONSTS).</summary>
+        public enum LBitTypes
+        {
+            kDIOBitTypeLED = FDIOCTRLTPECONSTS.ctrlBitLed,
+            kDIOBitTypePushButton = FDIOCTRLTPECONSTS.ctrlPushBut,
+            kDIOBitTypeSwitchTristate = FDIOCTRLTPECONSTS.ctrl0Z1,
+            kDIOBitTypeSwitchPushPull = FDIOCTRLTPECONSTS.ctrl01,
+            kDIOBitTypeSwitchOpenDrain = FDIOCTRLTPECONSTS.ctrl0Z,
+            kDIOBitTypeSwitchOpenSource = FDIOCTRLTPECONSTS.ctrlZ1,
+        }
+
         private UCSDIOChannelBits m_pUCSDIOChannelBits;
         private int m_lCtrlType;
         private Panel panelMain;

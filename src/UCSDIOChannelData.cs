@@ -383,6 +383,8 @@ namespace Instrumentation {
 				rgpBitCtrls[lPos] = pUCSDIOBitCtrl;
 				pUCSDIOBitCtrl.SetCtrlType(lType);
 				this.tableLayoutPanelBits.Controls.Add(pUCSDIOBitCtrl, lPos, 0);
+				// the panel order is the bit order (LObjectOrder, SetBitIValue)
+				this.tableLayoutPanelBits.Controls.SetChildIndex(pUCSDIOBitCtrl, lPos);
 				pUCSDIOBitCtrl.EventOValueChanged += new SimpleEventObjectLong(this.OnEventOValueBitChanged);
 				pUCSDIOBitCtrl.EventBitsConfigurationChanged += new SimpleEventObjectLong(this.OnEventBitsConfigurationChanged);
 				pUCSDIOBitCtrl.EventCurrentBitChanged += new SimpleEventObject(this.OnEventCurrentBitChanged);

@@ -278,6 +278,32 @@ namespace Instrumentation
 			ResumeLayout(false);
 		}
 
+		// a press on the thumb starts a drag; the thumb keeps the point where it was taken
+		void PanelSlider_MouseDown(object sender, MouseEventArgs e)
+		{
+			if ((e.Button & MouseButtons.Left) == MouseButtons.Left)
+			{
+				m_fDragSlider = true;
+				m_CurrsorOffset = e.Location;
+				Focus();
+			}
+		}
+
+		// while dragging, the thumb's middle sets the value, held to the track
+		void PanelSlider_MouseMove(object sender, MouseEventArgs e)
+		{
+			if (m_fDragSlider && m_pUCSDIOSliderSlider != null)
+			{
+				int lX = m_pUCSDIOSliderSlider.Left + e.X - m_CurrsorOffset.X + m_lSliderPanelMiddlePoint;
+				lX = Math.Max(m_Point0.X, Math.Min(m_Point255.X, lX));
+				int lValue = LX2Value(lX);
+				if (lValue != (- 1))
+				{
+					SetOValue(lValue);
+				}
+			}
+		}
+
 		void PanelSlider_MouseUp(object sender, MouseEventArgs e)
 		{
 			if ((e.Button & MouseButtons.Left) == MouseButtons.Left)

@@ -307,6 +307,63 @@ namespace Instrumentation
 			ResumeLayout(false);
 		}
 
+		// the allowed values from top to bottom: 1, Z (2), 0
+		int[] RgSlots()
+		{
+			int[] rg = { 1, 2, 0 };
+			return Array.FindAll(rg, FAllowedValue);
+		}
+
+		int LSlotY(int i, int c)
+		{
+			int yMax = Height - panelSlider.Height - 4;
+			return c < 2 ? 5 : 5 + i * (yMax - 5) / (c - 1);
+		}
+
+		void SetSliderPosition(int lOValue)
+		{
+			int[] rg = RgSlots();
+			int i = Array.IndexOf(rg, lOValue);
+			if (i >= 0)
+				panelSlider.Top = LSlotY(i, rg.Length);
+		}
+
+		// the value whose slot is nearest to y (the middle of the thumb)
+		int LValueAt(int y)
+		{
+			int[] rg = RgSlots();
+			int iBest = 0;
+			for (int i = 1; i < rg.Length; i++)
+				if (Math.Abs(LSlotY(i, rg.Length) + panelSlider.Height / 2 - y) < Math.Abs(LSlotY(iBest, rg.Length) + panelSlider.Height / 2 - y))
+					iBest = i;
+			return rg[iBest];
+		}
+
+		void UCSDIOSwitch_MouseDown(object sender, MouseEventArgs e)
+		{
+			if ((e.Button & MouseButtons.Left) == MouseButtons.Left)
+			{
+				SetOValue(LValueAt(e.Y));
+				Focus();
+			}
+		}
+
+		void PanelSlider_MouseDown(object sender, MouseEventArgs e)
+		{
+			if ((e.Button & MouseButtons.Left) == MouseButtons.Left)
+			{
+				m_fDragSlider = true;
+				m_lDragValue = m_lOValue;
+				Focus();
+			}
+		}
+
+		void PanelSlider_MouseMove(object sender, MouseEventArgs e)
+		{
+			if (m_fDragSlider)
+				SetOValue(LValueAt(panelSlider.Top + e.Y));
+		}
+
 		void PanelSlider_MouseUp(object sender, MouseEventArgs e)
 		{
 			m_fDragSlider = false;
