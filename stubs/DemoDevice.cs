@@ -5,8 +5,7 @@
 // - scope inputs read the wavegen output of the same channel (AWG k -> scope k) while that wavegen
 //   channel runs, else the channel's demo signal (type, frequency, amplitude, noise of the scope
 //   configuration); the scope conditions them to its range, offset and resolution;
-// - logic pins read the static I/O outputs, then the pattern generator; other pins show a 1 MHz
-//   binary counter, and the top pin shows scope input 1 > 0 V;
+// - logic pins read the static I/O outputs, then the pattern generator; other pins read low;
 // - supplies read back their set values, voltmeters read the scope inputs;
 // - calibration images are kept per model and id for the session.
 //
@@ -1059,9 +1058,8 @@ namespace Instrumentation
 		/// <summary>Logic pins at time t.</summary>
 		public static uint DigitalIn(double t)
 		{
-			// 1 MHz binary counter on the lower pins, the top pin follows scope input 1.
-			uint v = (uint)((ulong)Math.Floor(Math.Max(0, t) * 1e6) & 0x7FFF);
-			if (AnalogIn(0, t) > 0) v |= 1u << (cPins - 1);
+			// A pin no instrument drives reads low.
+			uint v = 0;
 			if (numCfg) {
 				double tRun;
 				sbyte st = NumState(t, out tRun);
