@@ -215,8 +215,12 @@ namespace Instrumentation
             Size sz = new Size((int)(Utils.pdpi * 900), (int)(Utils.pdpi * 600));
             Utils.LoadConfigWindow(this, apsub, szKey, sz);
             ctrl.LoadSettings(cfg, szKey);
-            doc.LoadSettings(apsub, szKey);
             ucDockManager.LoadSettings(apsub, szKey);
+            // the document's splitter is set once the document has the window's size
+            if (IsHandleCreated)
+                doc.LoadSettings(apsub, szKey);
+            else
+                Load += delegate { doc.LoadSettings(apsub, szKey); };
         }
 
         /// <summary>

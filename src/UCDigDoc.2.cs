@@ -25,6 +25,7 @@ namespace Instrumentation {
 
 	int fsMouse;
 	bool fRows;
+	bool fSelecting;
 	List<UCPatDocTlpRow> rgParamRow = new List<UCPatDocTlpRow>();
 	List<OOValue> rgHooked = new List<OOValue>();
 	ContextMenuStrip ctxInt;
@@ -219,6 +220,8 @@ namespace Instrumentation {
 	/// Expanded, hidden, heights or order changed: the rows are rebuilt.
 	/// </summary>
 	void OnEventView() {
+	    // a selection made in the grid keeps its rows (a rebuild would end the edit it starts)
+	    if (fSelecting) { Redraw(); return; }
 	    DoRows();
 	}
 
@@ -335,6 +338,8 @@ namespace Instrumentation {
 
 	void UpdatePatCells() {
 	    if (this.ctrlPat == null) return;
+	    // called from within DoRows too (an edit ends when the rows go): the flag is given back
+	    bool fWas = fRows;
 	    fRows = true;
 	    for (int r = 1; r < dgv.Rows.Count; r++) {
 		if (RowPin(r) >= 0) continue;
@@ -344,7 +349,7 @@ namespace Instrumentation {
 		SetCombo(dgv.Rows[r].Cells[ColOutput], pc.Output);
 		SetCombo(dgv.Rows[r].Cells[ColIdle], pc.Idle);
 	    }
-	    fRows = false;
+	    fRows = fWas;
 	}
 
 	/* ---------------------------------------------------------------- */
@@ -436,8 +441,10 @@ namespace Instrumentation {
 
 	void DrawBottom(Graphics g, Size s) {
 	    g.Clear(SystemColors.Control);
+	    // a pattern preview starts at the time position (OOPatChannels.TimeOfSample), not around it
+	    double dt = this.ctrlPat != null ? this.channels.TimeBase.VValue / 2 : 0;
 	    Utils.DrawRuler(g, 1, s.Width, s.Height, this.channels.DrawStyle.PlotFont, this.channels.DrawFore.brush,
-		view.TimeOf(0, s.Width), view.TimeOf(s.Width, s.Width), "s");
+		view.TimeOf(0, s.Width) + dt, view.TimeOf(s.Width, s.Width) + dt, "s");
 	}
 
 	/// <summary>
@@ -839,11 +846,14 @@ namespace Instrumentation {
 
 	void dgv_SelectionChanged(object o, EventArgs e) {
 	    if (fRows) return;
+	    fSelecting = true;
+	    try {
 	    channels.ClearSelection();
 	    foreach (DataGridViewRow row in dgv.SelectedRows) {
 		int ch = RowCh(row.Index);
 		if (ch >= 0) channels.Select(ch, RowPin(row.Index), true);
 	    }
+	    } finally { fSelecting = false; }
 	    Redraw();
 	}
 
