@@ -143,6 +143,44 @@ public class PatternTests
         }
     }
 
+    [Fact]
+    public void CustomPatternComesFromACsvFileAndABadFileIsRefused()
+    {
+        FrmPat frm = Open();
+        string szGood = System.IO.Path.GetTempFileName(), szBad = System.IO.Path.GetTempFileName();
+        System.IO.File.WriteAllText(szGood, "a,b\n1,0\n0,1\n1,1\n1,0\n");
+        System.IO.File.WriteAllText(szBad, "a,b\n1,0\n0,x\n");
+        try
+        {
+            OOPatChannel ch = Signal(frm, 4, "Constant", 1000);
+            using (OOBatWrk wrk = new OOBatWrk())
+            {
+                string szLog = "";
+                wrk.EventLog += (i, sz) => szLog += sz;
+                Assert.Equal(0, App.Ui(() => ch.BFunc(wrk, "Open", new[] { szBad, "1" })));
+                Assert.Contains("line 3, column 2", szLog);
+                Assert.Equal("Constant", App.Ui(() => ch.PatType.Text));
+
+                Assert.Equal(1, App.Ui(() => ch.BFunc(wrk, "Open", new[] { szGood, "0" })));
+            }
+            Assert.Equal("Custom", App.Ui(() => ch.PatType.Text));
+            Assert.Equal(4, App.Ui(() => ch.BufferSize.Value));
+            App.Ui(() => frm.ctrl.Run());
+            App.Wait(30);
+            int[] steps = Steps(Sample(1e-5, 2000), new[] { 4 }, 100, 12);
+            int k0 = Enumerable.Range(0, 4).First(k => steps.Skip(k).Take(4).SequenceEqual(new[] { 1, 0, 1, 1 }));
+            for (int k = 0; k < steps.Length; k++)
+                Assert.Equal(new[] { 1, 0, 1, 1 }[(k - k0 + 4) % 4], steps[k]);
+        }
+        finally
+        {
+            App.Ui(() => { frm.ctrl.Stop(true); frm.ctrl.Channels.Clear(); });
+            Close(frm);
+            System.IO.File.Delete(szGood);
+            System.IO.File.Delete(szBad);
+        }
+    }
+
     /* ---- rules ---- */
 
     [Fact]
