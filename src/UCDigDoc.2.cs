@@ -381,14 +381,16 @@ namespace Instrumentation {
 	void PlaceParamRows() {
 	    if (this.ctrlPat == null || this.pnlParamScroll == null) return;
 	    // The editors cover the parameter columns, from the first visible one to the right edge.
-	    int x = dgv.RowHeadersVisible ? dgv.RowHeadersWidth : 0;
-	    for (int c = 0; c < ColParam && c < dgv.Columns.Count; c++)
-		if (dgv.Columns[c].Visible) x += dgv.Columns[c].Width;
+	    // where the grid shows the first of them (Mono's scrolling offset does not follow its drawing)
+	    int x = -1;
 	    int w = 0;
 	    for (int c = ColParam; c < ColParam + 3 && c < dgv.Columns.Count; c++)
-		if (dgv.Columns[c].Visible) w += dgv.Columns[c].Width;
+		if (dgv.Columns[c].Visible) {
+		    if (x < 0) x = dgv.GetColumnDisplayRectangle(c, false).X;
+		    w += dgv.Columns[c].Width;
+		}
 	    this.pnlParamScroll.Visible = w > 0;
-	    this.pnlParamScroll.Left = dgv.Left + x - dgv.HorizontalScrollingOffset;
+	    this.pnlParamScroll.Left = dgv.Left + Math.Max(0, x);
 	    this.pnlParamScroll.Top = dgv.Top + dgv.ColumnHeadersHeight;
 	    this.pnlParamScroll.Width = w;
 	    this.pnlParamScroll.Height = Math.Max(0, dgv.ClientSize.Height - dgv.ColumnHeadersHeight);

@@ -906,7 +906,8 @@ namespace Instrumentation {
 		    this.pnlParam = new Panel();
 		    spl.Panel1.Controls.Add(this.pnlParamScroll);
 		    this.pnlParamScroll.Controls.Add(this.pnlParam);
-		    this.pnlParamScroll.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+		    // PlaceParamRows sets its place over the parameter columns from the left
+		    this.pnlParamScroll.Anchor = AnchorStyles.Top | AnchorStyles.Left;
 		    // The parameter panel is placed just below the tool strip and the grid header, so that
 		    // it overlays the grid rows.
 		    this.pnlParamScroll.Top = this.ts.Height + this.dgv.ColumnHeadersHeight;
