@@ -181,6 +181,32 @@ public class PatternTests
         }
     }
 
+    [Fact]
+    public void TypeIsPickedInTheGridWithoutTheRowsBeingRebuilt()
+    {
+        FrmPat frm = Open();
+        try
+        {
+            OOPatChannel ch = Signal(frm, 6, "Constant", 1000);
+            App.Ui(() =>
+            {
+                DataGridView dgv = App.Field<DataGridView>(frm.doc, "dgv");
+                DataGridViewRow row = dgv.Rows[1];
+                dgv.CurrentCell = row.Cells[6];           // selects the row, as a click does
+                Assert.Same(row, dgv.Rows[1]);
+                dgv.BeginEdit(false);
+                ((ComboBox)dgv.EditingControl).SelectedItem = "Clock";
+                dgv.EndEdit();
+            });
+            Assert.Equal("Clock", App.Ui(() => ch.PatType.Text));
+        }
+        finally
+        {
+            App.Ui(() => frm.ctrl.Channels.Clear());
+            Close(frm);
+        }
+    }
+
     /* ---- rules ---- */
 
     [Fact]
@@ -232,6 +258,43 @@ public class PatternTests
         finally
         {
             App.Ui(() => { frm.ctrl.Stop(true); frm.ctrl.Channels.Clear(); });
+            Close(frm);
+        }
+    }
+
+    [Fact]
+    public void WaitRunAndRepeatShapeTheOutputAndEndInDone()
+    {
+        FrmPat frm = Open();
+        try
+        {
+            OOPatChannel ch = Signal(frm, 5, "Constant", 1000);
+            double t0 = App.Ui(() =>
+            {
+                ch.PatValue.Text = "1";
+                ch.Idle.Text = "Low";
+                frm.ctrl.Trigger.Wait.Value = 0.002;
+                frm.ctrl.Trigger.Run.Value = 0.003;
+                frm.ctrl.Trigger.Repeat.Value = 1;
+                double t = DemoDevice.Now;
+                frm.ctrl.Run();
+                return t;
+            });
+            Assert.True(App.WaitFor(() => frm.ctrl.State.Text == "Done", 3000));
+            int[] b = App.Ui(() => Enumerable.Range(0, 1000).Select(i => (int)((DemoDevice.DigitalIn(t0 + i * 1e-5) >> 5) & 1)).ToArray());
+            int first = Array.IndexOf(b, 1);
+            Assert.InRange(first, 200, 600);                   // 2 ms wait after the start, then the run
+            Assert.InRange(b.Sum(), 299, 301);                 // one run of 3 ms, then idle
+        }
+        finally
+        {
+            App.Ui(() =>
+            {
+                frm.ctrl.Trigger.Wait.Value = 0;
+                frm.ctrl.Trigger.Run.Value = 0;
+                frm.ctrl.Stop(true);
+                frm.ctrl.Channels.Clear();
+            });
             Close(frm);
         }
     }
