@@ -222,6 +222,7 @@ namespace Instrumentation
 
 			pcfg->fsEnable |= 1u << pin;
 			rgOutput[pin] = ch.Output.Index;
+			pcfg->rgOutput[pin] = (byte)ch.Output.Index;
 
 			switch (ch.PatType.Text)
 			{

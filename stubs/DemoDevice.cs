@@ -1066,6 +1066,7 @@ namespace Instrumentation
 				for (int i = 0; i < cPins; i++) {
 					if ((numEnable & (1u << i)) == 0) continue;
 					bool f = st == 3 ? PatternPin(i, t - tRun) : numIdle[i] != 0;
+					if (numOutput[i] == 1) f = false;	// an open drain 1 is undriven
 					if (f) v |= 1u << i; else v &= ~(1u << i);
 				}
 			}
@@ -1080,7 +1081,7 @@ namespace Instrumentation
 		static int numRepeat;
 		static byte numSrc;
 		static uint numEnable;
-		static byte[] numType = new byte[32], numInit = new byte[32], numIdle = new byte[32];
+		static byte[] numType = new byte[32], numInit = new byte[32], numIdle = new byte[32], numOutput = new byte[32];
 		static uint[] numDiv = new uint[32], numLow = new uint[32], numHigh = new uint[32], numCount = new uint[32];
 		static uint[] numCustom;
 
@@ -1101,6 +1102,7 @@ namespace Instrumentation
 					numCount[i] = pcfg->rgCountInit[i];
 					numInit[i] = pcfg->rgfInitHigh[i];
 					numIdle[i] = pcfg->rgfIdleHigh[i];
+					numOutput[i] = pcfg->rgOutput[i];
 				}
 				numCustom = null;
 				if (pcfg->cCustom > 0 && pcfg->rgdwCustom != null) {

@@ -613,7 +613,7 @@ namespace Instrumentation
 	// type 0 pulse (rgCountLow ticks low, rgCountHigh ticks high, starting at rgfInitHigh after
 	// rgCountInit ticks; low = high = 0 holds rgfInitHigh), 1 custom (bit pin of rgdwCustom[tick %
 	// cCustom]), 2 random. trigsrc / secWait / secRun / cRepeat as for the wavegen (0 = continuous /
-	// infinite). Idle pins hold rgfIdleHigh.
+	// infinite). Idle pins hold rgfIdleHigh. rgOutput: an open drain pin leaves a 1 undriven (it reads low).
 	[StructLayout(LayoutKind.Sequential, Pack = 1)]
 	public unsafe struct _CFGNUM {
 		public int cb;
@@ -632,6 +632,7 @@ namespace Instrumentation
 		public fixed byte rgfIdleHigh[32];
 		public int cCustom;
 		public uint* rgdwCustom;
+		public fixed byte rgOutput[32];		// 0 push-pull, 1 open drain, 2 open source, 3 three-state
 	}
 
 	[StructLayout(LayoutKind.Sequential, Pack = 1)]

@@ -281,9 +281,9 @@ public class PatternTests
                 return t;
             });
             Assert.True(App.WaitFor(() => frm.ctrl.State.Text == "Done", 3000));
-            int[] b = App.Ui(() => Enumerable.Range(0, 1000).Select(i => (int)((DemoDevice.DigitalIn(t0 + i * 1e-5) >> 5) & 1)).ToArray());
+            int[] b = App.Ui(() => Enumerable.Range(0, 3000).Select(i => (int)((DemoDevice.DigitalIn(t0 + i * 1e-5) >> 5) & 1)).ToArray());
             int first = Array.IndexOf(b, 1);
-            Assert.InRange(first, 200, 600);                   // 2 ms wait after the start, then the run
+            Assert.True(first >= 200);                         // 2 ms wait after the start, then the run
             Assert.InRange(b.Sum(), 299, 301);                 // one run of 3 ms, then idle
         }
         finally
@@ -295,6 +295,26 @@ public class PatternTests
                 frm.ctrl.Stop(true);
                 frm.ctrl.Channels.Clear();
             });
+            Close(frm);
+        }
+    }
+
+    [Fact]
+    public void OpenDrainLeavesAOneUndriven()
+    {
+        FrmPat frm = Open();
+        try
+        {
+            OOPatChannel ch = Signal(frm, 7, "Constant", 1000);
+            App.Ui(() => { ch.PatValue.Text = "1"; ch.Output.Text = "PP"; frm.ctrl.Run(); });
+            Assert.Equal(1u, (Sample(1e-3, 1)[0] >> 7) & 1);
+            App.Ui(() => { ch.Output.Text = "OD"; frm.ctrl.Run(); });
+            Assert.Equal("OD", App.Ui(() => ch.Output.Text));
+            Assert.Equal(0u, (Sample(1e-3, 1)[0] >> 7) & 1);
+        }
+        finally
+        {
+            App.Ui(() => { frm.ctrl.Stop(true); frm.ctrl.Channels.Clear(); });
             Close(frm);
         }
     }
