@@ -183,9 +183,8 @@ namespace Instrumentation
             int c = (int.Parse(ctrl.get_Text("Count")) + 7) / 8;
             if (c == rgctl.Length)
                 return;
-            pnlCenter.Controls.Clear();
-            for (int k = 0; k < rgctl.Length; k++)
-                rgctl[k].Dispose();
+            for (int k = 0; k < rgcboMode.Length; k++)
+                rgcboMode[k].Parent.Dispose();
             rgcboMode = new ComboBox[c];
             rgctl = new Control[c];
             for (int k = 0; k < c; k++)
@@ -362,10 +361,6 @@ namespace Instrumentation
                         ctrl.EventConfig -= pEventDevice;
                         ctrl.EventView -= pEventView;
                     }
-                    pnlCenter.Controls.Clear();
-                    for (int k = 0; k < rgctl.Length; k++)
-                        if (rgctl[k] != null)
-                            rgctl[k].Dispose();
                     if (ctrl != null)
                         ctrl.Dispose();
                     ctrl = null;
