@@ -25,6 +25,7 @@ namespace Instrumentation {
 
 	int fsMouse;
 	bool fRows;
+	bool fSelecting;
 	List<UCPatDocTlpRow> rgParamRow = new List<UCPatDocTlpRow>();
 	List<OOValue> rgHooked = new List<OOValue>();
 	ContextMenuStrip ctxInt;
@@ -61,6 +62,8 @@ namespace Instrumentation {
 	    fRows = true;
 	    try {
 		dgv.SuspendLayout();
+		// Mono's grid moves the current cell out of each removed row and fails on it: none is current.
+		dgv.CurrentCell = null;
 		while (dgv.Rows.Count > 1)
 		    dgv.Rows.RemoveAt(dgv.Rows.Count - 1);
 		UnhookValues();
@@ -217,6 +220,8 @@ namespace Instrumentation {
 	/// Expanded, hidden, heights or order changed: the rows are rebuilt.
 	/// </summary>
 	void OnEventView() {
+	    // a selection made in the grid keeps its rows (a rebuild would end the edit it starts)
+	    if (fSelecting) { Redraw(); return; }
 	    DoRows();
 	}
 
@@ -333,6 +338,8 @@ namespace Instrumentation {
 
 	void UpdatePatCells() {
 	    if (this.ctrlPat == null) return;
+	    // called from within DoRows too (an edit ends when the rows go): the flag is given back
+	    bool fWas = fRows;
 	    fRows = true;
 	    for (int r = 1; r < dgv.Rows.Count; r++) {
 		if (RowPin(r) >= 0) continue;
@@ -342,7 +349,7 @@ namespace Instrumentation {
 		SetCombo(dgv.Rows[r].Cells[ColOutput], pc.Output);
 		SetCombo(dgv.Rows[r].Cells[ColIdle], pc.Idle);
 	    }
-	    fRows = false;
+	    fRows = fWas;
 	}
 
 	/* ---------------------------------------------------------------- */
@@ -374,14 +381,16 @@ namespace Instrumentation {
 	void PlaceParamRows() {
 	    if (this.ctrlPat == null || this.pnlParamScroll == null) return;
 	    // The editors cover the parameter columns, from the first visible one to the right edge.
-	    int x = dgv.RowHeadersVisible ? dgv.RowHeadersWidth : 0;
-	    for (int c = 0; c < ColParam && c < dgv.Columns.Count; c++)
-		if (dgv.Columns[c].Visible) x += dgv.Columns[c].Width;
+	    // where the grid shows the first of them (Mono's scrolling offset does not follow its drawing)
+	    int x = -1;
 	    int w = 0;
 	    for (int c = ColParam; c < ColParam + 3 && c < dgv.Columns.Count; c++)
-		if (dgv.Columns[c].Visible) w += dgv.Columns[c].Width;
+		if (dgv.Columns[c].Visible) {
+		    if (x < 0) x = dgv.GetColumnDisplayRectangle(c, false).X;
+		    w += dgv.Columns[c].Width;
+		}
 	    this.pnlParamScroll.Visible = w > 0;
-	    this.pnlParamScroll.Left = dgv.Left + x - dgv.HorizontalScrollingOffset;
+	    this.pnlParamScroll.Left = dgv.Left + Math.Max(0, x);
 	    this.pnlParamScroll.Top = dgv.Top + dgv.ColumnHeadersHeight;
 	    this.pnlParamScroll.Width = w;
 	    this.pnlParamScroll.Height = Math.Max(0, dgv.ClientSize.Height - dgv.ColumnHeadersHeight);
@@ -434,8 +443,10 @@ namespace Instrumentation {
 
 	void DrawBottom(Graphics g, Size s) {
 	    g.Clear(SystemColors.Control);
+	    // a pattern preview starts at the time position (OOPatChannels.TimeOfSample), not around it
+	    double dt = this.ctrlPat != null ? this.channels.TimeBase.VValue / 2 : 0;
 	    Utils.DrawRuler(g, 1, s.Width, s.Height, this.channels.DrawStyle.PlotFont, this.channels.DrawFore.brush,
-		view.TimeOf(0, s.Width), view.TimeOf(s.Width, s.Width), "s");
+		view.TimeOf(0, s.Width) + dt, view.TimeOf(s.Width, s.Width) + dt, "s");
 	}
 
 	/// <summary>
@@ -837,11 +848,14 @@ namespace Instrumentation {
 
 	void dgv_SelectionChanged(object o, EventArgs e) {
 	    if (fRows) return;
+	    fSelecting = true;
+	    try {
 	    channels.ClearSelection();
 	    foreach (DataGridViewRow row in dgv.SelectedRows) {
 		int ch = RowCh(row.Index);
 		if (ch >= 0) channels.Select(ch, RowPin(row.Index), true);
 	    }
+	    } finally { fSelecting = false; }
 	    Redraw();
 	}
 

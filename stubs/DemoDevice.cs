@@ -6,8 +6,7 @@
 //   channel runs, else the channel's demo signal (type, frequency, amplitude, noise of the scope
 //   configuration); scope input 2 reads the demo circuit (DemoDevice.Circuit.cs) while wavegen
 //   channel 2 is off; the scope conditions them to its range, offset and resolution;
-// - logic pins read the static I/O outputs, then the pattern generator; other pins show a 1 MHz
-//   binary counter, and the top pin shows scope input 1 > 0 V;
+// - logic pins read the static I/O outputs, then the pattern generator; other pins read low;
 // - supplies read back their set values, voltmeters read the scope inputs;
 // - calibration images are kept per model and id for the session.
 //
@@ -1061,15 +1060,15 @@ namespace Instrumentation
 		/// <summary>Logic pins at time t.</summary>
 		public static uint DigitalIn(double t)
 		{
-			// 1 MHz binary counter on the lower pins, the top pin follows scope input 1.
-			uint v = (uint)((ulong)Math.Floor(Math.Max(0, t) * 1e6) & 0x7FFF);
-			if (AnalogIn(0, t) > 0) v |= 1u << (cPins - 1);
+			// A pin no instrument drives reads low.
+			uint v = 0;
 			if (numCfg) {
 				double tRun;
 				sbyte st = NumState(t, out tRun);
 				for (int i = 0; i < cPins; i++) {
 					if ((numEnable & (1u << i)) == 0) continue;
 					bool f = st == 3 ? PatternPin(i, t - tRun) : numIdle[i] != 0;
+					if (numOutput[i] == 1) f = false;	// an open drain 1 is undriven
 					if (f) v |= 1u << i; else v &= ~(1u << i);
 				}
 			}
@@ -1084,7 +1083,7 @@ namespace Instrumentation
 		static int numRepeat;
 		static byte numSrc;
 		static uint numEnable;
-		static byte[] numType = new byte[32], numInit = new byte[32], numIdle = new byte[32];
+		static byte[] numType = new byte[32], numInit = new byte[32], numIdle = new byte[32], numOutput = new byte[32];
 		static uint[] numDiv = new uint[32], numLow = new uint[32], numHigh = new uint[32], numCount = new uint[32];
 		static uint[] numCustom;
 
@@ -1105,6 +1104,7 @@ namespace Instrumentation
 					numCount[i] = pcfg->rgCountInit[i];
 					numInit[i] = pcfg->rgfInitHigh[i];
 					numIdle[i] = pcfg->rgfIdleHigh[i];
+					numOutput[i] = pcfg->rgOutput[i];
 				}
 				numCustom = null;
 				if (pcfg->cCustom > 0 && pcfg->rgdwCustom != null) {
