@@ -21,6 +21,7 @@ namespace Instrumentation
 		public static void Grid(Graphics g, OOBode Bode, int w, int h, bool fLogX)
 		{
 			Pen pen = Bode.DrawAxis.pen;
+			pen.Width = (float)Bode.DrawStyle.GridWidth;
 			for (int i = 1; i < 10; i++)
 			{
 				float y = (float)(1.0 * h * i / 10);
