@@ -52,6 +52,7 @@ namespace Instrumentation
 				mnuFileExit.Image = Utils.imgList["delete"];
 				mnuHelp = new MenuHelp(this, helpHover, "bode");
 				menuStrip1.Items.Add(mnuHelp);
+				AddOptions();
 				Utils.Helper.frmHelp = this;
 
 				Bode = new OOBode(this, null);
@@ -298,6 +299,12 @@ namespace Instrumentation
 		{
 			LoadSettings(cfg, "bode");
 		}
+
+		/// <summary>
+		/// The Settings menu with Options, from FrmBode.Options.cs, which comes with the option
+		/// pages of src/Option.cs that FrmBodeOptions shows.
+		/// </summary>
+		partial void AddOptions();
 
 		/// <summary>
 		/// Detaches from the model, then disposes the views, the dock manager, the model and the
