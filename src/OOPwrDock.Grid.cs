@@ -16,6 +16,7 @@ namespace Instrumentation {
         /// </summary>
         protected void DrawPlot(Graphics g, int w, int h) {
             g.FillRectangle(pAcq.DrawBack.brush, 0, 0, w, h);
+            pAcq.DrawAxis.pen.Width = (float)pAcq.DrawStyle.GridWidth;
             for (int i = 0; i <= 10; i++) {
                 float x = (w - 1) * i / 10f;
                 float y = (h - 1) * i / 10f;
