@@ -12,6 +12,8 @@ namespace Instrumentation
 		private BackgroundWorker bw;
 		private FrmLoad frmLoad;
 		private ManualResetEvent evLoad = new ManualResetEvent(false);
+		// Set once the splash has gone; the log box is then the main thread's own.
+		private bool fHidden;
 
 		public FrmLoader()
 		{
@@ -77,6 +79,13 @@ namespace Instrumentation
 
 		public void Show(Form frmParent, bool fCancel, String sz, ContentAlignment ca)
 		{
+			// After start-up the log box is made again on the calling (main) thread, with no
+			// second message loop.
+			if (frmLoad == null && fHidden) {
+				frmLoad = new FrmLoad();
+				IntPtr h = frmLoad.Handle;
+				frmLoad.VisibleLog(false);
+			}
 			if (frmLoad != null) {
 				// Without a parent form, an empty location and size are passed on.
 				object[] o = new object[] { sz, fCancel, (frmParent != null) ? frmParent.Location : Point.Empty, (frmParent != null) ? frmParent.Size : Size.Empty, ca };
@@ -123,10 +132,11 @@ namespace Instrumentation
 			// Mono's X11 driver reads the events of every window through one connection, so a
 			// second message loop left running takes events the main thread waits for, and the
 			// main thread hangs. The loader's loop ends once the splash is hidden.
-			if (frmLoad != null) {
+			if (frmLoad != null && !fHidden) {
 				frmLoad.Invoke(new MethodInvoker(Application.ExitThread));
 				frmLoad = null;
 			}
+			fHidden = true;
 		}
 
 		public bool Cancel()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using System.Net;
@@ -42,12 +43,20 @@ namespace Instrumentation
             tmrStatus_Tick(null, null);
             tmrStatus.Start();
 
+            // The workspaces named on the command line, else the windows of the last session.
+            if (rgszStartFiles.Count == 0)
+                Items.LoadSettings(Utils.cfgLast, false);
             Utils.frmLoader.Hide();
+            for (int i = 0; i < rgszStartFiles.Count; i++)
+                OpenWorkspace(rgszStartFiles[i]);
         }
 
         private void FrmMain2_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // A window that refuses to close keeps the program running.
+            // The open windows are the next start's; a window that refuses to close keeps the
+            // program running.
+            if (Items != null)
+                Items.SaveSettings(Utils.cfgLast, false);
             if (Items != null && !Items.CloseAll())
             {
                 e.Cancel = true;
@@ -181,6 +190,87 @@ namespace Instrumentation
         }
 
         /* ---------------------------------------------------------------- */
+        /* workspace                                                        */
+        /* ---------------------------------------------------------------- */
+
+        /// <summary>
+        /// Closes the present windows and opens those of the workspace szFile, logging them in
+        /// the loader window. A file that is no workspace is refused with a message.
+        /// </summary>
+        public bool OpenWorkspace(string szFile)
+        {
+            AppSettings cfg = new AppSettings("");
+            try
+            {
+                if (!cfg.Open(szFile, false) || cfg.Get("main.windows") == null)
+                {
+                    Utils.ShowWarning(this, szFile + " is not a workspace.");
+                    return false;
+                }
+                if (!Items.CloseAll())
+                    return false;
+                Utils.frmLoader.Show(this, true, "Opening " + Path.GetFileName(szFile), System.Drawing.ContentAlignment.MiddleCenter);
+                Items.LoadSettings(cfg, true);
+                Stick.LoadSettings(cfg);
+                Utils.frmLoader.Hide();
+                return true;
+            }
+            finally
+            {
+                cfg.Close();
+            }
+        }
+
+        /// <summary>
+        /// Writes every open instrument window into the workspace szFile. nSaveData is the size
+        /// picked in the save dialog: 2 Standard, 1 Reduced, 0 Minimal.
+        /// </summary>
+        public bool SaveWorkspace(string szFile, int nSaveData)
+        {
+            AppSettings cfg = new AppSettings("");
+            try
+            {
+                cfg.Open(szFile, true);
+                cfg.SaveData = nSaveData;
+                Items.SaveSettings(cfg, true);
+                Stick.SaveSettings(cfg);
+                return cfg.Save();
+            }
+            finally
+            {
+                cfg.Close();
+            }
+        }
+
+        private void btnOpen_Click(object sender, EventArgs e)
+        {
+            if (DialogResult.OK == dlgOpen.ShowDialog(this))
+                OpenWorkspace(dlgOpen.FileName);
+        }
+
+        private void btnSave_Click(object sender, EventArgs e)
+        {
+            // The filter lists Standard, Reduced and Minimal.
+            if (DialogResult.OK == dlgSave.ShowDialog(this))
+                SaveWorkspace(dlgSave.FileName, 3 - dlgSave.FilterIndex);
+        }
+
+        private void FrmMain2_DragOver(object sender, DragEventArgs e)
+        {
+            e.Effect = DragDropEffects.None;
+            string[] rgsz = e.Data.GetData(DataFormats.FileDrop) as string[];
+            if (rgsz != null && rgsz.Length == 1 && File.Exists(rgsz[0]))
+                e.Effect = DragDropEffects.Copy;
+        }
+
+        private void FrmMain2_DragDrop(object sender, DragEventArgs e)
+        {
+            string[] rgsz = e.Data.GetData(DataFormats.FileDrop) as string[];
+            if (rgsz != null && rgsz.Length == 1)
+                OpenWorkspace(rgsz[0]);
+        }
+
+        /* ---------------------------------------------------------------- */
         /* help                                                             */
         /* ---------------------------------------------------------------- */
 
@@ -209,21 +299,6 @@ namespace Instrumentation
         {
         }
 
-        private void btnOpen_Click(object sender, EventArgs e)
-        {
-        }
-
-        private void btnSave_Click(object sender, EventArgs e)
-        {
-        }
-
-        private void FrmMain2_DragOver(object sender, DragEventArgs e)
-        {
-        }
-
-        private void FrmMain2_DragDrop(object sender, DragEventArgs e)
-        {
-        }
 
         private void mnuDevice_Click(object sender, EventArgs e)
         {

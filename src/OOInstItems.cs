@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace Instrumentation
@@ -103,14 +104,109 @@ namespace Instrumentation
         /// </summary>
         public Form New(OOInstItem item)
         {
+            return New(item, null);
+        }
+
+        /// <summary>
+        /// As New(item), and the window loads cfg (a workspace's store of that window) before it
+        /// shows.
+        /// </summary>
+        public Form New(OOInstItem item, AppSettings cfg)
+        {
             int n = 1;
             while (item.rgfrm.ContainsValue(n)) n++;
 
             Form frm = item.fnNew("", item.szName + " " + n);
+            if (cfg != null)
+                CallSettings(frm, "LoadSettings", cfg);
             item.rgfrm.Add(frm, n);
             frm.FormClosed += delegate { item.rgfrm.Remove(frm); };
             frm.Show();
             return frm;
+        }
+
+        /// <summary>
+        /// Every instrument window has SaveSettings(AppSettings) and LoadSettings(AppSettings),
+        /// which use the window's own key.
+        /// </summary>
+        static void CallSettings(Form frm, string szMethod, AppSettings cfg)
+        {
+            MethodInfo mi = frm.GetType().GetMethod(szMethod, new Type[] { typeof(AppSettings) });
+            if (mi != null)
+                mi.Invoke(frm, new object[] { cfg });
+        }
+
+        /// <summary>
+        /// The open windows in the order they are listed: by instrument, then by number.
+        /// </summary>
+        List<KeyValuePair<OOInstItem, Form>> Windows()
+        {
+            List<KeyValuePair<OOInstItem, Form>> rg = new List<KeyValuePair<OOInstItem, Form>>();
+            for (int i = 0; i < rgItem.Count; i++)
+            {
+                List<KeyValuePair<Form, int>> rgfrm = new List<KeyValuePair<Form, int>>(rgItem[i].rgfrm);
+                rgfrm.Sort((a, b) => a.Value.CompareTo(b.Value));
+                for (int j = 0; j < rgfrm.Count; j++)
+                    rg.Add(new KeyValuePair<OOInstItem, Form>(rgItem[i], rgfrm[j].Key));
+            }
+            return rg;
+        }
+
+        /// <summary>
+        /// Writes which windows are open under "main.windows" (instrument names). With fWindows
+        /// each window also saves itself into a store of its own, "window1", "window2"..., inside
+        /// cfg, as a workspace holds them; the last session leaves that to each window's close.
+        /// </summary>
+        public void SaveSettings(AppSettings cfg, bool fWindows)
+        {
+            List<KeyValuePair<OOInstItem, Form>> rg = Windows();
+            string[] rgsz = new string[rg.Count];
+            for (int i = 0; i < rg.Count; i++)
+            {
+                rgsz[i] = rg[i].Key.szName;
+                if (!fWindows)
+                    continue;
+                AppSettings sub = cfg.OpenSub("window" + (i + 1), true);
+                try
+                {
+                    CallSettings(rg[i].Value, "SaveSettings", sub);
+                    sub.Save();
+                }
+                finally
+                {
+                    sub.Close();
+                }
+            }
+            cfg.Set("main.windows", string.Join(",", rgsz));
+        }
+
+        /// <summary>
+        /// Opens the windows listed under "main.windows", each loading its own store when fWindows
+        /// (a workspace) or the last session otherwise. Each is logged in the loader window, whose
+        /// Cancel stops the rest. Returns false when cfg lists no windows: it is no workspace.
+        /// </summary>
+        public bool LoadSettings(AppSettings cfg, bool fWindows)
+        {
+            string[] rgsz = cfg.GetArray("main.windows");
+            if (rgsz == null)
+                return false;
+            for (int i = 0; i < rgsz.Length; i++)
+            {
+                OOInstItem item = rgItem.Find(it => it.szName == rgsz[i]);
+                if (item == null || Utils.frmLoader.Cancel())
+                    continue;
+                Utils.frmLoader.AddLog(Environment.NewLine + item.szName);
+                AppSettings sub = fWindows ? cfg.OpenSub("window" + (i + 1), false) : null;
+                try
+                {
+                    New(item, sub);
+                }
+                finally
+                {
+                    if (sub != null) sub.Close();
+                }
+            }
+            return true;
         }
 
         /// <summary>

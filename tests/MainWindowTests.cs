@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Instrumentation;
+using Xunit;
+
+/// <summary>
+/// The main window's own jobs: workspace and last session, options, help in the browser,
+/// feedback, updates, device manager, device settings, trigger board and calibration.
+/// </summary>
+public class MainWindowTests
+{
+    /* ---- helpers ---- */
+
+    /// <summary>Calls a handler of o that the user's input would run.</summary>
+    static object Call(object o, string szName, params object[] rg)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            System.Reflection.MethodInfo mi = t.GetMethod(szName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+            if (mi != null) return mi.Invoke(o, rg);
+        }
+        throw new MissingMethodException(szName);
+    }
+
+    static Form Find(string szType)
+    {
+        return Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == szType && f.Visible);
+    }
+
+    /// <summary>
+    /// Starts a on the UI thread, waits for the modal window of type szType it opens, runs
+    /// check on it there, and closes it.
+    /// </summary>
+    static void Modal(Action a, string szType, Action<Form> check)
+    {
+        IAsyncResult ar = App.Main.BeginInvoke(a);
+        Assert.True(App.WaitFor(() => Find(szType) != null, 10000), szType + " did not open");
+        App.Ui(() => { Form f = Find(szType); check(f); f.Close(); });
+        App.Main.EndInvoke(ar);
+    }
+
+    static string Temp(string szExt)
+    {
+        return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + szExt);
+    }
+
+    static OOInstItems Items { get { return App.Field<OOInstItems>(App.Main, "Items"); } }
+
+    static Form[] Windows() { return App.Ui(() => Items.rgItem.SelectMany(i => i.rgfrm.Keys).ToArray()); }
+
+    static void CloseAll() { App.Ui(() => Assert.True(Items.CloseAll())); }
+
+    static void Drop(string szFile)
+    {
+        DataObject d = new DataObject(DataFormats.FileDrop, new string[] { szFile });
+        Call(App.Main, "FrmMain2_DragDrop", App.Main, new DragEventArgs(d, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+    }
+
+    /* ---- workspace and last session ---- */
+
+    [Fact]
+    public void WorkspaceBringsBackScopeAndWavegenWithTheirSettings()
+    {
+        CloseAll();
+        FrmOsc2 osc = (FrmOsc2)App.Open("Scope");
+        App.Open("Wavegen");
+        App.Ui(() => App.Field<OOScopeControl>(osc, "pModel").pChannels[0].Range.Value = 20);
+        string sz = Temp(".dwfwork");
+        Assert.True(App.Ui(() => App.Main.SaveWorkspace(sz, 2)));
+        CloseAll();
+        // The scope's last settings differ from the workspace's.
+        App.Ui(() => Utils.cfgLast.RemoveKeys("osc."));
+
+        App.Ui(() => Drop(sz));
+        Form[] rgfrm = Windows();
+        Assert.Equal(new[] { "Scope 1", "Wavegen 1" }, rgfrm.Select(f => f.Text).OrderBy(s => s).ToArray());
+        osc = (FrmOsc2)rgfrm.First(f => f is FrmOsc2);
+        Assert.Equal("2 V/div", App.Ui(() => App.Field<OOScopeControl>(osc, "pModel").pChannels[0].Range.Text));
+
+        // Opening it again replaces the windows rather than adding to them.
+        App.Ui(() => App.Main.OpenWorkspace(sz));
+        Assert.Equal(2, Windows().Length);
+        CloseAll();
+    }
+
+    [Fact]
+    public void FileThatIsNoWorkspaceIsRefused()
+    {
+        CloseAll();
+        App.Open("Wavegen");
+        string sz = Temp(".txt");
+        File.WriteAllText(sz, "not a workspace");
+        Modal(() => Drop(sz), "MessageBoxForm", f => Assert.Equal("Warning", f.Text));
+        // The present windows stay.
+        Assert.Single(Windows());
+        CloseAll();
+    }
+
+    [Fact]
+    public void LastSessionListsTheOpenWindowsForTheNextStart()
+    {
+        CloseAll();
+        App.Open("Scope");
+        App.Open("Wavegen");
+        App.Ui(() => Items.SaveSettings(Utils.cfgLast, false));
+        CloseAll();
+        Assert.Equal(new[] { "Scope", "Wavegen" }, App.Ui(() => Utils.cfgLast.GetArray("main.windows")));
+        App.Ui(() => Items.LoadSettings(Utils.cfgLast, false));
+        Assert.Equal(new[] { "Scope 1", "Wavegen 1" }, Windows().Select(f => f.Text).OrderBy(s => s).ToArray());
+        CloseAll();
+    }
+}
