@@ -86,6 +86,11 @@ namespace Instrumentation
             }
             if (frmFeedback != null) frmFeedback.Dispose();
             if (frmDeviceSettings != null) frmDeviceSettings.Dispose();
+            unsafe
+            {
+                if (pdevinfo16 != null) Module1.delete(pdevinfo16);
+                pdevinfo16 = null;
+            }
             if (components != null) components.Dispose();
         }
 
@@ -271,6 +276,36 @@ namespace Instrumentation
         }
 
         /* ---------------------------------------------------------------- */
+        /* device                                                           */
+        /* ---------------------------------------------------------------- */
+
+        private unsafe void mnuDevice_Click(object sender, EventArgs e)
+        {
+            if (pdevinfo16 == null)
+                pdevinfo16 = (_DEVINFOS*)Module1.@new(16 * sizeof(_DEVINFOS));
+            using (FrmDeviceManager frm = new FrmDeviceManager(pdevinfo16))
+                frm.ShowDialog(this);
+            tmrStatus_Tick(null, null);
+        }
+
+        private void mnuDeviceSettings_Click(object sender, EventArgs e)
+        {
+            if (frmDeviceSettings == null)
+                frmDeviceSettings = new FrmSelectTriggers();
+            frmDeviceSettings.DevInit();
+            frmDeviceSettings.ShowDialog(this);
+        }
+
+        /// <summary>
+        /// The PC trigger: a one-shot flag of the device configuration, cleared by the device.
+        /// </summary>
+        private unsafe void btnTrigPC_Click(object sender, EventArgs e)
+        {
+            OOControl.cfginst->fTriggerPC = 1;
+            OOControl.DeviceConfig();
+        }
+
+        /* ---------------------------------------------------------------- */
         /* help                                                             */
         /* ---------------------------------------------------------------- */
 
@@ -300,17 +335,6 @@ namespace Instrumentation
         }
 
 
-        private void mnuDevice_Click(object sender, EventArgs e)
-        {
-        }
-
-        private void mnuDeviceSettings_Click(object sender, EventArgs e)
-        {
-        }
-
-        private void btnTrigPC_Click(object sender, EventArgs e)
-        {
-        }
 
         private void btnSettings_Click(object sender, EventArgs e)
         {

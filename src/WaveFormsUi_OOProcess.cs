@@ -71,6 +71,37 @@ namespace Instrumentation
                 return false;
             }
         }
+
+        /// <summary>
+        /// The records of the other running instances; a record whose process has ended is
+        /// skipped.
+        /// </summary>
+        public static System.Collections.Generic.List<ProcInfo> Others()
+        {
+            System.Collections.Generic.List<ProcInfo> rg = new System.Collections.Generic.List<ProcInfo>();
+            if (!Directory.Exists(szPDir))
+                return rg;
+            int pidSelf = System.Diagnostics.Process.GetCurrentProcess().Id;
+            foreach (string sz in Directory.GetFiles(szPDir, "*.txt"))
+            {
+                try
+                {
+                    string[] rgsz;
+                    using (StreamReader sr = new StreamReader(new FileStream(sz, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete)))
+                        rgsz = sr.ReadToEnd().Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+                    ProcInfo pi = new ProcInfo();
+                    pi.pid = int.Parse(rgsz[0]);
+                    pi.index = int.Parse(rgsz[1]);
+                    pi.device = rgsz[2];
+                    if (pi.pid != pidSelf && !System.Diagnostics.Process.GetProcessById(pi.pid).HasExited)
+                        rg.Add(pi);
+                }
+                catch (Exception)
+                {
+                }
+            }
+            return rg;
+        }
     }
     /// end OOProcess
 }

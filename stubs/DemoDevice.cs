@@ -1257,9 +1257,9 @@ namespace Instrumentation
 		{
 			long key = ((long)model << 32) | (uint)id;
 			byte[] rgb;
-			// A fresh image is all zero: no correction.
+			// A fresh image holds the factory calibration.
 			if (!rgCal.TryGetValue(key, out rgb)) {
-				rgb = new byte[CalSize(model)];
+				rgb = CalFactory();
 				rgCal[key] = rgb;
 			}
 			return rgb;

@@ -11,6 +11,22 @@ namespace Instrumentation
         public static unsafe void SelectDevice()
         {
             DemoDevice.Open(dinstinfo, stsinst);
+            // This instance's record says which device it holds; a record taken by another
+            // running instance moves to the next free index.
+            if (!OOProcess.Update(DeviceSN))
+                for (int i = 1; i < 16 && !OOProcess.Update(i, DeviceSN); i++) ;
+            raise_EventDevice();
+        }
+
+        /// <summary>
+        /// Stops the instruments as DeviceStop does, releases the device and tells the
+        /// instruments it is gone.
+        /// </summary>
+        public static unsafe void DeviceClose()
+        {
+            DeviceStop(true);
+            Module1.FDinstClose(1, dinstinfo);
+            OOProcess.Update("");
             raise_EventDevice();
         }
     }

@@ -111,4 +111,72 @@ public class MainWindowTests
         Assert.Equal(new[] { "Scope 1", "Wavegen 1" }, Windows().Select(f => f.Text).OrderBy(s => s).ToArray());
         CloseAll();
     }
+
+    /* ---- device manager, device settings, trigger board ---- */
+
+    [Fact]
+    public void DeviceManagerListsClosesAndOpensTheDemoDevice()
+    {
+        CloseAll();
+        FrmOsc2 osc = (FrmOsc2)App.Open("Scope");
+        OOScopeControl m = App.Field<OOScopeControl>(osc, "pModel");
+        App.Ui(() => m.Run());
+        Modal(() => Call(App.Main, "mnuDevice_Click", null, EventArgs.Empty), "FrmDeviceManager", f =>
+        {
+            ListView lvw = App.Field<ListView>(f, "lvw");
+            Assert.Equal(new[] { "Demo", "DEMO0001", "Open" }, lvw.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(i => i.Text).ToArray());
+            App.Field<Button>(f, "btnClose").PerformClick();
+            Assert.Equal("Free", lvw.Items[0].SubItems[2].Text);
+            Assert.False(App.Field<Button>(f, "btnCalib").Enabled);
+        });
+        Assert.Equal("Not Connected", App.Ui(() => App.Field<ToolStripStatusLabel>(App.Main, "lblSts").Text));
+        Assert.True(App.WaitFor(() => !m.IsRunning, 5000), "the scope still runs");
+        Modal(() => Call(App.Main, "mnuDevice_Click", null, EventArgs.Empty), "FrmDeviceManager", f =>
+        {
+            App.Field<Button>(f, "btnOpen").PerformClick();
+            Assert.Equal("Open", App.Field<ListView>(f, "lvw").Items[0].SubItems[2].Text);
+        });
+        App.Ui(() => Assert.StartsWith("Connected to Demo", App.Field<ToolStripStatusLabel>(App.Main, "lblSts").Text));
+        CloseAll();
+    }
+
+    [Fact]
+    public void DeviceSettingsAreAppliedAndShownAgain()
+    {
+        Modal(() => Call(App.Main, "mnuDeviceSettings_Click", null, EventArgs.Empty), "FrmSelectTriggers", f =>
+        {
+            OODvcConfigEE cfg = (OODvcConfigEE)App.Field<PropertyGrid>(f, "pgd").SelectedObject;
+            cfg.Watchdog = false;
+            cfg.T1 = TTrigPinEE.Oscilloscope;
+            App.Field<Button>(f, "btnApply").PerformClick();
+        });
+        Modal(() => Call(App.Main, "mnuDeviceSettings_Click", null, EventArgs.Empty), "FrmSelectTriggers", f =>
+        {
+            OODvcConfigEE cfg = (OODvcConfigEE)App.Field<PropertyGrid>(f, "pgd").SelectedObject;
+            Assert.False(cfg.Watchdog);
+            Assert.Equal(TTrigPinEE.Oscilloscope, cfg.T1);
+            cfg.Watchdog = true;
+            cfg.T1 = TTrigPinEE.Input;
+            App.Field<Button>(f, "btnApply").PerformClick();
+        });
+    }
+
+    [Fact]
+    public void TriggerBoardStartsScopeArmedOnThePcTrigger()
+    {
+        CloseAll();
+        FrmOsc2 osc = (FrmOsc2)App.Open("Scope");
+        OOScopeControl m = App.Field<OOScopeControl>(osc, "pModel");
+        App.Ui(() =>
+        {
+            m.pChannels.TriggerChannel.Text = OOControl.szTSPC;
+            m.pChannels.TriggerMode.Text = OOScopeValueTriggerMode.szNormal;
+            m.Single();
+        });
+        App.Wait(500);
+        Assert.True(App.Ui(() => m.IsRunning), "captured with no trigger");
+        App.Ui(() => Call(App.Main, "btnTrigPC_Click", null, EventArgs.Empty));
+        Assert.True(App.WaitFor(() => !m.IsRunning, 5000), "the PC trigger did not start the capture");
+        CloseAll();
+    }
 }
