@@ -179,4 +179,65 @@ public class MainWindowTests
         Assert.True(App.WaitFor(() => !m.IsRunning, 5000), "the PC trigger did not start the capture");
         CloseAll();
     }
+
+    /* ---- calibration ---- */
+
+    static FrmCalib OpenCalib()
+    {
+        FrmCalib f = App.Ui(() => { FrmCalib frm = new FrmCalib(); frm.Show(); return frm; });
+        Assert.True(App.WaitFor(() => App.Field<DataGridView>(f, "dgvCalib").Rows.Count > 0, 5000), "no parameters");
+        return f;
+    }
+
+    /// <summary>The additive correction of the first parameter row, as the grid shows it.</summary>
+    static DataGridViewCell Additive(FrmCalib f) { return App.Field<DataGridView>(f, "dgvCalib").Rows[0].Cells[0]; }
+
+    static void Edit(FrmCalib f, string sz)
+    {
+        Additive(f).Value = sz;
+        Call(f, "dgvCalib_CellValidating", null, new DataGridViewCellEventArgs(0, 0));
+    }
+
+    [Fact]
+    public void CalibrationIsAppliedBackedUpResetAndRestored()
+    {
+        FrmCalib f = OpenCalib();
+        float fFactory = App.Ui(() => (float)Additive(f).Value);
+        Assert.NotEqual(0f, fFactory);
+        App.Ui(() =>
+        {
+            Edit(f, "0.5");
+            Call(f, "btnApply_Click", null, EventArgs.Empty);
+            f.Close();
+        });
+        f = OpenCalib();
+        string sz = Temp(".dcb");
+        App.Ui(() =>
+        {
+            Assert.Equal(0.5f, (float)Additive(f).Value);
+            f.SaveBackup(sz);
+            Call(f, "btnResetAll_Click", null, EventArgs.Empty);
+            Assert.Equal(0f, (float)Additive(f).Value);
+            f.OpenBackup(sz);
+            Assert.Equal(0.5f, (float)Additive(f).Value);
+            Call(f, "btnFactory_Click", null, EventArgs.Empty);
+            Assert.Equal(fFactory, (float)Additive(f).Value);
+            Call(f, "btnApply_Click", null, EventArgs.Empty);
+            f.Close();
+        });
+    }
+
+    [Fact]
+    public void CalibrationRefusesValueThatIsNoNumberAndBackupOfAnotherKind()
+    {
+        FrmCalib f = OpenCalib();
+        float fValue = App.Ui(() => (float)Additive(f).Value);
+        Modal(() => Edit(f, "abc"), "MessageBoxForm", m => Assert.Equal("Warning", m.Text));
+        Assert.Equal(fValue, App.Ui(() => (float)Additive(f).Value));
+        string sz = Temp(".dcb");
+        File.WriteAllText(sz, "not a backup");
+        Modal(() => f.OpenBackup(sz), "MessageBoxForm", m => Assert.Equal("Warning", m.Text));
+        Assert.Equal(fValue, App.Ui(() => (float)Additive(f).Value));
+        App.Ui(() => f.Close());
+    }
 }
