@@ -20,6 +20,9 @@ namespace Instrumentation
             {
                 InitializeComponent();
                 Icon = Utils.imgList.DigiIcon;
+                // Mono raises CellValidated before the typed text reaches the cell; the end of
+                // the edit comes after it.
+                dgvCalib.CellEndEdit += new DataGridViewCellEventHandler(dgvCalib_CellValidating);
                 fSuccess = true;
             }
             finally
@@ -88,9 +91,12 @@ namespace Instrumentation
                 Utils.ShowWarning(this, "The calibration of the device could not be read.");
         }
 
-        static unsafe object Cell(float* p)
+        /// <summary>
+        /// Cells hold text, so that whatever is typed reaches dgvCalib_CellValidating.
+        /// </summary>
+        static unsafe string Cell(float* p)
         {
-            return (p == null) ? null : (object)*p;
+            return (p == null) ? null : (*p).ToString(Utils.NumberFormat);
         }
 
         /// <summary>
@@ -103,7 +109,7 @@ namespace Instrumentation
             OOCalsRVGO[] rg = cals.CalibList;
             for (int i = 0; i < rg.Length; i++)
             {
-                DataGridViewRow row = dgvCalib.Rows[dgvCalib.Rows.Add(Cell(rg[i].padd), Cell(rg[i].pgain), Cell(rg[i].poffset), (rg[i].ptemp == null) ? null : (object)(*rg[i].ptemp / 2.0))];
+                DataGridViewRow row = dgvCalib.Rows[dgvCalib.Rows.Add(Cell(rg[i].padd), Cell(rg[i].pgain), Cell(rg[i].poffset), (rg[i].ptemp == null) ? null : (*rg[i].ptemp / 2.0).ToString(Utils.NumberFormat))];
                 row.HeaderCell.Value = rg[i].SName;
                 row.Tag = rg[i];
                 row.Cells[0].ReadOnly = rg[i].padd == null;
@@ -209,9 +215,9 @@ namespace Instrumentation
                 return;
             float* p = (e.ColumnIndex == 0) ? c.padd : (e.ColumnIndex == 1) ? c.pgain : c.poffset;
             double v;
-            if (!double.TryParse(Convert.ToString(cell.Value, Utils.NumberFormat), NumberStyles.Float, Utils.NumberFormat, out v))
+            if (!double.TryParse(cell.Value as string, NumberStyles.Float, Utils.NumberFormat, out v))
             {
-                cell.Value = (e.ColumnIndex == 3) ? (object)(*c.ptemp / 2.0) : (object)*p;
+                cell.Value = (e.ColumnIndex == 3) ? (*c.ptemp / 2.0).ToString(Utils.NumberFormat) : Cell(p);
                 Utils.ShowWarning(this, "The value must be a number.");
                 return;
             }

@@ -159,7 +159,6 @@ namespace Instrumentation
             // 
             // btnOk
             // 
-            this.btnOk.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.btnOk.DialogResult = DialogResult.OK;
             this.btnOk.Location = new Point(317, 6);
             this.btnOk.Size = new Size(75, 23);

@@ -77,7 +77,6 @@ namespace Instrumentation
             // 
             // btnApply
             // 
-            this.btnApply.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.btnApply.Location = new Point(216, 6);
             this.btnApply.Size = new Size(75, 23);
             this.btnApply.Name = "btnApply";
@@ -86,7 +85,6 @@ namespace Instrumentation
             // 
             // btnOk
             // 
-            this.btnOk.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.btnOk.DialogResult = DialogResult.OK;
             this.btnOk.Location = new Point(297, 6);
             this.btnOk.Size = new Size(75, 23);

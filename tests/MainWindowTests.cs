@@ -192,6 +192,8 @@ public class MainWindowTests
     /// <summary>The additive correction of the first parameter row, as the grid shows it.</summary>
     static DataGridViewCell Additive(FrmCalib f) { return App.Field<DataGridView>(f, "dgvCalib").Rows[0].Cells[0]; }
 
+    static float Value(FrmCalib f) { return float.Parse((string)Additive(f).Value, Utils.NumberFormat); }
+
     static void Edit(FrmCalib f, string sz)
     {
         Additive(f).Value = sz;
@@ -202,7 +204,7 @@ public class MainWindowTests
     public void CalibrationIsAppliedBackedUpResetAndRestored()
     {
         FrmCalib f = OpenCalib();
-        float fFactory = App.Ui(() => (float)Additive(f).Value);
+        float fFactory = App.Ui(() => Value(f));
         Assert.NotEqual(0f, fFactory);
         App.Ui(() =>
         {
@@ -214,14 +216,14 @@ public class MainWindowTests
         string sz = Temp(".dcb");
         App.Ui(() =>
         {
-            Assert.Equal(0.5f, (float)Additive(f).Value);
+            Assert.Equal(0.5f, Value(f));
             f.SaveBackup(sz);
             Call(f, "btnResetAll_Click", null, EventArgs.Empty);
-            Assert.Equal(0f, (float)Additive(f).Value);
+            Assert.Equal(0f, Value(f));
             f.OpenBackup(sz);
-            Assert.Equal(0.5f, (float)Additive(f).Value);
+            Assert.Equal(0.5f, Value(f));
             Call(f, "btnFactory_Click", null, EventArgs.Empty);
-            Assert.Equal(fFactory, (float)Additive(f).Value);
+            Assert.Equal(fFactory, Value(f));
             Call(f, "btnApply_Click", null, EventArgs.Empty);
             f.Close();
         });
@@ -231,13 +233,13 @@ public class MainWindowTests
     public void CalibrationRefusesValueThatIsNoNumberAndBackupOfAnotherKind()
     {
         FrmCalib f = OpenCalib();
-        float fValue = App.Ui(() => (float)Additive(f).Value);
+        float fValue = App.Ui(() => Value(f));
         Modal(() => Edit(f, "abc"), "MessageBoxForm", m => Assert.Equal("Warning", m.Text));
-        Assert.Equal(fValue, App.Ui(() => (float)Additive(f).Value));
+        Assert.Equal(fValue, App.Ui(() => Value(f)));
         string sz = Temp(".dcb");
         File.WriteAllText(sz, "not a backup");
         Modal(() => f.OpenBackup(sz), "MessageBoxForm", m => Assert.Equal("Warning", m.Text));
-        Assert.Equal(fValue, App.Ui(() => (float)Additive(f).Value));
+        Assert.Equal(fValue, App.Ui(() => Value(f)));
         App.Ui(() => f.Close());
     }
 }
