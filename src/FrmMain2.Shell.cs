@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Diagnostics;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using System.Net;
@@ -28,6 +29,7 @@ namespace Instrumentation
         {
             // Every argument that is no option names a workspace to open.
             rgszStartFiles = new OptionSet().Parse(args != null ? args : new string[0]);
+            Utils.FNumberFormat = Utils.cfgLast.Get("main.numberformat", (int)TNumberFormat.System) == (int)TNumberFormat.EnglishUS;
 
             // The device is started as DeviceStart does it: the first configuration resumes the
             // clock that Init marked stopped, then the device is opened.
@@ -71,6 +73,17 @@ namespace Instrumentation
                 pEventPower = null;
             }
             tray.Visible = false;
+            // An update downloaded is installed now.
+            if (fdoupdateonexit.Length != 0)
+            {
+                try
+                {
+                    Process.Start(fdoupdateonexit);
+                }
+                catch (Win32Exception)
+                {
+                }
+            }
         }
 
         /// <summary>
@@ -306,8 +319,46 @@ namespace Instrumentation
         }
 
         /* ---------------------------------------------------------------- */
+        /* options, feedback                                                */
+        /* ---------------------------------------------------------------- */
+
+        private void btnSettings_Click(object sender, EventArgs e)
+        {
+            using (FrmMainOptions frm = new FrmMainOptions())
+                frm.ShowDialog(this);
+        }
+
+        private void btnFeedback_Click(object sender, EventArgs e)
+        {
+            frmFeedback.ShowDialog(this);
+        }
+
+        /* ---------------------------------------------------------------- */
         /* help                                                             */
         /* ---------------------------------------------------------------- */
+
+        /// <summary>
+        /// Writes the main window's help, as the help window shows it, into a page and opens it
+        /// in the system's browser.
+        /// </summary>
+        private void mnuHelpBrowse_Click(object sender, EventArgs e)
+        {
+            string szFile = Path.Combine(Path.GetTempPath(), "WaveForms.Help.html");
+            File.WriteAllText(szFile, "<html><head><title>Help - main</title></head><body><pre>" + WebUtility.HtmlEncode(Utils.Helper["main"]) + "</pre></body></html>");
+            // Mono opens no document through the shell; there the desktop's opener (xdg-open)
+            // is started.
+            ProcessStartInfo psi = new ProcessStartInfo(szFile);
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                psi = new ProcessStartInfo("xdg-open", "\"" + szFile + "\"") { UseShellExecute = false };
+            try
+            {
+                Process.Start(psi);
+            }
+            catch (Win32Exception)
+            {
+                Utils.ShowWarning(this, "No browser could be started on " + szFile + ".");
+            }
+        }
 
         private void btnHelp_Click(object sender, EventArgs e)
         {
@@ -330,46 +381,125 @@ namespace Instrumentation
         /* handlers whose jobs come with their own issues                   */
         /* ---------------------------------------------------------------- */
 
-        private void mnuHelpBrowse_Click(object sender, EventArgs e)
-        {
-        }
 
 
 
-        private void btnSettings_Click(object sender, EventArgs e)
-        {
-        }
-
-        private void btnFeedback_Click(object sender, EventArgs e)
-        {
-        }
 
         private void btnSys_Click(object sender, EventArgs e)
         {
         }
 
+
+        /* ---------------------------------------------------------------- */
+        /* updates                                                          */
+        /* ---------------------------------------------------------------- */
+
         private void btnUpdate_Click(object sender, EventArgs e)
         {
+            mnuCheckUpdates_Click(sender, e);
         }
 
+        /// <summary>
+        /// Asks the update address of the settings (main.update.address) for the latest version,
+        /// unless updates are disabled in the options or a check or download is under way.
+        /// </summary>
         private void mnuCheckUpdates_Click(object sender, EventArgs e)
         {
+            if ((TUpdateMode)Utils.cfgLast.Get("main.update.mode", (int)TUpdateMode.Enabled) == TUpdateMode.Disabled)
+            {
+                Utils.ShowWarning(this, "Updates are disabled in the options.");
+                return;
+            }
+            string szAddress = Utils.cfgLast.Get("main.update.address", "");
+            if (szAddress.Length == 0)
+            {
+                Utils.ShowWarning(this, "No update address is set (main.update.address).");
+                return;
+            }
+            if (workUpdate.IsBusy || wc.IsBusy)
+                return;
+            workUpdate.RunWorkerAsync(szAddress);
         }
 
+        /// <summary>
+        /// The update address names a text of "key=value" lines: version, file (beside the text),
+        /// size (bytes) and whatsnew. The result is the version.
+        /// </summary>
         private void workUpdate_DoWork(object sender, DoWorkEventArgs e)
         {
+            Uri uri = new Uri((string)e.Argument);
+            string szVersion = null;
+            using (WebClient wcInfo = new WebClient())
+            {
+                foreach (string szLine in wcInfo.DownloadString(uri).Split('\n'))
+                {
+                    int i = szLine.IndexOf('=');
+                    if (i < 0)
+                        continue;
+                    string szKey = szLine.Substring(0, i).Trim().ToLowerInvariant();
+                    string szVal = szLine.Substring(i + 1).Trim();
+                    if (szKey == "version") szVersion = szVal;
+                    else if (szKey == "file") { szUpdateFile = szVal; szUpdateLink = new Uri(uri, szVal).AbsoluteUri; }
+                    else if (szKey == "size") int.TryParse(szVal, out cbUpdateSize);
+                    else if (szKey == "whatsnew") szUpdateWhatsNew = szVal.Replace("\\n", Environment.NewLine);
+                }
+            }
+            e.Result = szVersion;
+        }
+
+        /// <summary>
+        /// True when szLatest names a later version than ver, e.g. 3.10 after 3.9.
+        /// </summary>
+        public static bool FNewer(string szLatest, Version ver)
+        {
+            Version verLatest;
+            return Version.TryParse(szLatest, out verLatest) && verLatest > ver;
         }
 
         private void workUpdate_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            Version ver = typeof(FrmMain2).Assembly.GetName().Version;
+            if (e.Error != null)
+            {
+                Utils.ShowWarning(this, "The update check failed: " + e.Error.Message);
+                return;
+            }
+            string szVersion = (string)e.Result;
+            if (!FNewer(szVersion, ver) || string.IsNullOrEmpty(szUpdateFile))
+            {
+                MessageBox.Show(this, "You have the latest version (" + ver + ").", "Check for Updates", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
+            if (DialogResult.Yes != MessageBox.Show(this, "Version " + szVersion + " is available." + Environment.NewLine + szUpdateWhatsNew + Environment.NewLine + Environment.NewLine + "Download " + szUpdateFile + "?", "Check for Updates", MessageBoxButtons.YesNo, MessageBoxIcon.Question))
+                return;
+            string szDir = Path.Combine(Path.GetTempPath(), "WaveForms.Update");
+            Directory.CreateDirectory(szDir);
+            pbar.Value = 0;
+            pbar.Visible = true;
+            startdownload = DateTime.Now.Ticks;
+            wc.DownloadFileAsync(new Uri(szUpdateLink), Path.Combine(szDir, Path.GetFileName(szUpdateFile)), Path.Combine(szDir, Path.GetFileName(szUpdateFile)));
         }
 
         private void wc_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
+            long cb = (e.TotalBytesToReceive > 0) ? e.TotalBytesToReceive : cbUpdateSize;
+            if (cb > 0)
+                pbar.Value = (int)Math.Min(100, e.BytesReceived * 100 / cb);
         }
 
+        /// <summary>
+        /// The file downloaded is the installer run when the program exits.
+        /// </summary>
         private void wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            pbar.Visible = false;
+            if (e.Error != null || e.Cancelled)
+            {
+                Utils.ShowWarning(this, "The download failed" + ((e.Error != null) ? ": " + e.Error.Message : "."));
+                return;
+            }
+            fdoupdateonexit = (string)e.UserState;
+            MessageBox.Show(this, szUpdateFile + " has been downloaded; it is installed when the program exits.", "Check for Updates", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
     }
 }

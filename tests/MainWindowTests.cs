@@ -242,4 +242,127 @@ public class MainWindowTests
         Assert.Equal(fValue, App.Ui(() => Value(f)));
         App.Ui(() => f.Close());
     }
+
+    /* ---- options, help, feedback, updates ---- */
+
+    static IAsyncResult Begin(Action a) { return App.Main.BeginInvoke(a); }
+
+    static Form WaitForm(string szType)
+    {
+        Assert.True(App.WaitFor(() => Find(szType) != null, 10000), szType + " did not open");
+        return App.Ui(() => Find(szType));
+    }
+
+    /// <summary>Answers the message box shown with the button szButton.</summary>
+    static void Answer(string szButton)
+    {
+        Form f = WaitForm("MessageBoxForm");
+        App.Ui(() =>
+        {
+            Button btn = f.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == szButton);
+            if (btn != null) btn.PerformClick(); else f.Close();
+        });
+        Assert.True(App.WaitFor(() => Find("MessageBoxForm") == null, 5000));
+    }
+
+    [Fact]
+    public void OptionsTurnSnappingOffAndKeepIt()
+    {
+        Modal(() => Call(App.Main, "btnSettings_Click", null, EventArgs.Empty), "FrmMainOptions", f =>
+        {
+            OOMainOptions o = (OOMainOptions)App.Field<PropertyGrid>(f, "pgd").SelectedObject;
+            o.Sticky = false;
+            o.NumberFormat = TNumberFormat.EnglishUS;
+        });
+        App.Ui(() =>
+        {
+            Type tStick = typeof(FrmMain2).Assembly.GetType("Instrumentation.Stick");
+            Assert.False((bool)tStick.GetProperty("Enabled").GetValue(null));
+            Assert.Equal("1.5 V", Utils.NiceValue(1.5, 0.1, "V"));
+            // Closing the main window keeps it for the next start.
+            tStick.GetMethod("SaveSettings").Invoke(null, new object[] { Utils.cfgLast });
+            Assert.False(Utils.cfgLast.Get("main.sticky", true));
+            new OOMainOptions().Sticky = true;
+            new OOMainOptions().NumberFormat = TNumberFormat.System;
+        });
+    }
+
+    [Fact]
+    public void HelpInBrowserWritesThePageAndStartsTheBrowserOnIt()
+    {
+        // A stand-in browser that notes what it was asked to open.
+        string szDir = Temp("");
+        Directory.CreateDirectory(szDir);
+        string szLog = Path.Combine(szDir, "opened.txt");
+        string szBrowser = Path.Combine(szDir, "xdg-open");
+        File.WriteAllText(szBrowser, "#!/bin/sh\necho \"$1\" > " + szLog + "\n");
+        System.Diagnostics.Process.Start("chmod", "+x " + szBrowser).WaitForExit();
+        Environment.SetEnvironmentVariable("PATH", szDir + ":" + Environment.GetEnvironmentVariable("PATH"));
+        App.Ui(() => Call(App.Main, "mnuHelpBrowse_Click", null, EventArgs.Empty));
+        Assert.True(App.WaitFor(() => File.Exists(szLog) && File.ReadAllText(szLog).Trim().Length > 0, 5000), "no browser started");
+        string szPage = File.ReadAllText(szLog).Trim();
+        Assert.Contains(App.Ui(() => Utils.Helper["main"]), File.ReadAllText(szPage));
+    }
+
+    [Fact]
+    public void FeedbackIsRefusedWhenEmptyAndWrittenToTheFeedbackFolder()
+    {
+        string szDir = Temp("");
+        Directory.CreateDirectory(szDir);
+        App.Ui(() => Utils.cfgLast.Set("main.feedback.address", new Uri(szDir + "/").AbsoluteUri));
+        IAsyncResult ar = Begin(() => Call(App.Main, "btnFeedback_Click", null, EventArgs.Empty));
+        FrmMainFeedback f = (FrmMainFeedback)WaitForm("FrmMainFeedback");
+        IAsyncResult arSend = Begin(() => App.Field<Button>(f, "btnSend").PerformClick());
+        Answer("OK");
+        App.Main.EndInvoke(arSend);
+        Assert.Empty(Directory.GetFiles(szDir));
+        App.Ui(() =>
+        {
+            App.Field<TextBox>(f, "txt").Text = "The scope is fine.";
+            App.Field<Button>(f, "btnSend").PerformClick();
+        });
+        App.Main.EndInvoke(ar);
+        Assert.Equal("The scope is fine.", File.ReadAllText(Directory.GetFiles(szDir).Single()));
+    }
+
+    /// <summary>An update folder whose latest version is szVersion, with its file.</summary>
+    static string UpdateFolder(string szVersion, int cb)
+    {
+        string szDir = Temp("");
+        Directory.CreateDirectory(szDir);
+        File.WriteAllBytes(Path.Combine(szDir, "setup.bin"), Enumerable.Range(0, cb).Select(i => (byte)i).ToArray());
+        File.WriteAllText(Path.Combine(szDir, "latest.txt"), "version=" + szVersion + "\nfile=setup.bin\nsize=" + cb + "\nwhatsnew=Faster scope.\n");
+        App.Ui(() => Utils.cfgLast.Set("main.update.address", new Uri(Path.Combine(szDir, "latest.txt")).AbsoluteUri));
+        return szDir;
+    }
+
+    [Fact]
+    public void UpdateCheckDownloadsANewerVersionAndSaysWhenCurrent()
+    {
+        string szDir = UpdateFolder("99.1", 300000);
+        App.Ui(() => Call(App.Main, "mnuCheckUpdates_Click", null, EventArgs.Empty));
+        Answer("Yes");
+        Answer("OK");
+        Assert.Equal(File.ReadAllBytes(Path.Combine(szDir, "setup.bin")), File.ReadAllBytes(FrmMain2.fdoupdateonexit));
+        Assert.Equal(100, App.Ui(() => App.Field<ToolStripProgressBar>(App.Main, "pbar").Value));
+        FrmMain2.fdoupdateonexit = "";
+
+        UpdateFolder(typeof(FrmMain2).Assembly.GetName().Version.ToString(), 10);
+        App.Ui(() => Call(App.Main, "mnuCheckUpdates_Click", null, EventArgs.Empty));
+        Assert.Equal("Check for Updates", WaitForm("MessageBoxForm").Text);
+        Answer("OK");
+
+        App.Ui(() => new OOMainOptions().Updates = TUpdateMode.Disabled);
+        Modal(() => Call(App.Main, "mnuCheckUpdates_Click", null, EventArgs.Empty), "MessageBoxForm", m => Assert.Equal("Warning", m.Text));
+        App.Ui(() => new OOMainOptions().Updates = TUpdateMode.Enabled);
+    }
+
+    [Fact]
+    public void VersionsCompareByTheirParts()
+    {
+        Assert.True(FrmMain2.FNewer("3.10", new Version(3, 9)));
+        Assert.False(FrmMain2.FNewer("3.9", new Version(3, 10)));
+        Assert.False(FrmMain2.FNewer("3.9", new Version(3, 9)));
+        Assert.False(FrmMain2.FNewer("latest", new Version(3, 9)));
+    }
 }
