@@ -45,10 +45,11 @@ namespace Instrumentation
             tmrStatus_Tick(null, null);
             tmrStatus.Start();
 
-            // The workspaces named on the command line, else the windows of the last session.
+            // The workspaces named on the command line, else the windows of the last session;
+            // windows are shown only once the splash's own message loop has ended.
+            Utils.frmLoader.Hide();
             if (rgszStartFiles.Count == 0)
                 Items.LoadSettings(Utils.cfgLast, false);
-            Utils.frmLoader.Hide();
             for (int i = 0; i < rgszStartFiles.Count; i++)
                 OpenWorkspace(rgszStartFiles[i]);
         }
