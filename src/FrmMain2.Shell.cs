@@ -79,7 +79,7 @@ namespace Instrumentation
             {
                 try
                 {
-                    Process.Start(fdoupdateonexit);
+                    OpenDocument(fdoupdateonexit);
                 }
                 catch (Win32Exception)
                 {
@@ -339,6 +339,18 @@ namespace Instrumentation
         /* ---------------------------------------------------------------- */
 
         /// <summary>
+        /// Opens a file as the desktop does. Mono opens no document through the shell; there the
+        /// desktop's opener (xdg-open) is started.
+        /// </summary>
+        static void OpenDocument(string szFile)
+        {
+            ProcessStartInfo psi = new ProcessStartInfo(szFile);
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                psi = new ProcessStartInfo("xdg-open", "\"" + szFile + "\"") { UseShellExecute = false };
+            Process.Start(psi);
+        }
+
+        /// <summary>
         /// Writes the main window's help, as the help window shows it, into a page and opens it
         /// in the system's browser.
         /// </summary>
@@ -346,14 +358,9 @@ namespace Instrumentation
         {
             string szFile = Path.Combine(Path.GetTempPath(), "WaveForms.Help.html");
             File.WriteAllText(szFile, "<html><head><title>Help - main</title></head><body><pre>" + WebUtility.HtmlEncode(Utils.Helper["main"]) + "</pre></body></html>");
-            // Mono opens no document through the shell; there the desktop's opener (xdg-open)
-            // is started.
-            ProcessStartInfo psi = new ProcessStartInfo(szFile);
-            if (Environment.OSVersion.Platform == PlatformID.Unix)
-                psi = new ProcessStartInfo("xdg-open", "\"" + szFile + "\"") { UseShellExecute = false };
             try
             {
-                Process.Start(psi);
+                OpenDocument(szFile);
             }
             catch (Win32Exception)
             {
