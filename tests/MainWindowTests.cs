@@ -167,8 +167,11 @@ public class MainWindowTests
         CloseAll();
         FrmOsc2 osc = (FrmOsc2)App.Open("Scope");
         OOScopeControl m = App.Field<OOScopeControl>(osc, "pModel");
+        string szSource = null, szMode = null;
         App.Ui(() =>
         {
+            szSource = m.pChannels.TriggerChannel.Text;
+            szMode = m.pChannels.TriggerMode.Text;
             m.pChannels.TriggerChannel.Text = OOControl.szTSPC;
             m.pChannels.TriggerMode.Text = OOScopeValueTriggerMode.szNormal;
             m.Single();
@@ -177,6 +180,8 @@ public class MainWindowTests
         Assert.True(App.Ui(() => m.IsRunning), "captured with no trigger");
         App.Ui(() => Call(App.Main, "btnTrigPC_Click", null, EventArgs.Empty));
         Assert.True(App.WaitFor(() => !m.IsRunning, 5000), "the PC trigger did not start the capture");
+        // the next scope opens with what this one saves on close
+        App.Ui(() => { m.pChannels.TriggerChannel.Text = szSource; m.pChannels.TriggerMode.Text = szMode; });
         CloseAll();
     }
 
