@@ -4,7 +4,8 @@
 // the wall clock (a Stopwatch started when the device opens):
 // - scope inputs read the wavegen output of the same channel (AWG k -> scope k) while that wavegen
 //   channel runs, else the channel's demo signal (type, frequency, amplitude, noise of the scope
-//   configuration); the scope conditions them to its range, offset and resolution;
+//   configuration); scope input 2 reads the demo circuit (DemoDevice.Circuit.cs) while wavegen
+//   channel 2 is off; the scope conditions them to its range, offset and resolution;
 // - logic pins read the static I/O outputs, then the pattern generator; other pins show a 1 MHz
 //   binary counter, and the top pin shows scope input 1 > 0 V;
 // - supplies read back their set values, voltmeters read the scope inputs;
@@ -564,6 +565,7 @@ namespace Instrumentation
 			if (ch < cAwg && depth < 3) {
 				double v = AwgOutput(ch, t, depth);
 				if (!double.IsNaN(v)) return v;
+				if (ch == RcOut && !double.IsNaN(v = RcVolts(t, depth))) return v;
 			}
 			if (!fOscCfg) return 0;
 			int ib = 8 + ch * 69;
