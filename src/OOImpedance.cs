@@ -206,14 +206,38 @@ namespace Instrumentation{
 			Channels.PresetRemove(i);
 			Channel.RemoveAt(i);
 		}
+		/// <summary>
+		/// Plot column x of w to Hz: across the sweep in sweep mode, else the single frequency.
+		/// </summary>
 		public double X2Hz(double x, double w) {
-			double result = 0.0;
+			double result = Conf.PlotMode.Checked ? Conf.X2Hz(x, w) : StepHz(0);
 			return result;
 		}
+		/// <summary>
+		/// Themes 0..4 copy their row of rgColorTheme into the colours (slot 7 is not used);
+		/// Custom keeps the colours.
+		/// </summary>
 		public TColorTheme ColorTheme{
 			get{
 				TColorTheme result = iColorTheme;
 				return result;
+			}
+			set{
+				iColorTheme = value;
+				int t = (int)value;
+				if(t >= 0 && t < 5){
+					fMyTheme = true;
+					DrawBack.Color = rgColorTheme[t, 0];
+					DrawText.Color = rgColorTheme[t, 1];
+					DrawAxis.Color = rgColorTheme[t, 2];
+					Conf.Draws[0].Color = rgColorTheme[t, 3];
+					Conf.Draws[1].Color = rgColorTheme[t, 4];
+					Conf.Draws[3].Color = rgColorTheme[t, 5];
+					Conf.Draws[2].Color = rgColorTheme[t, 6];
+					fMyTheme = false;
+				}
+				DoEventColor();
+				DrawStyle.DoEventStyle();
 			}
 		}
 		private SimpleEvent pEventConfig;

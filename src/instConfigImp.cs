@@ -222,6 +222,13 @@ namespace Instrumentation {
         /// <param name="i">index to the argument or return value array</param>
         /// <returns>array</returns>
         public double[] this[int i] { get { return rg[i]; } }
+        /// <summary>
+        /// Sizes the three arrays (frequency, resistance, reactance) for n steps.
+        /// </summary>
+        public void Prepare(int n) {
+            for (int j = 0; j < rg.Length; j++)
+                if (rg[j] == null || rg[j].Length != n) rg[j] = new double[n];
+        }
     }
     /// <summary>
     /// Object to describe the internal structures needed for the Impedance calculation
@@ -421,7 +428,7 @@ namespace Instrumentation {
         /// <summary>
         /// Calibration Open Short Flags and Value
         /// </summary>
-        public OOImpComp Comp;
+        public OOImpComp Comp { get { return RefRes.Comp; } }
         public int fComp;
         public OOLogic CompShort;
         public OOLogic CompOpen;
@@ -906,6 +913,15 @@ namespace Instrumentation {
         /// </summary>
         public void LoadData(AppSettings cfg, string sz) {
             sz += ".";
+        }
+        /// <summary>
+        /// Unhooks the handlers the constructor attached to the values.
+        /// </summary>
+        void OnDestroy() {
+            ReImMode.Event -= new SimpleEvent(OnEventReImMode);
+            TypeImp.Event  -= new SimpleEvent(OnEventTypeImp);
+            TypeAuto.Event -= new SimpleEvent(OnEventTypeImp);
+            Approx.Event   -= new SimpleEvent(OnEventApprox);
         }
         /// <summary>
         /// Called when the object is closed
