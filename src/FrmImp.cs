@@ -80,14 +80,14 @@ namespace Instrumentation
                 chkSweep = new OOTSCheckBox("Sweep");
                 chkSweep.CheckedChanged += delegate { if (cf.PlotMode.Checked != chkSweep.Checked) cf.PlotMode.Checked = chkSweep.Checked; };
                 tsMain.Items.Add(chkSweep);
-                rgSweep = new ToolStripItem[] { new UCTSCboLbl(cf.FreqStart, 120, 3), new UCTSCboLbl(cf.FreqStop, 120, 3), new UCTSCboLbl(cf.Steps, 100, 3), new UCTSCboLbl(cf.FreqScale, 140, 3) };
+                rgSweep = new ToolStripItem[] { new UCTSCboLbl(cf.FreqStart, 130, 2.6), new UCTSCboLbl(cf.FreqStop, 130, 2.8), new UCTSCboLbl(cf.Steps, 110, 2.2), new UCTSCboLbl(cf.FreqScale, 160, 3.5) };
                 tsMain.Items.AddRange(rgSweep);
-                rgSingle = new ToolStripItem[] { new UCTSCboLbl(cf.Freq, 150, 2.5), new UCTSCboLbl(cf.Rate, 150, 2) };
+                rgSingle = new ToolStripItem[] { new UCTSCboLbl(cf.Freq, 190, 2.3), new UCTSCboLbl(cf.Rate, 200, 1.8) };
                 tsMain.Items.AddRange(rgSingle);
 
-                tsMore.Items.Add(new UCTSCboLbl(cf.Amplitude, 140, 2.2));
-                tsMore.Items.Add(new UCTSCboLbl(cf.Offset, 140, 2.8));
-                tsMore.Items.Add(new UCTSCboLbl(cf.RefRes, 140, 2.2));
+                tsMore.Items.Add(new UCTSCboLbl(cf.Amplitude, 170, 2.0));
+                tsMore.Items.Add(new UCTSCboLbl(cf.Offset, 140, 2.6));
+                tsMore.Items.Add(new UCTSCboLbl(cf.RefRes, 160, 2.1));
                 tsMore.Items.Add(new ToolStripLabel(cf.PlotAverage.Name + ":"));
                 tsMore.Items.Add(new OOTSBtn(cf.PlotAverage, Imp.DrawStyle, 60));
                 tsMore.Items.Add(new ToolStripSeparator());

@@ -96,7 +96,7 @@ namespace Instrumentation
             // 
             this.pnlBottom.Controls.Add(this.btnOk);
             this.pnlBottom.Dock = DockStyle.Bottom;
-            this.pnlBottom.Height = 36;
+            this.pnlBottom.Size = new Size(384, 36);
             // 
             // btnOk
             // 

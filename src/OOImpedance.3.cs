@@ -328,25 +328,25 @@ namespace Instrumentation{
 		/* ---------------------------------------------------------------- */
 
 		/// <summary>
-		/// A setting changed: the reference resistor's compensation follows its value, and the
-		/// measured steps are worked out again (resistor, compensation, series or parallel, type).
+		/// A setting changed: the reference resistor's compensation follows its value, the live
+		/// steps are worked out again (resistor, compensation, series or parallel, type), the
+		/// snapshots keep their impedance and only show it by the new type.
 		/// </summary>
 		public void OnEventConfig() {
 			fcfgchange = true;
 			Conf.RefRes.CompUpdate();
-			int i;
-			i = 0;
-			while(i < Channel.Count){
-				OOImpChannel c;
-				c = Channel[i];
-				int k;
-				k = 0;
-				while(c.FMP[0] != null && k < c.FMP[0].Length){
-					if(c.FMP[0][k] > 0.0){
-						c.DoI(k);
-					}
-					k += 1;
+			int k;
+			k = 0;
+			while(Channel0.FMP[0] != null && k < Channel0.FMP[0].Length){
+				if(Channel0.FMP[0][k] > 0.0){
+					Channel0.DoI(k);
 				}
+				k += 1;
+			}
+			int i;
+			i = 1;
+			while(i < Channel.Count){
+				Channel[i].OnEventCompute();
 				i += 1;
 			}
 			fDoneScale = false;

@@ -150,7 +150,7 @@ namespace Instrumentation
         {
             foreach (PnlPlot p in new PnlPlot[] { pnlPlot, pnlLeft, pnlRight, pnlTop, pnlBottom })
                 if (p != null && !p.IsDisposed)
-                    p.Invalidate();
+                    p.Update();
         }
 
         /* ---------------------------------------------------------------- */
@@ -332,8 +332,7 @@ namespace Instrumentation
                 double v = ctrl.Conf.Y2V(s, 1.0 * h * i / 10, h);
                 string sz = (i == 0) ? s.Name : ctrl.Conf.V2T(s, v);
                 float y = y0 + (float)(1.0 * h * i / 10) - font.Height / 2;
-                if (i == 0)
-                    y = y0;
+                y = Math.Max(y0, Math.Min(y0 + h - font.Height, y));
                 g.DrawString(sz, font, s.Draw.brush, new RectangleF(2, y, w - 4, font.Height + 2), sf);
             }
             sf.Dispose();
