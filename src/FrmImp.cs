@@ -84,12 +84,15 @@ namespace Instrumentation
                 tsMain.Items.AddRange(rgSweep);
                 rgSingle = new ToolStripItem[] { new UCTSCboLbl(cf.Freq, 190, 2.3), new UCTSCboLbl(cf.Rate, 200, 1.8) };
                 tsMain.Items.AddRange(rgSingle);
+                tsMain.Items.Add(new ToolStripSeparator());
+                tsMain.Items.Add(new ToolStripLabel(cf.PlotAverage.Name + ":"));
+                tsMain.Items.Add(new OOTSBtn(cf.PlotAverage, Imp.DrawStyle, 60));
+                tsMain.Items.Add(new ToolStripLabel("Auto type:"));
+                tsMain.Items.Add(new OOTSBtn(cf.TypeAuto, Imp.DrawStyle, 40));
 
                 tsMore.Items.Add(new UCTSCboLbl(cf.Amplitude, 170, 2.0));
                 tsMore.Items.Add(new UCTSCboLbl(cf.Offset, 140, 2.6));
                 tsMore.Items.Add(new UCTSCboLbl(cf.RefRes, 160, 2.1));
-                tsMore.Items.Add(new ToolStripLabel(cf.PlotAverage.Name + ":"));
-                tsMore.Items.Add(new OOTSBtn(cf.PlotAverage, Imp.DrawStyle, 60));
                 tsMore.Items.Add(new ToolStripSeparator());
                 // compensation: a sweep is taken as short, open or load; the checks apply them
                 btnComp = new ToolStripDropDownButton("Compensation");

@@ -66,6 +66,7 @@ namespace Instrumentation{
 				Channel0.Prepare(n);
 			}
 			Channel0.IStep = 0;
+			IBest = -1;
 			fRun = true;
 			iPhase = 0;
 			DoEventStatus("Running");
@@ -276,6 +277,8 @@ namespace Instrumentation{
 			SetStep(Channel0, i, pcfgawg->frequency[0], g[0, 0], g[0, 1], g[1, 0], g[1, 1], Conf.PlotAverage.Checked);
 			if(Conf.PlotMode.Checked){
 				DoMeasure(i);
+			}else if(Conf.TypeAuto.Checked){
+				DoAutoType(i, i + 1);
 			}
 			i += 1;
 			if(i > Channel0.CStep){
@@ -286,6 +289,9 @@ namespace Instrumentation{
 				Channel0.CMP += 1;
 				if(Conf.PlotMode.Checked && IBest >= 0 && IBest < Channel0.FMP[0].Length){
 					hzTarget = Channel0.FMP[0][IBest];
+				}
+				if(Conf.PlotMode.Checked && Conf.TypeAuto.Checked){
+					DoAutoType(0, Channel0.FMP[0].Length);
 				}
 				if(Conf.fComp != 0 && Conf.RefRes.Comp == null){
 					Conf.CompAdd();
@@ -299,6 +305,36 @@ namespace Instrumentation{
 			fDoneScale = false;
 			DoScale();
 			DoEventStatus("Running");
+		}
+
+		/// <summary>
+		/// Auto type: the kind most of steps i0..i1-1 show by their series values, a resistor
+		/// where R outweighs X (phase within 45 degrees), else a capacitor or an inductor by the
+		/// reactance's sign (positive for a capacitor in OOImpChannel.ReIm).
+		/// </summary>
+		private void DoAutoType(int i0, int i1) {
+			int[] rg;
+			rg = new int[3];
+			int i;
+			i = i0;
+			while(i < i1){
+				double r;
+				double x;
+				r = Channel0.FMP[5][i];
+				x = Channel0.FMP[6][i];
+				if(Channel0.FMP[0][i] > 0.0 && !double.IsNaN(r) && !double.IsNaN(x)){
+					rg[(Math.Abs(r) >= Math.Abs(x)) ? 0 : ((x > 0.0) ? 1 : 2)] += 1;
+				}
+				i += 1;
+			}
+			int t;
+			t = (rg[1] > rg[0]) ? 1 : 0;
+			if(rg[2] > rg[t]){
+				t = 2;
+			}
+			if(rg[t] > 0 && Conf.TypeImp.Index != t){
+				Conf.TypeImp.Index = t;
+			}
 		}
 
 		/// <summary>

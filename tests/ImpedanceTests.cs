@@ -31,6 +31,7 @@ public class ImpedanceTests
             cf.Offset.Value = 0;
             cf.RefRes.Text = "1 kΩ";
             cf.TypeImp.Index = 1;
+            cf.TypeAuto.Checked = false;
             cf.Approx.Index = 0;
             cf.PlotAverage.Checked = false;
             cf.CompShort.Checked = false;
@@ -124,7 +125,10 @@ public class ImpedanceTests
         FrmImp frm = Open();
         try
         {
+            // Auto type finds the capacitor, whatever type was chosen.
+            App.Ui(() => { frm.Imp.Conf.TypeImp.Index = 2; frm.Imp.Conf.TypeAuto.Checked = true; });
             Sweep(frm);
+            Assert.Equal(1, App.Ui(() => frm.Imp.Conf.TypeImp.Index));
             OOImpChannel c = App.Ui(() => frm.Imp.Channel0);
             // 13 log steps: step 4 is 1 kHz, steps 0 and 12 are 100 Hz and 100 kHz.
             Assert.Equal(1000, App.Ui(() => c.FMP[0][4]), 6);
