@@ -369,7 +369,6 @@ namespace Instrumentation{
 		/// snapshots keep their impedance and only show it by the new type.
 		/// </summary>
 		public void OnEventConfig() {
-			fcfgchange = true;
 			Conf.RefRes.CompUpdate();
 			int k;
 			k = 0;

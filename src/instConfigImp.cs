@@ -426,7 +426,8 @@ namespace Instrumentation {
         /// </summary>
         public OOImpScale ScaleR;
         /// <summary>
-        /// Calibration Open Short Flags and Value
+        /// Calibration Open Short Flags and Value; the compensation is the one kept for the
+        /// reference resistor's value (RefRes.Comp), where SaveCompesate stores it
         /// </summary>
         public OOImpComp Comp { get { return RefRes.Comp; } }
         public int fComp;
