@@ -21,6 +21,7 @@ namespace Instrumentation
             Items.Add("Voltmeter", "inst.mtr", null, (szPre, szText) => { FrmMtr frm = new FrmMtr(szPre, szText); frm.LoadSettings(Utils.cfgLast, "mtr"); return frm; });
             Items.Add("Spectrum", "inst.spectrum", null, (szPre, szText) => { FrmSpectrum frm = new FrmSpectrum(szPre, szText); frm.LoadSettings(Utils.cfgLast); return frm; });
             Items.Add("Network", "inst.bode", null, (szPre, szText) => new FrmBode(szPre, szText));
+            Items.Add("Impedance", "inst.imp", null, (szPre, szText) => new FrmImp(szPre, szText));
         }
     }
 }
