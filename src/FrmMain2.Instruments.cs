@@ -15,6 +15,8 @@ namespace Instrumentation
             OOInstItems.OOInstItem itemOsc = null;
             itemOsc = Items.Add("Scope", "inst.osc", tsAnalog, (szPre, szText) => { FrmOsc2 frm = new FrmOsc2(szPre, szText); frm.LoadSettings(Utils.cfgLast); frm.EventNew += delegate { Items.New(itemOsc); }; return frm; });
             Items.Add("Wavegen", "inst.awg", tsAnalog, (szPre, szText) => new FrmAwg(szPre, szText));
+            OOInstItems.OOInstItem itemAna = null;
+            itemAna = Items.Add("Logic", "inst.lana", tsDigital, (szPre, szText) => { FrmAna frm = new FrmAna(szPre, szText); frm.EventNew += delegate { Items.New(itemAna); }; return frm; });
         }
     }
 }

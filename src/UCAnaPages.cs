@@ -20,7 +20,7 @@ namespace Instrumentation
 				this.AutoSize = false;
 				this.Dock = DockStyle.Top;
 				this.Margin = new Padding(1);
-				this.Padding = new Padding(0);
+				this.Padding = new System.Drawing.Point(0, 0);
 
 				Alignment = TabAlignment.Top;
 				this.AutoSize = false;

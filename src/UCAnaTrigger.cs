@@ -39,8 +39,8 @@ namespace Instrumentation
 				for (int i = 0; i < ColumnCount; i++)
 				{ ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 20)); }
 				RowCount = 2;
-				RowStyles.Add(new ColumnStyle(SizeType.Percent, 50));
-				RowStyles.Add(new ColumnStyle(SizeType.Percent, 50));
+				RowStyles.Add(new RowStyle(SizeType.Percent, 50));
+				RowStyles.Add(new RowStyle(SizeType.Percent, 50));
 			
 				this.Size = new Size(800, 60);
 

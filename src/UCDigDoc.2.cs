@@ -61,6 +61,8 @@ namespace Instrumentation {
 	    fRows = true;
 	    try {
 		dgv.SuspendLayout();
+		// Mono's grid fails to leave a current cell whose row goes, so none is current then.
+		dgv.CurrentCell = null;
 		while (dgv.Rows.Count > 1)
 		    dgv.Rows.RemoveAt(dgv.Rows.Count - 1);
 		UnhookValues();
