@@ -5,7 +5,7 @@ namespace Instrumentation
     public partial class OOAnaPages
     {
         /// <summary>
-        /// Unhooks the time handlers and frees the header block. The saved pages stay in the
+        /// Unhooks the time handlers and frees the header block and the page shown. The saved pages stay in the
         /// buffers' cfgTemp.
         /// </summary>
         unsafe void ReleaseResources()
@@ -20,6 +20,7 @@ namespace Instrumentation
             }
             if (pdat != null)
             {
+                Module1.delete(pdat->data);
                 Module1.delete(pdat);
                 pdat = null;
             }

@@ -1043,8 +1043,9 @@ namespace Instrumentation
 			int after = Math.Min(c, LogAfter);
 			for (int j = 0; j < c; j++) {
 				uint v = DigitalIn(tTrig + (j - c + after) * dt);
-				if (fNoise) { rg[2 * j] = v; rg[2 * j + 1] = 0; }
-				else rg[j] = v;
+				// With noise on, the noise words follow the c sample words.
+				rg[j] = v;
+				if (fNoise) rg[c + j] = 0;
 			}
 			pdat->countSamples = c;
 			pdat->countData = c;

@@ -1,0 +1,282 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Instrumentation;
+using Xunit;
+
+/// <summary>
+/// The logic analyzer window: its pins read what the demo device's digital outputs hold (the
+/// static I/O outputs, then the pattern generator), set here as those instruments would.
+/// </summary>
+public unsafe class LogicTests
+{
+    /* ---- helpers ---- */
+
+    /// <summary>Opens the window as its button does, with no signals and no pin triggers (a window keeps those of the last one).</summary>
+    static FrmAna Open()
+    {
+        FrmAna frm = (FrmAna)App.Open("Logic");
+        App.Ui(() =>
+        {
+            frm.ctrl.Channels.Clear();
+            Array.Clear(frm.ctrl.Channels.Triggers, 0, 32);
+        });
+        return frm;
+    }
+
+    static void Close(FrmAna frm) { App.Ui(() => frm.Close()); }
+
+    /// <summary>The static I/O drives the pins of mask oe with the bits of v.</summary>
+    static void Sio(uint oe, uint v)
+    {
+        _CFGSIO cfg = new _CFGSIO();
+        cfg.fsOE = oe;
+        cfg.fsOut = v;
+        DemoDevice.SioCfg(1, &cfg);
+    }
+
+    /// <summary>
+    /// The pattern generator runs on the pins of mask en: a clock of the given high and low
+    /// counts at 100 MHz / div, or (rgdw given) the custom words at 100 MHz / div.
+    /// </summary>
+    static void Pattern(uint en, uint div, uint low, uint high, uint[] rgdw = null)
+    {
+        _CFGNUM cfg = new _CFGNUM();
+        cfg.fsEnable = en;
+        uint* p = rgdw == null ? null : (uint*)Module1.@new(rgdw.Length * 4);
+        for (int i = 0; rgdw != null && i < rgdw.Length; i++) p[i] = rgdw[i];
+        for (int i = 0; i < 32; i++)
+        {
+            cfg.rgType[i] = (byte)(rgdw == null ? 0 : 1);
+            cfg.rgDivider[i] = div;
+            cfg.rgCountLow[i] = low;
+            cfg.rgCountHigh[i] = high;
+            cfg.rgfIdleHigh[i] = 1;
+        }
+        cfg.cCustom = rgdw == null ? 0 : rgdw.Length;
+        cfg.rgdwCustom = p;
+        DemoDevice.NumCfg(1, &cfg, en != 0 ? 1 : 0);
+        if (p != null) Module1.delete(p);
+    }
+
+    /// <summary>Signals DIO pins, each on its own row, as the Add Signals dialog adds them.</summary>
+    static void AddSignals(FrmAna frm, params int[] rgPin)
+    {
+        App.Ui(() => { foreach (int l in rgPin) frm.ctrl.Channels.Insert(-1, l); });
+    }
+
+    /// <summary>One capture from the Single button, until the status reads Done.</summary>
+    static void Single(FrmAna frm)
+    {
+        App.Ui(() => App.Field<OOBtn>(frm.ucTrigger, "btnSingle").PerformClick());
+        Assert.True(App.WaitFor(() => frm.ctrl.State.Text == "Done", 10000), "no capture");
+    }
+
+    /// <summary>The value of channel ch at sample i, as the document draws it.</summary>
+    static uint Value(OODigChannel chn, int i)
+    {
+        uint d, m;
+        Assert.True(chn.DataMask(i, &d, &m));
+        return d;
+    }
+
+    /// <summary>The words the channel decodes, in sample order, one per run of equal samples.</summary>
+    static List<string> Words(OODigChannel chn)
+    {
+        List<string> rg = new List<string>();
+        uint dPrev = 0, mPrev = 0;
+        for (int i = 0; i < chn.cdwData; i++)
+        {
+            uint d, m;
+            if (!chn.DataMask(i, &d, &m)) continue;
+            if ((d != dPrev || m != mPrev) && m != 0) rg.Add(chn.Data2Text(d, m));
+            dPrev = d;
+            mPrev = m;
+        }
+        return rg;
+    }
+
+    /// <summary>
+    /// A capture built here: the sample words rg at hz samples a second, shown on the channel
+    /// as the capture's data block would be.
+    /// </summary>
+    static void Frame(OODigChannel chn, uint[] rg, int hz)
+    {
+        _DATLOG* p = (_DATLOG*)Module1.@new(57);
+        p->cbStruct = 57;
+        p->rgdwData = (uint*)Module1.@new(rg.Length * 4);
+        for (int i = 0; i < rg.Length; i++) p->rgdwData[i] = rg[i];
+        p->cdwData = p->cdwDataValid = p->cdwDataAlloc = rg.Length;
+        p->hzBase = hz;
+        App.Ui(() => ((OOAnaChannel)chn).SetData(p));
+    }
+
+    /// <summary>An interpreter over the given lines, in the order of its pin slots.</summary>
+    static OODigChannel Interpreter(FrmAna frm, TIntType t, params int[] rgPin)
+    {
+        return App.Ui(() =>
+        {
+            frm.ctrl.Channels.Add(t, t.ToString());
+            OODigChannel chn = frm.ctrl.Channels.rgChannels[frm.ctrl.Channels.Count - 1];
+            if (t == TIntType.Parallel) ((OOAnaChannel)chn).ParallelCount(rgPin.Length - 2);
+            for (int i = 0; i < rgPin.Length; i++) chn.Pins[i].Pin = rgPin[i];
+            chn.DoPinNames();
+            return chn;
+        });
+    }
+
+    /// <summary>UART frames of the bytes on bit 0, idle high, n samples a bit, 8N1.</summary>
+    static uint[] Uart(int n, params byte[] rgb)
+    {
+        List<uint> rg = new List<uint>();
+        for (int k = 0; k < 3 * n; k++) rg.Add(1);
+        foreach (byte b in rgb)
+        {
+            int[] rgBit = new int[10];
+            rgBit[0] = 0;
+            for (int j = 0; j < 8; j++) rgBit[j + 1] = (b >> j) & 1;
+            rgBit[9] = 1;
+            foreach (int bit in rgBit) for (int k = 0; k < n; k++) rg.Add((uint)bit);
+            for (int k = 0; k < 2 * n; k++) rg.Add(1);
+        }
+        return rg.ToArray();
+    }
+
+    /* ---- the jobs ---- */
+
+    [Fact]
+    public void LogicButtonOpensLogic1InWindowListAndFileNewOpensAnother()
+    {
+        FrmAna frm = Open();
+        try
+        {
+            Assert.Equal("Logic 1", App.Ui(() => frm.Text));
+            Assert.True(App.Ui(() => OOControl.ctxWindows.Items.Cast<ToolStripItem>().Any(i => i.Text == "Logic 1")));
+            App.Ui(() => App.Field<ToolStripMenuItem>(frm, "mnuFileNew").PerformClick());
+            FrmAna frm2 = App.Ui(() => Application.OpenForms.OfType<FrmAna>().FirstOrDefault(f => f.Text == "Logic 2"));
+            Assert.NotNull(frm2);
+            Close(frm2);
+            Assert.False(App.Ui(() => OOControl.ctxWindows.Items.Cast<ToolStripItem>().Any(i => i.Text == "Logic 2")));
+        }
+        finally { Close(frm); }
+    }
+
+    [Fact]
+    public void RunShowsThePinsChangingSingleTakesOneCaptureStopHoldsIt()
+    {
+        FrmAna frm = Open();
+        try
+        {
+            Pattern(0, 1, 0, 0);
+            AddSignals(frm, 0, 1);
+            Sio(3, 1);
+            Single(frm);
+            OODigChannel ch0 = App.Ui(() => frm.ctrl.Channels.rgChannels[0]), ch1 = App.Ui(() => frm.ctrl.Channels.rgChannels[1]);
+            Assert.Equal(1u, App.Ui(() => Value(ch0, 10)));
+            Assert.Equal(0u, App.Ui(() => Value(ch1, 10)));
+            Assert.False(App.Ui(() => frm.ctrl.IsRunning));
+
+            App.Ui(() => App.Field<OOBtn>(frm.ucTrigger, "btnRun").PerformClick());
+            Assert.True(App.Ui(() => frm.ctrl.IsRunning));
+            Sio(3, 2);
+            Assert.True(App.WaitFor(() => Value(ch1, 10) == 1 && Value(ch0, 10) == 0, 10000), "the pins did not change");
+            App.Ui(() => App.Field<OOBtn>(frm.ucTrigger, "btnRun").PerformClick());
+            Assert.Equal("Stop", App.Ui(() => frm.ctrl.State.Text));
+            Sio(3, 1);
+            App.Wait(500);
+            Assert.Equal(1u, App.Ui(() => Value(ch1, 10)));
+        }
+        finally { Sio(0, 0); Close(frm); }
+    }
+
+    [Fact]
+    public void BusOfDio0To3ShowsTheHexValue()
+    {
+        FrmAna frm = Open();
+        try
+        {
+            Pattern(0, 1, 0, 0);
+            Sio(0xF, 0xA);
+            OODigChannel bus = App.Ui(() =>
+            {
+                OODigChannel b = frm.ctrl.Channels.InsertBus(-1);
+                for (int l = 0; l < 4; l++) b.Insert(-1, l);
+                b.Bus.Format = TPatFormat.Hexadecimal;
+                b.DoPinNames();
+                frm.ctrl.Channels.DoEventConfig();
+                return b;
+            });
+            Single(frm);
+            Assert.Equal("hA", App.Ui(() => bus.Data2Text(10)));
+        }
+        finally { Sio(0, 0); Close(frm); }
+    }
+
+    [Fact]
+    public void InterpretersDecodeParallelSpiI2cAndUartFrames()
+    {
+        FrmAna frm = Open();
+        try
+        {
+            // parallel: data lines 0-3, clock on 4 (a word on each clock edge leaving low), no enable
+            OODigChannel par = Interpreter(frm, TIntType.Parallel, 0, 1, 2, 3, 4, -1);
+            Frame(par, new uint[] { 0x3, 0x13, 0x13, 0x9, 0x19, 0x19, 0xC, 0x1C, 0x1C }, 1000000);
+            Assert.Equal(new[] { "b0011", "b1001", "b1100" }, App.Ui(() => Words(par)));
+
+            // SPI: CS on 0 (low), SCLK on 1 (bits taken on its rising edge), SDIO on 2, LSB first
+            OODigChannel spi = Interpreter(frm, TIntType.SPI, 2, 1, 0);
+            List<uint> rg = new List<uint> { 3, 3 };
+            foreach (byte b in new byte[] { 0xA5, 0x3C })
+                for (int j = 0; j < 8; j++)
+                {
+                    uint d = (uint)((b >> j) & 1) << 2;
+                    rg.Add(d);
+                    rg.Add(d | 2);
+                }
+            rg.Add(0);
+            rg.Add(3);
+            rg.Add(3);
+            Frame(spi, rg.ToArray(), 1000000);
+            Assert.Equal(new[] { "hA5", "h3C" }, App.Ui(() => Words(spi)));
+
+            // I2C: SDA on 0, SCL on 1; start, address 0x50 to write, ACK, 0x5A, NACK, stop
+            OODigChannel i2c = Interpreter(frm, TIntType.I2C, 1, 0);
+            rg = new List<uint> { 3, 3, 2, 2, 0, 0 };
+            int[] rgBit = { 1, 0, 1, 0, 0, 0, 0, 0, 0, 0, 1, 0, 1, 1, 0, 1, 0, 1 };
+            foreach (int bit in rgBit)
+            {
+                rg.Add((uint)bit);
+                rg.Add((uint)bit | 2);
+                rg.Add((uint)bit | 2);
+                rg.Add((uint)bit);
+            }
+            rg.AddRange(new uint[] { 0, 2, 2, 3, 3, 3 });
+            Frame(i2c, rg.ToArray(), 1000000);
+            Assert.Equal(new[] { "Start", "h50 WR", "ACK", "h5A", "NACK", "Stop" }, App.Ui(() => Words(i2c)));
+
+            // UART on 0 at 9600 baud, 1 MHz sampling: 104 samples a bit
+            OODigChannel uart = Interpreter(frm, TIntType.UART, 0);
+            Frame(uart, Uart(104, 0x41, 0x0F), 1000000);
+            Assert.Equal(new[] { "h41[A]", "h0F" }, App.Ui(() => Words(uart)));
+        }
+        finally { Close(frm); }
+    }
+
+    [Fact]
+    public void UartInterpreterReadsTheBytesThePinCarries()
+    {
+        FrmAna frm = Open();
+        try
+        {
+            // the pattern generator plays one UART bit a word at 9600 baud on DIO 0
+            uint[] rgdw = Uart(1, 0x55, 0x31, 0x7E).Concat(Enumerable.Repeat(1u, 10)).ToArray();
+            Pattern(1, 10417, 0, 0, rgdw);
+            OODigChannel uart = Interpreter(frm, TIntType.UART, 0);
+            Single(frm);
+            string sz = string.Join(" ", App.Ui(() => Words(uart)));
+            Assert.Contains("h55[U] h31[1] h7E", sz);
+        }
+        finally { Pattern(0, 1, 0, 0); Close(frm); }
+    }
+}
