@@ -73,6 +73,17 @@ public unsafe class LogicTests
         Assert.True(App.WaitFor(() => frm.ctrl.State.Text == "Done", 10000), "no capture");
     }
 
+    /// <summary>Runs a handler of o (or of its base classes) as the user's input would.</summary>
+    static void Call(object o, string szName, params object[] rg)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            var mi = t.GetMethod(szName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+            if (mi != null) { mi.Invoke(o, rg); return; }
+        }
+        throw new MissingMethodException(szName);
+    }
+
     /// <summary>The value of channel ch at sample i, as the document draws it.</summary>
     static uint Value(OODigChannel chn, int i)
     {
@@ -278,5 +289,158 @@ public unsafe class LogicTests
             Assert.Contains("h55[U] h31[1] h7E", sz);
         }
         finally { Pattern(0, 1, 0, 0); Close(frm); }
+    }
+
+    [Fact]
+    public void EdgeTriggerOnDio0PutsTheEdgeAtTheTriggerPosition()
+    {
+        FrmAna frm = Open();
+        try
+        {
+            // a 1 kHz square wave on DIO 0
+            Pattern(1, 100, 500, 500);
+            AddSignals(frm, 0);
+            OODigChannel ch0 = App.Ui(() => frm.ctrl.Channels.rgChannels[0]);
+            App.Ui(() =>
+            {
+                frm.ctrl.Trigger.Mode.Index = 0;
+                frm.ctrl.Trigger.Source.Index = 0;
+            });
+            // Rising Edge (R), then Falling Edge (F), from the document's trigger menu on the selected row
+            foreach (int it in new[] { 3, 4 })
+            {
+                App.Ui(() =>
+                {
+                    ch0.Selected = true;
+                    ContextMenuStrip ctx = frm.mags.plotMain.ctxTrigger;
+                    Call(frm.mags.plotMain, "OnCtxTriggerItimeClicked", ctx, new ToolStripItemClickedEventArgs(ctx.Items[it]));
+                });
+                Assert.Equal(it, App.Ui(() => frm.ctrl.Channels.Triggers[0]));
+                Single(frm);
+                int t = App.Ui(() => frm.ctrl.Buffers.pdat->countSamples - frm.ctrl.Buffers.pdat->trigSample);
+                uint v = it == 3 ? 1u : 0u;
+                Assert.Equal(v, App.Ui(() => Value(ch0, t)));
+                Assert.Equal(1 - v, App.Ui(() => Value(ch0, t - 1)));
+                Assert.Equal(0.0, App.Ui(() => frm.mags.view.TimeOfSample(t)), 9);
+            }
+            // the trigger dialog sets every pin at once; OK writes them and the button tells them
+            App.Ui(() =>
+            {
+                using (FrmAnaTrigger dlg = new FrmAnaTrigger(frm.ctrl.Channels))
+                {
+                    dlg.Show();
+                    App.Field<ComboBox>(dlg, "cboSetAll").SelectedIndex = 5;
+                    App.Field<Button>(dlg, "btnClear").PerformClick();
+                    App.Field<Button>(dlg, "btnOk").PerformClick();
+                    dlg.Close();
+                }
+            });
+            Assert.Equal(5, App.Ui(() => frm.ctrl.Channels.Triggers[0]));
+            Assert.Equal("Trigger: DIO0=Edge", App.Ui(() => App.Field<Button>(frm.ucTrigger, "btnTrigger").Text));
+        }
+        finally { Pattern(0, 1, 0, 0); Close(frm); }
+    }
+
+    [Fact]
+    public void KeptPageAndCaptureHistoryKeepEarlierCaptures()
+    {
+        FrmAna frm = Open();
+        try
+        {
+            Pattern(0, 1, 0, 0);
+            AddSignals(frm, 0);
+            OODigChannel ch0 = App.Ui(() => frm.ctrl.Channels.rgChannels[0]);
+            Sio(1, 1);
+            Single(frm);
+            double iFirst = App.Ui(() => frm.ctrl.Buffers.Max);
+            App.Ui(() => App.Field<OOBtn>(frm.ucTrigger, "btnAddTab").PerformClick());
+            Assert.Equal(2, App.Ui(() => frm.ucPages.TabCount));
+            Assert.True(App.Ui(() => frm.ucPages.Visible));
+            Sio(1, 0);
+            Single(frm);
+            Assert.Equal(0u, App.Ui(() => Value(ch0, 10)));
+            // the kept page shows the first capture, the buffer tab the last one
+            App.Ui(() => frm.ucPages.SelectedIndex = 1);
+            Assert.Equal(1u, App.Ui(() => Value(ch0, 10)));
+            App.Ui(() => frm.ucPages.SelectedIndex = 0);
+            Assert.Equal(0u, App.Ui(() => Value(ch0, 10)));
+            // the history holds both captures
+            Assert.Equal(iFirst + 1, App.Ui(() => frm.ctrl.Buffers.Max));
+            App.Ui(() => frm.ctrl.Buffers.Index = (int)iFirst);
+            Assert.Equal(1u, App.Ui(() => Value(ch0, 10)));
+        }
+        finally { Sio(0, 0); Close(frm); }
+    }
+
+    [Fact]
+    public void DataAndEventsViewsAndZoomWindowShowTheCapture()
+    {
+        FrmAna frm = Open();
+        try
+        {
+            Pattern(1, 100, 500, 500);
+            AddSignals(frm, 0);
+            OODigChannel ch0 = App.Ui(() => frm.ctrl.Channels.rgChannels[0]);
+            Single(frm);
+            App.Ui(() => frm.tsToolbar.btnData.PerformClick());
+            App.Ui(() => frm.tsToolbar.btnEvents.PerformClick());
+            App.Wait(300);
+            DataGridView dgvData = App.Ui(() => ((UCAnaPlotData)frm.mags.magData.ucDock).ucData.dgv);
+            int sf = 0, sr = 0;
+            App.Ui(() =>
+            {
+                double hz, zoom, vf, vr; int sc, f, r;
+                frm.mags.view.DataInfo(&hz, &zoom, &vf, &vr, &sc, &f, &r);
+                sf = f; sr = r;
+            });
+            Assert.Equal(sr, App.Ui(() => dgvData.RowCount));
+            for (int i = 0; i < sr; i += 97)
+                Assert.Equal(App.Ui(() => Value(ch0, sf + i).ToString()), App.Ui(() => dgvData.Rows[i].Cells[2].Value.ToString()));
+            // 10 ms of a 1 kHz square: about 20 edges, rising and falling in turn
+            DataGridView dgvEvents = App.Ui(() => ((UCAnaPlotEvents)frm.mags.magEvents.ucDock).ucData.dgv);
+            int c = App.Ui(() => dgvEvents.RowCount);
+            Assert.InRange(c, 18, 22);
+            Assert.NotEqual(App.Ui(() => dgvEvents.Rows[0].Cells[3].Value), App.Ui(() => dgvEvents.Rows[1].Cells[3].Value));
+
+            // a zoom window shows a tenth of the main view
+            App.Ui(() => frm.tsToolbar.btnZoom.PerformClick());
+            Assert.Equal(1, App.Ui(() => frm.zooms.Count));
+            FrmAnaZoom zoom = App.Ui(() => frm.zooms[0]);
+            Assert.Equal("Logic 1 - Zoom1", App.Ui(() => zoom.Text));
+            int srZoom = App.Ui(() =>
+            {
+                double hz, zoomf, vf, vr; int sc, f, r;
+                zoom.mags.view.DataInfo(&hz, &zoomf, &vf, &vr, &sc, &f, &r);
+                return r;
+            });
+            Assert.InRange(srZoom, sr / 10 - 3, sr / 10 + 3);
+            App.Ui(() => zoom.Close());
+            Assert.Equal(0, App.Ui(() => frm.zooms.Count));
+        }
+        finally { Pattern(0, 1, 0, 0); Close(frm); }
+    }
+
+    [Fact]
+    public void ClosedWindowReopensWithItsSignals()
+    {
+        FrmAna frm = Open();
+        App.Ui(() =>
+        {
+            frm.ctrl.Channels.Insert(-1, 2);
+            frm.ctrl.Channels.Add(TIntType.UART, "Rx");
+            frm.ctrl.Channels.rgChannels[1].Pins[0].Pin = 5;
+        });
+        Close(frm);
+        frm = (FrmAna)App.Open("Logic");
+        try
+        {
+            Assert.Equal(2, App.Ui(() => frm.ctrl.Channels.Count));
+            Assert.Equal("DIO 2", App.Ui(() => frm.ctrl.Channels.rgChannels[0].Name));
+            Assert.Equal(2, App.Ui(() => frm.ctrl.Channels.rgChannels[0].Pin));
+            Assert.Equal("Rx", App.Ui(() => frm.ctrl.Channels.rgChannels[1].Name));
+            Assert.Equal(TIntType.UART, App.Ui(() => frm.ctrl.Channels.rgChannels[1].IntType));
+            Assert.Equal(5, App.Ui(() => frm.ctrl.Channels.rgChannels[1].Pins[0].Pin));
+        }
+        finally { Close(frm); }
     }
 }
