@@ -68,11 +68,11 @@ namespace Instrumentation
                 p.BRem(p.Pin0); p.BAdd(p.Pins);
             }
             // Bus and parallel channels start with 32 undefined sub-pins (pin -1), which are
-            // filled in later.
+            // filled in later; a parallel channel's go before its clock and enable pins.
             if (type == TIntType.Bus || type == TIntType.Parallel)
             {
                 for (int i = 0; i < 32; i++)
-                    p.Insert(-1, -1);
+                    p.Insert(type == TIntType.Parallel ? i : -1, -1);
             }
             Insert(-1, p);
         }

@@ -230,6 +230,15 @@ public unsafe class LogicTests
         FrmAna frm = Open();
         try
         {
+            // a new parallel interpreter has its 32 data slots before its clock and enable
+            App.Ui(() =>
+            {
+                frm.ctrl.Channels.Add(TIntType.Parallel, "P");
+                OOAnaChannel p = frm.ctrl.Channels[frm.ctrl.Channels.Count - 1];
+                Assert.Equal(32, p.IntBits);
+                Assert.Same(p.ParallelClock, p.Pins[32]);
+                Assert.Same(p.ParallelEnable, p.Pins[33]);
+            });
             // parallel: data lines 0-3, clock on 4 (a word on each clock edge leaving low), no enable
             OODigChannel par = Interpreter(frm, TIntType.Parallel, 0, 1, 2, 3, 4, -1);
             Frame(par, new uint[] { 0x3, 0x13, 0x13, 0x9, 0x19, 0x19, 0xC, 0x1C, 0x1C }, 1000000);
