@@ -313,7 +313,7 @@ namespace Instrumentation
             for (i = 0; i < channels.Count; i++)
             {
                 // add always for the whole bus, then for each pin
-                for (j = 0; j == 0 || (channels[i].Pins != null && j <= channels[i].Pins.Count); j++)
+                for (j = 0; j == 0 || (channels.rgChannels[i].Pins != null && j <= channels.rgChannels[i].Pins.Count); j++)
                 {
                     // Each bus or pin gets two entries, normal first (k == 0) and then alternate
                     // (k == 1). A channel with 3 pins gives (1 + 3) * 2 = 8 descriptors.
@@ -330,16 +330,16 @@ namespace Instrumentation
                         if (j == 0)
                         {
                             // entire bus
-                            pin = channels[i];
+                            pin = channels.rgChannels[i];
                         }
                         else
                         {
                             // Pins are taken in reverse order. For 3 pins, j = 1 maps to index 2
                             // and j = 3 maps to index 0, so the highest pin is listed first under
                             // the bus.
-                            pin = channels[i].Pins[channels[i].Pins.Count - j];
+                            pin = channels.rgChannels[i].Pins[channels.rgChannels[i].Pins.Count - j];
                         }
-                        pinColor = new OODigPinColor(channels, channels[i], pin, alt != 0);
+                        pinColor = new OODigPinColor(channels, channels.rgChannels[i], pin, alt != 0);
                         pl.Add(pinColor);
                     }
                 }
