@@ -27,7 +27,7 @@ namespace Instrumentation
 
         public override string Category { get { return channel.Name; } }
 
-        public override Type ComponentType { get { return typeof(OODigColors); } }
+        public override Type ComponentType { get { return typeof(ICustomTypeDescriptor); } }
 
         public override bool IsReadOnly { get { return false; } }
 
