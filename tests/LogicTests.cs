@@ -449,7 +449,16 @@ public unsafe class LogicTests
             Assert.Equal("Rx", App.Ui(() => frm.ctrl.Channels.rgChannels[1].Name));
             Assert.Equal(TIntType.UART, App.Ui(() => frm.ctrl.Channels.rgChannels[1].IntType));
             Assert.Equal(5, App.Ui(() => frm.ctrl.Channels.rgChannels[1].Pins[0].Pin));
+            Close(frm);
+            // asked to start from the default settings, the next window has no signals
+            App.Ui(() => Utils.cfgLast.Set("ana.load.default", true));
+            frm = (FrmAna)App.Open("Logic");
+            Assert.Equal(0, App.Ui(() => frm.ctrl.Channels.Count));
         }
-        finally { Close(frm); }
+        finally
+        {
+            App.Ui(() => Utils.cfgLast.Set("ana.load.default", false));
+            Close(frm);
+        }
     }
 }
