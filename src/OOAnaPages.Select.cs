@@ -7,12 +7,13 @@ namespace Instrumentation
     {
         /// <summary>
         /// A capture picked from the history is read back from the temporary settings into the
-        /// live block (which keeps its own sample block and size) and shown; NextDone and the
-        /// loading of settings show theirs themselves (fUpdate).
+        /// live block and shown. The block keeps its own sample block and size; before the first
+        /// capture (settings just loaded) it gets one of the size the capture had. NextDone and
+        /// the loading of settings show theirs themselves (fUpdate).
         /// </summary>
         protected override unsafe void Update()
         {
-            if (fUpdate || pdat == null || pdat->rgdwData == null || Index < 0 || Index > Max)
+            if (fUpdate || pdat == null || Index < 0 || Index > Max)
                 return;
             string szKey = "ana" + InstIdx + ".buffer" + ((iFirst + Index) % Count);
             byte[] rgb = new byte[57];
@@ -21,8 +22,15 @@ namespace Instrumentation
             int cAlloc = pdat->cdwDataAlloc;
             uint* rgdw = pdat->rgdwData;
             Marshal.Copy(rgb, 0, (IntPtr)pdat, 57);
+            if (rgdw == null)
+            {
+                cAlloc = pdat->cdwDataAlloc;
+                rgdw = (cAlloc > 0) ? (uint*)Module1.@new((long)cAlloc * 4) : null;
+            }
             pdat->cdwDataAlloc = cAlloc;
             pdat->rgdwData = rgdw;
+            if (rgdw == null)
+                return;
             int c = Math.Min(pdat->countSamples * (((pdat->flagTrg & 1) != 0) ? 2 : 1), cAlloc);
             int[] rg = new int[Math.Max(0, c)];
             cfgTemp.GetBin(szKey + ".data", rg);

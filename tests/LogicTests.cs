@@ -430,7 +430,7 @@ public unsafe class LogicTests
     }
 
     [Fact]
-    public void ClosedWindowReopensWithItsSignals()
+    public void ClosedWindowReopensWithItsSignalsAndCapture()
     {
         FrmAna frm = Open();
         App.Ui(() =>
@@ -439,6 +439,10 @@ public unsafe class LogicTests
             frm.ctrl.Channels.Add(TIntType.UART, "Rx");
             frm.ctrl.Channels.rgChannels[1].Pins[0].Pin = 5;
         });
+        Pattern(0, 1, 0, 0);
+        Sio(4, 4);
+        Single(frm);
+        Sio(0, 0);
         Close(frm);
         frm = (FrmAna)App.Open("Logic");
         try
@@ -449,6 +453,8 @@ public unsafe class LogicTests
             Assert.Equal("Rx", App.Ui(() => frm.ctrl.Channels.rgChannels[1].Name));
             Assert.Equal(TIntType.UART, App.Ui(() => frm.ctrl.Channels.rgChannels[1].IntType));
             Assert.Equal(5, App.Ui(() => frm.ctrl.Channels.rgChannels[1].Pins[0].Pin));
+            // and with the last capture
+            Assert.Equal(1u, App.Ui(() => Value(frm.ctrl.Channels.rgChannels[0], 10)));
             Close(frm);
             // asked to start from the default settings, the next window has no signals
             App.Ui(() => Utils.cfgLast.Set("ana.load.default", true));
