@@ -341,7 +341,7 @@ namespace Instrumentation
 
         /// <summary>
         /// Detaches from the model, then disposes the zoom windows, the views, the dock manager,
-        /// the bars, the model and the Window menu entry.
+        /// the main view, the bars, the model and the Window menu entry.
         /// </summary>
         protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
@@ -354,12 +354,15 @@ namespace Instrumentation
                     if (zooms != null)
                         zooms.Dispose();
                     zooms = null;
+                    OODigView view = mags != null ? mags.view : null;
                     if (mags != null)
                         mags.Dispose();
                     mags = null;
                     if (ucDockManager != null)
                         ucDockManager.Dispose();
                     ucDockManager = null;
+                    if (view != null)
+                        view.Dispose();
                     // The bars let go of the model as they are disposed, so they go before it.
                     for (int i = Controls.Count - 1; i >= 0; i--)
                         Controls[i].Dispose();
