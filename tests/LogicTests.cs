@@ -332,6 +332,25 @@ public unsafe class LogicTests
                 Assert.Equal(1 - v, App.Ui(() => Value(ch0, t - 1)));
                 Assert.Equal(0.0, App.Ui(() => frm.mags.view.TimeOfSample(t)), 9);
             }
+            // the position moves the captured window: the first sample shown is 5 ms before it
+            App.Ui(() => frm.ctrl.Channels.TimePosition.Value = 0.002);
+            Single(frm);
+            Assert.Equal(-0.003, App.Ui(() =>
+            {
+                double hz, zoom, vf, vr; int sc, sf, sr;
+                frm.mags.view.DataInfo(&hz, &zoom, &vf, &vr, &sc, &sf, &sr);
+                return frm.mags.view.TimeOfSample(sf);
+            }), 4);
+            App.Ui(() => frm.ctrl.Channels.TimePosition.Value = 0);
+            // Normal waits for a trigger that never comes (DIO 0 held low), None takes the capture at once
+            Sio(1, 0);
+            App.Ui(() => App.Field<OOBtn>(frm.ucTrigger, "btnSingle").PerformClick());
+            App.Wait(500);
+            Assert.Equal("Armed", App.Ui(() => frm.ctrl.State.Text));
+            App.Ui(() => frm.ctrl.Trigger.Mode.Index = 2);
+            Assert.True(App.WaitFor(() => frm.ctrl.State.Text == "Done", 5000), "None did not complete");
+            Assert.Equal("Trigger Mode is None", App.Ui(() => App.Field<Button>(frm.ucTrigger, "btnTrigger").Text));
+            App.Ui(() => frm.ctrl.Trigger.Mode.Index = 0);
             // the trigger dialog sets every pin at once; OK writes them and the button tells them
             App.Ui(() =>
             {
@@ -347,7 +366,7 @@ public unsafe class LogicTests
             Assert.Equal(5, App.Ui(() => frm.ctrl.Channels.Triggers[0]));
             Assert.Equal("Trigger: DIO0=Edge", App.Ui(() => App.Field<Button>(frm.ucTrigger, "btnTrigger").Text));
         }
-        finally { Pattern(0, 1, 0, 0); Close(frm); }
+        finally { Pattern(0, 1, 0, 0); Sio(0, 0); Close(frm); }
     }
 
     [Fact]
