@@ -57,7 +57,7 @@ namespace Instrumentation
 			Rectangle r = e.Bounds;
 			using (SolidBrush b = new SolidBrush(e.Index == SelectedIndex ? SystemColors.Window : SystemColors.Control))
 				e.Graphics.FillRectangle(b, r);
-			TextRenderer.DrawText(e.Graphics, TabPages[e.Index].Text, Font, new Rectangle(r.Left + 2, r.Top, r.Width - (e.Index > 0 ? imgClose.Width + 6 : 2), r.Height),
+			TextRenderer.DrawText(e.Graphics, TabPages[e.Index].Text.TrimEnd(), Font, new Rectangle(r.Left + 2, r.Top, r.Width - (e.Index > 0 ? imgClose.Width + 6 : 2), r.Height),
 				SystemColors.ControlText, TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
 			if (e.Index > 0 && imgClose != null)
 				e.Graphics.DrawImage(imgClose, CloseRect(e.Index));

@@ -72,7 +72,8 @@ namespace Instrumentation
 			// setting the tab names/visibility
 			for (int i = 0; i < TabPages.Count; i++)
 			{
-				TabPages[i].Text = ctrl.Pages.Preset[i];
+				// Room is left after a kept page's name for its close mark.
+				TabPages[i].Text = ctrl.Pages.Preset[i] + (i > 0 ? "          " : "");
 				// The tooltip reads the page indexer while the tab text reads the preset list.
 				TabPages[i].ToolTipText = ctrl.Pages[i];
 			}
