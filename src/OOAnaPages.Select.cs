@@ -54,8 +54,12 @@ namespace Instrumentation
             {
                 if (Index == 0)
                 {
-                    channels.TimeBase.Value = Buffers.TimeBase;
-                    channels.TimePosition.VValue = Buffers.TimePosition;
+                    // Settings kept without their captures leave the time as it was loaded.
+                    if (Buffers.Max >= 0)
+                    {
+                        channels.TimeBase.Value = Buffers.TimeBase;
+                        channels.TimePosition.VValue = Buffers.TimePosition;
+                    }
                     channels.SetData(Buffers.pdat);
                     return;
                 }

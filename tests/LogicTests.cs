@@ -385,13 +385,17 @@ public unsafe class LogicTests
             Assert.Equal(2, App.Ui(() => frm.ucPages.TabCount));
             Assert.True(App.Ui(() => frm.ucPages.Visible));
             Sio(1, 0);
+            double tb = App.Ui(() => frm.ctrl.Channels.TimeBase.Value);
+            App.Ui(() => frm.ctrl.Channels.TimeBase.Value = tb * 2);
             Single(frm);
             Assert.Equal(0u, App.Ui(() => Value(ch0, 10)));
-            // the kept page shows the first capture, the buffer tab the last one
+            // the kept page shows the first capture with its time base, the buffer tab the last one
             App.Ui(() => frm.ucPages.SelectedIndex = 1);
             Assert.Equal(1u, App.Ui(() => Value(ch0, 10)));
+            Assert.Equal(tb, App.Ui(() => frm.ctrl.Channels.TimeBase.Value));
             App.Ui(() => frm.ucPages.SelectedIndex = 0);
             Assert.Equal(0u, App.Ui(() => Value(ch0, 10)));
+            Assert.Equal(tb * 2, App.Ui(() => frm.ctrl.Channels.TimeBase.Value));
             // the history holds both captures
             Assert.Equal(iFirst + 1, App.Ui(() => frm.ctrl.Buffers.Max));
             App.Ui(() => frm.ctrl.Buffers.Index = (int)iFirst);
