@@ -56,7 +56,6 @@ namespace Instrumentation
 
                 mnuWindow.DropDown = OOControl.ctxWindows;
                 mnuW = new ToolStripMenuItem(szText);
-                mnuW.Name = "ana";
                 OOControl.ctxWindows.Items.Add(mnuW);
                 mnu = new ToolStripMenuItem("Main Window", null, OnWindowMnuClick);
                 mnuW.DropDownItems.Add(mnu);
