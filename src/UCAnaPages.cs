@@ -20,7 +20,7 @@ namespace Instrumentation
 				this.AutoSize = false;
 				this.Dock = DockStyle.Top;
 				this.Margin = new Padding(1);
-				this.Padding = new Padding(0);
+				this.Padding = new System.Drawing.Point(0, 0);
 
 				Alignment = TabAlignment.Top;
 				this.AutoSize = false;
@@ -72,7 +72,8 @@ namespace Instrumentation
 			// setting the tab names/visibility
 			for (int i = 0; i < TabPages.Count; i++)
 			{
-				TabPages[i].Text = ctrl.Pages.Preset[i];
+				// Room is left after a kept page's name for its close mark.
+				TabPages[i].Text = ctrl.Pages.Preset[i] + (i > 0 ? "          " : "");
 				// The tooltip reads the page indexer while the tab text reads the preset list.
 				TabPages[i].ToolTipText = ctrl.Pages[i];
 			}
