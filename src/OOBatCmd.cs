@@ -76,17 +76,19 @@ namespace Instrumentation {
         /// <summary>
         /// Attaches c, the next node in source order, relative to this, the node before it. The
         /// call climbs toward the root while c is shallower, belongs to a later argument, or has a
-        /// higher priority value. Otherwise c becomes an operand of this. False means no place was
+        /// higher priority value (a lower value binds tighter), or an equal one once this holds an
+        /// operand, so equal operators group from the left. Otherwise c becomes an operand of this. False means no place was
         /// found, which Decode reports as a syntax error.
         /// </summary>
         public bool AddN(OOBatCmd c) {
-            if (Level > c.Level || (Level == c.Level && Index < c.Index) || (Level == c.Level && TOps.Priority[(int)op] < TOps.Priority[(int)c.op])) {
+            if (Level > c.Level || (Level == c.Level && Index < c.Index) || (Level == c.Level && (TOps.Priority[(int)op] < TOps.Priority[(int)c.op] || (TOps.Priority[(int)op] == TOps.Priority[(int)c.op] && N[0] != null)))) {
                 if (this.NP != null) {
-                    // Same bracket and argument as this: c steps in between this and its parent
-                    // and takes this as its operand. That happens when the parent is shallower or
-                    // its priority value does not exceed c's.
-                    if (Level == c.Level && Index == c.Index) {
-                        if (NP.Level < c.Level || (NP.Level == c.Level && TOps.Priority[(int)NP.op] <= TOps.Priority[(int)c.op])) {
+                    // Same bracket and argument as this, or this closes a bracket before an
+                    // operator written after its first operand: c steps in between this and its
+                    // parent and takes this as its operand. That happens when the parent is
+                    // shallower or binds looser than c (a higher priority value).
+                    if ((Level == c.Level && Index == c.Index) || (Level > c.Level && TOps.Fix[(int)c.op] == 1)) {
+                        if (NP.Level < c.Level || (NP.Level == c.Level && TOps.Priority[(int)NP.op] > TOps.Priority[(int)c.op])) {
                             return NP.Replace(this, c);
                         }
                     }
@@ -171,7 +173,7 @@ namespace Instrumentation {
                         return null;
 
                     case TOp.Exit:
-                        return N[0].SzData;
+                        return N[0] != null ? N[0].SzData : null;
 
                     // The right side is evaluated once and returned either way; the left side is
                     // written only while ctx.wrk.Execute is set.
@@ -190,8 +192,15 @@ namespace Instrumentation {
                         }
                         return s;
 
+                    // Two numbers add up; with any text the texts are joined, which Data leaves
+                    // waiting in szData.
                     case TOp.Add:
-                        s = (N[0].SzData + N[1].SzData);
+                        d = Data;
+                        if (!Double.IsNaN(d)) {
+                            return d.ToString();
+                        }
+                        s = szData;
+                        szData = null;
                         return s;
 
                     // A failed change is logged, not thrown, and whatever directory is current
@@ -359,7 +368,14 @@ namespace Instrumentation {
             throw new System.Exception("\"" + TOps.Text[(int)op] + "\" expects number");
         }
 
+        /// <summary>
+        /// The node's number, or NaN when its result is text; text a getter has already made waits
+        /// in szData for the SzData read that follows, so nothing runs twice.
+        /// </summary>
         public double Data {
+            get {
+                return GetData();
+            }
             set {
                 // A nameless setting is dropped and the token decoded again before writing.
                 if (bParam != null && bParam.Name == null) {

@@ -15,7 +15,7 @@ namespace Instrumentation
     public class OOBatFunc : IDisposable
     {
         public event SimpleEventFunc Event;
-        protected void RaiseEvent(int Value, ref string name)
+        public void RaiseEvent(int Value, ref string name)
         {
             // The handler is copied to a local first so an unsubscribe between the null check and
             // the call cannot leave it null.
@@ -317,18 +317,86 @@ namespace Instrumentation
 
         public TTab Tabs;
         public OOScopeControl scope = null;
-        public OOPwrAcq pwr = null;
         public OOAwgControls awgs = null;
         public OOAnaCtrl ana = null;
         public OOPatCtrl pat = null;
-        public OOSioCtrl sio = null;
-        public OOSpectrum spectrum = null;
         public OODevice dev = null;
         public OOValue State = null;
         public Random rnd = null;
 
+        /// <summary>
+        /// Builds the worker and the script's tree: batTop holds the instrument models in their
+        /// script form, with no window and this worker (null, wrk), the device and Config. The
+        /// variables start in an empty function list until a document's list takes its place.
+        /// </summary>
         public OOBatContext()
         {
+            bool fSuccess = false;
+            try
+            {
+                this.wrk = new OOBatWrk();
+                this.wrk.wrk.ProgressChanged += new ProgressChangedEventHandler(wrk_ProgressChanged);
+                this.batTop = new OOBat();
+                this.batTop.Name = "Script";
+                this.Funcs = new OOBatFuncs(new OOBatVars(this.batTop));
+                this.rnd = new Random();
+
+                this.iFont = new Font("Courier New", 10);
+                this.iColorText = SystemColors.WindowText;
+                this.iColorBack = SystemColors.Window;
+                this.Tabs = TTab.Insert_3_spaces;
+
+                // 0 ready, 1 build or run asked, 2 running, 3 halted at a break
+                this.State = new OOValue();
+                this.State.ReadOnly = true;
+                this.State.Name = "State";
+                this.State.PresetAdd("Ready");
+                this.State.PresetAdd("Busy");
+                this.State.PresetAdd("Running");
+                this.State.PresetAdd("Break");
+
+                // Debug (index 0) halts at the breakpoints, Release runs through them.
+                this.RunMode = new OOValue(TValueStyle.Preset, "", "bat.runmode", "Debug");
+                this.RunMode.Name = "Run mode";
+                this.RunMode.PresetAdd("Debug");
+                this.RunMode.PresetAdd("Release");
+
+                this.SaveX = new OOLogic("bat.savex", false);
+                this.SaveX.Name = "SaveX";
+                this.SaveX.Event += new SimpleEvent(OnSaveX);
+                this.SaveSeparator = new OOValue(TValueStyle.Preset, "", "bat.saveseparator", ",");
+                this.SaveSeparator.Name = "SaveSeparator";
+                this.SaveSeparator.PresetAdd(",");
+                this.SaveSeparator.PresetAdd(";");
+                this.SaveSeparator.PresetAdd("\t");
+                this.SaveSeparator.Event += new SimpleEvent(OnSaveSeparator);
+                this.Config = new OOBat();
+                this.Config.Name = "Config";
+                this.Config.BAdd(this.SaveX);
+                this.Config.BAdd(this.SaveSeparator);
+                this.wrk.SaveX = this.SaveX.Checked;
+                this.wrk.SaveSeparator = this.SaveSeparator.Text;
+
+                this.scope = new OOScopeControl(null, this.wrk);
+                this.awgs = new OOAwgControls(null, this.wrk);
+                this.ana = new OOAnaCtrl(null, this.wrk, 0);
+                this.pat = new OOPatCtrl(null, this.wrk);
+                this.dev = new OODevice();
+                this.batTop.BAdd(this.scope);
+                this.batTop.BAdd(this.awgs);
+                this.batTop.BAdd(this.ana);
+                this.batTop.BAdd(this.pat);
+                this.batTop.BAdd(this.dev);
+                this.batTop.BAdd(this.Config);
+                fSuccess = true;
+            }
+            finally
+            {
+                if (!fSuccess)
+                {
+                    this.ReleaseResources();
+                }
+            }
         }
 
         /// <summary>
@@ -508,13 +576,13 @@ namespace Instrumentation
         /// </summary>
         private void ReleaseResources()
         {
-            IDisposable[] rg = { scope, pwr, awgs, ana, pat, sio, spectrum, dev, State, RunMode, SaveX, SaveSeparator, Config };
+            IDisposable[] rg = { scope, awgs, ana, pat, dev, State, RunMode, SaveX, SaveSeparator, Config };
             foreach (IDisposable d in rg)
             {
                 if (d != null)
                     d.Dispose();
             }
-            scope = null; pwr = null; awgs = null; ana = null; pat = null; sio = null; spectrum = null; dev = null;
+            scope = null; awgs = null; ana = null; pat = null; dev = null;
             State = null; RunMode = null; SaveX = null; SaveSeparator = null; Config = null;
             batTop = null;
             if (wrk != null)

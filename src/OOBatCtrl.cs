@@ -373,6 +373,20 @@ namespace Instrumentation {
             ctx.BuildAuto = cd.Get("bat.docs.BuildAuto", true);
             ctx.Tabs = (TTab)cd.Get("bat.docs.tabs", 3);
         }
+        /// <summary>
+        /// Without a device a running script stops: its instruments have nothing to command.
+        /// </summary>
+        void OnEventDevice() {
+            if (ctx != null && OOControl.IsNotConnected)
+                IfBusyStop();
+        }
+        /// <summary>
+        /// A window took a part of the device. The script's own models let go of it through their
+        /// own EventMaster handlers and take it back on their next command, so nothing is kept here.
+        /// </summary>
+        void OnEventMaster(object o) {
+        }
+
         public Boolean fRun;
         public OOBatLine line1;
         public Boolean fBuild;
