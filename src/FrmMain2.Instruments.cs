@@ -15,6 +15,7 @@ namespace Instrumentation
             OOInstItems.OOInstItem itemOsc = null;
             itemOsc = Items.Add("Scope", "inst.osc", tsAnalog, (szPre, szText) => { FrmOsc2 frm = new FrmOsc2(szPre, szText); frm.LoadSettings(Utils.cfgLast); frm.EventNew += delegate { Items.New(itemOsc); }; return frm; });
             Items.Add("Wavegen", "inst.awg", tsAnalog, (szPre, szText) => new FrmAwg(szPre, szText));
+            Items.Add("Script", null, null, (szPre, szText) => new FrmBat(szPre, szText));
         }
     }
 }
