@@ -215,8 +215,8 @@ namespace Instrumentation
         #endregion "defines"
 
         /// <summary>
-        /// Empties what a build fills: the functions, defines, errors and include lists. The
-        /// variables stay listed; their values are cleared.
+        /// Empties what a build fills: the functions, defines, errors and include lists and the
+        /// variables, so a new build declares them again.
         /// </summary>
         public void Clear()
         {
@@ -230,7 +230,7 @@ namespace Instrumentation
             this.Includes.Clear();
             this.Included.Clear();
             this.Locals = null;
-            this.Globals.Reset();
+            this.Globals.Clear();
         }
 
         /// <summary>

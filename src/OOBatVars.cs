@@ -5,7 +5,7 @@ namespace Instrumentation {
     
     /// <summary>
     /// Ordered list of script variables for batTop. Keys are unique under OOBat.SzEq because only
-    /// Add inserts, and entries are never removed, only cleared by Reset.
+    /// Add inserts; Reset clears the values and Clear, at each build, the whole list.
     /// </summary>
     public class OOBatVars : IDisposable {
         
@@ -134,6 +134,13 @@ namespace Instrumentation {
             if ((o != null)) {
                 o.Text = value;
             }
+        }
+        
+        /// <summary>
+        /// Removes every variable.
+        /// </summary>
+        public void Clear() {
+            this.rg.Clear();
         }
         
         /// <summary>
