@@ -54,6 +54,7 @@ namespace Instrumentation
         private SimpleEvent pEventState;
         private SimpleEvent pEventDebug;
         private SimpleEvent pEventBuild;
+        private SimpleEvent pEventStyle;
         private bool fMyChange;
 
         public FrmBat(string szPre, string szText)
@@ -104,6 +105,8 @@ namespace Instrumentation
                 Bat.ctx.wrk.EventDebug += pEventDebug;
                 pEventBuild = new SimpleEvent(OnEventBuild);
                 Bat.ctx.wrk.EventBuild += pEventBuild;
+                pEventStyle = new SimpleEvent(OnEventStyle);
+                Bat.ctx.EventStyle += pEventStyle;
 
                 LoadSettings(Utils.cfgLast, "bat");
                 OnEventState();
@@ -386,6 +389,7 @@ namespace Instrumentation
             rtb.HideSelection = false;
             rtb.Text = szText;
             doc.rgszSrc = rtb.Lines;
+            rtb.KeyDown += new KeyEventHandler(Editor_KeyDown);
             rtb.TextChanged += delegate
             {
                 if (fMyChange)
@@ -397,6 +401,33 @@ namespace Instrumentation
             tp.Tag = doc;
             doc.EventBreak += delegate { PaintLines(rtb, doc); };
             tabDocs.TabPages.Add(tp);
+        }
+
+        /// <summary>
+        /// Tab inserts spaces as the Tabs option asks; with Auto indent a new line starts with the
+        /// spaces and tabs that start the line above.
+        /// </summary>
+        private void Editor_KeyDown(object sender, KeyEventArgs e)
+        {
+            RichTextBox rtb = (RichTextBox)sender;
+            if (e.KeyCode == Keys.Tab && e.Modifiers == Keys.None && Bat.ctx.Tabs != TTab.Keep_tabs)
+            {
+                rtb.SelectedText = new string(' ', (int)Bat.ctx.Tabs);
+                e.Handled = e.SuppressKeyPress = true;
+            }
+            else if (e.KeyCode == Keys.Enter && e.Modifiers == Keys.None && Bat.ctx.AutoIndent)
+            {
+                int line = rtb.GetLineFromCharIndex(rtb.SelectionStart);
+                string sz = line < rtb.Lines.Length ? rtb.Lines[line] : "";
+                rtb.SelectedText = "\n" + sz.Substring(0, sz.Length - sz.TrimStart(' ', '\t').Length);
+                e.Handled = e.SuppressKeyPress = true;
+            }
+        }
+
+        private void OnEventStyle()
+        {
+            for (int i = 0; i < tabDocs.TabPages.Count; i++)
+                tabDocs.TabPages[i].Controls[0].Font = Bat.ctx.Font;
         }
 
         private void tabDocs_SelectedIndexChanged(object sender, EventArgs e)
@@ -780,6 +811,7 @@ namespace Instrumentation
                             Bat.ctx.wrk.EventDebug -= pEventDebug;
                             Bat.ctx.wrk.EventBuild -= pEventBuild;
                             Bat.ctx.State.Event -= pEventState;
+                            Bat.ctx.EventStyle -= pEventStyle;
                         }
                         Bat.Dispose();
                     }
