@@ -108,6 +108,7 @@ namespace Instrumentation
                 pEventStyle = new SimpleEvent(OnEventStyle);
                 Bat.ctx.EventStyle += pEventStyle;
 
+                AddOptions();
                 LoadSettings(Utils.cfgLast, "bat");
                 OnEventState();
                 Utils.Helper.frmHelp = null;
@@ -322,6 +323,12 @@ namespace Instrumentation
             this.ResumeLayout(false);
             this.PerformLayout();
         }
+
+        /// <summary>
+        /// The Options menu item, from FrmBat.Options.cs, which comes with the option pages of
+        /// src/Option.cs.
+        /// </summary>
+        partial void AddOptions();
 
         /* ---------------------------------------------------------------- */
 
