@@ -72,7 +72,9 @@ public class BatTests : IClassFixture<BatFixture>
     [Fact]
     public void UserFunctionSquaresItsArgument()
     {
-        Assert.Equal(new[] { "49" }, Echoed(Run("function sq(x)", "  return x * x", "end", "echo(sq(7))")));
+        Assert.Equal(new[] { "49", "120" }, Echoed(Run("function sq(x)", "  return x * x", "end",
+            "function fact(n)", "  if n <= 1", "    return 1", "  end", "  return n * fact(n - 1)", "end",
+            "echo(sq(7))", "echo(fact(5))")));
     }
 
     [Fact]
