@@ -77,8 +77,8 @@ namespace Instrumentation {
         /// Attaches c, the next node in source order, relative to this, the node before it. The
         /// call climbs toward the root while c is shallower, belongs to a later argument, or has a
         /// higher priority value (a lower value binds tighter), or an equal one once this holds an
-        /// operand, so equal operators group from the left. Otherwise c becomes an operand of this. False means no place was
-        /// found, which Decode reports as a syntax error.
+        /// operand, so equal operators group from the left. Otherwise c becomes an operand of
+        /// this. False means no place was found, which Decode reports as a syntax error.
         /// </summary>
         public bool AddN(OOBatCmd c) {
             if (Level > c.Level || (Level == c.Level && Index < c.Index) || (Level == c.Level && (TOps.Priority[(int)op] < TOps.Priority[(int)c.op] || (TOps.Priority[(int)op] == TOps.Priority[(int)c.op] && N[0] != null)))) {
