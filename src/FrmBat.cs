@@ -334,7 +334,7 @@ namespace Instrumentation
 
         /// <summary>
         /// A node of the script tree as a menu: its children and its commands below it. A click
-        /// writes the dotted name at the editor's caret.
+        /// on a value or a command writes the dotted name at the editor's caret.
         /// </summary>
         private ToolStripMenuItem NewMnu(OOBat b, string szPath)
         {
@@ -359,9 +359,16 @@ namespace Instrumentation
         private void OnMnuBatClick(object sender, EventArgs e)
         {
             RichTextBox rtb = Editor;
+            ToolStripMenuItem mnuB = (ToolStripMenuItem)sender;
             if (rtb == null)
                 return;
-            rtb.SelectedText = (string)((ToolStripItem)sender).Tag;
+            // a node that opens children or commands only opens
+            foreach (ToolStripItem it in mnuB.DropDownItems)
+            {
+                if (it is ToolStripMenuItem)
+                    return;
+            }
+            rtb.SelectedText = (string)mnuB.Tag;
             rtb.Focus();
         }
 
