@@ -24,6 +24,7 @@ namespace Instrumentation
             Items.Add("Spectrum", "inst.spectrum", null, (szPre, szText) => { FrmSpectrum frm = new FrmSpectrum(szPre, szText); frm.LoadSettings(Utils.cfgLast); return frm; });
             Items.Add("Network", "inst.bode", null, (szPre, szText) => new FrmBode(szPre, szText));
             Items.Add("Impedance", "inst.imp", null, (szPre, szText) => new FrmImp(szPre, szText));
+            Items.Add("Script", null, null, (szPre, szText) => new FrmBat(szPre, szText));
         }
     }
 }
