@@ -317,9 +317,12 @@ namespace Instrumentation
 
         public TTab Tabs;
         public OOScopeControl scope = null;
+        public OOPwrAcq pwr = null;
         public OOAwgControls awgs = null;
         public OOAnaCtrl ana = null;
         public OOPatCtrl pat = null;
+        public OOSioCtrl sio = null;
+        public OOSpectrum spectrum = null;
         public OODevice dev = null;
         public OOValue State = null;
         public Random rnd = null;
@@ -378,14 +381,20 @@ namespace Instrumentation
                 this.wrk.SaveSeparator = this.SaveSeparator.Text;
 
                 this.scope = new OOScopeControl(null, this.wrk);
+                this.pwr = new OOPwrAcq("pwr", this.wrk);
                 this.awgs = new OOAwgControls(null, this.wrk);
                 this.ana = new OOAnaCtrl(null, this.wrk, 0);
                 this.pat = new OOPatCtrl(null, this.wrk);
+                this.sio = new OOSioCtrl(null, this.wrk);
+                this.spectrum = new OOSpectrum(this.wrk);
                 this.dev = new OODevice();
                 this.batTop.BAdd(this.scope);
+                this.batTop.BAdd(this.pwr);
                 this.batTop.BAdd(this.awgs);
                 this.batTop.BAdd(this.ana);
                 this.batTop.BAdd(this.pat);
+                this.batTop.BAdd(this.sio);
+                this.batTop.BAdd(this.spectrum);
                 this.batTop.BAdd(this.dev);
                 this.batTop.BAdd(this.Config);
                 fSuccess = true;
@@ -576,13 +585,13 @@ namespace Instrumentation
         /// </summary>
         private void ReleaseResources()
         {
-            IDisposable[] rg = { scope, awgs, ana, pat, dev, State, RunMode, SaveX, SaveSeparator, Config };
+            IDisposable[] rg = { scope, pwr, awgs, ana, pat, sio, spectrum, dev, State, RunMode, SaveX, SaveSeparator, Config };
             foreach (IDisposable d in rg)
             {
                 if (d != null)
                     d.Dispose();
             }
-            scope = null; awgs = null; ana = null; pat = null; dev = null;
+            scope = null; pwr = null; awgs = null; ana = null; pat = null; sio = null; spectrum = null; dev = null;
             State = null; RunMode = null; SaveX = null; SaveSeparator = null; Config = null;
             batTop = null;
             if (wrk != null)
