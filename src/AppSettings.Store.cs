@@ -54,7 +54,7 @@ namespace Instrumentation
                 fZip = !szFull.EndsWith(".config", StringComparison.OrdinalIgnoreCase);
                 if (fZip)
                 {
-                    szZipDir = Path.Combine(Path.GetTempPath(), "WaveForms." + Path.GetRandomFileName());
+                    szZipDir = Path.Combine(Path.GetTempPath(), "Instrumentation." + Path.GetRandomFileName());
                     Directory.CreateDirectory(szZipDir);
                     szConfig = Path.Combine(szZipDir, szZipConfig);
                     if (!fErase && File.Exists(szFull))

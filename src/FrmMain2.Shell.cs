@@ -356,7 +356,7 @@ namespace Instrumentation
         /// </summary>
         private void mnuHelpBrowse_Click(object sender, EventArgs e)
         {
-            string szFile = Path.Combine(Path.GetTempPath(), "WaveForms.Help.html");
+            string szFile = Path.Combine(Path.GetTempPath(), "Instrumentation.Help.html");
             File.WriteAllText(szFile, "<html><head><title>Help - main</title></head><body><pre>" + WebUtility.HtmlEncode(Utils.Helper["main"]) + "</pre></body></html>");
             try
             {
@@ -480,7 +480,7 @@ namespace Instrumentation
             }
             if (DialogResult.Yes != MessageBox.Show(this, "Version " + szVersion + " is available." + Environment.NewLine + szUpdateWhatsNew + Environment.NewLine + Environment.NewLine + "Download " + szUpdateFile + "?", "Check for Updates", MessageBoxButtons.YesNo, MessageBoxIcon.Question))
                 return;
-            string szDir = Path.Combine(Path.GetTempPath(), "WaveForms.Update");
+            string szDir = Path.Combine(Path.GetTempPath(), "Instrumentation.Update");
             Directory.CreateDirectory(szDir);
             pbar.Value = 0;
             pbar.Visible = true;
