@@ -77,8 +77,8 @@ namespace Instrumentation
                 ucTrigger = new UCAnaTrigger(ctrl);
                 ucPages = new UCAnaPages(ctrl);
                 tsToolbar = new UCDigToolbar(true);
-                // The options pages and a data export are not part of this window yet.
-                tsToolbar.btnOptions.Enabled = false;
+                tsToolbar.btnOptions.Click += new EventHandler(btnOptions_Click);
+                // A data export is not part of this window yet.
                 tsToolbar.btnExport.Enabled = false;
 
                 ucDockManager = new UCDockManager(this, false);
@@ -267,6 +267,58 @@ namespace Instrumentation
         private void mnuFileExit_Click(object sender, EventArgs e)
         {
             Close();
+        }
+
+        /// <summary>
+        /// The analyzer's pages of src/Option.cs, one tab each; edits apply at once.
+        /// </summary>
+        private void btnOptions_Click(object sender, EventArgs e)
+        {
+            using (Form frm = new Form())
+            {
+                TabControl tab = new TabControl();
+                tab.Dock = DockStyle.Fill;
+                object[] rgobj = new object[] { new OOAnaAcq(ctrl), new OOAnaDisplay(ctrl), new OODigColor(ctrl.Channels), new OODigColori(ctrl.Channels), new OODigColors(ctrl.Channels) };
+                string[] rgsz = new string[] { "General", "Display", "Colors", "Alternating", "Signals" };
+                for (int i = 0; i < rgobj.Length; i++)
+                {
+                    PropertyGrid pgd = new PropertyGrid();
+                    pgd.Dock = DockStyle.Fill;
+                    pgd.ToolbarVisible = false;
+                    pgd.SelectedObject = rgobj[i];
+                    TabPage page = new TabPage(rgsz[i]);
+                    page.Controls.Add(pgd);
+                    tab.TabPages.Add(page);
+                }
+                Button btnOk = new Button();
+                btnOk.Text = "OK";
+                btnOk.DialogResult = DialogResult.OK;
+                btnOk.Dock = DockStyle.Bottom;
+                frm.AcceptButton = btnOk;
+                frm.CancelButton = btnOk;
+                frm.Controls.Add(btnOk);
+                frm.Text = "Logic - Options";
+                frm.Icon = Utils.imgList.DigiIcon;
+                frm.ClientSize = new Size(360, 400);
+                frm.StartPosition = FormStartPosition.CenterParent;
+                frm.Controls.Add(tab);
+                tab.BringToFront();
+                frm.ShowDialog(this);
+                Utils.DelIco(frm);
+            }
+        }
+
+        /// <summary>
+        /// Ctrl+P opens the options, as the Options button's help says.
+        /// </summary>
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            if (keyData == (Keys.Control | Keys.P))
+            {
+                tsToolbar.btnOptions.PerformClick();
+                return true;
+            }
+            return base.ProcessCmdKey(ref msg, keyData);
         }
 
         private void FrmAna_Resize(object sender, EventArgs e)

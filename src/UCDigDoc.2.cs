@@ -274,7 +274,8 @@ namespace Instrumentation {
 	    this.dgv.DefaultCellStyle.SelectionBackColor = this.channels.SelectionBackColor;
 	    this.dgv.DefaultCellStyle.SelectionForeColor = this.channels.SelectionForeColor;
 	    this.dgv.Font = this.channels.DrawStyle.Font;
-	    Redraw();
+	    // The rows take the signals' own colours again (options, theme), then the plot redraws.
+	    DoRows();
 	}
 
 	/// <summary>

@@ -490,4 +490,29 @@ public unsafe class LogicTests
             Close(frm);
         }
     }
+
+    [Fact]
+    public void OptionsButtonOpensThePagesAndASignalColourReachesTheDocument()
+    {
+        FrmAna frm = Open();
+        AddSignals(frm, 0);
+        try
+        {
+            App.Main.BeginInvoke(new Action(() => frm.tsToolbar.btnOptions.PerformClick()));
+            Assert.True(App.WaitFor(() => Application.OpenForms.Cast<Form>().Any(f => f.Text == "Logic - Options" && f.Visible), 3000), "no options");
+            App.Ui(() =>
+            {
+                Form dlg = Application.OpenForms.Cast<Form>().First(f => f.Text == "Logic - Options");
+                // the Signals page, as its grid sets it: the pin's colour, and the document's row
+                PropertyGrid pgd = dlg.Controls.OfType<TabControl>().First().TabPages[4].Controls.OfType<PropertyGrid>().First();
+                Assert.IsType<OODigColors>(pgd.SelectedObject);
+                System.ComponentModel.TypeDescriptor.GetProperties(pgd.SelectedObject, new Attribute[0])["DIO 0 background"].SetValue(pgd.SelectedObject, System.Drawing.Color.Khaki);
+                Assert.Equal(System.Drawing.Color.Khaki, frm.ctrl.Channels.rgChannels[0].BackColor);
+                Assert.Equal(System.Drawing.Color.Khaki, frm.mags.plotMain.dgv.Rows[1].DefaultCellStyle.BackColor);
+                ((Button)dlg.AcceptButton).PerformClick();
+            });
+            Assert.True(App.WaitFor(() => !Application.OpenForms.Cast<Form>().Any(f => f.Text == "Logic - Options"), 3000), "the options stay open");
+        }
+        finally { Close(frm); }
+    }
 }
