@@ -9,21 +9,10 @@ namespace Instrumentation
     /// <summary>
     /// The events of the digital channels of a view, one row per event: the edges of a signal,
     /// the value changes of a bus and the words an interpreter decodes, within the samples the
-    /// view shows, in sample order. Changes are collected by a short timer so a burst of events
-    /// builds the list once.
+    /// view shows, in sample order. The grid and what it follows are UCAnaGrid's.
     /// </summary>
-    public partial class UCAnaEvents : UserControl
+    public partial class UCAnaEvents : UCAnaGrid
     {
-        public DataGridView dgv;
-        private System.Windows.Forms.Timer tmrView;
-        private System.ComponentModel.IContainer components;
-        OODigView view;
-        OODigChannels channels;
-        OOAnaChannels anaChannels;
-        OOValue timeBase, timePosition;
-        SimpleEvent pEventView, pEventColor;
-        SimpleEventInt2 pEventAdd, pEventRem;
-
         struct DigEvent
         {
             public int Sample;
@@ -33,134 +22,22 @@ namespace Instrumentation
         }
         List<DigEvent> rgEvent = new List<DigEvent>();
 
-        #region Constructor
-
         public UCAnaEvents(OODigView view)
+            : base(view)
         {
-            bool fConstructed = false;
-            try
-            {
-                this.view = view;
-                this.channels = view.channels;
-                this.anaChannels = this.channels as OOAnaChannels;
-
-                InitializeComponent();
-
-                dgv.Columns.Add("Sample", "Sample");
-                dgv.Columns.Add("Time", "Time (s)");
-                dgv.Columns.Add("Name", "Name");
-                dgv.Columns.Add("Event", "Event");
-                dgv.Columns.Add("Value", "Value");
-                // In virtual mode the values come from CellValueNeeded; there is nothing to sort.
-                for (int c = 0; c < dgv.Columns.Count; c++)
-                    dgv.Columns[c].SortMode = DataGridViewColumnSortMode.NotSortable;
-
-                // new data, a changed configuration and a zoom all change the events shown
-                pEventView = new SimpleEvent(OnView);
-                channels.EventView += pEventView;
-                channels.EventConfig += pEventView;
-                view.EventZoom += pEventView;
-                // the time base and position move the samples a view shows
-                timeBase = channels.TimeBase;
-                timePosition = channels.TimePosition;
-                if (timeBase != null)
-                    timeBase.Event += pEventView;
-                if (timePosition != null)
-                    timePosition.Event += pEventView;
-                if (anaChannels != null)
-                    anaChannels.EventData += pEventView;
-                pEventAdd = new SimpleEventInt2(OnChannelAddRem);
-                channels.EventAdd += pEventAdd;
-                pEventRem = new SimpleEventInt2(OnChannelAddRem);
-                channels.EventRem += pEventRem;
-
-                pEventColor = new SimpleEvent(DoEventColor);
-                channels.EventColor += pEventColor;
-                if (channels.DrawStyle != null)
-                    channels.DrawStyle.EventStyle += pEventColor;
-
-                Dock = DockStyle.Fill;
-
-                DoEventColor();
-                DoRows();
-                fConstructed = true;
-            }
-            finally
-            {
-                if (!fConstructed)
-                    base.Dispose(true);
-            }
-        }
-
-        #endregion
-        #region Component Designer generated code
-
-        private void InitializeComponent()
-        {
-            this.components = new System.ComponentModel.Container();
-            this.dgv = new System.Windows.Forms.DataGridView();
-            this.tmrView = new System.Windows.Forms.Timer(this.components);
-            ((System.ComponentModel.ISupportInitialize)(this.dgv)).BeginInit();
-            this.SuspendLayout();
-            // 
-            // dgv
-            // 
-            this.dgv.AllowUserToAddRows = false;
-            this.dgv.AllowUserToDeleteRows = false;
-            this.dgv.AllowUserToResizeRows = false;
-            this.dgv.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.Fill;
-            this.dgv.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
-            this.dgv.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.dgv.Location = new System.Drawing.Point(0, 0);
-            this.dgv.Name = "dgv";
-            this.dgv.ReadOnly = true;
-            this.dgv.RowHeadersVisible = false;
-            this.dgv.RowTemplate.ReadOnly = true;
-            this.dgv.SelectionMode = System.Windows.Forms.DataGridViewSelectionMode.FullRowSelect;
-            this.dgv.Size = new System.Drawing.Size(232, 254);
-            this.dgv.TabIndex = 0;
-            this.dgv.VirtualMode = true;
-            this.dgv.CellValueNeeded += new System.Windows.Forms.DataGridViewCellValueEventHandler(this.dgv_CellValueNeeded);
-            this.dgv.CellFormatting += new System.Windows.Forms.DataGridViewCellFormattingEventHandler(this.dgv_CellFormatting);
-            // 
-            // tmrView
-            // 
-            this.tmrView.Interval = 50;
-            this.tmrView.Tick += new System.EventHandler(this.tmrView_Tick);
-            // 
-            // UCAnaEvents
-            // 
-            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.Controls.Add(this.dgv);
-            this.Name = "UCAnaEvents";
-            this.Size = new System.Drawing.Size(232, 254);
-            ((System.ComponentModel.ISupportInitialize)(this.dgv)).EndInit();
-            this.ResumeLayout(false);
-        }
-
-        #endregion
-
-        /* ---------------------------------------------------------------- */
-
-        void OnView()
-        {
-            if (tmrView == null)
-                return;
-            tmrView.Stop();
-            tmrView.Start();
-        }
-
-        void OnChannelAddRem(int ch, int pin)
-        {
-            OnView();
-        }
-
-        private void tmrView_Tick(object sender, EventArgs e)
-        {
-            tmrView.Stop();
+            dgv.CellFormatting += new DataGridViewCellFormattingEventHandler(dgv_CellFormatting);
+            dgv.Columns.Add("Sample", "Sample");
+            dgv.Columns.Add("Time", "Time (s)");
+            dgv.Columns.Add("Name", "Name");
+            dgv.Columns.Add("Event", "Event");
+            dgv.Columns.Add("Value", "Value");
+            // In virtual mode the values come from CellValueNeeded; there is nothing to sort.
+            for (int c = 0; c < dgv.Columns.Count; c++)
+                dgv.Columns[c].SortMode = DataGridViewColumnSortMode.NotSortable;
             DoRows();
         }
+
+        /* ---------------------------------------------------------------- */
 
         /// <summary>
         /// Builds the event list from the samples the view shows. A sample is an event of a
@@ -168,7 +45,7 @@ namespace Instrumentation
         /// Fall or Z), for a bus its value, for an interpreter a new decoded word (samples with
         /// no word are left out).
         /// </summary>
-        unsafe void DoRows()
+        protected override unsafe void DoRows()
         {
             double hz, zoom, vf, vr;
             int sc, sf, sr;
@@ -232,7 +109,7 @@ namespace Instrumentation
             dgv.Invalidate();
         }
 
-        private void dgv_CellValueNeeded(object sender, DataGridViewCellValueEventArgs e)
+        protected override void dgv_CellValueNeeded(object sender, DataGridViewCellValueEventArgs e)
         {
             if (e.RowIndex < 0 || e.RowIndex >= rgEvent.Count || view == null || channels == null)
                 return;
@@ -271,81 +148,5 @@ namespace Instrumentation
             if (cf != Color.Empty && cf.A != 0)
                 e.CellStyle.ForeColor = cf;
         }
-
-        void DoEventColor()
-        {
-            if (channels == null)
-                return;
-            if (channels.DrawBack != null)
-            {
-                dgv.BackgroundColor = channels.DrawBack.color;
-                dgv.DefaultCellStyle.BackColor = channels.DrawBack.color;
-            }
-            if (channels.DrawFore != null)
-                dgv.DefaultCellStyle.ForeColor = channels.DrawFore.color;
-            if (channels.DrawGrid != null)
-                dgv.GridColor = channels.DrawGrid.color;
-            dgv.DefaultCellStyle.SelectionBackColor = channels.SelectionBackColor;
-            dgv.DefaultCellStyle.SelectionForeColor = channels.SelectionForeColor;
-            if (channels.DrawStyle != null)
-                dgv.Font = channels.DrawStyle.Font;
-            dgv.Invalidate();
-        }
-
-        #region Destructor
-
-        void ReleaseResources()
-        {
-            if (tmrView != null)
-            {
-                tmrView.Stop();
-                tmrView = null;
-            }
-            if (channels != null)
-            {
-                channels.EventView -= pEventView;
-                channels.EventConfig -= pEventView;
-                channels.EventAdd -= pEventAdd;
-                channels.EventRem -= pEventRem;
-                channels.EventColor -= pEventColor;
-                if (channels.DrawStyle != null)
-                    channels.DrawStyle.EventStyle -= pEventColor;
-            }
-            if (anaChannels != null)
-                anaChannels.EventData -= pEventView;
-            if (timeBase != null)
-                timeBase.Event -= pEventView;
-            if (timePosition != null)
-                timePosition.Event -= pEventView;
-            if (view != null)
-                view.EventZoom -= pEventView;
-            if (components != null)
-                components.Dispose();
-            rgEvent.Clear();
-            view = null;
-            channels = null;
-            anaChannels = null;
-            timeBase = null;
-            timePosition = null;
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-            {
-                try
-                {
-                    ReleaseResources();
-                }
-                finally
-                {
-                    base.Dispose(disposing);
-                }
-            }
-            else
-                base.Dispose(disposing);
-        }
-
-        #endregion
     }
 }
