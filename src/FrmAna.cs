@@ -274,38 +274,9 @@ namespace Instrumentation
         /// </summary>
         private void btnOptions_Click(object sender, EventArgs e)
         {
-            using (Form frm = new Form())
-            {
-                TabControl tab = new TabControl();
-                tab.Dock = DockStyle.Fill;
-                object[] rgobj = new object[] { new OOAnaAcq(ctrl), new OOAnaDisplay(ctrl), new OODigColor(ctrl.Channels), new OODigColori(ctrl.Channels), new OODigColors(ctrl.Channels) };
-                string[] rgsz = new string[] { "General", "Display", "Colors", "Alternating", "Signals" };
-                for (int i = 0; i < rgobj.Length; i++)
-                {
-                    PropertyGrid pgd = new PropertyGrid();
-                    pgd.Dock = DockStyle.Fill;
-                    pgd.ToolbarVisible = false;
-                    pgd.SelectedObject = rgobj[i];
-                    TabPage page = new TabPage(rgsz[i]);
-                    page.Controls.Add(pgd);
-                    tab.TabPages.Add(page);
-                }
-                Button btnOk = new Button();
-                btnOk.Text = "OK";
-                btnOk.DialogResult = DialogResult.OK;
-                btnOk.Dock = DockStyle.Bottom;
-                frm.AcceptButton = btnOk;
-                frm.CancelButton = btnOk;
-                frm.Controls.Add(btnOk);
-                frm.Text = "Logic - Options";
-                frm.Icon = Utils.imgList.DigiIcon;
-                frm.ClientSize = new Size(360, 400);
-                frm.StartPosition = FormStartPosition.CenterParent;
-                frm.Controls.Add(tab);
-                tab.BringToFront();
+            using (FrmOptions frm = new FrmOptions("Logic - Options", new string[] { "General", "Display", "Colors", "Alternating", "Signals" },
+                new object[] { new OOAnaAcq(ctrl), new OOAnaDisplay(ctrl), new OODigColor(ctrl.Channels), new OODigColori(ctrl.Channels), new OODigColors(ctrl.Channels) }))
                 frm.ShowDialog(this);
-                Utils.DelIco(frm);
-            }
         }
 
         /// <summary>

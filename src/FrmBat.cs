@@ -24,6 +24,7 @@ namespace Instrumentation
         private ToolStripMenuItem mnuFileOpen;
         private ToolStripMenuItem mnuFileSave;
         private ToolStripMenuItem mnuFileRename;
+        private ToolStripMenuItem mnuFileOptions;
         private ToolStripMenuItem mnuFileExit;
         private ToolStripMenuItem mnuInstruments;
         private ToolStripMenuItem mnuWindow;
@@ -78,6 +79,7 @@ namespace Instrumentation
                 mnuFileNew.Image = Utils.imgList["new"];
                 mnuFileOpen.Image = Utils.imgList["open"];
                 mnuFileSave.Image = Utils.imgList["save"];
+                mnuFileOptions.Image = Utils.imgList["options"];
                 btnRun.Image = Utils.imgList["run16"];
                 btnStop.Image = Utils.imgList["stop16"];
                 btnStepOver.Image = Utils.imgList["stepover"];
@@ -108,7 +110,6 @@ namespace Instrumentation
                 pEventStyle = new SimpleEvent(OnEventStyle);
                 Bat.ctx.EventStyle += pEventStyle;
 
-                AddOptions();
                 LoadSettings(Utils.cfgLast, "bat");
                 OnEventState();
                 Utils.Helper.frmHelp = null;
@@ -132,6 +133,7 @@ namespace Instrumentation
             this.mnuFileOpen = new System.Windows.Forms.ToolStripMenuItem();
             this.mnuFileSave = new System.Windows.Forms.ToolStripMenuItem();
             this.mnuFileRename = new System.Windows.Forms.ToolStripMenuItem();
+            this.mnuFileOptions = new System.Windows.Forms.ToolStripMenuItem();
             this.mnuFileExit = new System.Windows.Forms.ToolStripMenuItem();
             this.mnuInstruments = new System.Windows.Forms.ToolStripMenuItem();
             this.mnuWindow = new System.Windows.Forms.ToolStripMenuItem();
@@ -179,6 +181,7 @@ namespace Instrumentation
             this.mnuFileOpen,
             this.mnuFileSave,
             this.mnuFileRename,
+            this.mnuFileOptions,
             new ToolStripSeparator(),
             this.mnuFileExit});
             this.mnuFile.Name = "mnuFile";
@@ -195,6 +198,9 @@ namespace Instrumentation
             this.mnuFileRename.Name = "mnuFileRename";
             this.mnuFileRename.Text = "&Rename Script...";
             this.mnuFileRename.Click += new System.EventHandler(this.mnuFileRename_Click);
+            this.mnuFileOptions.Name = "mnuFileOptions";
+            this.mnuFileOptions.Text = "&Options...";
+            this.mnuFileOptions.Click += new System.EventHandler(this.mnuFileOptions_Click);
             this.mnuFileExit.Name = "mnuFileExit";
             this.mnuFileExit.Text = "&Close";
             this.mnuFileExit.Click += new System.EventHandler(this.mnuFileExit_Click);
@@ -323,12 +329,6 @@ namespace Instrumentation
             this.ResumeLayout(false);
             this.PerformLayout();
         }
-
-        /// <summary>
-        /// The Options menu item, from FrmBat.Options.cs, which comes with the option pages of
-        /// src/Option.cs.
-        /// </summary>
-        partial void AddOptions();
 
         /* ---------------------------------------------------------------- */
 
@@ -747,6 +747,16 @@ namespace Instrumentation
                 WindowState = FormWindowState.Normal;
             Show();
             Activate();
+        }
+
+        /// <summary>
+        /// The script options (OOBatOptions, src/Option.cs); edits apply at once to the context,
+        /// and the model saves them with the window.
+        /// </summary>
+        private void mnuFileOptions_Click(object sender, EventArgs e)
+        {
+            using (FrmOptions frm = new FrmOptions("Script - Options", new string[] { "General" }, new object[] { new OOBatOptions(Bat) }))
+                frm.ShowDialog(this);
         }
 
         private void mnuFileExit_Click(object sender, EventArgs e)

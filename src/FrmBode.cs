@@ -14,7 +14,7 @@ namespace Instrumentation
 	{
 		private System.ComponentModel.IContainer components;
 		private MenuStrip menuStrip1;
-		private ToolStripMenuItem mnuFile, mnuFileExit, mnuView, mnuWindow;
+		private ToolStripMenuItem mnuFile, mnuFileExit, mnuView, mnuSettings, mnuSettingsOptions, mnuWindow;
 		private ToolStripMenuItem mnuViewTime, mnuViewFFT, mnuViewNyquist, mnuViewNichols, mnuViewRX;
 		private ToolStrip tsMain, tsView;
 		private StatusStrip stsStrip;
@@ -50,9 +50,9 @@ namespace Instrumentation
 				helpHover = Utils.Helper.Add(this, this.lblSts, null);
 				Icon = Utils.imgList.DigiIcon;
 				mnuFileExit.Image = Utils.imgList["delete"];
+				mnuSettingsOptions.Image = Utils.imgList["options"];
 				mnuHelp = new MenuHelp(this, helpHover, "bode");
 				menuStrip1.Items.Add(mnuHelp);
-				AddOptions();
 				Utils.Helper.frmHelp = this;
 
 				Bode = new OOBode(this, null);
@@ -138,6 +138,8 @@ namespace Instrumentation
 			this.mnuViewNyquist = new System.Windows.Forms.ToolStripMenuItem("&Nyquist");
 			this.mnuViewNichols = new System.Windows.Forms.ToolStripMenuItem("N&ichols");
 			this.mnuViewRX = new System.Windows.Forms.ToolStripMenuItem("&Impedance");
+			this.mnuSettings = new System.Windows.Forms.ToolStripMenuItem("&Settings");
+			this.mnuSettingsOptions = new System.Windows.Forms.ToolStripMenuItem("O&ptions");
 			this.mnuWindow = new System.Windows.Forms.ToolStripMenuItem("&Window");
 			this.tsMain = new System.Windows.Forms.ToolStrip();
 			this.tsView = new System.Windows.Forms.ToolStrip();
@@ -153,6 +155,7 @@ namespace Instrumentation
 			this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
 			this.mnuFile,
 			this.mnuView,
+			this.mnuSettings,
 			this.mnuWindow});
 			this.menuStrip1.Name = "menuStrip1";
 			this.mnuFile.DropDownItems.Add(this.mnuFileExit);
@@ -163,6 +166,9 @@ namespace Instrumentation
 			this.mnuViewNyquist,
 			this.mnuViewNichols,
 			this.mnuViewRX});
+			this.mnuSettings.DropDownItems.Add(this.mnuSettingsOptions);
+			this.mnuSettingsOptions.ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.P;
+			this.mnuSettingsOptions.Click += new System.EventHandler(this.mnuOptions_Click);
 			this.mnuWindow.Name = "Window";
 			// 
 			// tsMain, tsView
@@ -301,10 +307,18 @@ namespace Instrumentation
 		}
 
 		/// <summary>
-		/// The Settings menu with Options, from FrmBode.Options.cs, which comes with the option
-		/// pages of src/Option.cs that FrmBodeOptions shows.
+		/// Settings > Options opens FrmBodeOptions over the model; its configuration buttons save
+		/// the settings as the default and load the factory ones.
 		/// </summary>
-		partial void AddOptions();
+		private void mnuOptions_Click(object sender, EventArgs e)
+		{
+			using (FrmBodeOptions frm = new FrmBodeOptions(Bode))
+			{
+				frm.btnCfgSave.Click += delegate { Bode.SaveSettings(Utils.cfgDefault); };
+				frm.btnCfgRestore.Click += delegate { Bode.LoadSettings(Utils.cfgFactory); };
+				frm.ShowDialog(this);
+			}
+		}
 
 		/// <summary>
 		/// Detaches from the model, then disposes the views, the dock manager, the model and the

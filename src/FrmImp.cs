@@ -329,7 +329,8 @@ namespace Instrumentation
 
         private void mnuFileOptions_Click(object sender, EventArgs e)
         {
-            using (FrmImpOptions frm = new FrmImpOptions(Imp))
+            using (FrmOptions frm = new FrmOptions("Impedance Analyzer - Options", new string[] { "General", "Display", "Colors" },
+                new object[] { new OOImpedancePropGeneral(Imp), new OOImpedancePropDisplay(Imp), new OOImpedancePropColors(Imp) }))
                 frm.ShowDialog(this);
         }
 

@@ -290,38 +290,9 @@ namespace Instrumentation
         /// </summary>
         private void mnuOptions_Click(object sender, EventArgs e)
         {
-            using (Form frm = new Form())
-            {
-                TabControl tab = new TabControl();
-                tab.Dock = DockStyle.Fill;
-                object[] rgobj = new object[] { new OOMtrProp(MtrCtrl), new OOMtrPropDisplay(MtrCtrl), new OOMtrPropColors(MtrCtrl, dgv) };
-                string[] rgsz = new string[] { "General", "Display", "Colors" };
-                for (int i = 0; i < rgobj.Length; i++)
-                {
-                    PropertyGrid pgd = new PropertyGrid();
-                    pgd.Dock = DockStyle.Fill;
-                    pgd.ToolbarVisible = false;
-                    pgd.SelectedObject = rgobj[i];
-                    TabPage page = new TabPage(rgsz[i]);
-                    page.Controls.Add(pgd);
-                    tab.TabPages.Add(page);
-                }
-                Button btnOk = new Button();
-                btnOk.Text = "OK";
-                btnOk.DialogResult = DialogResult.OK;
-                btnOk.Dock = DockStyle.Bottom;
-                frm.AcceptButton = btnOk;
-                frm.CancelButton = btnOk;
-                frm.Controls.Add(btnOk);
-                frm.Text = "Options";
-                frm.Icon = Utils.imgList.DigiIcon;
-                frm.ClientSize = new Size(360, 400);
-                frm.StartPosition = FormStartPosition.CenterParent;
-                frm.Controls.Add(tab);
-                tab.BringToFront();
+            using (FrmOptions frm = new FrmOptions("Voltmeter - Options", new string[] { "General", "Display", "Colors" },
+                new object[] { new OOMtrProp(MtrCtrl), new OOMtrPropDisplay(MtrCtrl), new OOMtrPropColors(MtrCtrl, dgv) }))
                 frm.ShowDialog(this);
-                Utils.DelIco(frm);
-            }
         }
 
         private void OnWindowMnuClick(object sender, EventArgs e)

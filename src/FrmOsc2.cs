@@ -510,7 +510,8 @@ namespace Instrumentation
 
         private void mnuOptions_Click(object sender, EventArgs e)
         {
-            using (FrmOsc2Options frm = new FrmOsc2Options(pModel))
+            using (FrmOptions frm = new FrmOptions("Oscilloscope - Options", new string[] { "General", "Display", "Colors" },
+                new object[] { new OOPropAcq(pModel), new OOPropDisplay(pModel), new OOPropColorss(pModel) }))
             {
                 frm.ShowDialog(this);
             }

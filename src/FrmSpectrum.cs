@@ -215,7 +215,8 @@ namespace Instrumentation
 
         private void mnuViewOptions_Click(object sender, EventArgs e)
         {
-            using (FrmSpectrumOptions frm = new FrmSpectrumOptions(Spectrum))
+            using (FrmOptions frm = new FrmOptions("Spectrum - Options", new string[] { "General", "Display", "Colors" },
+                new object[] { new OOSpectrumPropGeneral(Spectrum), new OOSpectrumPropDisplay(Spectrum), new OOSpectrumPropColors(Spectrum) }))
                 frm.ShowDialog(this);
         }
 
@@ -332,43 +333,6 @@ namespace Instrumentation
             {
                 base.Dispose(false);
             }
-        }
-    }
-
-    /// <summary>The spectrum's options: the pages of OOSpectrum.3.cs in one tab each.</summary>
-    public partial class FrmSpectrumOptions : Form
-    {
-        public FrmSpectrumOptions(OOSpectrum Ctrl)
-        {
-            TabControl tab = new TabControl();
-            tab.Dock = DockStyle.Fill;
-            object[] rgPage = { new OOSpectrumPropGeneral(Ctrl), new OOSpectrumPropDisplay(Ctrl), new OOSpectrumPropColors(Ctrl) };
-            string[] rgsz = { "General", "Display", "Colors" };
-            for (int i = 0; i < rgPage.Length; i++)
-            {
-                PropertyGrid pgd = new PropertyGrid();
-                pgd.Dock = DockStyle.Fill;
-                pgd.ToolbarVisible = false;
-                pgd.SelectedObject = rgPage[i];
-                TabPage page = new TabPage(rgsz[i]);
-                page.Controls.Add(pgd);
-                tab.TabPages.Add(page);
-            }
-            Button btnOk = new Button();
-            btnOk.Text = "OK";
-            btnOk.DialogResult = DialogResult.OK;
-            btnOk.Dock = DockStyle.Bottom;
-            Controls.Add(tab);
-            Controls.Add(btnOk);
-            AcceptButton = btnOk;
-            CancelButton = btnOk;
-            ClientSize = new Size(384, 461);
-            MinimizeBox = false;
-            MaximizeBox = false;
-            ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            Text = "Spectrum - Options";
-            Icon = Utils.imgList.DigiIcon;
         }
     }
 }

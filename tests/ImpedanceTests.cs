@@ -233,9 +233,9 @@ public class ImpedanceTests
             // Options: a theme copies its colours; a colour of one's own makes it Custom.
             App.Ui(() =>
             {
-                using (FrmImpOptions f = new FrmImpOptions(frm.Imp))
+                using (FrmOptions f = new FrmOptions("Impedance Analyzer - Options", new string[] { "Colors" }, new object[] { new OOImpedancePropColors(frm.Imp) }))
                 {
-                    PropertyGrid pgd = App.Field<PropertyGrid>(f, "pgdColors");
+                    PropertyGrid pgd = App.Field<PropertyGrid[]>(f, "rgPgd")[0];
                     OOImpedancePropColors p = (OOImpedancePropColors)pgd.SelectedObject;
                     p.Color_Theme = TColorTheme.Black;
                     Assert.Equal(Color.Black, frm.Imp.DrawBack.Color);

@@ -6,36 +6,38 @@ using System.Windows.Forms;
 namespace Instrumentation
 {
     /// <summary>
-    /// The scope's options: the property pages of OOProperties.cs (acquisition, display, colors)
-    /// in one tab each. Edits apply at once through the pages.
+    /// An instrument's options: its property pages in one tab each, with the tab names given, and
+    /// an OK button. Edits apply at once through the pages. The grids are expanded so the colour
+    /// groups show every colour at once.
     /// </summary>
-    public partial class FrmOsc2Options : Form
+    public partial class FrmOptions : Form
     {
-        private OOScopeControl pModel;
         private TabControl tab;
-        private TabPage tabAcq;
-        private TabPage tabDisplay;
-        private TabPage tabColors;
-        private PropertyGrid pgdAcq;
-        private PropertyGrid pgdDisplay;
-        private PropertyGrid pgdColors;
+        private PropertyGrid[] rgPgd;
         private Panel pnlBottom;
         private Button btnOk;
         private IContainer components = null;
 
-        public FrmOsc2Options(OOScopeControl pModel)
+        public FrmOptions(string szText, string[] rgszTab, object[] rgPage)
         {
             bool fSuccess = false;
             try
             {
-                this.pModel = pModel;
                 InitializeComponent();
+                Text = szText;
                 Icon = Utils.imgList.DigiIcon;
-                pgdAcq.SelectedObject = new OOPropAcq(pModel);
-                pgdDisplay.SelectedObject = new OOPropDisplay(pModel);
-                pgdColors.SelectedObject = new OOPropColorss(pModel);
-                // The colour groups are expanded so every colour shows at once.
-                pgdColors.ExpandAllGridItems();
+                rgPgd = new PropertyGrid[rgPage.Length];
+                for (int i = 0; i < rgPage.Length; i++)
+                {
+                    rgPgd[i] = new PropertyGrid();
+                    rgPgd[i].Dock = DockStyle.Fill;
+                    rgPgd[i].ToolbarVisible = false;
+                    rgPgd[i].SelectedObject = rgPage[i];
+                    rgPgd[i].ExpandAllGridItems();
+                    TabPage page = new TabPage(rgszTab[i]);
+                    page.Controls.Add(rgPgd[i]);
+                    tab.TabPages.Add(page);
+                }
                 fSuccess = true;
             }
             finally
@@ -47,56 +49,21 @@ namespace Instrumentation
         private void InitializeComponent()
         {
             this.tab = new TabControl();
-            this.tabAcq = new TabPage();
-            this.tabDisplay = new TabPage();
-            this.tabColors = new TabPage();
-            this.pgdAcq = new PropertyGrid();
-            this.pgdDisplay = new PropertyGrid();
-            this.pgdColors = new PropertyGrid();
             this.pnlBottom = new Panel();
             this.btnOk = new Button();
-            this.tab.SuspendLayout();
             this.pnlBottom.SuspendLayout();
             this.SuspendLayout();
             // 
             // tab
             // 
-            this.tab.Controls.Add(this.tabAcq);
-            this.tab.Controls.Add(this.tabDisplay);
-            this.tab.Controls.Add(this.tabColors);
             this.tab.Dock = DockStyle.Fill;
             this.tab.Name = "tab";
-            this.tab.SelectedIndex = 0;
-            // 
-            // tabAcq
-            // 
-            this.tabAcq.Controls.Add(this.pgdAcq);
-            this.tabAcq.Name = "tabAcq";
-            this.tabAcq.Text = "General";
-            this.pgdAcq.Dock = DockStyle.Fill;
-            this.pgdAcq.ToolbarVisible = false;
-            // 
-            // tabDisplay
-            // 
-            this.tabDisplay.Controls.Add(this.pgdDisplay);
-            this.tabDisplay.Name = "tabDisplay";
-            this.tabDisplay.Text = "Display";
-            this.pgdDisplay.Dock = DockStyle.Fill;
-            this.pgdDisplay.ToolbarVisible = false;
-            // 
-            // tabColors
-            // 
-            this.tabColors.Controls.Add(this.pgdColors);
-            this.tabColors.Name = "tabColors";
-            this.tabColors.Text = "Colors";
-            this.pgdColors.Dock = DockStyle.Fill;
-            this.pgdColors.ToolbarVisible = false;
             // 
             // pnlBottom
             // 
             this.pnlBottom.Controls.Add(this.btnOk);
             this.pnlBottom.Dock = DockStyle.Bottom;
-            this.pnlBottom.Height = 36;
+            this.pnlBottom.Size = new Size(384, 36);
             // 
             // btnOk
             // 
@@ -107,7 +74,7 @@ namespace Instrumentation
             this.btnOk.Text = "OK";
             this.btnOk.UseVisualStyleBackColor = true;
             // 
-            // FrmOsc2Options
+            // FrmOptions
             // 
             this.AcceptButton = this.btnOk;
             this.CancelButton = this.btnOk;
@@ -120,12 +87,12 @@ namespace Instrumentation
             this.MaximizeBox = false;
             this.ShowInTaskbar = false;
             this.StartPosition = FormStartPosition.CenterParent;
-            this.Name = "FrmOsc2Options";
-            this.Text = "Oscilloscope - Options";
-            this.tab.ResumeLayout(false);
+            this.Name = "FrmOptions";
             this.pnlBottom.ResumeLayout(false);
             this.ResumeLayout(false);
         }
+
+        /* ---------------------------------------------------------------- */
 
         protected override void Dispose(bool disposing)
         {
@@ -134,7 +101,7 @@ namespace Instrumentation
                 try
                 {
                     if (components != null) components.Dispose();
-                    pModel = null;
+                    Utils.DelIco(this);
                 }
                 finally
                 {
