@@ -344,6 +344,9 @@ namespace Instrumentation
 		#endregion
 
 		#region Measure
+		/// <summary>The window's noise bandwidth in this spectrum's bins (WindowNENBW counts bins of 2*FreqMagz/NMagz).</summary>
+		double BinsNENBW { get { return WindowNENBW * 2 * FreqMagz / NMagz / Resolution ; } }
+
 		/// <summary>
 		/// Power (V² RMS) of a tone around bin i: the bins within CBW of it, through the
 		/// window's noise bandwidth; the peak bin is returned in ipk.
@@ -362,7 +365,7 @@ namespace Instrumentation
 				rgUsed[k] = true ;
 				p += Math.Pow(10, DMag[k] / 10) ;
 			}
-			return p / WindowNENBW ;
+			return p / BinsNENBW ;
 		}
 
 		/// <summary>
@@ -437,9 +440,9 @@ namespace Instrumentation
 				BINs++ ;
 			}
 			double pnb = BINs > 0 ? pn / BINs : double.NaN ;
-			pn /= WindowNENBW ;
+			pn /= BinsNENBW ;
 			// the noise in the bins taken by the lobes counts as the mean noise bin
-			pn += pnb * (n - BINs) / WindowNENBW ;
+			pn += pnb * (n - BINs) / BinsNENBW ;
 			THD   = 10 * Math.Log10(ph / p1) ;
 			SNR   = 10 * Math.Log10(p1 / pn) ;
 			SINAD = 10 * Math.Log10(p1 / (pn + ph)) ;

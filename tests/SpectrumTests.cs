@@ -365,6 +365,15 @@ public class SpectrumTests
                 Assert.InRange(ch.THD, -20.1, -19.85);
                 Assert.InRange(ch.I2Hz(ch.Harmonics[2]), 5855, 5865);
                 Assert.Equal(-1, ch.Harmonics[5]);      // 6th harmonic above Nyquist
+                // the fundamental's level is its own, also on the CZT's finer bins
+                Assert.InRange(ch.HarmonicsMag[0], -3.1, -2.9);
+                frm.Spectrum.Conf.Algorithm.Text = "CZT";
+                frm.Spectrum.Conf.FreqPoints.Value = 4097;
+                ch.SetData(Built(100, 1, 0.1, 0.01, 0), 20000, 10, 14);
+                ch.DoMeasure();
+                Assert.InRange(ch.HarmonicsMag[0], -3.1, -2.9);
+                Assert.InRange(ch.THD, -20.1, -19.85);
+                frm.Spectrum.Conf.Algorithm.Text = "FFT";
                 // noise of 10 mV rms under a 1 V sine: SNR 10*log10(0.5 / 1e-4)
                 ch.SetData(Built(100, 1, 0.1, 0, 0.01), 20000, 10, 14);
                 ch.DoMeasure();
