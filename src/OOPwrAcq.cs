@@ -252,6 +252,12 @@ namespace Instrumentation {
 				// контекст
 				Ctrl = new OOPwrCtrl();
 				BAdd(Ctrl);
+				Ctrl.BAdd(AdjOn);
+				Ctrl.BAdd(AdjPOn); AdjPOn.BAdd(AdjPV); AdjPOn.BAdd(AdjPA);
+				Ctrl.BAdd(AdjNOn); AdjNOn.BAdd(AdjNV); AdjNOn.BAdd(AdjNA);
+				Ctrl.BAdd(AdjDOn); AdjDOn.BAdd(Adj533V); AdjDOn.BAdd(AdjDA);
+				Ctrl.BAdd(Ref1On); Ref1On.BAdd(Ref1);
+				Ctrl.BAdd(Ref2On); Ref2On.BAdd(Ref2);
 
 				// Sample, Проба
 				Reading = new OOBat();

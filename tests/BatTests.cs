@@ -107,6 +107,23 @@ public class BatTests : IClassFixture<BatFixture>
     }
 
     [Fact]
+    public void ScriptSetsASupplyAndReadsItBack()
+    {
+        string[] rg = Echoed(Run(
+            "Voltage.Control.All = 1",
+            "Voltage.Control.VPP = 1",
+            "Voltage.Control.VPP.Voltage = 3.3V",
+            "Voltage.Sample",
+            "echo(Voltage.Reading.VPP.Voltage)",
+            "Voltage.Control.VPP = 0",
+            "Voltage.Sample",
+            "echo(Voltage.Reading.VPP.Voltage)"));
+        Assert.Equal(2, rg.Length);
+        Assert.InRange(double.Parse(rg[0]), 3.2, 3.4);
+        Assert.InRange(double.Parse(rg[1]), -0.1, 0.1);
+    }
+
+    [Fact]
     public void StopEndsAScriptThatSleepsInALoop()
     {
         Start("while 1", "  Sleep(0.1)", "end");
