@@ -137,13 +137,14 @@ namespace Instrumentation {
 		}
 
 		/// <summary>
-		/// Another instrument took VP+ or VP-: its switch shows Busy.
+		/// Another instrument took VP+ or VP-: its switch shows Busy, and the window sends its
+		/// configuration again.
 		/// </summary>
 		private void OnEventMaster(object o) {
 			if(o == this) return;
 			if(OOControl.MasterAwgs[2] != null && OOControl.MasterAwgs[2] != this && AdjPOn.Checked) AdjPOn.Indeterminate = true;
 			if(OOControl.MasterAwgs[3] != null && OOControl.MasterAwgs[3] != this && AdjNOn.Checked) AdjNOn.Indeterminate = true;
-			if(!OOControl.StopAll) OnEventConfig();
+			if(!OOControl.StopAll && wrk == null) OnEventConfig();
 		}
 
 		private void tmrCfg_Tick(object sender, EventArgs e) {
@@ -177,7 +178,8 @@ namespace Instrumentation {
 
 		/// <summary>
 		/// Follows the connected device: the voltage and current ranges of VP+ and VP- come from
-		/// its power table, and the configuration is sent again.
+		/// its power table, and the window's configuration is sent again (a script's model sends
+		/// its own with its commands).
 		/// </summary>
 		public unsafe void CheckDevice() {
 			if(!OOControl.IsNotConnected && OOControl.instinfo != null) {
@@ -195,7 +197,7 @@ namespace Instrumentation {
 			}
 			if(AdjPOn.Checked && OOControl.MasterAwgs[2] == null) OOControl.MasterAwgs[2] = this;
 			if(AdjNOn.Checked && OOControl.MasterAwgs[3] == null) OOControl.MasterAwgs[3] = this;
-			OnEventConfig();
+			if(wrk == null) OnEventConfig();
 		}
 
 		/* ---------------------------------------------------------------- */

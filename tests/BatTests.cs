@@ -124,6 +124,27 @@ public class BatTests : IClassFixture<BatFixture>
     }
 
     [Fact]
+    public void OpeningAScriptLeavesTheSuppliesOfTheSuppliesWindow()
+    {
+        Form pwr = App.Open("Supplies");
+        FrmBat frm2 = null;
+        try
+        {
+            OOPwrAcq m = App.Field<OOPwrAcq>(pwr, "PwrAcq");
+            App.Ui(() => { m.AdjOn.Checked = true; m.AdjPOn.Checked = true; m.AdjPV.Value = 4; });
+            App.Wait(500);
+            frm2 = (FrmBat)App.Open("Script");
+            App.Ui(() => { frm2.Bat.Execute("Voltage.Sample"); frm2.Bat.Execute("echo(Voltage.Reading.VPP.Voltage)"); });
+            Assert.InRange(double.Parse(Echoed(Log(frm2)).Last()), 3.9, 4.1);
+        }
+        finally
+        {
+            if (frm2 != null) App.Ui(() => frm2.Close());
+            App.Ui(() => { App.Field<OOPwrAcq>(pwr, "PwrAcq").AdjOn.Checked = false; pwr.Close(); });
+        }
+    }
+
+    [Fact]
     public void StopEndsAScriptThatSleepsInALoop()
     {
         Start("while 1", "  Sleep(0.1)", "end");
