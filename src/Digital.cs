@@ -156,7 +156,8 @@ namespace Instrumentation
             SimpleEvent ev = EventConfig;
             if (ev != null)
                 ev();
-            if (OOControl.MasterSio == null || OOControl.MasterSio == this)
+            // the script's model (no window) sends its outputs with its own commands
+            if (frm != null && (OOControl.MasterSio == null || OOControl.MasterSio == this))
                 Write();
         }
 

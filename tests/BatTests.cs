@@ -124,10 +124,11 @@ public class BatTests : IClassFixture<BatFixture>
     }
 
     [Fact]
-    public void OpeningAScriptLeavesTheSuppliesOfTheSuppliesWindow()
+    public void OpeningAScriptLeavesTheDeviceToTheSuppliesAndStaticIOWindows()
     {
         Form pwr = App.Open("Supplies");
         FrmBat frm2 = null;
+        FrmSio sio = null;
         try
         {
             OOPwrAcq m = App.Field<OOPwrAcq>(pwr, "PwrAcq");
@@ -136,9 +137,13 @@ public class BatTests : IClassFixture<BatFixture>
             frm2 = (FrmBat)App.Open("Script");
             App.Ui(() => { frm2.Bat.Execute("Voltage.Sample"); frm2.Bat.Execute("echo(Voltage.Reading.VPP.Voltage)"); });
             Assert.InRange(double.Parse(Echoed(Log(frm2)).Last()), 3.9, 4.1);
+            // a static I/O window opened after the script takes the pins
+            sio = (FrmSio)App.Open("Static I/O");
+            Assert.Same(sio.ctrl, App.Ui(() => OOControl.MasterSio));
         }
         finally
         {
+            if (sio != null) App.Ui(() => sio.Close());
             if (frm2 != null) App.Ui(() => frm2.Close());
             App.Ui(() => { App.Field<OOPwrAcq>(pwr, "PwrAcq").AdjOn.Checked = false; pwr.Close(); });
         }
