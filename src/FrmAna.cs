@@ -361,6 +361,16 @@ namespace Instrumentation
             zooms.LoadSettings(apsub, szKey);
         }
 
+        public void SaveSettings(AppSettings cfg)
+        {
+            SaveSettings(cfg, "ana");
+        }
+
+        public void LoadSettings(AppSettings cfg)
+        {
+            LoadSettings(cfg, "ana");
+        }
+
         /// <summary>
         /// Detaches from the model, then disposes the zoom windows, the views, the dock manager,
         /// the main view, the bars, the model and the Window menu entry.

@@ -818,6 +818,16 @@ namespace Instrumentation
                 PaintLines((RichTextBox)tabDocs.TabPages[i].Controls[0], Bat.Docs[i]);
         }
 
+        public void SaveSettings(AppSettings cfg)
+        {
+            SaveSettings(cfg, "bat");
+        }
+
+        public void LoadSettings(AppSettings cfg)
+        {
+            LoadSettings(cfg, "bat");
+        }
+
         /// <summary>
         /// Detaches from the model and disposes it, then the Window menu entry.
         /// </summary>

@@ -374,6 +374,16 @@ namespace Instrumentation
                 magPlot.Enable = true;
         }
 
+        public void SaveSettings(AppSettings cfg)
+        {
+            SaveSettings(cfg, "imp");
+        }
+
+        public void LoadSettings(AppSettings cfg)
+        {
+            LoadSettings(cfg, "imp");
+        }
+
         /// <summary>
         /// Detaches from the model, then disposes the plot, the dock manager, the model and the
         /// Window menu entry.

@@ -388,5 +388,15 @@ namespace Instrumentation
             MtrCtrl.AcqInterval = cfg.Get(szKey + ".acquisition.interval", 1000);
             MtrCtrl.DrawStyle.DoEventStyle();
         }
+
+        public void SaveSettings(AppSettings cfg)
+        {
+            SaveSettings(cfg, "mtr");
+        }
+
+        public void LoadSettings(AppSettings cfg)
+        {
+            LoadSettings(cfg, "mtr");
+        }
     }
 }

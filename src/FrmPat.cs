@@ -223,6 +223,16 @@ namespace Instrumentation
                 Load += delegate { doc.LoadSettings(apsub, szKey); };
         }
 
+        public void SaveSettings(AppSettings cfg)
+        {
+            SaveSettings(cfg, "pat");
+        }
+
+        public void LoadSettings(AppSettings cfg)
+        {
+            LoadSettings(cfg, "pat");
+        }
+
         /// <summary>
         /// Detaches from the model, then disposes the panels, the dock manager, the model and the
         /// Window menu entry.

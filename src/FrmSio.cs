@@ -345,6 +345,16 @@ namespace Instrumentation
             }
         }
 
+        public void SaveSettings(AppSettings cfg)
+        {
+            SaveSettings(cfg, "sio");
+        }
+
+        public void LoadSettings(AppSettings cfg)
+        {
+            LoadSettings(cfg, "sio");
+        }
+
         /// <summary>
         /// Detaches from the model, then disposes the views, the model and the Window menu entry.
         /// </summary>

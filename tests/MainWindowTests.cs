@@ -61,27 +61,31 @@ public class MainWindowTests
     /* ---- workspace and last session ---- */
 
     [Fact]
-    public void WorkspaceBringsBackScopeAndWavegenWithTheirSettings()
+    public void WorkspaceBringsBackScopeWavegenAndLogicWithTheirSettings()
     {
         CloseAll();
         FrmOsc2 osc = (FrmOsc2)App.Open("Scope");
         App.Open("Wavegen");
+        // A window whose settings take a key of their own, as most instruments' do.
+        Form ana = App.Open("Logic");
         App.Ui(() => App.Field<OOScopeControl>(osc, "pModel").pChannels[0].Range.Value = 20);
+        App.Ui(() => ana.Size = new System.Drawing.Size(640, 480));
         string sz = Temp(".dwfwork");
         Assert.True(App.Ui(() => App.Main.SaveWorkspace(sz, 2)));
         CloseAll();
-        // The scope's last settings differ from the workspace's.
-        App.Ui(() => Utils.cfgLast.RemoveKeys("osc."));
+        // The last settings differ from the workspace's.
+        App.Ui(() => { Utils.cfgLast.RemoveKeys("osc."); Utils.cfgLast.RemoveKeys("ana."); });
 
         App.Ui(() => Drop(sz));
         Form[] rgfrm = Windows();
-        Assert.Equal(new[] { "Scope 1", "Wavegen 1" }, rgfrm.Select(f => f.Text).OrderBy(s => s).ToArray());
+        Assert.Equal(new[] { "Logic 1", "Scope 1", "Wavegen 1" }, rgfrm.Select(f => f.Text).OrderBy(s => s).ToArray());
         osc = (FrmOsc2)rgfrm.First(f => f is FrmOsc2);
         Assert.Equal("2 V/div", App.Ui(() => App.Field<OOScopeControl>(osc, "pModel").pChannels[0].Range.Text));
+        Assert.Equal(new System.Drawing.Size(640, 480), App.Ui(() => rgfrm.First(f => f is FrmAna).Size));
 
         // Opening it again replaces the windows rather than adding to them.
         App.Ui(() => App.Main.OpenWorkspace(sz));
-        Assert.Equal(2, Windows().Length);
+        Assert.Equal(3, Windows().Length);
         CloseAll();
     }
 
