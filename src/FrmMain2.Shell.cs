@@ -389,14 +389,9 @@ namespace Instrumentation
         /* handlers whose jobs come with their own issues                   */
         /* ---------------------------------------------------------------- */
 
-
-
-
-
         private void btnSys_Click(object sender, EventArgs e)
         {
         }
-
 
         /* ---------------------------------------------------------------- */
         /* updates                                                          */
