@@ -338,6 +338,7 @@ namespace Instrumentation
             int idx = lstBus2.IndexFromPoint(e.Location);
             if (e.Button != MouseButtons.Left || idx < 0 || !lstBus2.GetSelected(idx))
                 return;
+            DoButtons();
             lstBus2.DoDragDrop(lstBus2, DragDropEffects.Move);
         }
 

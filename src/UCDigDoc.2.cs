@@ -371,6 +371,7 @@ namespace Instrumentation {
 		UCPatDocTlpRow tr = new UCPatDocTlpRow(this.ctrlPat, pc);
 		tr.Dock = DockStyle.None;
 		tr.Tag = r;
+		tr.Enter += pEventParamFocus;
 		AdjustWidth(tr);
 		this.pnlParam.Controls.Add(tr);
 		rgParamRow.Add(tr);
