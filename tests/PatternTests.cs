@@ -199,6 +199,19 @@ public class PatternTests
                 dgv.EndEdit();
             });
             Assert.Equal("Clock", App.Ui(() => ch.PatType.Text));
+
+            // a click in a parameter box selects its row and leaves the box in place
+            App.Ui(() => { frm.ctrl.Channels.Show.Show[5].Checked = true; frm.ctrl.Channels.ClearSelection(); });
+            UCPatDocTlpRow tr = App.Ui(() => frm.doc.pnlParam.Controls.OfType<UCPatDocTlpRow>().First(r => Equals(r.Tag, 1)));
+            App.Ui(() =>
+            {
+                // the focus enters the row, then its box (as a click gives them under a window manager)
+                System.Reflection.BindingFlags bf = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                typeof(Control).GetMethod("OnEnter", bf).Invoke(tr, new object[] { EventArgs.Empty });
+                typeof(Control).GetMethod("OnGotFocus", bf).Invoke(tr.rgParam[0].cbo, new object[] { EventArgs.Empty });
+            });
+            Assert.False(App.Ui(() => tr.IsDisposed));
+            Assert.True(App.Ui(() => ch.Selected));
         }
         finally
         {
