@@ -485,7 +485,7 @@ namespace Instrumentation
 			int n = Math.Min(pdat->cntValid, cSamples);
 			hzLast = hzStep;
 			hzAcqLast = pdat->hzAcq;
-			double[] rgw = WindowCoefficients(Window, n);
+			double[] rgw = OOScopeFftConfig.WindowTable((int)Window, n);
 			rgdLast = new double[Channel.Length][];
 			double[] rgMag = new double[Channel.Length], rgPh = new double[Channel.Length];
 			for (int c = 0; c < Channel.Length; c++)
@@ -533,27 +533,6 @@ namespace Instrumentation
 			}
 			amp = 2 * Math.Sqrt(re * re + im * im) / sw;
 			deg = Math.Atan2(im, re) * 180 / Math.PI;
-		}
-
-		/// <summary>Window coefficients, n points, of the window types the options offer.</summary>
-		public static double[] WindowCoefficients(TFftWindow w, int n)
-		{
-			double[] rg = new double[n];
-			for (int i = 0; i < n; i++)
-			{
-				double x = 2 * Math.PI * i / (n - 1);
-				switch (w)
-				{
-				case TFftWindow.Triangular: rg[i] = 1 - Math.Abs(2.0 * i / (n - 1) - 1); break;
-				case TFftWindow.Hamming: rg[i] = 0.54 - 0.46 * Math.Cos(x); break;
-				case TFftWindow.Hann: rg[i] = 0.5 - 0.5 * Math.Cos(x); break;
-				case TFftWindow.Cosine: rg[i] = Math.Sin(x / 2); break;
-				case TFftWindow.Blackman_Harris: rg[i] = 0.35875 - 0.48829 * Math.Cos(x) + 0.14128 * Math.Cos(2 * x) - 0.01168 * Math.Cos(3 * x); break;
-				case TFftWindow.Flat_Top: rg[i] = 0.21557895 - 0.41663158 * Math.Cos(x) + 0.277263158 * Math.Cos(2 * x) - 0.083578947 * Math.Cos(3 * x) + 0.006947368 * Math.Cos(4 * x); break;
-				default: rg[i] = 1; break;
-				}
-			}
-			return rg;
 		}
 
 		/// <summary>Spectrum of the last step's samples (radix-2 transform, n a power of two).</summary>

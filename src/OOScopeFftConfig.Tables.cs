@@ -53,12 +53,21 @@ namespace Instrumentation
                 CosTable[k] = Math.Cos(2 * Math.PI * k / n);
                 SinTable[k] = Math.Sin(2 * Math.PI * k / n);
             }
-            EquTable = new double[n];
+            EquTable = WindowTable(Window.Index, n);
+        }
+
+        /// <summary>
+        /// The n weights of window iWindow (the TFftWindow values, in the order of the Window
+        /// presets), symmetric over the n points.
+        /// </summary>
+        public static double[] WindowTable(int iWindow, int n)
+        {
+            double[] rg = new double[n];
             for (int k = 0; k < n; k++)
             {
                 double x = 2 * Math.PI * k / (n - 1);
                 double w;
-                switch (Window.Index)
+                switch (iWindow)
                 {
                     case 0: w = 1; break;
                     case 1: w = 1 - Math.Abs(2.0 * k / (n - 1) - 1); break;
@@ -69,8 +78,9 @@ namespace Instrumentation
                     case 6: w = 0.21557895 - 0.41663158 * Math.Cos(x) + 0.277263158 * Math.Cos(2 * x) - 0.083578947 * Math.Cos(3 * x) + 0.006947368 * Math.Cos(4 * x); break;
                     default: w = 1; break;
                 }
-                EquTable[k] = w;
+                rg[k] = w;
             }
+            return rg;
         }
 
         private void DisposeLock()

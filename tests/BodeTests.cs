@@ -96,7 +96,7 @@ public class BodeTests
                 // the time view holds the last step's two signals: 1 V on C1, 10 mV on C2
                 double a0, a1, d;
                 double f = frm.Bode.hzLast / frm.Bode.hzAcqLast;
-                double[] w = OOBode.WindowCoefficients(TFftWindow.Flat_Top, frm.Bode.rgdLast[0].Length);
+                double[] w = OOScopeFftConfig.WindowTable((int)TFftWindow.Flat_Top, frm.Bode.rgdLast[0].Length);
                 OOBode.GainPhase(frm.Bode.rgdLast[0], w, f, out a0, out d);
                 OOBode.GainPhase(frm.Bode.rgdLast[1], w, f, out a1, out d);
                 Assert.InRange(a0, 0.98, 1.02);
@@ -233,7 +233,7 @@ public class BodeTests
     {
         // a window lets a part period (4.3 in 1024 samples) measure as well as whole periods
         double f = periods / 1024;
-        double[] w = OOBode.WindowCoefficients(win, 1024);
+        double[] w = OOScopeFftConfig.WindowTable((int)win, 1024);
         double a0, p0, a1, p1;
         OOBode.GainPhase(Sine(1024, f, 1.0, degRef), w, f, out a0, out p0);
         OOBode.GainPhase(Sine(1024, f, gain, degOut), w, f, out a1, out p1);
