@@ -351,21 +351,26 @@ namespace Instrumentation
         }
 
         /// <summary>
-        /// Writes the main window's help, as the help window shows it, into a page and opens it
+        /// Writes the help of szKey, as the help window shows it, into a page and opens it
         /// in the system's browser.
         /// </summary>
-        private void mnuHelpBrowse_Click(object sender, EventArgs e)
+        internal static void BrowseHelp(IWin32Window owner, string szKey)
         {
             string szFile = Path.Combine(Path.GetTempPath(), "Instrumentation.Help.html");
-            File.WriteAllText(szFile, "<html><head><title>Help - main</title></head><body><pre>" + WebUtility.HtmlEncode(Utils.Helper["main"]) + "</pre></body></html>");
+            File.WriteAllText(szFile, "<html><head><title>Help - " + WebUtility.HtmlEncode(szKey) + "</title></head><body><pre>" + WebUtility.HtmlEncode(Utils.Helper[szKey]) + "</pre></body></html>");
             try
             {
                 OpenDocument(szFile);
             }
             catch (Win32Exception)
             {
-                Utils.ShowWarning(this, "No browser could be started on " + szFile + ".");
+                Utils.ShowWarning(owner, "No browser could be started on " + szFile + ".");
             }
+        }
+
+        private void mnuHelpBrowse_Click(object sender, EventArgs e)
+        {
+            BrowseHelp(this, "main");
         }
 
         private void btnHelp_Click(object sender, EventArgs e)

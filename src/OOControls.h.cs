@@ -760,6 +760,7 @@ public partial class MenuHelp : ToolStripMenuItem
   }
 
   void mnuHelpBrowse_Click(object sender, EventArgs e) {
+    FrmMain2.BrowseHelp(frm, szkey);
   }
 
   void mnuHelpDigi_Click(object sender, EventArgs e) {

@@ -311,6 +311,14 @@ public class MainWindowTests
         Assert.True(App.WaitFor(() => File.Exists(szLog) && File.ReadAllText(szLog).Trim().Length > 0, 5000), "no browser started");
         string szPage = File.ReadAllText(szLog).Trim();
         Assert.Contains(App.Ui(() => Utils.Helper["main"]), File.ReadAllText(szPage));
+        // An instrument window's Help menu opens its own help key's page.
+        File.Delete(szLog);
+        FrmOsc2 frmOsc = (FrmOsc2)App.Open("Scope");
+        App.Ui(() => frmOsc.mnuHelp.mnuHelpBrowse.PerformClick());
+        Assert.True(App.WaitFor(() => File.Exists(szLog) && File.ReadAllText(szLog).Trim().Length > 0, 5000), "no browser started for the scope");
+        Assert.Contains("<title>Help - osc</title>", File.ReadAllText(szPage));
+        Assert.Contains(App.Ui(() => Utils.Helper["osc"]), File.ReadAllText(szPage));
+        App.Ui(() => frmOsc.Close());
     }
 
     [Fact]
