@@ -304,8 +304,8 @@ namespace Instrumentation
 
         private void mnuDeviceSettings_Click(object sender, EventArgs e)
         {
-            if (frmDeviceSettings == null)
-                frmDeviceSettings = new FrmSelectTriggers();
+            if (frmDeviceSettings != null) frmDeviceSettings.Dispose();
+            frmDeviceSettings = new FrmSelectTriggers();
             frmDeviceSettings.DevInit();
             frmDeviceSettings.ShowDialog(this);
         }

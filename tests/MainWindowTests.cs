@@ -165,6 +165,67 @@ public class MainWindowTests
         });
     }
 
+    /// <summary>Opens the device settings through the menu's handler, runs a on them, and closes them.</summary>
+    static void Settings(Action<Form> a)
+    {
+        IAsyncResult ar = App.Main.BeginInvoke((Action)(() => Call(App.Main, "mnuDeviceSettings_Click", null, EventArgs.Empty)));
+        Assert.True(App.WaitFor(() => Find("FrmSelectTriggers") != null, 10000), "FrmSelectTriggers did not open");
+        Form f = App.Ui(() => Find("FrmSelectTriggers"));
+        a(f);
+        App.Ui(() => f.Close());
+        App.Main.EndInvoke(ar);
+    }
+
+    /// <summary>
+    /// Picks szValue in the grid row szLabel as the user does: the row's drop-down button opens the
+    /// list, which must hold the keyboard; the value is chosen there and Enter takes it.
+    /// </summary>
+    static void Pick(Form f, string szLabel, string szValue)
+    {
+        PropertyGrid pgd = App.Field<PropertyGrid>(f, "pgd");
+        Button btn = App.Ui(() =>
+        {
+            pgd.SelectedGridItem = pgd.SelectedGridItem.Parent.GridItems[szLabel];
+            return App.Field<Button>(App.Field<Control>(App.Field<Control>(pgd, "property_grid_view"), "grid_textbox"), "dropdown_button");
+        });
+        // the list keeps the UI thread in a loop of its own until it closes
+        IAsyncResult ar = App.Main.BeginInvoke((Action)btn.PerformClick);
+        Assert.True(App.WaitFor(() => Find("PropertyGridDropDown") != null, 5000), szLabel + " did not drop down");
+        bool fKeys = App.Ui(() =>
+        {
+            ListBox lst = (ListBox)Find("PropertyGridDropDown").Controls[0];
+            bool fFocused = lst.Focused;
+            lst.SelectedIndex = lst.FindStringExact(szValue);
+            Call(lst, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+            return fFocused;
+        });
+        App.Main.EndInvoke(ar);
+        Assert.True(fKeys, szLabel + ": the drop-down list takes no keys");
+    }
+
+    [Fact]
+    public void DeviceSettingsTakeChangedValuesOnTheSecondOpening()
+    {
+        Settings(f =>
+        {
+            Pick(f, "Trigger pin T1", "Oscilloscope");
+            Pick(f, "Watchdog", "False");
+            App.Ui(() => App.Field<Button>(f, "btnApply").PerformClick());
+        });
+        Settings(f =>
+        {
+            Pick(f, "Trigger pin T2", "Analyzer");
+            Pick(f, "Trigger pin T4", "Patterns");
+            App.Ui(() => App.Field<Button>(f, "btnApply").PerformClick());
+        });
+        Modal(() => Call(App.Main, "mnuDeviceSettings_Click", null, EventArgs.Empty), "FrmSelectTriggers", f =>
+        {
+            OODvcConfigEE cfg = (OODvcConfigEE)App.Field<PropertyGrid>(f, "pgd").SelectedObject;
+            Assert.Equal(new[] { TTrigPinEE.Oscilloscope, TTrigPinEE.Analyzer, TTrigPinEE.Patterns }, new[] { cfg.T1, cfg.T2, cfg.T4 });
+            Assert.False(cfg.Watchdog);
+        });
+    }
+
     [Fact]
     public void TriggerBoardStartsScopeArmedOnThePcTrigger()
     {
