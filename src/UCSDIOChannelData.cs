@@ -378,16 +378,16 @@ namespace Instrumentation {
 			if (rgpBitCtrls[lPos] != null){
 				this.tableLayoutPanelBits.Controls.Remove(this.rgpBitCtrls[lPos]);
 			}
-			pUCSDIOBitCtrl = new UCSDIOBitCtrl(this, lType);
+			pUCSDIOBitCtrl = new UCSDIOBitCtrl(this, 0);
 			if (pUCSDIOBitCtrl != null){
 				rgpBitCtrls[lPos] = pUCSDIOBitCtrl;
-				pUCSDIOBitCtrl.SetCtrlType(lType);
 				this.tableLayoutPanelBits.Controls.Add(pUCSDIOBitCtrl, lPos, 0);
 				// the panel order is the bit order (LObjectOrder, SetBitIValue)
 				this.tableLayoutPanelBits.Controls.SetChildIndex(pUCSDIOBitCtrl, lPos);
 				pUCSDIOBitCtrl.EventOValueChanged += new SimpleEventObjectLong(this.OnEventOValueBitChanged);
 				pUCSDIOBitCtrl.EventBitsConfigurationChanged += new SimpleEventObjectLong(this.OnEventBitsConfigurationChanged);
 				pUCSDIOBitCtrl.EventCurrentBitChanged += new SimpleEventObject(this.OnEventCurrentBitChanged);
+				pUCSDIOBitCtrl.SetCtrlType(lType);
 			}
 		}
 		

@@ -107,6 +107,33 @@ public class StaticIOTests
     }
 
     [Fact]
+    public void RestoredSwitchesLeaveZUndrivenAndDriveAsShown()
+    {
+        FrmSio frm = Open();
+        App.Ui(() =>
+        {
+            Bit(frm, 7).SetCtrlType((int)FDIOCTRLTPECONSTS.ctrl0Z1);
+            Bit(frm, 0).SetCtrlType((int)FDIOCTRLTPECONSTS.ctrl01);
+        });
+        Close(frm);
+
+        frm = Open();
+        try
+        {
+            Assert.Equal(2, App.Ui(() => App.Field<int>(App.Field<Control>(Bit(frm, 7), "pUCOutput"), "m_lOValue")));   // Z
+            Assert.Equal(0x01u, App.Ui(() => (uint)frm.ctrl.OE.Value) & 0x81);
+            App.Ui(() => Call(App.Field<Control>(Bit(frm, 0), "pUCOutput"), "UCSDIOSwitch_MouseDown", null, Left(20, 2)));
+            Assert.Equal(0x01u, App.Ui(() => (uint)frm.ctrl.OE.Value) & 0x81);
+            Assert.Equal(1u, Pins() & 1);
+        }
+        finally
+        {
+            App.Ui(() => { Bit(frm, 7).SetCtrlType(0); Bit(frm, 0).SetCtrlType(0); });
+            Close(frm);
+        }
+    }
+
+    [Fact]
     public void PushButtonReadsOneOnlyWhilePressed()
     {
         FrmSio frm = Open();
