@@ -52,7 +52,7 @@ namespace Instrumentation
             }
             if (idxAnyHorizontalVertical == 1)
             {
-                int w = track.Visible ? Width / 2 : Width;
+                int w = fTrackVisible ? Width / 2 : Width;
                 if (cbo.Width != w)
                 {
                     cbo.Width = w;

@@ -69,6 +69,23 @@ public unsafe class SuppliesTests
     }
 
     [Fact]
+    public void SuppliesOpenWithTheirSlidersBesideTheValueBoxes()
+    {
+        OOPwrAcq acq;
+        FrmPwr frm = Open(out acq);
+        try
+        {
+            App.Ui(() =>
+            {
+                Assert.True(App.Field<ToolStripMenuItem>(frm, "mnuTrackBars").Checked);
+                UCTrack track = App.Field<UCTrack>(App.Field<OOMagicCbo>(frm, "cboAdjPV"), "track");
+                Assert.True(track.Visible && track.Width > 0, "slider width " + track.Width);
+            });
+        }
+        finally { Close(frm); }
+    }
+
+    [Fact]
     public void EnabledSuppliesReadBackTheirVoltagesUntilTheMasterGoesOff()
     {
         OOPwrAcq acq;
