@@ -683,6 +683,7 @@ namespace Instrumentation
         private void OnEventDebug()
         {
             OnEventState();
+            OnEventBuild();
             if (Bat.Doc != null)
                 ShowLine(Bat.Doc.iCode);
         }
