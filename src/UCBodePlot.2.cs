@@ -69,14 +69,14 @@ namespace Instrumentation
 			return r;
 		}
 
-		public static void FreqAxis(Graphics g, OOBode Bode, int w, int h, int xOff)
+		public static void FreqAxis(Graphics g, OOBode Bode, int wPlot, int h, int xOff)
 		{
 			g.Clear(Bode.DrawBack.color);
 			Font f = Bode.DrawStyle.PlotFont;
 			foreach (double hz in Ticks(Bode))
 			{
 				string sz = Utils.NiceValue(hz, hz / 100, "Hz");
-				float x = (float)HzX(Bode, hz, w - 2 * xOff) + xOff;
+				float x = (float)HzX(Bode, hz, wPlot) + xOff;
 				SizeF sf = g.MeasureString(sz, f);
 				g.DrawString(sz, f, Bode.DrawText.brush, x - sf.Width / 2, 2);
 			}
@@ -313,7 +313,7 @@ namespace Instrumentation
 
 		protected void DrawPlot(Graphics g, int w, int h) { DrawCurves(g, w, h, false); }
 		protected void DrawPlot2(Graphics g, int w, int h) { DrawCurves(g, w, h, true); }
-		protected void DrawBottom(Graphics g, int w, int h) { BodeDraw.FreqAxis(g, Bode, w, h, Utils.WRuler); }
+		protected void DrawBottom(Graphics g, int w, int h) { BodeDraw.FreqAxis(g, Bode, pnlPlot.Width, h, Utils.WRuler); }
 		protected void DrawLeft(Graphics g, int w, int h) { BodeDraw.Scale(g, Bode, w, h, Bode.MagTop.Value, Bode.MagRange.Value, "dB", false); }
 		protected void DrawLeft2(Graphics g, int w, int h) { BodeDraw.Scale(g, Bode, w, h, Bode.PhaseTop.Value, Bode.PhaseRange.Value, "°", false); }
 		protected void DrawRight(Graphics g, int w, int h) { g.Clear(Bode.DrawBack.color); }
@@ -562,7 +562,7 @@ namespace Instrumentation
 		}
 
 		protected void DrawTop(Graphics g, int w, int h) { g.Clear(Bode.DrawBack.color); }
-		protected void DrawBottom(Graphics g, int w, int h) { BodeDraw.FreqAxis(g, Bode, w, h, Utils.WRuler); }
+		protected void DrawBottom(Graphics g, int w, int h) { BodeDraw.FreqAxis(g, Bode, pnlPlot.Width, h, Utils.WRuler); }
 		protected void DrawLeft(Graphics g, int w, int h) { BodeDraw.Scale(g, Bode, w, h, Bode.ImpScaleR.Value, Bode.ImpScaleR.Value, "Ω", false); }
 		protected void DrawRight(Graphics g, int w, int h) { BodeDraw.Scale(g, Bode, w, h, Bode.ImpScaleX.Value, 2 * Bode.ImpScaleX.Value, "Ω", true); }
 

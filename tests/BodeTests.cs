@@ -200,6 +200,47 @@ public class BodeTests
         }
     }
 
+    [Fact]
+    public void FrequencyLabelsStandUnderTheirGridLines()
+    {
+        FrmBode frm = Open();
+        try
+        {
+            OOBodeTab t = Sweep(frm, 1e3, 100e3, 5);
+            App.Ui(() =>
+            {
+                // the bottom panel drawn into a bitmap: each label's ink is centred on its line
+                UCBodePlot p = frm.Mags.bodePlot;
+                PnlPlot plot = App.Field<PnlPlot>(p, "pnlPlot"), bottom = App.Field<PnlPlot>(p, "pnlBottom");
+                using (Bitmap bmp = new Bitmap(bottom.Width, bottom.Height))
+                {
+                    using (Graphics g = Graphics.FromImage(bmp))
+                        typeof(UCBodePlot).GetMethod("DrawBottom", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(Graphics), typeof(int), typeof(int) }, null).Invoke(p, new object[] { g, bmp.Width, bmp.Height });
+                    Color back = bmp.GetPixel(0, bmp.Height - 1);
+                    var rgx = Enumerable.Range(0, bmp.Width).Where(x => Enumerable.Range(0, bmp.Height).Any(y => bmp.GetPixel(x, y) != back)).ToList();
+                    var rgc = new System.Collections.Generic.List<double>();
+                    for (int i = 0, j; i < rgx.Count; i = j)
+                    {
+                        for (j = i + 1; j < rgx.Count && rgx[j] - rgx[j - 1] < 8; j++) ;
+                        rgc.Add((rgx[i] + rgx[j - 1]) / 2.0);
+                    }
+                    int x0 = plot.PointToScreen(Point.Empty).X - bottom.PointToScreen(Point.Empty).X;
+                    double[] rghz = { 1e3, 2e3, 5e3, 10e3, 20e3, 50e3, 100e3 };
+                    Assert.Equal(rghz.Length, rgc.Count);
+                    for (int i = 0; i < rghz.Length; i++)
+                    {
+                        double x = x0 + t.Hz2X(rghz[i], plot.Width, 1e3, 100e3);
+                        Assert.InRange(rgc[i], x - 3, x + 3);
+                    }
+                }
+            });
+        }
+        finally
+        {
+            Close(frm);
+        }
+    }
+
     /* ---- rules ---- */
 
     [Fact]
