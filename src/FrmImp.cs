@@ -366,6 +366,7 @@ namespace Instrumentation
             Size sz = new Size((int)(Utils.pdpi * 1000), (int)(Utils.pdpi * 700));
             Utils.LoadConfigWindow(this, apsub, szKey, sz);
             Imp.LoadSettings(cfg);
+            Imp.OnEventConfig();
             ucDockManager.LoadSettings(apsub, szKey);
             // The plot is on unless it was closed when the window was saved.
             bool fPlot = cfg.Get(szKey + ".rx.enabled", true);

@@ -151,6 +151,23 @@ public class ImpedanceTests
     }
 
     [Fact]
+    public void ReopenedAfterASweepShowsItOnTheScaleItHad()
+    {
+        FrmImp frm = Open();
+        double top;
+        try
+        {
+            Sweep(frm);
+            top = App.Ui(() => frm.Imp.Conf.Scale[0].AutoMax);
+            Assert.True(top > 0);
+        }
+        finally { Close(frm); }
+        frm = (FrmImp)App.Open("Impedance");
+        try { Assert.Equal(top, App.Ui(() => frm.Imp.Conf.Scale[0].AutoMax)); }
+        finally { Close(frm); }
+    }
+
+    [Fact]
     public void SingleFrequencyRecordsAtTheSetRateAndAnotherInstrumentTakingTheScopeStopsIt()
     {
         FrmImp frm = Open();
