@@ -69,14 +69,14 @@ namespace Instrumentation
 			return r;
 		}
 
-		public static void FreqAxis(Graphics g, OOBode Bode, int wPlot, int h, int xOff)
+		public static void FreqAxis(Graphics g, OOBode Bode, int w, int h, int xOff)
 		{
 			g.Clear(Bode.DrawBack.color);
 			Font f = Bode.DrawStyle.PlotFont;
 			foreach (double hz in Ticks(Bode))
 			{
 				string sz = Utils.NiceValue(hz, hz / 100, "Hz");
-				float x = (float)HzX(Bode, hz, wPlot) + xOff;
+				float x = (float)HzX(Bode, hz, w) + xOff;
 				SizeF sf = g.MeasureString(sz, f);
 				g.DrawString(sz, f, Bode.DrawText.brush, x - sf.Width / 2, 2);
 			}
