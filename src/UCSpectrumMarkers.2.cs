@@ -67,21 +67,32 @@ namespace Instrumentation
 				int i0 = Math.Max(0, (int)Math.Ceiling(ch.Hz2I(Math.Min(Ctrl.Conf.FreqStart.Value, Ctrl.Conf.FreqStop.Value))));
 				int i1 = Math.Min(d.Length - 1, (int)Math.Floor(ch.Hz2I(Math.Max(Ctrl.Conf.FreqStart.Value, Ctrl.Conf.FreqStop.Value))));
 				double thr = Ctrl.Conf.SearchLimits.Checked ? ch.SearchThr : double.MinValue;
+				double ex = Ctrl.Conf.SearchLimits.Checked ? Ctrl.Conf.SearchExcursion.Value : 0;
 				double cur = Magnitude, hz = Frequency;
-				int best = -1;
-				for(int i = i0; i <= i1; i++) {
+				int best = -1, lo = -1;
+				for(int n = i0; n <= i1; n++) {
+					int i = kind == 4 ? i0 + i1 - n : n;
 					if(kind == 1) {
 						if(best < 0 || d[i] < d[best]) best = i;
 						continue;
 					}
+					// Left and right go out from the marker: lo is the lowest bin on the way
+					if(kind >= 4 && (kind == 4 ? ch.I2Hz(i) < hz - ch.Resolution / 2 : ch.I2Hz(i) > hz + ch.Resolution / 2) && (lo < 0 || d[i] < d[lo])) lo = i;
 					bool fPeak = (i == 0 || d[i] > d[i - 1]) && (i == d.Length - 1 || d[i] >= d[i + 1]);
 					if(!fPeak || d[i] < thr) continue;
 					switch(kind) {
 						case 0: if(best < 0 || d[i] > d[best]) best = i; break;
 						case 2: if(d[i] > cur + 1e-9 && (best < 0 || d[i] < d[best])) best = i; break;
 						case 3: if(d[i] < cur - 1e-9 && (best < 0 || d[i] > d[best])) best = i; break;
-						case 4: if(ch.I2Hz(i) < hz - ch.Resolution / 2) best = i; break;
-						case 5: if(best < 0 && ch.I2Hz(i) > hz + ch.Resolution / 2) best = i; break;
+						case 4:
+						case 5:
+							// the next peak rises the excursion above lo, and its exact place stays on its own
+							// hill: pulled up onto a higher one (the marker's own peak), it is a shoulder of that
+							if(best >= 0 || lo < 0 || d[i] - d[lo] < ex) break;
+							double p = i, m = 0;
+							ch.ExactPeak(i, ref p, ref m);
+							if(d[(int)Math.Round(p)] <= d[i]) best = i;
+							break;
 					}
 				}
 				if(best < 0) return;

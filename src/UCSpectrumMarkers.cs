@@ -809,6 +809,10 @@ try {
 			Utils.Helper.Add(dgv,"spectrum.markers");
 			
 			Dock					= DockStyle.Fill;
+			// Adding is off before the grid first binds (in OnEventConfig): else Mono rebuilds its new-row
+			// line there while AllowAdd turns adding off, and keeps it, so every loaded row is put before
+			// it at one index, and an editor stays over the second row's number.
+			dgv.AllowUserToAddRows	= false;
 			OnEventConfig();
 			btnEdit_CheckedChanged(null,null);
 			pEventPlotResize		= new EventHandler(OnPlotResize);

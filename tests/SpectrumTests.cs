@@ -295,6 +295,70 @@ public class SpectrumTests
         finally { Close(frm); Close(awg); }
     }
 
+    static double Hz(DataGridViewRow row) { return (double)row.Tag.GetType().GetProperty("Frequency").GetValue(row.Tag); }
+
+    [Fact]
+    public void PeakRightFromAPeakOnAFlatTopTraceMovesOnToTheHarmonics()
+    {
+        FrmAwg awg = Wavegen("Square", 1000, 1);
+        FrmSpectrum frm = Open();
+        try
+        {
+            Single(frm);
+            App.Ui(() =>
+            {
+                frm.Mags.markers.Enable = true;
+                UCSpectrumMarkers uc = ((UCSpectrumPlotMarkers)frm.Mags.markers.ucDock).ucMarkers;
+                Call(uc, "btnAdd_Click", null, EventArgs.Empty);
+                DataGridViewRow row = uc.dgv.Rows.Cast<DataGridViewRow>().Last(r => !r.IsNewRow);
+                double hz = Hz(row);
+                Assert.InRange(hz, 998, 1002);
+                var rg = new System.Collections.Generic.List<double>();
+                while (hz < 8990 && rg.Count < 8)
+                {
+                    App.Field<ToolStripButton>(uc, "btnSearchRight").PerformClick();
+                    Assert.True(Hz(row) > hz + 1, "Peak Right stays at " + Hz(row));
+                    rg.Add(hz = Hz(row));
+                }
+                foreach (double f in new[] { 3000.0, 5000, 7000, 9000 })
+                    Assert.Contains(rg, x => Math.Abs(x - f) < 2);
+            });
+        }
+        finally { Close(frm); Close(awg); }
+    }
+
+    [Fact]
+    public void ReopenedSpectrumHasTwoDistinctMarkersWhereTheyWere()
+    {
+        FrmSpectrum frm = Open();
+        App.Ui(() =>
+        {
+            frm.Mags.markers.Enable = true;
+            UCSpectrumMarkers uc = ((UCSpectrumPlotMarkers)frm.Mags.markers.ucDock).ucMarkers;
+            Call(uc, "btnClear_Click", null, EventArgs.Empty);
+            Call(uc, "btnAdd_Click", null, EventArgs.Empty);
+            Call(uc, "btnAdd_Click", null, EventArgs.Empty);
+            uc.dgv.Rows[0].Tag.GetType().GetProperty("Frequency").SetValue(uc.dgv.Rows[0].Tag, 1000.0);
+            uc.dgv.Rows[1].Tag.GetType().GetProperty("Frequency").SetValue(uc.dgv.Rows[1].Tag, 3000.0);
+        });
+        Close(frm);
+        frm = (FrmSpectrum)App.Open("Spectrum");
+        try
+        {
+            App.Ui(() =>
+            {
+                UCSpectrumMarkers uc = ((UCSpectrumPlotMarkers)frm.Mags.markers.ucDock).ucMarkers;
+                DataGridViewRow[] rg = uc.dgv.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).ToArray();
+                Assert.Equal(2, rg.Length);
+                Assert.NotSame(rg[0].Tag, rg[1].Tag);
+                Assert.Equal(new[] { 0, 1 }, rg.Select(r => r.Index));
+                Assert.Equal(new[] { "1", "2" }, rg.Select(r => (string)r.Cells[0].Value));
+                Assert.Equal(new[] { 1000.0, 3000.0 }, rg.Select(Hz));
+            });
+        }
+        finally { Close(frm); }
+    }
+
     /// <summary>The THD row of the measurements dock, in dBc.</summary>
     static double Thd(FrmSpectrum frm)
     {
