@@ -320,7 +320,6 @@ namespace Instrumentation {
 	// a pattern's type, output or idle changed
 	void OnEventType(object o) {
 	    UpdatePatCells();
-	    DoParamRows();
 	    OnEventPreview();
 	}
 

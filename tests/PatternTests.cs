@@ -220,6 +220,38 @@ public class PatternTests
         }
     }
 
+    [Fact]
+    public void TypeChangeKeepsTheFocusedParameterBoxAndShowsTheNewParameters()
+    {
+        FrmPat frm = Open();
+        try
+        {
+            OOPatChannel ch = Signal(frm, 6, "Constant", 1000);
+            App.Ui(() => frm.ctrl.Channels.Show.Show[5].Checked = true);
+            App.Ui(() =>
+            {
+                // the type's edit is open when a click in the row's box takes the focus and ends it
+                // (one call: the preview's timer rebuilds the rows between calls)
+                DataGridView dgv = App.Field<DataGridView>(frm.doc, "dgv");
+                UCPatDocTlpRow tr = frm.doc.pnlParam.Controls.OfType<UCPatDocTlpRow>().First(r => Equals(r.Tag, 1));
+                dgv.CurrentCell = dgv.Rows[1].Cells[6];
+                dgv.BeginEdit(false);
+                ((ComboBox)dgv.EditingControl).SelectedItem = "Clock";
+                tr.rgParam[0].cbo.Focus();
+                dgv.EndEdit();
+                Assert.False(tr.IsDisposed || tr.rgParam[0].cbo.IsDisposed);
+                Assert.Equal(new OOValue[] { ch.Freq, ch.Duty, ch.Phase },
+                    tr.rgParam.Select(p => (OOValue)App.Field<OOValueMinMax>(p, "pValue")).ToArray());
+                Assert.True(tr.rgParam[0].Visible);
+            });
+        }
+        finally
+        {
+            App.Ui(() => frm.ctrl.Channels.Clear());
+            Close(frm);
+        }
+    }
+
     /* ---- rules ---- */
 
     [Fact]
