@@ -856,6 +856,7 @@ namespace Instrumentation
                         mnuW.Dispose();
                     }
                     mnuW = null;
+                    mnuInstruments.DropDown.Dispose();
                     if (helpHover != null)
                         helpHover.Dispose();
                     helpHover = null;

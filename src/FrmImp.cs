@@ -415,6 +415,7 @@ namespace Instrumentation
                         mnuW.Dispose();
                     }
                     mnuW = null;
+                    btnComp.DropDown.Dispose();
                     if (helpHover != null)
                         helpHover.Dispose();
                     helpHover = null;

@@ -505,6 +505,7 @@ namespace Instrumentation
 				awgplot.Dispose();
 				awgplot = null;
 			}
+			mnuOptions.DropDown.Dispose();
 			if (components != null)
 				components.Dispose();
 			AwgControl = null;

@@ -26,6 +26,7 @@ namespace Instrumentation {
         {
             // Clears the link to b so that the item no longer refers to it after disposal.
             b = null;
+            if (HasDropDownItems) DropDown.Dispose();
         }
 
         protected override void Dispose(bool disposing)

@@ -87,6 +87,7 @@ namespace Instrumentation
         private void DisposeChannels()
         {
             if (Ctrl != null && pEventStyle != null) Ctrl.Conf.DrawStyle.EventStyle -= pEventStyle;
+            ctxAdd.Dispose();
             Ctrl = null;
         }
     }
@@ -131,6 +132,7 @@ namespace Instrumentation
                 Ctrl.Conf.DrawStyle.EventStyle -= pEventStyle;
                 Ctrl.EventColor -= pEventStyle;
             }
+            if (ctxOpt != null) ctxOpt.Dispose();
         }
     }
 

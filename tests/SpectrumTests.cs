@@ -383,4 +383,37 @@ public class SpectrumTests
         }
         finally { Close(frm); }
     }
+
+    /// <summary>
+    /// The strips' option menus, once opened, go with the window: their boxes were left to the
+    /// finalizer, which at the program's exit raised in Mono's display code.
+    /// </summary>
+    [Fact]
+    public void OpenedStripMenusGoWithTheWindowAndLeaveTheFinalizerNothing()
+    {
+        FrmSpectrum frm = Open();
+        int n = 0, nUi = 0, nFinalizer = 0;
+        App.Ui(() =>
+        {
+            int idUi = Environment.CurrentManagedThreadId;
+            foreach (UCSpectrumGroup g in frm.ucChannels.tlp.Controls.OfType<UCSpectrumGroup>().Where(u => u.Index >= -2))
+            {
+                ToolStripDropDownButton btn = App.Field<ToolStripDropDownButton>(g, "btnOpt");
+                btn.ShowDropDown();
+                Application.DoEvents();
+                btn.HideDropDown();
+                foreach (UCTSCboLbl cbo in btn.DropDownItems.OfType<UCTSCboLbl>())
+                {
+                    n++;
+                    cbo.Control.Disposed += delegate { if (Environment.CurrentManagedThreadId == idUi) nUi++; else nFinalizer++; };
+                }
+            }
+        });
+        Close(frm);
+        frm = null;
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        Assert.Equal(0, nFinalizer);
+        Assert.Equal(n, nUi);
+    }
 }
