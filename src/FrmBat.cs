@@ -857,6 +857,7 @@ namespace Instrumentation
                         mnuW.Dispose();
                     }
                     mnuW = null;
+                    mnuInstruments.DropDown.Dispose();
                     if (helpHover != null)
                         helpHover.Dispose();
                     helpHover = null;
