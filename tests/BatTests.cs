@@ -178,32 +178,8 @@ public class BatTests : IClassFixture<BatFixture>
             Click(frm, "btnStepOver");
             Assert.True(App.WaitFor(() => frm.Bat.ctx.State.Index == 3 && frm.Bat.Doc.iCode == 2, 5000), "Step Over did not halt on the next line");
             Assert.Equal("2", App.Ui(() => frm.Bat.Doc.Globals["a"].Text));
-            Click(frm, "btnStop");
-            Assert.True(App.WaitFor(() => !frm.Bat.ctx.IsBusy, 3000));
-        }
-        finally
-        {
-            App.Ui(() => { frm.Bat.Doc.Break.Clear(); App.Field<ToolStripButton>(frm, "btnBreakAll").Checked = false; });
-        }
-    }
-
-    [Fact]
-    public void VariablesListShowsTheAssignedValueAtAHalt()
-    {
-        App.Ui(() => Editor(frm).Text = "var a = 1\na = a + 10\na = 3\necho(a)");
-        App.Ui(() =>
-        {
-            RichTextBox rtb = Editor(frm);
-            rtb.Select(rtb.GetFirstCharIndexFromLine(1), 0);
-            App.Field<ToolStripButton>(frm, "btnBreak").PerformClick();
-        });
-        try
-        {
-            Click(frm, "btnRun");
-            Assert.True(App.WaitFor(() => frm.Bat.ctx.State.Index == 3, 5000), "no halt at the breakpoint");
-            Click(frm, "btnStepOver");
-            Assert.True(App.WaitFor(() => frm.Bat.ctx.State.Index == 3 && frm.Bat.Doc.iCode == 2, 5000), "Step Over did not halt on the next line");
-            Assert.Contains("a = 11", App.Ui(() => App.Field<ListBox>(frm, "lstVars").Items.Cast<string>().ToArray()));
+            // the window's Variables list shows the value at the halt
+            Assert.Contains("a = 2", App.Ui(() => App.Field<ListBox>(frm, "lstVars").Items.Cast<string>().ToArray()));
             Click(frm, "btnStop");
             Assert.True(App.WaitFor(() => !frm.Bat.ctx.IsBusy, 3000));
         }
