@@ -29,6 +29,9 @@ static class App
                     ManualResetEvent evShown = new ManualResetEvent(false);
                     Thread th = new Thread(() =>
                     {
+                        // Xvfb starts the pointer in the middle of the screen, over the windows the tests open:
+                        // where hover help resizes the status line under it, enter and leave repeat without end.
+                        Cursor.Position = System.Drawing.Point.Empty;
                         FrmMain2 f = Program.Start(new string[0]);
                         f.Shown += delegate { frm = f; evShown.Set(); };
                         Application.Run(f);

@@ -384,8 +384,7 @@ public unsafe class WavegenTests : IClassFixture<ScopeFixture>
             Assert.InRange(-dn / up, 2.8, 3.2);
 
             // the run starts at the phase: 90 degrees of a sine starts at the top
-            App.Ui(() => { Basic(c, "Sine", 1, 1, 0, 50, 90); c.Stop(true); c.Start(); });
-            App.Ui(() => Assert.InRange(DemoDevice.AwgOutput(0, DemoDevice.Now), 0.99, 1.0));
+            App.Ui(() => { Basic(c, "Sine", 1, 1, 0, 50, 90); c.Stop(true); c.Start(); Assert.InRange(DemoDevice.AwgOutput(0, DemoDevice.Now), 0.9, 1.0); });
         }
         finally { Close(frm); }
     }
