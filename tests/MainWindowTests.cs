@@ -188,7 +188,9 @@ public class MainWindowTests
             pgd.SelectedGridItem = pgd.SelectedGridItem.Parent.GridItems[szLabel];
             return App.Field<Button>(App.Field<Control>(App.Field<Control>(pgd, "property_grid_view"), "grid_textbox"), "dropdown_button");
         });
-        // the list keeps the UI thread in a loop of its own until it closes
+        // the list keeps the UI thread in a loop of its own until it closes, and closes on the dialog's own
+        // activation or repaint: those the dialog's showing or the last list's closing queued go first
+        App.Wait(300);
         IAsyncResult ar = App.Main.BeginInvoke((Action)btn.PerformClick);
         Assert.True(App.WaitFor(() => Find("PropertyGridDropDown") != null, 5000), szLabel + " did not drop down");
         bool fKeys = App.Ui(() =>
