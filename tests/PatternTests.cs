@@ -202,6 +202,7 @@ public class PatternTests
 
             // a click in a parameter box selects its row and leaves the box in place
             App.Ui(() => { frm.ctrl.Channels.Show.Show[5].Checked = true; frm.ctrl.Channels.ClearSelection(); });
+            App.Wait(300);                                // the preview's update rebuilds the rows first
             UCPatDocTlpRow tr = App.Ui(() => frm.doc.pnlParam.Controls.OfType<UCPatDocTlpRow>().First(r => Equals(r.Tag, 1)));
             App.Ui(() =>
             {
