@@ -1,5 +1,7 @@
 using System;
 using System.Drawing;
+using System.Globalization;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -78,8 +80,7 @@ namespace Instrumentation
                 ucPages = new UCAnaPages(ctrl);
                 tsToolbar = new UCDigToolbar(true);
                 tsToolbar.btnOptions.Click += new EventHandler(btnOptions_Click);
-                // A data export is not part of this window yet.
-                tsToolbar.btnExport.Enabled = false;
+                tsToolbar.btnExport.Click += new EventHandler(btnExport_Click);
 
                 ucDockManager = new UCDockManager(this, false);
                 pnlCenter.Controls.Add(ucDockManager);
@@ -277,6 +278,37 @@ namespace Instrumentation
             using (FrmOptions frm = new FrmOptions("Logic - Options", new string[] { "General", "Display", "Colors", "Alternating", "Signals" },
                 new object[] { new OOAnaAcq(ctrl), new OOAnaDisplay(ctrl), new OODigColor(ctrl.Channels), new OODigColori(ctrl.Channels), new OODigColors(ctrl.Channels) }))
                 frm.ShowDialog(this);
+        }
+
+        /// <summary>
+        /// Writes the document's samples, a time column and one per signal or bus, as the scope's
+        /// export writes a view.
+        /// </summary>
+        private void btnExport_Click(object sender, EventArgs e)
+        {
+            OOHeaderData hd = mags.plotMain.ToText(CultureInfo.InvariantCulture);
+            if (hd == null)
+            {
+                Utils.ShowWarning(this, "There is no acquisition data to export.");
+                return;
+            }
+            using (SaveFileDialog dlg = new SaveFileDialog())
+            {
+                dlg.Filter = OOOsc2Save.szDataFilter;
+                dlg.DefaultExt = "csv";
+                dlg.OverwritePrompt = false;
+                dlg.FileOk += Utils.dlgSaveFileOk;
+                if (dlg.ShowDialog(this) != DialogResult.OK)
+                    return;
+                try
+                {
+                    File.WriteAllText(dlg.FileName, OOOsc2Save.HeaderDataText(hd, true, true, true, dlg.FilterIndex == 2 ? "\t" : ",", CultureInfo.InvariantCulture));
+                }
+                catch (Exception ex)
+                {
+                    Utils.ShowWarning(this, "Failed to save the data." + Environment.NewLine + ex.Message);
+                }
+            }
         }
 
         /// <summary>

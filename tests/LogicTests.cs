@@ -515,4 +515,52 @@ public unsafe class LogicTests
         }
         finally { Close(frm); }
     }
+
+    [Fact]
+    public void ExportWritesTheCapturedSamplesOfASignalAndABus()
+    {
+        FrmAna frm = Open();
+        string szFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ana-export-" + Guid.NewGuid().ToString("N") + ".csv");
+        try
+        {
+            // a 1 kHz clock on DIO 0, DIO 1..3 held at 101: the bus of DIO 0..3 reads 10 and 11 in turn
+            Pattern(1, 100, 500, 500);
+            Sio(0xE, 0xA);
+            AddSignals(frm, 0);
+            OODigChannel ch0 = App.Ui(() => frm.ctrl.Channels.rgChannels[0]);
+            OODigChannel bus = App.Ui(() =>
+            {
+                OODigChannel b = frm.ctrl.Channels.InsertBus(-1);
+                for (int l = 0; l < 4; l++) b.Insert(-1, l);
+                b.DoPinNames();
+                frm.ctrl.Channels.DoEventConfig();
+                return b;
+            });
+            Single(frm);
+            // the save dialog opens modal; its loop runs these steps, as the user names the file
+            IAsyncResult ar = App.Main.BeginInvoke(new Action(() => Call(frm, "btnExport_Click", null, EventArgs.Empty)));
+            Assert.True(App.WaitFor(() => Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "DialogForm" && f.Visible), 5000), "no save dialog");
+            App.Ui(() =>
+            {
+                Form dlg = Application.OpenForms.Cast<Form>().First(f => f.GetType().Name == "DialogForm");
+                dlg.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = szFile;
+                dlg.Controls.OfType<Button>().First(c => c.Text == "Save").PerformClick();
+            });
+            App.Main.EndInvoke(ar);
+            string[] rgsz = System.IO.File.ReadAllLines(szFile).Where(sz => !sz.StartsWith("#")).ToArray();
+            Assert.Equal("Time (s),DIO 0,Bus 0", rgsz[0]);
+            int sf = 0, sr = 0;
+            App.Ui(() =>
+            {
+                double hz, zoom, vf, vr; int sc, f, r;
+                frm.mags.view.DataInfo(&hz, &zoom, &vf, &vr, &sc, &f, &r);
+                sf = f; sr = r;
+            });
+            Assert.Equal(sr, rgsz.Length - 1);
+            for (int i = 0; i < sr; i++)
+                Assert.Equal(App.Ui(() => Value(ch0, sf + i) + "," + Value(bus, sf + i)), rgsz[i + 1].Substring(rgsz[i + 1].IndexOf(',') + 1));
+            Assert.Equal(new[] { "0,10", "1,11" }, rgsz.Skip(1).Select(sz => sz.Substring(sz.IndexOf(',') + 1)).Distinct().OrderBy(sz => sz));
+        }
+        finally { Pattern(0, 1, 0, 0); Sio(0, 0); Close(frm); System.IO.File.Delete(szFile); }
+    }
 }
