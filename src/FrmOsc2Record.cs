@@ -98,6 +98,7 @@ namespace Instrumentation
             this.numCount.Location = new Point(90, 41);
             this.numCount.Maximum = 1000000;
             this.numCount.Size = new Size(90, 20);
+            this.numCount.LostFocus += new EventHandler(Utils.NumTyped);
             // 
             // lblSts
             // 

@@ -243,6 +243,7 @@ namespace Instrumentation
 
                 // PinsCount bounds the LSB, so it is set by DoPinNames before the LSB.
                 ch.DoPinNames();
+                Utils.NumTyped(numLSB, null);
                 ch.Bus.LSB = (int)numLSB.Value;
                 ch.DoPinNames();
             }

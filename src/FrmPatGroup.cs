@@ -537,6 +537,7 @@ namespace Instrumentation
             this.numMSB.Size = new System.Drawing.Size(120, 20);
             this.numMSB.TabIndex = 34;
             this.numMSB.ValueChanged += new System.EventHandler(this.numMSB_ValueChanged);
+            this.numMSB.LostFocus += new System.EventHandler(Utils.NumTyped);
             // 
             // numLSB
             // 
@@ -555,6 +556,7 @@ namespace Instrumentation
             this.numLSB.Size = new System.Drawing.Size(120, 20);
             this.numLSB.TabIndex = 35;
             this.numLSB.ValueChanged += new System.EventHandler(this.numLSB_ValueChanged);
+            this.numLSB.LostFocus += new System.EventHandler(Utils.NumTyped);
             // 
             // chkAnalog
             // 

@@ -148,6 +148,7 @@ namespace Instrumentation
             this.numericUpDownOValue.Size = new System.Drawing.Size(60, 29);
             this.numericUpDownOValue.TabIndex = 1;
             this.numericUpDownOValue.ValueChanged += new System.EventHandler(this.NumericUpDownOValue_ValueChanged);
+            this.numericUpDownOValue.LostFocus += new System.EventHandler(Utils.NumTyped);
             // 
             // lblIValue
             // 

@@ -384,6 +384,17 @@ namespace Instrumentation
         }
 
         /// <summary>
+        /// Takes the number typed into an up-down control (sender), as .NET does when the box
+        /// loses the focus; text that is no number gives back the last good value. Mono takes it
+        /// only on Return, and a Value read misses the first edit after the box set its text.
+        /// </summary>
+        public static void NumTyped(object sender, EventArgs e)
+        {
+            typeof(UpDownBase).GetMethod("ValidateEditText", System.Reflection.BindingFlags.Instance
+                | System.Reflection.BindingFlags.NonPublic).Invoke(sender, null);
+        }
+
+        /// <summary>
         /// Samples shown of a capture of n samples; the same steps as the scope's.
         /// </summary>
         public static int DisplaySamples(int n)

@@ -225,6 +225,31 @@ public unsafe class LogicTests
     }
 
     [Fact]
+    public void BusDialogTakesTheLsbTypedBeforeOk()
+    {
+        FrmAna frm = Open();
+        try
+        {
+            App.Ui(() =>
+            {
+                using (FrmPatGroup dlg = new FrmPatGroup(frm.ctrl.Channels, null, -1))
+                {
+                    dlg.Show();
+                    ListBox lst = App.Field<ListBox>(dlg, "lstBus2");
+                    for (int i = 1; i <= 3; i++) lst.SetSelected(lst.Items.Count - i, true);
+                    Call(dlg, "btnBusAdd_Click", null, EventArgs.Empty);
+                    // typed into the box's text field, with no Return
+                    App.Field<NumericUpDown>(dlg, "numLSB").Controls.OfType<TextBox>().First().Text = "5";
+                    Call(dlg, "button2_Click", null, EventArgs.Empty);
+                    dlg.Close();
+                }
+            });
+            Assert.Equal(5, App.Ui(() => frm.ctrl.Channels.rgChannels[0].Bus.LSB));
+        }
+        finally { Close(frm); }
+    }
+
+    [Fact]
     public void InterpretersDecodeParallelSpiI2cAndUartFrames()
     {
         FrmAna frm = Open();
