@@ -208,10 +208,39 @@ namespace Instrumentation
 		}
 
 		/// <summary>
+		/// A typed value has no entry of its own: before a step (Down when fDown, else Up) the list
+		/// is set, unseen, on the entry next to the value against the step, so the step lands on
+		/// the next entry in the step's direction.
+		/// </summary>
+		private void StepFrom(bool fDown)
+		{
+			if (this.Value == null || base.SelectedIndex >= 0 || base.DroppedDown || this.Value.Style == TValueStyle.Preset)
+			{
+				return;
+			}
+			float f = this.Value.FindIndex;
+			this.fMyChange = true;
+			this.fMyIndexChange = true;
+			base.SelectedIndex = (int)(fDown ? Math.Floor(f) : Math.Ceiling(f));
+			this.fMyIndexChange = false;
+			this.fMyChange = false;
+		}
+
+		protected override void OnMouseWheel(MouseEventArgs e)
+		{
+			this.StepFrom(e.Delta < 0);
+			base.OnMouseWheel(e);
+		}
+
+		/// <summary>
 		/// Enter applies the typed text and Escape drops it.
 		/// </summary>
 		protected override void OnKeyDown(KeyEventArgs e)
 		{
+			if (e.KeyCode == Keys.Down || e.KeyCode == Keys.Up)
+			{
+				this.StepFrom(e.KeyCode == Keys.Down);
+			}
 			base.OnKeyDown(e);
 			if (e.KeyCode == Keys.Enter)
 			{

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace Instrumentation
 {
-    public partial class ToolStripComboBox2
+    public partial class ToolStripComboBox2 : IMessageFilter
     {
         /// <summary>
         /// Binds the box to v, as ComboBox2.SetValue does. Passing null unbinds it.
@@ -15,11 +15,13 @@ namespace Instrumentation
                 Value.Event -= pEvent;
                 Value.EventMinMax -= pEventMinMax;
                 Value.EventEnabled -= pEventEnabled;
+                Application.RemoveMessageFilter(this);
             }
             Value = v;
             if (Value == null)
                 return;
 
+            Application.AddMessageFilter(this);
             Value.Tip(this);
             Value.Event += pEvent;
             Value.EventMinMax += pEventMinMax;
@@ -127,6 +129,40 @@ namespace Instrumentation
             base.OnTextUpdate(e);
             if (!fMyChange)
                 Dirty(true);
+        }
+
+        /// <summary>
+        /// A typed value has no entry of its own: before a step (Down when fDown, else Up) the list
+        /// is set, unseen, on the entry next to the value against the step, so the step lands on
+        /// the next entry in the step's direction.
+        /// </summary>
+        void StepFrom(bool fDown)
+        {
+            if (Value == null || SelectedIndex >= 0 || DroppedDown || Value.Style == TValueStyle.Preset)
+                return;
+
+            float f = Value.FindIndex;
+            fMyChange = true;
+            fMyIndexChange = true;
+            SelectedIndex = (int)(fDown ? Math.Floor(f) : Math.Ceiling(f));
+            fMyIndexChange = false;
+            fMyChange = false;
+        }
+
+        /// <summary>
+        /// The hosted box steps on Up, Down (WM_KEYDOWN) and the wheel (WM_MOUSEWHEEL) before its
+        /// host hears of them, so the step from a typed value is prepared here, as the message
+        /// comes.
+        /// </summary>
+        public bool PreFilterMessage(ref Message m)
+        {
+            if (!ComboBox.IsHandleCreated || m.HWnd != ComboBox.Handle)
+                return false;
+            if (m.Msg == 0x100 && ((Keys)(int)m.WParam == Keys.Down || (Keys)(int)m.WParam == Keys.Up))
+                StepFrom((Keys)(int)m.WParam == Keys.Down);
+            else if (m.Msg == 0x20A)
+                StepFrom((int)m.WParam < 0);
+            return false;
         }
 
         /// <summary>

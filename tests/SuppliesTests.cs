@@ -111,6 +111,27 @@ public unsafe class SuppliesTests
     }
 
     [Fact]
+    public void DownFromATypedVoltageGoesToTheNextLowerEntry()
+    {
+        OOPwrAcq acq;
+        FrmPwr frm = Open(out acq);
+        try
+        {
+            PowerOn(acq, "3.3 V", "-2 V");
+            // 3.3 V is no entry of the list (... 4 V, 3 V ...): Down over the box holding it
+            App.Ui(() => typeof(ComboBox2).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(App.Field<OOMagicCbo>(frm, "cboAdjPV").cbo, new object[] { new KeyEventArgs(Keys.Down) }));
+            Assert.Equal(3.0, App.Ui(() => acq.AdjPV.Value));
+            Assert.True(App.WaitFor(() => ReadBack(frm, "cboAdjPV2") == "3.000 V", 3000), ReadBack(frm, "cboAdjPV2"));
+        }
+        finally
+        {
+            App.Ui(() => acq.AdjOn.Checked = false);
+            Close(frm);
+        }
+    }
+
+    [Fact]
     public void SupplyRulesRangeEnableAndCurrentLimit()
     {
         OOPwrAcq acq;
