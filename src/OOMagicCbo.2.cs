@@ -42,7 +42,9 @@ namespace Instrumentation
         }
 
         /// <summary>
-        /// A box docked left takes the whole width, or half of it while the slider is shown.
+        /// A box docked left takes the whole width, or half of it while the slider is shown, or
+        /// more to show its widest entry beside the arrow. A widened box shows its text from the
+        /// start, not from where a narrower box had scrolled it.
         /// </summary>
         private void DoSize()
         {
@@ -53,9 +55,15 @@ namespace Instrumentation
             if (idxAnyHorizontalVertical == 1)
             {
                 int w = fTrackVisible ? Width / 2 : Width;
+                foreach (object o in cbo.Items)
+                {
+                    w = Math.Max(w, TextRenderer.MeasureText(o.ToString(), cbo.Font).Width + SystemInformation.VerticalScrollBarWidth);
+                }
+                w = Math.Min(w, Width);
                 if (cbo.Width != w)
                 {
                     cbo.Width = w;
+                    cbo.Select(0, 0);
                 }
             }
         }

@@ -124,8 +124,11 @@ namespace Instrumentation
 
         /// <summary>
         /// The label takes the width divided by lblratio (or lblWidth when set) and the box the
-        /// width divided by cboratio. The slider takes the rest up to trackWidth, the box any
-        /// excess; with less than trackWidthL left the slider is hidden.
+        /// width divided by cboratio, or more to show its widest entry beside the arrow. The slider
+        /// takes the rest up to trackWidth, the box any excess; with less than trackWidthL left
+        /// the label gives way down to its text, and if that isn't enough the slider is hidden.
+        /// A widened box shows its text from the start, not from where a narrower box had
+        /// scrolled it.
         /// </summary>
         private void DoSize()
         {
@@ -135,11 +138,21 @@ namespace Instrumentation
             }
             int wl = (lblWidth > 0) ? lblWidth : (int)(Width / lblratio);
             int wc = (int)(Width / cboratio);
+            foreach (object o in cbo.Items)
+            {
+                wc = Math.Max(wc, TextRenderer.MeasureText(o.ToString(), cbo.Font).Width + SystemInformation.VerticalScrollBarWidth);
+            }
             int wt = Width - wl - wc - SplitterWidth;
             if (wt > trackWidth)
             {
                 wc += wt - trackWidth;
                 wt = trackWidth;
+            }
+            if (wt < trackWidthL)
+            {
+                int d = Math.Max(0, Math.Min(trackWidthL - wt, wl - TextRenderer.MeasureText(lbl.Text, lbl.Font).Width));
+                wl -= d;
+                wt += d;
             }
             if (wt < trackWidthL)
             {
@@ -159,6 +172,7 @@ namespace Instrumentation
             {
                 split.SplitterDistance = dl;
             }
+            cbo.Select(0, 0);
         }
 
         private void Destroy()

@@ -383,4 +383,21 @@ public class PatternTests
             Close(frm);
         }
     }
+
+    [Fact]
+    public void WaitRunAndRepeatBoxesAreLaidOutWideEnoughForTheirValues()
+    {
+        FrmPat frm = Open();
+        try
+        {
+            foreach (string sz in new[] { "cboTriggerWait", "cboTriggerRun", "cboTriggerRepeat" })
+            {
+                ComboBox2 cbo = App.Ui(() => App.Field<OOMagicCboLbl>(frm.ucTrigger, sz).cbo);
+                // the box holds its value's text beside the arrow
+                Assert.True(App.WaitFor(() => cbo.Width >= TextRenderer.MeasureText(cbo.Text, cbo.Font).Width + SystemInformation.VerticalScrollBarWidth, 2000),
+                    App.Ui(() => sz + " is " + cbo.Width + " px for \"" + cbo.Text + "\""));
+            }
+        }
+        finally { Close(frm); }
+    }
 }
