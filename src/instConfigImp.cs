@@ -905,7 +905,25 @@ namespace Instrumentation {
         /// <param name="sz">Name to use</param>
         /// </summary>
         public void SaveData(AppSettings cfg, string sz) {
+            int i, j, k, n;
+            string s;
+            OOImpComp c;
+
             sz += ".";
+            // Lengths first: the count of reference resistors, then per slot the steps, so
+            // LoadData sizes the arrays before reading them; arrays only when there is data.
+            cfg.Set(sz + "Count", RefRes.Comps.Count);
+            for (i = 0; i < RefRes.Comps.Count; i++) {
+                c = RefRes.Comps[i];
+                cfg.Set(sz + i + ".Res", c.Res); cfg.Set(sz + i + ".LRes", c.LRes); cfg.Set(sz + i + ".LCap", c.LCap);
+                for (j = 0; j < c.rg.Length; j++) {
+                    s = sz + i + "." + j + ".";
+                    cfg.Set(s + "Length", n = ((c[j][0] != null) ? c[j][0].Length : 0));
+                    cfg.Set(s + "F1", c[j].F1); cfg.Set(s + "F2", c[j].F2); cfg.Set(s + "Log", c[j].Log);
+                    cfg.Set(s + "Steps", c[j].Steps); cfg.Set(s + "Amp", c[j].Amp); cfg.Set(s + "Off", c[j].Off);
+                    for (k = 0; k < c[j].rg.Length && n != 0; k++) cfg.SetBin(s + "rg" + k, c[j].rg[k]);
+                }
+            }
         }
         /// <summary>
         /// Loads some internal data for open and short comparison
@@ -913,7 +931,26 @@ namespace Instrumentation {
         /// <param name="sz">Name to use</param>
         /// </summary>
         public void LoadData(AppSettings cfg, string sz) {
+            int i, j, k, n;
+            string s;
+            OOImpComp c;
+
             sz += ".";
+            // Each saved resistor is added as a preset again, which creates its Comp and selects
+            // the one for the current resistor.
+            RefRes.PresetClear();
+            for (i = 0; i < cfg.Get(sz + "Count", 0); i++) {
+                RefRes.PresetAdd(cfg.Get(sz + i + ".Res", 0.0));
+                c = RefRes.Comps[RefRes.Comps.Count - 1];
+                c.LRes = cfg.Get(sz + i + ".LRes", 0.0); c.LCap = cfg.Get(sz + i + ".LCap", 0.0);
+                for (j = 0; j < c.rg.Length; j++) {
+                    s = sz + i + "." + j + ".";
+                    if ((n = cfg.Get(s + "Length", 0)) != 0) c[j].Prepare(n);
+                    c[j].F1 = cfg.Get(s + "F1", 0.0); c[j].F2 = cfg.Get(s + "F2", 0.0); c[j].Log = cfg.Get(s + "Log", 0.0);
+                    c[j].Steps = cfg.Get(s + "Steps", 0.0); c[j].Amp = cfg.Get(s + "Amp", 0.0); c[j].Off = cfg.Get(s + "Off", 0.0);
+                    for (k = 0; k < c[j].rg.Length && n != 0; k++) cfg.GetBin(s + "rg" + k, c[j].rg[k]);
+                }
+            }
         }
         /// <summary>
         /// Unhooks the handlers the constructor attached to the values.

@@ -230,6 +230,33 @@ public class ImpedanceTests
     }
 
     [Fact]
+    public void ShortCompensationTakenComesBackWhenTheWindowOpensAgain()
+    {
+        FrmImp frm = Open();
+        OOImpComp0 s0;
+        double z;
+        try
+        {
+            App.Ui(() => frm.Imp.Conf.fComp = 1);
+            Sweep(frm);
+            App.Ui(() => frm.Imp.Conf.CompShort.Checked = true);
+            s0 = App.Ui(() => frm.Imp.Conf.Comp[0]);
+            z = At(frm, App.Ui(() => frm.Imp.Channel0), 3, 4)[0];
+        }
+        finally { Close(frm); }
+        frm = (FrmImp)App.Open("Impedance");
+        try
+        {
+            OOImpComp0 s1 = App.Ui(() => frm.Imp.Conf.Comp[0]);
+            for (int j = 0; j < 3; j++)
+                Assert.Equal(s0[j], s1[j]);
+            Assert.Equal(new[] { s0.F1, s0.F2, s0.Log, s0.Steps, s0.Amp, s0.Off }, new[] { s1.F1, s1.F2, s1.Log, s1.Steps, s1.Amp, s1.Off });
+            Assert.Equal(z, At(frm, App.Ui(() => frm.Imp.Channel0), 3, 4)[0]);
+        }
+        finally { App.Ui(() => { frm.Imp.Conf.CompShort.Checked = false; frm.Imp.Conf.RefRes.PresetClear(); }); Close(frm); }
+    }
+
+    [Fact]
     public void HotTrackMarksTheNearestStepAndOptionsThemeSetsTheColours()
     {
         FrmImp frm = Open();
