@@ -390,8 +390,8 @@ namespace Instrumentation{
 		}
 
 		/// <summary>
-		/// A scale or the shown snapshot changed: the views draw again. (DoScale's own scale
-		/// changes come here too, so it is not run from here.)
+		/// A scale changed: the views draw again. (DoScale's own scale changes come here too,
+		/// so it is not run from here.)
 		/// </summary>
 		public void OnEventView() {
 			raise_EventConfig();

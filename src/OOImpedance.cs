@@ -158,7 +158,7 @@ namespace Instrumentation{
 				Channel = new System.ComponentModel.BindingList<OOImpChannel>();
 				Channel0 = new OOImpChannel(Conf);
 				Channel.Add(Channel0);
-				Channels.Event += new SimpleEvent(OnEventView);
+				Channels.Event += new SimpleEvent(OnEventConfig);
 				Conf.EventConfig += new SimpleEvent(OnEventConfig);
 				Conf.EventView += new SimpleEvent(OnEventView);
 				pEventMaster = new SimpleEventObject(OnEventMaster);

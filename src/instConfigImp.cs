@@ -725,7 +725,7 @@ namespace Instrumentation {
             // ReImMode.Index selects the Scales row, so the order of ReImMode presets must match
             // the Scales rows 0..6.
             Scale = Scales[ReImMode.Index];
-            raise_EventView();
+            raise_EventConfig();
         }
         /// <summary>
         /// Converts the X (horizontal screen) to 

@@ -168,6 +168,23 @@ public class ImpedanceTests
     }
 
     [Fact]
+    public void TypeChangedAfterASweepShowsItOnTheScaleOfTheNewType()
+    {
+        FrmImp frm = Open();
+        try
+        {
+            App.Ui(() => frm.Imp.Conf.ReImMode.Index = 4);
+            Sweep(frm);
+            // Impedance: the reactance, up to Zc(100 Hz), on the next 1-2-5 top.
+            App.Ui(() => frm.Imp.Conf.ReImMode.Index = 1);
+            double top = App.Ui(() => Utils.Find125(frm.Imp.Channel0.Plot[0].Max()));
+            Assert.InRange(top, 0.9 * Zc(100), 2.1 * Zc(100));
+            Assert.Equal(top, App.Ui(() => frm.Imp.Conf.Scale[0].AutoMax));
+        }
+        finally { App.Ui(() => frm.Imp.Conf.ReImMode.Index = 3); Close(frm); }
+    }
+
+    [Fact]
     public void SingleFrequencyRecordsAtTheSetRateAndAnotherInstrumentTakingTheScopeStopsIt()
     {
         FrmImp frm = Open();
