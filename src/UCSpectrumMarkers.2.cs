@@ -281,7 +281,11 @@ namespace Instrumentation
 			{
 				if(!IsMine(e.RowIndex, e.ColumnIndex) || fMyMove) return;
 				if(e.ColumnIndex == colStimulus.Index || e.ColumnIndex == colResponse.Index) {
-					fDirty = dgv.IsCurrentCellInEditMode;
+					// Mono raises CellValidated before it stores a typed value, and keeps showing the old text
+					// in the open editor when a move sets the value: the editor's own text is the typed one
+					if(!dgv.IsCurrentCellInEditMode || dgv.CurrentCell != Row.Cells[e.ColumnIndex]) return;
+					fDirty = Equals(dgv.CurrentCell.EditedFormattedValue, dgv.CurrentCell.Value);
+					if(fDirty) dgv_CellValidated(o, e); else dgv.RefreshEdit();
 					return;
 				}
 				if(e.ColumnIndex == colNumber.Index) return;

@@ -328,6 +328,31 @@ public class SpectrumTests
     }
 
     [Fact]
+    public void AFrequencyCommittedInAMarkersCellMovesTheMarker()
+    {
+        FrmSpectrum frm = Open();
+        try
+        {
+            App.Ui(() =>
+            {
+                frm.Mags.markers.Enable = true;
+                UCSpectrumMarkers uc = ((UCSpectrumPlotMarkers)frm.Mags.markers.ucDock).ucMarkers;
+                Call(uc, "btnClear_Click", null, EventArgs.Empty);
+                Call(uc, "btnAdd_Click", null, EventArgs.Empty);
+                App.Field<ToolStripButton>(uc, "btnEdit").Checked = true;
+                DataGridViewRow row = uc.dgv.Rows[0];
+                uc.dgv.CurrentCell = row.Cells[uc.dgv.Columns.Count - 2];
+                uc.dgv.BeginEdit(true);
+                uc.dgv.EditingControl.Text = "1.5 kHz";
+                uc.dgv.EndEdit();
+                Assert.InRange(Hz(row), 1490, 1510);
+                App.Field<ToolStripButton>(uc, "btnEdit").Checked = false;
+            });
+        }
+        finally { Close(frm); }
+    }
+
+    [Fact]
     public void ReopenedSpectrumHasTwoDistinctMarkersWhereTheyWere()
     {
         FrmSpectrum frm = Open();
