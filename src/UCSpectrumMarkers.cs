@@ -1206,7 +1206,6 @@ try {
 			// 
 			this.colResponse.HeaderText = "Amplitude";
 			this.colResponse.Name = "colResponse";
-			this.colResponse.ReadOnly = true;
 			this.colResponse.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
 			// 
 			// btnAdd100

@@ -333,19 +333,32 @@ public class SpectrumTests
         FrmSpectrum frm = Open();
         try
         {
+            UCSpectrumMarkers uc = null;
+            DataGridViewRow row = null;
             App.Ui(() =>
             {
                 frm.Mags.markers.Enable = true;
-                UCSpectrumMarkers uc = ((UCSpectrumPlotMarkers)frm.Mags.markers.ucDock).ucMarkers;
+                uc = ((UCSpectrumPlotMarkers)frm.Mags.markers.ucDock).ucMarkers;
                 Call(uc, "btnClear_Click", null, EventArgs.Empty);
                 Call(uc, "btnAdd_Click", null, EventArgs.Empty);
                 App.Field<ToolStripButton>(uc, "btnEdit").Checked = true;
-                DataGridViewRow row = uc.dgv.Rows[0];
+                row = uc.dgv.Rows[0];
                 uc.dgv.CurrentCell = row.Cells[uc.dgv.Columns.Count - 2];
                 uc.dgv.BeginEdit(true);
                 uc.dgv.EditingControl.Text = "1.5 kHz";
                 uc.dgv.EndEdit();
                 Assert.InRange(Hz(row), 1490, 1510);
+                row.Tag.GetType().GetProperty("Type").SetValue(row.Tag, 2);
+            });
+            // A fixed marker's amplitude opens once its row has followed the type.
+            Assert.True(App.WaitFor(() => !row.Cells[uc.dgv.Columns.Count - 1].ReadOnly, 5000));
+            App.Ui(() =>
+            {
+                uc.dgv.CurrentCell = row.Cells[uc.dgv.Columns.Count - 1];
+                uc.dgv.BeginEdit(true);
+                uc.dgv.EditingControl.Text = "-20 dBV";
+                uc.dgv.EndEdit();
+                Assert.Equal("-20.000 dBV", row.Tag.GetType().GetProperty("MagnitudeText").GetValue(row.Tag));
                 App.Field<ToolStripButton>(uc, "btnEdit").Checked = false;
             });
         }
