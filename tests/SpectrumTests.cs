@@ -328,6 +328,44 @@ public class SpectrumTests
     }
 
     [Fact]
+    public void AFrequencyCommittedInAMarkersCellMovesTheMarker()
+    {
+        FrmSpectrum frm = Open();
+        try
+        {
+            UCSpectrumMarkers uc = null;
+            DataGridViewRow row = null;
+            App.Ui(() =>
+            {
+                frm.Mags.markers.Enable = true;
+                uc = ((UCSpectrumPlotMarkers)frm.Mags.markers.ucDock).ucMarkers;
+                Call(uc, "btnClear_Click", null, EventArgs.Empty);
+                Call(uc, "btnAdd_Click", null, EventArgs.Empty);
+                App.Field<ToolStripButton>(uc, "btnEdit").Checked = true;
+                row = uc.dgv.Rows[0];
+                uc.dgv.CurrentCell = row.Cells[uc.dgv.Columns.Count - 2];
+                uc.dgv.BeginEdit(true);
+                uc.dgv.EditingControl.Text = "1.5 kHz";
+                uc.dgv.EndEdit();
+                Assert.InRange(Hz(row), 1490, 1510);
+                row.Tag.GetType().GetProperty("Type").SetValue(row.Tag, 2);
+            });
+            // A fixed marker's amplitude opens once its row has followed the type.
+            Assert.True(App.WaitFor(() => !row.Cells[uc.dgv.Columns.Count - 1].ReadOnly, 5000));
+            App.Ui(() =>
+            {
+                uc.dgv.CurrentCell = row.Cells[uc.dgv.Columns.Count - 1];
+                uc.dgv.BeginEdit(true);
+                uc.dgv.EditingControl.Text = "-20 dBV";
+                uc.dgv.EndEdit();
+                Assert.Equal("-20.000 dBV", row.Tag.GetType().GetProperty("MagnitudeText").GetValue(row.Tag));
+                App.Field<ToolStripButton>(uc, "btnEdit").Checked = false;
+            });
+        }
+        finally { Close(frm); }
+    }
+
+    [Fact]
     public void ReopenedSpectrumHasTwoDistinctMarkersWhereTheyWere()
     {
         FrmSpectrum frm = Open();
