@@ -62,6 +62,15 @@ namespace Instrumentation
             }
         }
 
+        /// <summary>
+        /// Mono's menu shortcut check, reached through ContainerControl, takes the top level as a
+        /// Form; in a drop-down menu it is the drop-down, so there the keys go straight to the box.
+        /// </summary>
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            return TopLevelControl is Form && base.ProcessCmdKey(ref msg, keyData);
+        }
+
         private void Destroy()
         {
             this.Resize -= DoResize;

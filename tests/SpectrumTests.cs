@@ -480,4 +480,43 @@ public class SpectrumTests
         Assert.Equal(0, nFinalizer);
         Assert.Equal(n, nUi);
     }
+
+    /// <summary>Presses k, typing ch, in c as the message loop does: c's key processing first, then c itself.</summary>
+    static void Key(Control c, Keys k, char ch)
+    {
+        Message m = Message.Create(c.Handle, 0x100, (IntPtr)(int)k, IntPtr.Zero);
+        if (c.PreProcessMessage(ref m)) return;
+        c.WindowTarget.OnMessage(ref m);
+        m = Message.Create(c.Handle, 0x102, (IntPtr)ch, IntPtr.Zero);
+        c.WindowTarget.OnMessage(ref m);
+    }
+
+    /// <summary>
+    /// A key typed into a box of a trace's menu went from the box to Mono's menu shortcut check,
+    /// which takes the drop-down for a form, and ended the program.
+    /// </summary>
+    [Fact]
+    public void KeysTypedIntoABoxInATraceMenuReachTheBox()
+    {
+        FrmSpectrum frm = Open();
+        try
+        {
+            App.Ui(() =>
+            {
+                OOSpectrumChannel ch = frm.Spectrum.Channel[0];
+                ch.Window.Text = "Kaiser";
+                ch.WindowBeta.Value = 10;
+                ToolStripDropDownButton btn = App.Field<ToolStripDropDownButton>(frm.ucChannels.tlp.Controls.OfType<UCSpectrumChannel>().First(u => u.Index == 0), "btnOpt");
+                btn.ShowDropDown();
+                ComboBox2 cbo = btn.DropDownItems.OfType<UCTSCboLbl>().First(u => u.cbo.cbo.Value == ch.WindowBeta).cbo.cbo;
+                cbo.Focus();
+                cbo.SelectAll();
+                Key(cbo, Keys.D5, '5');
+                Key(cbo, Keys.Return, '\r');
+                btn.HideDropDown();
+                Assert.Equal(5, ch.WindowBeta.Value);
+            });
+        }
+        finally { Close(frm); }
+    }
 }
