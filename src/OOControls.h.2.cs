@@ -146,6 +146,14 @@ public partial class UCTSCboLbl
     }
   }
 
+  /// <summary>
+  /// Return belongs to the box; an open menu would take it as a click on this item, the one
+  /// under the pointer, and close before the box commits its typed text.
+  /// </summary>
+  protected override bool ProcessDialogKey(Keys keyData) {
+    return false;
+  }
+
   void ReleaseResources() {
     cbo = null;
   }

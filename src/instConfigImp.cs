@@ -858,6 +858,8 @@ namespace Instrumentation {
                 Draws[i].SaveSettings(cfg);
             CompShort.  SaveSettings(cfg);
             CompOpen.   SaveSettings(cfg);
+            LRes.       SaveSettings(cfg);
+            LCap.       SaveSettings(cfg);
         }
         /// <summary>
         /// Load all entries from the configuration
@@ -898,6 +900,8 @@ namespace Instrumentation {
                 Draws[i].LoadSettings(cfg);
             CompShort.  LoadSettings(cfg);
             CompOpen.   LoadSettings(cfg);
+            LRes.       LoadSettings(cfg);
+            LCap.       LoadSettings(cfg);
         }
         /// <summary>
         /// Saves some internal data when the application closes

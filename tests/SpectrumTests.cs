@@ -481,24 +481,42 @@ public class SpectrumTests
         Assert.Equal(n, nUi);
     }
 
-    /// <summary>Presses k, typing ch, in c as the message loop does: c's key processing first, then c itself.</summary>
-    static void Key(Control c, Keys k, char ch)
+    /// <summary>
+    /// Types sz and Return into the box for v in btn's menu, with the pointer on its item, as
+    /// Mono's message loop hands keys on while a menu is open: the menu's key processing first,
+    /// then the box's, then the box itself.
+    /// </summary>
+    static void Type(ToolStripDropDownButton btn, OOValue v, string sz)
     {
-        Message m = Message.Create(c.Handle, 0x100, (IntPtr)(int)k, IntPtr.Zero);
-        if (c.PreProcessMessage(ref m)) return;
-        c.WindowTarget.OnMessage(ref m);
-        m = Message.Create(c.Handle, 0x102, (IntPtr)ch, IntPtr.Zero);
-        c.WindowTarget.OnMessage(ref m);
+        btn.ShowDropDown();
+        UCTSCboLbl item = btn.DropDownItems.OfType<UCTSCboLbl>().First(u => u.cbo.cbo.Value == v);
+        ComboBox2 c = item.cbo.cbo;
+        item.Select();
+        c.Focus();
+        c.SelectAll();
+        foreach (char ch in sz + "\r")
+        {
+            Message m = Message.Create(btn.DropDown.Handle, 0x100, (IntPtr)ch, IntPtr.Zero);
+            if (btn.DropDown.PreProcessControlMessage(ref m) == PreProcessControlState.MessageProcessed) continue;
+            m.HWnd = c.Handle;
+            if (c.PreProcessMessage(ref m)) continue;
+            c.WindowTarget.OnMessage(ref m);
+            m = Message.Create(c.Handle, 0x102, (IntPtr)ch, IntPtr.Zero);
+            c.WindowTarget.OnMessage(ref m);
+        }
+        btn.HideDropDown();
     }
 
     /// <summary>
-    /// A key typed into a box of a trace's menu went from the box to Mono's menu shortcut check,
-    /// which takes the drop-down for a form, and ended the program.
+    /// A key typed into a box of a menu went from the box to Mono's menu shortcut check, which
+    /// takes the drop-down for a form, and ended the program; Return was taken by the menu as a
+    /// click on the box's item and closed a menu such as Impedance's Compensation uncommitted.
     /// </summary>
     [Fact]
     public void KeysTypedIntoABoxInATraceMenuReachTheBox()
     {
         FrmSpectrum frm = Open();
+        FrmImp imp = null;
         try
         {
             App.Ui(() =>
@@ -506,17 +524,20 @@ public class SpectrumTests
                 OOSpectrumChannel ch = frm.Spectrum.Channel[0];
                 ch.Window.Text = "Kaiser";
                 ch.WindowBeta.Value = 10;
-                ToolStripDropDownButton btn = App.Field<ToolStripDropDownButton>(frm.ucChannels.tlp.Controls.OfType<UCSpectrumChannel>().First(u => u.Index == 0), "btnOpt");
-                btn.ShowDropDown();
-                ComboBox2 cbo = btn.DropDownItems.OfType<UCTSCboLbl>().First(u => u.cbo.cbo.Value == ch.WindowBeta).cbo.cbo;
-                cbo.Focus();
-                cbo.SelectAll();
-                Key(cbo, Keys.D5, '5');
-                Key(cbo, Keys.Return, '\r');
-                btn.HideDropDown();
+                Type(App.Field<ToolStripDropDownButton>(frm.ucChannels.tlp.Controls.OfType<UCSpectrumChannel>().First(u => u.Index == 0), "btnOpt"), ch.WindowBeta, "5");
                 Assert.Equal(5, ch.WindowBeta.Value);
             });
+            imp = (FrmImp)App.Open("Impedance");
+            App.Ui(() =>
+            {
+                Type(App.Field<ToolStripDropDownButton>(imp, "btnComp"), imp.Imp.Conf.LRes, "100");
+                Assert.Equal(100, imp.Imp.Conf.LRes.Value);
+            });
         }
-        finally { Close(frm); }
+        finally
+        {
+            if (imp != null) Close(imp);
+            Close(frm);
+        }
     }
 }
