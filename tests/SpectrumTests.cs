@@ -518,4 +518,64 @@ public class SpectrumTests
         Assert.Equal(0, nFinalizer);
         Assert.Equal(n, nUi);
     }
+
+    /// <summary>
+    /// Types sz and Return into the box for v in btn's menu, with the pointer on its item, as
+    /// Mono's message loop hands keys on while a menu is open: the menu's key processing first,
+    /// then the box's, then the box itself.
+    /// </summary>
+    static void Type(ToolStripDropDownButton btn, OOValue v, string sz)
+    {
+        btn.ShowDropDown();
+        UCTSCboLbl item = btn.DropDownItems.OfType<UCTSCboLbl>().First(u => u.cbo.cbo.Value == v);
+        ComboBox2 c = item.cbo.cbo;
+        item.Select();
+        c.Focus();
+        c.SelectAll();
+        foreach (char ch in sz + "\r")
+        {
+            Message m = Message.Create(btn.DropDown.Handle, 0x100, (IntPtr)ch, IntPtr.Zero);
+            if (btn.DropDown.PreProcessControlMessage(ref m) == PreProcessControlState.MessageProcessed) continue;
+            m.HWnd = c.Handle;
+            if (c.PreProcessMessage(ref m)) continue;
+            c.WindowTarget.OnMessage(ref m);
+            m = Message.Create(c.Handle, 0x102, (IntPtr)ch, IntPtr.Zero);
+            c.WindowTarget.OnMessage(ref m);
+        }
+        btn.HideDropDown();
+    }
+
+    /// <summary>
+    /// A key typed into a box of a menu went from the box to Mono's menu shortcut check, which
+    /// takes the drop-down for a form, and ended the program; Return was taken by the menu as a
+    /// click on the box's item and closed a menu such as Impedance's Compensation uncommitted.
+    /// </summary>
+    [Fact]
+    public void KeysTypedIntoABoxInATraceMenuReachTheBox()
+    {
+        FrmSpectrum frm = Open();
+        FrmImp imp = null;
+        try
+        {
+            App.Ui(() =>
+            {
+                OOSpectrumChannel ch = frm.Spectrum.Channel[0];
+                ch.Window.Text = "Kaiser";
+                ch.WindowBeta.Value = 10;
+                Type(App.Field<ToolStripDropDownButton>(frm.ucChannels.tlp.Controls.OfType<UCSpectrumChannel>().First(u => u.Index == 0), "btnOpt"), ch.WindowBeta, "5");
+                Assert.Equal(5, ch.WindowBeta.Value);
+            });
+            imp = (FrmImp)App.Open("Impedance");
+            App.Ui(() =>
+            {
+                Type(App.Field<ToolStripDropDownButton>(imp, "btnComp"), imp.Imp.Conf.LRes, "100");
+                Assert.Equal(100, imp.Imp.Conf.LRes.Value);
+            });
+        }
+        finally
+        {
+            if (imp != null) Close(imp);
+            Close(frm);
+        }
+    }
 }
