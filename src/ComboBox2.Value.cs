@@ -208,6 +208,19 @@ namespace Instrumentation
 		}
 
 		/// <summary>
+		/// The width that shows the widest entry of the list beside the arrow.
+		/// </summary>
+		public int WidthForItems()
+		{
+			int w = 0;
+			foreach (object o in base.Items)
+			{
+				w = Math.Max(w, TextRenderer.MeasureText(o.ToString(), this.Font).Width + SystemInformation.VerticalScrollBarWidth);
+			}
+			return w;
+		}
+
+		/// <summary>
 		/// A typed value has no entry of its own: before a step (Down when fDown, else Up) the list
 		/// is set, unseen, on the entry next to the value against the step, so the step lands on
 		/// the next entry in the step's direction.

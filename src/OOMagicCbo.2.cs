@@ -54,12 +54,7 @@ namespace Instrumentation
             }
             if (idxAnyHorizontalVertical == 1)
             {
-                int w = fTrackVisible ? Width / 2 : Width;
-                foreach (object o in cbo.Items)
-                {
-                    w = Math.Max(w, TextRenderer.MeasureText(o.ToString(), cbo.Font).Width + SystemInformation.VerticalScrollBarWidth);
-                }
-                w = Math.Min(w, Width);
+                int w = Math.Min(Math.Max(fTrackVisible ? Width / 2 : Width, cbo.WidthForItems()), Width);
                 if (cbo.Width != w)
                 {
                     cbo.Width = w;

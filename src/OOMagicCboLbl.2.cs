@@ -137,11 +137,7 @@ namespace Instrumentation
                 return;
             }
             int wl = (lblWidth > 0) ? lblWidth : (int)(Width / lblratio);
-            int wc = (int)(Width / cboratio);
-            foreach (object o in cbo.Items)
-            {
-                wc = Math.Max(wc, TextRenderer.MeasureText(o.ToString(), cbo.Font).Width + SystemInformation.VerticalScrollBarWidth);
-            }
+            int wc = Math.Max((int)(Width / cboratio), cbo.WidthForItems());
             int wt = Width - wl - wc - SplitterWidth;
             if (wt > trackWidth)
             {
