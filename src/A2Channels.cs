@@ -686,7 +686,7 @@ namespace Instrumentation
             if (cfg.SaveData == 1)
             {
                 if (Max >= 0)
-                    CopyBuffer(cfgTemp, "ana" + InstIdx + ".buffer" + Index, cfg, szKey + ".buffer0");
+                    CopyBuffer(cfgTemp, "ana" + InstIdx + ".buffer" + ((iFirst + Index) % Count), cfg, szKey + ".buffer0");
             }
             else
             {
