@@ -18,6 +18,7 @@ namespace Instrumentation
         public CloseLogDelegate CloseLog;
         public delegate bool CancelLogDelegate();
         public CancelLogDelegate CancelLog;
+        private bool fClosingFromCode;
 
         public FrmLoad() { try {
             InitializeComponent();
@@ -38,7 +39,7 @@ namespace Instrumentation
         private void FrmLoad_FormClosing(object sender, FormClosingEventArgs e) {
             // User closing is always refused, so the window can only go away through CloseLog or a
             // non-user close reason.
-            if(e.CloseReason == CloseReason.UserClosing) e.Cancel = true;
+            if(e.CloseReason == CloseReason.UserClosing && !fClosingFromCode) e.Cancel = true;
         }
 
         private void FrmLoad_Shown(object sender, EventArgs e) {
@@ -98,6 +99,7 @@ namespace Instrumentation
         public bool IsVisibleLogMethod() { return pbar.Style == ProgressBarStyle.Marquee; }
 
         public void CloseLogMethod() {
+            fClosingFromCode = true;
             Close();
         }
 
