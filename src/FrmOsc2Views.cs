@@ -73,8 +73,9 @@ namespace Instrumentation {
 		}
 		public void DoEventClick(object o, System.EventArgs e) {
 			// The cast selects the overload above; the null arguments lead to the "Zoom" default.
+			int before = Count;
 			DoEventClick(null, (System.Windows.Forms.ToolStripItemClickedEventArgs)null);
-			if (Count != 0)
+			if (Count > before)
 				this[Count - 1].LoadSettings(Utils.cfgLast, "osc");
 		}
 		public void SaveSettings(AppSettings cfg, string szKey) {
