@@ -19,6 +19,7 @@ namespace Instrumentation
             this.idxChannel = idxChannel;
             this.idxNode = idxNode;
             iValue = double.NaN;
+            Min = Max = double.NaN;
             this.Data = new double[60];
             this.DoUpdate();
         }
@@ -94,8 +95,8 @@ namespace Instrumentation
                 Index++;
                 Index %= Data.Length;
                 Data[Index] = value;
-                // The NaN checks matter only after Clear runs with no reading yet, because Min and
-                // Max then hold NaN.
+                // The NaN checks matter only after construction or Clear with no reading yet,
+                // because Min and Max then hold NaN.
                 Max = Math.Max(value, double.IsNaN(Max) ? value : Max);
                 Min = Math.Min(value, double.IsNaN(Min) ? value : Min);
                 iValue = value;
