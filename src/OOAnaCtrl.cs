@@ -241,9 +241,9 @@ namespace Instrumentation
             Trigger.Clock.Enabled = 
                 isenabled &&   //redundant
                 (OOControl.IsEE || (OOControl.IsIM1 && OOControl.dinstinfo->VID == 5));
-            // Only the EE device keeps a non-zero clock index. Every other device is forced back
-            // to the internal clock.
-            if (!OOControl.IsEE)
+            // Only devices that offer clock control keep a non-zero clock index. Every other
+            // device is forced back to the internal clock.
+            if (!(OOControl.IsEE || (OOControl.IsIM1 && OOControl.dinstinfo->VID == 5)))
                 Trigger.Clock.Index = 0;
             Trigger.Mode.Enabled = isenabled;
             Trigger.Source.Enabled = 
