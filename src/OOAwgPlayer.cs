@@ -135,11 +135,11 @@ namespace Instrumentation
 					Utils.frmLoader.AddLog(".");
 					if ((sz[i]).StartsWith("\\"))
 					{
-						// Relative entries are kept only when "awg.load.data" is set and the zip
-						// directory differs. Otherwise they are skipped.
+						// Relative entries from another zip directory are copied when "awg.load.data"
+						// is set and skipped otherwise. Entries from the same zip directory are kept.
 						if (cfg.szZipDir != Utils.cfgLast.szZipDir && Utils.cfgLast.Get("awg.load.data", true))
 							sz[i] = Utils.cfgLast.AddFile(cfg.szZipDir + "\\files" + sz[i]);
-						else
+						else if (cfg.szZipDir != Utils.cfgLast.szZipDir)
 							continue;
 					}
 					if (sz[i] == null)
