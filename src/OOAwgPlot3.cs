@@ -184,9 +184,9 @@ namespace Instrumentation
         protected void DrawTop(Graphics g, int w, int h)
         {
             Ctrl.DrawStyle.Apply(g);
-            // The top ruler sits 10 px further right than the bottom one. Its width excludes both
-            // side rulers.
-            g.TranslateTransform((float)(this.pnlLeft.Width+10), 0f);
+            // The top ruler starts at the left edge of the plot, like the bottom one. Its width
+            // excludes both side rulers.
+            g.TranslateTransform((float)this.pnlLeft.Width, 0f);
             w = w - (this.pnlLeft.Width + this.pnlRight.Width);
 
             if (Ctrl.Prefill.Mode == 3)
