@@ -390,9 +390,10 @@ namespace Instrumentation {
 					}
 
 					if (ci < 0) ci = 0;
-					// Following data lines go to this object through DoWrite, starting at index 0.
+					// Following data lines go to this object through DoWrite, starting at the given index
+					// (0 by default).
 					wrk.WriteBat = this;
-					wrk.WriteIndex = 0;
+					wrk.WriteIndex = ci;
 					d = 1;
 				}
 				else if (SzEq(szCustom, "read")) {
