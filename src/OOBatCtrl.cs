@@ -277,6 +277,8 @@ namespace Instrumentation {
             fRun = false;
             fBuild = false;
             ctx.State.Index = 0;
+            if (e.Error != null)
+                ctx.wrk.LLog(TLog.Error, e.Error.Message);
             // Finds the document's position again, because the list may have changed while Update
             // was blocked. It gives -1 if the document was removed.
             I = Docs.IndexOf(Doc);                
