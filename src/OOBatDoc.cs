@@ -109,11 +109,12 @@ namespace Instrumentation
             Funcs.Included.Add(srcFile);
             for (int iLine = 0; iLine < rgsz.Length; iLine++) {
                 sz = rgsz[iLine].Trim();
+                Boolean fCode = false;
                 {
                     for (;;) {
                         j = sz.IndexOf("/*");
                         i = sz.IndexOf("*/");
-                        if (j > i)
+                        if (j > i && (i >= 0 || j == 0))
                             fC = true;
                         if (j > 0  && i > 0 &&j < i &&  !fC) {
                             sz = sz.Substring(0, j).Trim()+sz.Substring(i+2).Trim();
@@ -123,14 +124,15 @@ namespace Instrumentation
                         } else if (j > 0 && !fC) {
                             sz = sz.Substring(0, j).Trim();
                             fC = true;
-                        } else if (i > 0) {
+                            fCode = true;
+                        } else if (i >= 0) {
                             sz = sz.Substring(i+2).Trim();
                             fC = false;
                         }else
                             break;
                     }
                 };
-                if (fC)
+                if (fC && !fCode)
                     continue;
 
                 i = sz.IndexOf("//");
@@ -510,8 +512,8 @@ namespace Instrumentation
                             if (this[x1].cFunc != this[i].cFunc)
                                 x1++;
                             var fFound = false;
-                            for ( ; x1<Count && this[x1].cFunc == this[i].cFunc; x1++) {
-                                if (OOBat.SzEq(this[x1].szCode, ":" + szName)) {
+                            for ( ; x1<Count && (this[i].cFunc == 0 || this[x1].cFunc == this[i].cFunc); x1++) {
+                                if (this[x1].cFunc == this[i].cFunc && OOBat.SzEq(this[x1].szCode, ":" + szName)) {
                                     this[i].jFalse = x1;
                                     this[i].jTrue = x1;
                                     fFound = true;
