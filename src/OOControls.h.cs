@@ -889,6 +889,7 @@ public partial class OOOsc2ButtonSingle : OOOsc2Button
 
       SetImageText(Utils.imgList["single32"], Utils.imgList["single24"], "Single");
       Utils.Helper.Add(this, "osc.btn.single");
+      DoEventData();
     }
     catch {
       Dispose(true);
@@ -937,6 +938,7 @@ public partial class OOOsc2ButtonRun : OOOsc2Button
       Utils.Helper.Add(this, "osc.btn.run");
       // Called once so the button shows Run or Stop right away, before any state event.
       DoEventState();
+      DoEventData();
     }
     catch {
       Dispose(true);
