@@ -466,7 +466,7 @@ namespace Instrumentation
         }
         public PointF[] Plot(System.Drawing.Graphics g, double w, double h, System.Drawing.Pen pen, PointF[] rgPoints, int start, int range, bool cross, bool fsecond, bool fcurve)
         {
-            return this.Plot(g, w, h, pen, rgPoints, start, range, this.PlotStyle, cross, fsecond, fcurve);
+            return this.Plot(g, w, h, pen, rgPoints, start, range, this.PlotStyle, cross, fsecond, false, fcurve);
         }
         public PointF[] Plot(System.Drawing.Graphics g, double w, double h, System.Drawing.Pen pen, PointF[] rgPoints, int start, int range, bool cross, bool fsecond)
         {
