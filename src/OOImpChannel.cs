@@ -67,7 +67,7 @@ namespace Instrumentation {
 			else if (OOControl.IsEE) { cap = 1e-11; rin = 1e+6; }
 			// A nonzero reference resistor is combined in parallel with the input resistance; with
 			// res = 0, rin stays at its preset value.
-			if (res != 0) rin = res * rin / (res + rin);
+			if (res != 0) rin = Double.IsPositiveInfinity(rin) ? res : res * rin / (res + rin);
 
 			x = 2 * Math.PI * f;
 			d = x * cap;
