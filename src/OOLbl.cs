@@ -55,6 +55,7 @@ namespace Instrumentation
             try
             {
                 Init(Text, Align, DrawStyle, null);
+                this.Text = Text;
                 Padding a = new Padding(3, 3, 0, 0);
                 Margin = a;
                 // Only this overload draws a single-line border around the label.
@@ -67,15 +68,12 @@ namespace Instrumentation
             }
         }
 
-        /// <summary>
-        /// With no style and no Draw, SetValue returns before assigning Text, so the label starts
-        /// without the given text.
-        /// </summary>
         public OOLbl(string Text, ContentAlignment Align)
         {
             try
             {
                 Init(Text, Align, null, null);
+                this.Text = Text;
 
             }
             catch (System.Exception ex)
