@@ -482,8 +482,8 @@ namespace Instrumentation {
 
                 // Text other than "Z", "0" or "1" leaves the bit unchanged.
                 if(      value == "Z" ) z = true;
-                else if( value == "0" ) v = true;
-                else if( value == "1" ) { }
+                else if( value == "0" ) { }
+                else if( value == "1" ) v = true;
                 else return;
 
                 // OD and OS outputs have no Z plane, so Z is stored as the data level that those
