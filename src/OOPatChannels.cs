@@ -191,6 +191,7 @@ namespace Instrumentation
 
         public unsafe void SetData(_DATNUM* pdat)
         {
+            this.pdat = pdat;
             for (int i = 0; i < rgChannels.Count; i++) {
                 this[i].SetData(pdat);
             }
