@@ -544,13 +544,14 @@ namespace Instrumentation {
         }
 
         /// <summary>
-        /// This property has only a getter, so the grid shows it as read-only.
+        /// This property has a getter and a setter, so the grid shows it as editable.
         /// </summary>
         [System.ComponentModel.DisplayName("Trigger beep")]
         [System.ComponentModel.Description("Play the sound of a beep through the PC speaker on triggered acquisition.")]
         [System.ComponentModel.DefaultValue(false)]
         public bool Trigger_Beep { 
             get {return Model.pChannels.DrawStyle.TriggerBeep;}
+            set {Model.pChannels.DrawStyle.TriggerBeep = value;}
         }
 
         [System.ComponentModel.DisplayName("Use scope clock for digital")]
