@@ -488,13 +488,15 @@ namespace Instrumentation {
 
 			// The theme is saved as its integer value.
 			cfg.Set("pwr.colortheme",			(int)(ColorTheme));
-			for(int ch = 0; ch < Draw.Length; ch++) {
-				Draw[ch].SaveSettings(cfg);
+			if(DrawStyle != null) {
+				for(int ch = 0; ch < Draw.Length; ch++) {
+					Draw[ch].SaveSettings(cfg);
+				}
+				DrawStyle.SaveSettings(cfg);
+				DrawBack.SaveSettings(cfg);
+				DrawAxis.SaveSettings(cfg);
+				DrawText.SaveSettings(cfg);
 			}
-			DrawStyle.SaveSettings(cfg);
-			DrawBack.SaveSettings(cfg);
-			DrawAxis.SaveSettings(cfg);
-			DrawText.SaveSettings(cfg);
 			cfg.Set("pwr.archivetime",			(int)(ArchiveTime));
 			cfg.Set("pwr.acquisition.interval",	AcqInterval);
 			cfg.Set("pwr.inactive.readings",	InactiveReadings);
