@@ -689,10 +689,11 @@ namespace Instrumentation {
                         type = opascmullist[i];
                     else
                         type = 1;
+                    int index2 = ((indexlist2 != null) && (i < indexlist2.Length)) ? indexlist2[i] : -1;
                     if (node2list != null)
-                        View.Add(indexlist[i], nodelist[i], indexlist2[i], node2list[i], type, unit);
+                        View.Add(indexlist[i], nodelist[i], index2, node2list[i], type, unit);
                     else
-                        View.Add(indexlist[i], nodelist[i], indexlist2[i], nodelist[i], type, unit);
+                        View.Add(indexlist[i], nodelist[i], index2, nodelist[i], type, unit);
                 }
                 if (ondislist != null) {
                     // Plot flags are applied only when their count equals the rows created by
