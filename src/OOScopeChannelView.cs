@@ -273,6 +273,11 @@ namespace Instrumentation
             nFall = 0;
             nPosWidth = 0;
             nNegWidth = 0;
+            tRise = tRiseMin = tRiseMax = double.NaN;
+            tFall = tFallMin = tFallMax = double.NaN;
+            tPosWidth = tNegWidth = double.NaN;
+            PosWidthMinFirst = PosWidthMinLast = PosWidthMaxFirst = PosWidthMaxLast = -1;
+            NegWidthMinFirst = NegWidthMinLast = NegWidthMaxFirst = NegWidthMaxLast = -1;
         }
 
         public int SampleFirst
