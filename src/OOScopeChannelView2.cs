@@ -281,16 +281,16 @@ namespace Instrumentation
                         if (iy < 0)
                             continue;
 
-                        // Searches only leftward from the segment at x, and the next loop only
+                        // Searches leftward starting at the segment at x, and the next loop
                         // rightward, for the segments at x - xz and x + xz.
-                        for (iLow = (int)iy - 1; iLow > 0; iLow--)
+                        for (iLow = (int)iy; iLow > 0; iLow--)
                             if (pViewIn.rgpTime[iLow - 1].X <= dxm && pViewIn.rgpTime[iLow].X >= dxm)
                             {
                                 ixm = iLow;
                                 VHm = pViewIn.rgpTime[iLow - 1].Y + (dxm - pViewIn.rgpTime[iLow - 1].X) * ((double)pViewIn.rgpTime[iLow].Y - pViewIn.rgpTime[iLow - 1].Y) / ((double)pViewIn.rgpTime[iLow].X - pViewIn.rgpTime[iLow - 1].X);
                                 break;
                             }
-                        for (iHigh = (int)iy + 1; iHigh < pViewIn.rgpTime.Length; iHigh++)
+                        for (iHigh = (int)iy; iHigh < pViewIn.rgpTime.Length; iHigh++)
                             if (pViewIn.rgpTime[iHigh - 1].X <= dxp && pViewIn.rgpTime[iHigh].X >= dxp)
                             {
                                 ixp = iHigh;
