@@ -360,7 +360,7 @@ namespace Instrumentation
             {
                 // The multiplication is done before the integer division to keep precision. For
                 // example, Display 1000, SizeMinMax 200 and Size 4000 give 1000 * 200 / 4000 = 50.
-                int NDataMinMax = Display * SizeMinMax / Size;
+                int NDataMinMax = Size == 0 ? 0 : Display * SizeMinMax / Size;
                 return NDataMinMax;
             }
         }
@@ -378,7 +378,7 @@ namespace Instrumentation
             {
                 Module1.memcpy(pCfg, pCfgCur, 426u);
             }
-            if (pLogCfg != null && pLogCfgCur != pLogCfg)
+            if (pLogCfg != null && pLogCfgCur != null && pLogCfgCur != pLogCfg)
             {
                 Module1.memcpy(pLogCfg, pLogCfgCur, 69u);
             }
@@ -388,7 +388,7 @@ namespace Instrumentation
                 {
                     if (*(int*)((byte*)pDat + 60 + i * 52) != 0)
                     {
-                        Module1.memset((void*)*(int*)((byte*)pDat + 60 + i * 52), 0, (uint)(*(int*)((byte*)pDat + 8)));
+                        Module1.memset((void*)*(int*)((byte*)pDat + 60 + i * 52), 0, (uint)(*(int*)((byte*)pDat + 8) * sizeof(double)));
                     }
                 }
                 *(int*)((byte*)pDat + 36) = 0;
