@@ -181,14 +181,16 @@ namespace Instrumentation
 				} else {
 					if(Double.IsNaN(iSearchThr) && null != DMag) {
 						double max  = double.MinValue ;
-						int    idx1 = Math.Max(1, (int) Hz2I(Conf.FreqStart.Value)) ;
-						int    idx2 = Math.Min(DMag.Length, (int) Hz2I(Conf.FreqStop.Value) + 1) ;
+						int    idx1 = (int) Hz2I(Conf.FreqStart.Value) ;
+						int    idx2 = (int) Hz2I(Conf.FreqStop.Value) + 1 ;
 						// A start above stop is allowed and gives the same span.
 						if(idx1 > idx2) {
 							int tmp = idx1 ;
 							idx1 = idx2 ;
 							idx2 = tmp ;
 						}
+						idx1 = Math.Max(1, idx1) ;
+						idx2 = Math.Min(DMag.Length, idx2) ;
 						int    Len  = idx2 - idx1 ;
 
 						int     i, cnt;
@@ -485,13 +487,14 @@ namespace Instrumentation
 					// gain. Twelve bits and NMag 4097 give 74.0 + 36.1 = 110.1 dB.
 					double dnr  = 20*Math.Log10(Math.Pow(2, Bits)*Math.Sqrt(1.5)) 
 									 + 10*Math.Log10(NMag-1);
-					double fs   = Conf.M2P(20*Math.Log10(Range / 2/Math.Sqrt(2))) ;
+					double fsm  = 20*Math.Log10(Range / 2/Math.Sqrt(2)) ;
+					double fs   = Conf.M2P(fsm) ;
 	
 					HLP[1].X		= 0.0f ;
 					HLP[1].Y		= (float) fs ;
 					HLS[1].Width = 1.0f ;
 					HLP[0].X		= 0.0f ;
-					HLP[0].Y		= (float) Conf.M2P(fs-dnr) ;
+					HLP[0].Y		= (float) Conf.M2P(fsm-dnr) ;
 					HLS[0].Width = 1.0f ;
 					HLP[2].X		= (float) 0.50f ;
 					HLP[2].Y		= HLP[1].Y ;
@@ -502,8 +505,8 @@ namespace Instrumentation
 					return Conf.V2T(dnr, "dBFS");
 				}
 			} else if(OOBat.SzEq(sz, "WoSpur")) {
+				DoMeasure() ;
 				if(!Double.IsNaN(Spur)) {
-					DoMeasure() ;
 					HLP[0].X		= 0.0f ;
 					HLP[0].Y		= (float) Conf.M2P(Spur) ;
 					HLS[0].Width = 1.0f ;
@@ -514,8 +517,8 @@ namespace Instrumentation
 							 Hz2T(I2Hz(ISpur));
 				}
 			} else if(OOBat.SzEq(sz, "Min")) {
+				DoMeasure() ;
 				if(!Double.IsNaN(Min)) {
-					DoMeasure() ;
 					HLP[0].X		= 0.0f ;
 					HLP[0].Y		= (float) Conf.M2P(Min) ;
 					HLS[0].Width = 1.0f ;
