@@ -1135,13 +1135,15 @@ namespace Instrumentation
                 if (ReversePresets)
                 {
                     d1 = Double.MaxValue;
+                    double lo = (Value < 0) ? 1.001 : 0.999;
+                    double hi = (Value < 0) ? 0.999 : 1.001;
 
                     for (i = Preset.Count - 1; i >= 0; i--)
                         if (ParseValue(Preset[i], Type, fc, ref d2, ref p, Culture))
                         {
-                            if (Value >= d2 * 1.001 && (Value < d1 * 1.001 || i == Preset.Count - 1))
+                            if (Value >= d2 * lo && (Value < d1 * lo || i == Preset.Count - 1))
                             {
-                                if (Value >= d2 * 1.001 && Value <= d2 * 0.999)
+                                if (Value >= d2 * lo && Value <= d2 * hi)
                                 {
                                     return i;
                                 }
