@@ -994,6 +994,12 @@ namespace Instrumentation
                 Trigger_Beep = ctrl.Channels.DrawStyle.TriggerBeep;
                 return Trigger_Beep;
             }
+
+            [param: MarshalAs(UnmanagedType.U1)]
+            set
+            {
+                ctrl.Channels.DrawStyle.TriggerBeep = value;
+            }
         }
         // Use half of the device buffer to store noise.
         [DefaultValue(true)]
