@@ -294,7 +294,10 @@ namespace Instrumentation
 					dgv.Columns[c].Width = (dgv.Width-dgv.RowHeadersWidth)/6;
 				}
 				else
-					dgv.Columns[c].Width = 1;
+				{
+					dgv.Columns[c].MinimumWidth = 2;
+					dgv.Columns[c].Width = 2;
+				}
 			}
 			else if (c==-1 && r>= 0 && r < dgv.Rows.Count)
 			{
@@ -510,7 +513,10 @@ namespace Instrumentation
 						dgv.Columns[c].Width = dgv.Width/3;
 					}
 					else
+					{
+						dgv.Columns[c].MinimumWidth = 4;
 						dgv.Columns[c].Width = 4;
+					}
 				}
 				else if (c==-1 && r>= 0 && r < dgv.Rows.Count)
 				{
