@@ -654,8 +654,8 @@ namespace Instrumentation
         }
 
         /// <summary>
-        /// Removes only the mouse subscriptions on the child panels, then always runs base disposal
-        /// through the finally block.
+        /// Removes the OOBode subscriptions and the mouse subscriptions on the child panels, then
+        /// always runs base disposal through the finally block.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
