@@ -119,11 +119,16 @@ namespace Instrumentation
                 return;
 
             // Stops a click from leaving the button checked when the channel is not the enabled
-            // front-most one. The check state is driven by UCColor, not by the user.
+            // front-most one, or unchecked when it is. The check state is driven by UCColor, not
+            // by the user.
             if (this.lbl.Checked == true)
             {
                 if (pChannel.ZetOrder != 0 || !pChannel.Enabled)
                     this.lbl.Checked = false;
+            }
+            else if (pChannel.ZetOrder == 0 && pChannel.Enabled)
+            {
+                this.lbl.Checked = true;
             }
         }
         protected override void Dispose(bool disposing)
