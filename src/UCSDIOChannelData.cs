@@ -150,10 +150,9 @@ namespace Instrumentation {
 			int lOValue = 0;
 			int lBit1 = 0;
 			int lBit2 = 0;
-			// Both bytes are read at bit lPos itself, not at 7 - lPos as in SetOValue and the FBit
-			// getters.
-			lBit1 = Utils.LGetBit(m_bOValue1, lPos);
-			lBit2 = Utils.LGetBit(m_bOValue2, lPos);
+			// Both bytes are read at bit 7 - lPos, as in SetOValue and the FBit getters.
+			lBit1 = Utils.LGetBit(m_bOValue1, (7 - lPos));
+			lBit2 = Utils.LGetBit(m_bOValue2, (7 - lPos));
 			// When the second byte's bit is set, the first byte's bit is ignored, so the result is
 			// only ever 0, 1 or 2, never 3.
 			if (lBit2 != 0){
