@@ -182,7 +182,7 @@ namespace Instrumentation
 					SetOValue(lPrevious);
 				}
 			}
-            bool fResult = fHandled;
+            bool fResult = fHandled || base.ProcessCmdKey(ref msg, k);
             
 			return fResult;
 		}
