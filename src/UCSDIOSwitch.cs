@@ -250,7 +250,7 @@ namespace Instrumentation
 				}
 			}
             
-			return fHandled;
+			return fHandled || base.ProcessCmdKey(ref msg, k);
 		}
 
 		void DisposeComponents()
