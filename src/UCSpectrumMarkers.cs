@@ -425,9 +425,9 @@ namespace Instrumentation
 					return colLink.Items.IndexOf(Row.Cells[colLink.Index].Value)-1;
 				}
 				set{
-					// value can equal Items.Count here, which indexes one past the end once 1 is
-					// added.
-					if(colLink == null || value < -1 || value > colLink.Items.Count)return;
+					// Item 0 is "OFF", so values from -1 up to Items.Count-2 are valid; others are
+					// ignored.
+					if(colLink == null || value < -1 || value >= colLink.Items.Count-1)return;
 					Row.Cells[colLink.Index].Value	= colLink.Items[value+1];
 				}
 			}
