@@ -136,10 +136,10 @@ namespace Instrumentation
 					ManualScale.Type = "V";
 					ManualScale.Step = TPresetStep.Step125;
 					ManualScale.MinMax(0.001, 20, 0.001, 0.001);
-					// val is already in volts here, yet it is passed through 10^(val/20) again.
+					// val is the peak voltage here; the top is in RMS volts like the plotted data.
 					// Keep this expression in step with the reverse conversions below if either
 					// side changes.
-					ManualScale.Value = Math.Pow(10, val / 20);
+					ManualScale.Value = val / Math.Sqrt(2);
 				}
 				else if( dB.Index == 1 )
 				{
@@ -153,7 +153,7 @@ namespace Instrumentation
 						ManualScale.MinMax(-190, 50, 10, 1);
 						// Max(1, ...) clamps the result at 0 dB, so anything below 1 V shows as 0
 						// dBV rather than a negative or -infinite value.
-						ManualScale.Value = 20 * Math.Log10(Math.Max(1, Math.Abs(val * Math.Sqrt(2))));
+						ManualScale.Value = 20 * Math.Log10(Math.Max(1, Math.Abs(val)));
 					}
 					ManualScale.Type = "dBV";
 				}
@@ -165,7 +165,7 @@ namespace Instrumentation
 					{
 						ManualScale.Step = TPresetStep.StepSmall;
 						ManualScale.MinMax(-190, 50, 10, 1);
-						ManualScale.Value = 20 * Math.Log10(Math.Max(1, Math.Abs(val * 0.775 * Math.Sqrt(2))));
+						ManualScale.Value = 20 * Math.Log10(Math.Max(1, Math.Abs(val / 0.775)));
 					}
 					ManualScale.Type = "dBu";
 				}
