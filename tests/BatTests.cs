@@ -232,6 +232,18 @@ public class BatTests : IClassFixture<BatFixture>
     }
 
     [Fact]
+    public void BlockCommentAfterCodeKeepsTheCodeAndEndsAtItsCloser()
+    {
+        Assert.Equal(new[] { "1", "2" }, Echoed(Run("echo(1) /* note", " * more", " */", "echo(2)")));
+    }
+
+    [Fact]
+    public void GotoFindsALabelAfterAFunction()
+    {
+        Assert.Equal(new[] { "2" }, Echoed(Run("goto skip", "echo(1)", "function f(x)", "  return x", "end", ":skip", "echo(2)")));
+    }
+
+    [Fact]
     public void UnknownNameIsRefusedWithAMessage()
     {
         string sz = Run("echo(1)", "echo(nosuch.thing)");
