@@ -486,6 +486,44 @@ public class SpectrumTests
         finally { Close(frm); }
     }
 
+    [Fact]
+    public void PeakSearchWithLimitsOverASpanPastTheTraceFindsNothing()
+    {
+        FrmSpectrum frm = Open();
+        try
+        {
+            App.Ui(() =>
+            {
+                OOSpectrumChannel ch = frm.Spectrum.Channel[0];
+                ch.SetData(Built(50, 1, 0, 0, 0), 2000, 10, 14);     // bins up to 1 kHz
+                frm.Spectrum.Conf.FreqStart.Value = 5000;
+                frm.Spectrum.Conf.SearchLimits.Checked = true;
+                frm.Mags.markers.Enable = true;
+                UCSpectrumMarkers uc = ((UCSpectrumPlotMarkers)frm.Mags.markers.ucDock).ucMarkers;
+                Call(uc, "btnClear_Click", null, EventArgs.Empty);
+                Call(uc, "btnAdd_Click", null, EventArgs.Empty);
+                Assert.Equal(7500, Hz(uc.dgv.Rows[0]));
+            });
+        }
+        finally { Close(frm); }
+    }
+
+    [Fact]
+    public void MinimumMeasurementOfABuiltSignal()
+    {
+        FrmSpectrum frm = Open();
+        try
+        {
+            App.Ui(() =>
+            {
+                OOSpectrumChannel ch = frm.Spectrum.Channel[0];
+                ch.SetData(Built(100, 1, 0, 0, 0), 20000, 10, 14);
+                Assert.Contains(" @ ", ch.MeasureText("Min"));
+            });
+        }
+        finally { Close(frm); }
+    }
+
     /// <summary>
     /// The strips' option menus, once opened, go with the window: their boxes were left to the
     /// finalizer, which at the program's exit raised in Mono's display code.
