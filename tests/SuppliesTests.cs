@@ -86,6 +86,18 @@ public unsafe class SuppliesTests
     }
 
     [Fact]
+    public void VoltmeterRowsAreNumberedOneToFour()
+    {
+        OOPwrAcq acq;
+        FrmPwr frm = Open(out acq);
+        try
+        {
+            Assert.Equal(new[] { "1", "2", "3", "4" }, App.Ui(() => App.Field<OOLbl[]>(frm, "lblVmtr").Select(l => l.Text).ToArray()));
+        }
+        finally { Close(frm); }
+    }
+
+    [Fact]
     public void EnabledSuppliesReadBackTheirVoltagesUntilTheMasterGoesOff()
     {
         OOPwrAcq acq;
