@@ -588,4 +588,32 @@ public unsafe class LogicTests
         }
         finally { Pattern(0, 1, 0, 0); Sio(0, 0); Close(frm); System.IO.File.Delete(szFile); }
     }
+
+    [Fact]
+    public void ReducedSaveKeepsTheSelectedCaptureOfAWrappedHistory()
+    {
+        FrmAna frm = Open();
+        AppSettings cfg = new AppSettings(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config"));
+        int c = App.Ui(() => frm.ctrl.Buffers.Count);
+        try
+        {
+            Pattern(0, 1, 0, 0);
+            AddSignals(frm, 0);
+            App.Ui(() => frm.ctrl.Buffers.Count = 2);
+            foreach (uint v in new uint[] { 1, 0, 1 })
+            {
+                Sio(1, v);
+                Single(frm);
+            }
+            // two pages kept: the oldest, the second capture, is selected and saved Reduced
+            App.Ui(() => frm.ctrl.Buffers.Index = 0);
+            Assert.Equal(0u, App.Ui(() => Value(frm.ctrl.Channels.rgChannels[0], 10)));
+            cfg.SaveData = 1;
+            App.Ui(() => frm.SaveSettings(cfg));
+            App.Ui(() => frm.ctrl.Buffers.Index = 1);
+            App.Ui(() => frm.LoadSettings(cfg));
+            Assert.Equal(0u, App.Ui(() => Value(frm.ctrl.Channels.rgChannels[0], 10)));
+        }
+        finally { Sio(0, 0); App.Ui(() => frm.ctrl.Buffers.Count = c); cfg.Close(); Close(frm); }
+    }
 }
