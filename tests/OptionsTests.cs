@@ -11,7 +11,7 @@ public class OptionsTests
     /* ---- helpers ---- */
 
     /// <summary>The visible dialog of that title, opened modal by a menu click posted to the UI thread.</summary>
-    static Form OpenDialog(ToolStripMenuItem mnu, string szText)
+    static Form OpenDialog(ToolStripItem mnu, string szText)
     {
         App.Main.BeginInvoke(new Action(() => mnu.PerformClick()));
         Assert.True(App.WaitFor(() => Application.OpenForms.Cast<Form>().Any(f => f.Text == szText && f.Visible), 3000), "no " + szText);
@@ -51,5 +51,35 @@ public class OptionsTests
             Assert.True(App.WaitFor(() => !dlg.Visible, 3000), "the options stay open");
         }
         finally { App.Ui(() => frm.Close()); }
+    }
+
+    [Fact]
+    public void TriggerBeepCanBeSwitchedInScopeAndLogicOptions()
+    {
+        FrmOsc2 osc = (FrmOsc2)App.Open("Scope");
+        FrmAna ana = (FrmAna)App.Open("Logic");
+        try
+        {
+            foreach (var t in new[] {
+                Tuple.Create((ToolStripItem)App.Field<ToolStripMenuItem>(osc, "mnuSettingsOptions"), "Oscilloscope - Options", osc.pModel.pChannels.DrawStyle),
+                Tuple.Create((ToolStripItem)ana.tsToolbar.btnOptions, "Logic - Options", ana.ctrl.Channels.DrawStyle) })
+            {
+                Form dlg = OpenDialog(t.Item1, t.Item2);
+                App.Ui(() =>
+                {
+                    // the General page, as its grid sets it
+                    PropertyGrid pgd = Grid<object>(dlg);
+                    PropertyDescriptor pd = TypeDescriptor.GetProperties(pgd.SelectedObject)["Trigger_Beep"];
+                    Assert.False(pd.IsReadOnly);
+                    pd.SetValue(pgd.SelectedObject, true);
+                    Assert.True(t.Item3.TriggerBeep);
+                    pd.SetValue(pgd.SelectedObject, false);
+                    Assert.False(t.Item3.TriggerBeep);
+                    ((Button)dlg.AcceptButton).PerformClick();
+                });
+                Assert.True(App.WaitFor(() => !dlg.Visible, 3000), "the options stay open");
+            }
+        }
+        finally { App.Ui(() => { osc.Close(); ana.Close(); }); }
     }
 }
