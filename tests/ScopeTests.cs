@@ -524,6 +524,72 @@ public class ScopeTests
     }
 
     [Fact]
+    public void FftTopKeepsItsLevelAcrossMagnitudeUnits()
+    {
+        FrmOsc2 f = Open();
+        try
+        {
+            App.Ui(() =>
+            {
+                Tools(f).btnFft.PerformClick();
+                ContextMenuStrip mnu = ((OOPlotFft)Mags(f).magFft.ucDock).mnuContext;
+                Func<string, ToolStripComboBox2> opt = sz => (ToolStripComboBox2)mnu.Items.OfType<ToolStripMenuItem>().First(i => i.Text == sz).DropDownItems[0];
+                ToolStripComboBox2 unit = opt("Magnitude:"), top = opt("Top:");
+                opt("Scaling:").SelectedIndex = 2;
+                unit.SelectedIndex = 1;
+                top.Text = "20 dBV";
+                Call(top, "OnTextUpdate", EventArgs.Empty);
+                Call(top, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                unit.SelectedIndex = 0;
+                Assert.Equal(10, Num(top.Text), 6);
+                unit.SelectedIndex = 1;
+                Assert.Equal(20, Num(top.Text), 6);
+            });
+        }
+        finally { App.Ui(() => Item(f, "loadDefaultsToolStripMenuItem").PerformClick()); Close(f); }
+    }
+
+    [Fact]
+    public void CursorPanelHidesAndShowsAColumn()
+    {
+        FrmOsc2 f = Open();
+        try
+        {
+            App.Ui(() =>
+            {
+                Item(f, "mnuViewCursor").PerformClick();
+                OODock dock = Mags(f).magCursor.ucDock;
+                DataGridView dgv = App.Field<DataGridView>(dock, "dgv");
+                ToolStripButton btn = App.Field<ToolStripButton>(dock, "tsHideColumn");
+                dgv.CurrentCell = dgv.Rows[0].Cells[1];
+                btn.PerformClick();
+                Assert.True(dgv.Columns[1].Width < 10);
+                btn.PerformClick();
+                Assert.True(dgv.Columns[1].Width >= 10);
+            });
+        }
+        finally { Close(f); }
+    }
+
+    [Fact]
+    public void RectangleTimingsClearWhenTheSignalTurnsFlat()
+    {
+        FrmOsc2 f = Open();
+        OOScopeControl m = Model(f);
+        try
+        {
+            UCTSCboLbl type = App.Ui(() => App.Field<UCTSCboLbl>(Strip(f, 0), "cboDemoType"));
+            App.Ui(() => Pick(type.cbo.cbo, "Rectangle"));
+            Single(f);
+            Assert.False(double.IsNaN(App.Ui(() => m.rgView[0].ViewVisible["C1"].RiseTime)));
+            App.Ui(() => Pick(type.cbo.cbo, "DC"));
+            Single(f);
+            Assert.True(double.IsNaN(App.Ui(() => m.rgView[0].ViewVisible["C1"].RiseTime)));
+        }
+        finally { Close(f); }
+    }
+
+    [Fact]
     public void BadFormulaIsRefusedAndTheChannelKeepsItsOwn()
     {
         Assert.IsType<string>(OOScopeMathNode.Decode("C1 * (2"));
