@@ -33,7 +33,7 @@ namespace Instrumentation
             Open(szFile, false);
         }
 
-        void em() {
+        void DisposeManaged() {
             Close();
         }
 
@@ -378,7 +378,7 @@ namespace Instrumentation
         /// <summary>
         /// Only the disposing path closes the settings.
         /// </summary>
-        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) { if (disposing) em(); }
+        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) { if (disposing) DisposeManaged(); }
 	    public void Dispose()    {   Dispose(true);    GC.SuppressFinalize(this);    }
     }
 }

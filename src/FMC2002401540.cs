@@ -48,7 +48,7 @@ namespace Instrumentation {
         /// <summary>
         /// Only drops the link to the shared status block; the levels are the base's children.
         /// </summary>
-        unsafe void ly() {
+        unsafe void DropLinks() {
             this.Sts = null;
             this.Avg = null;
             this.Min = null;
@@ -58,7 +58,7 @@ namespace Instrumentation {
         protected override void Dispose(bool fDisposing) {
             if (fDisposing) {
                 try {
-                    this.ly();
+                    this.DropLinks();
                 } finally { base.Dispose(true); }
             } else
                 base.Dispose(fDisposing);
@@ -93,7 +93,7 @@ namespace Instrumentation {
             }
         }
 
-        unsafe void lz() {
+        unsafe void ReleaseChannels() {
             // Dropping the pointer releases the link to the shared block on dispose.
             while (BCount > 0) {
                 OOBat o = get_B(BCount - 1);
@@ -106,7 +106,7 @@ namespace Instrumentation {
         protected override void Dispose(bool fDisposing) {
             if (fDisposing) {
                 try {
-                    this.lz();
+                    this.ReleaseChannels();
                 } finally { base.Dispose(true); }
             } else
                 base.Dispose(fDisposing);

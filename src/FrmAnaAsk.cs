@@ -51,7 +51,7 @@ namespace Instrumentation {
             cfg.Set("ana.load.location", lstCfgSave.GetItemChecked(3));
             cfg.Set("ana.load.ask", !chkDontAsk.Checked);
         }
-        void ev() {
+        void DisposeComponents() {
             if (this.components != null) {
                 System.ComponentModel.IContainer container = this.components;
                 if (container != null)
@@ -62,7 +62,7 @@ namespace Instrumentation {
             if (!disposing) { 
                 base.Dispose(false); 
             } else { 
-                try { ev(); } finally { base.Dispose(true); }
+                try { DisposeComponents(); } finally { base.Dispose(true); }
             }
         }
         private void lstCfgLoad_ItemCheck(object sender, ItemCheckEventArgs e) {

@@ -149,7 +149,7 @@ namespace Instrumentation
             }
         }
 
-        protected unsafe void mg()
+        protected unsafe void FreeData()
         {
             Module1.delete(Data);
             Data = null;
@@ -181,7 +181,7 @@ namespace Instrumentation
         {
             if (disposing)
             {
-                this.mg();
+                this.FreeData();
             }
         }
 

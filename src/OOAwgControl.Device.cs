@@ -298,7 +298,7 @@ namespace Instrumentation
 		/// Stops the timers and the player, releases the channel if this control owns it, and
 		/// frees the device blocks and the objects the constructor built.
 		/// </summary>
-		private void nb()
+		private void ReleaseResources()
 		{
 			if (tmrCfg != null)
 			{

@@ -1124,7 +1124,7 @@ namespace Instrumentation
 				{
 					// The return inside try still runs the finally block, so a disposing call
 					// never reaches base.Dispose(false).
-					nb();
+					ReleaseResources();
 					return;
 				}
 				finally

@@ -809,7 +809,7 @@ namespace Instrumentation
         /// Detaches from the static device events and disposes the channels and the objects built
         /// by the constructor.
         /// </summary>
-        private void ng()
+        private void ReleaseResources()
         {
             if (this.pEventDevice != null)
             {
@@ -865,7 +865,7 @@ namespace Instrumentation
             {
                 try
                 {
-                    this.ng();
+                    this.ReleaseResources();
                 }
                 finally
                 {

@@ -426,7 +426,7 @@ namespace Instrumentation
 		/// <summary>
 		/// Disposes the values built by the constructor.
 		/// </summary>
-		void ms()
+		void DisposeValues()
 		{
 			OOValue[] rg = { Type, Symmetry, Phase, Start, Length, Value, Amplitude, Offset, FStart, FLength };
 			for (int i = 0; i < rg.Length; i++)
@@ -442,7 +442,7 @@ namespace Instrumentation
 		{
 			if (disposing)
 			{
-				ms();
+				DisposeValues();
 			}
 		}
 

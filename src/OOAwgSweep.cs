@@ -340,7 +340,7 @@ namespace Instrumentation
         /// <summary>
         /// Frees the native block and its sweep buffer, and the values this object built.
         /// </summary>
-        private unsafe void mu()
+        private unsafe void FreeResources()
         {
             if (pcfgawg != null)
             {
@@ -360,12 +360,12 @@ namespace Instrumentation
 
         protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            // The base object is disposed even if mu() throws.
+            // The base object is disposed even if FreeResources() throws.
             if (disposing)
             {
                 try
                 {
-                    mu();
+                    FreeResources();
                 }
                 finally
                 {

@@ -217,7 +217,7 @@ namespace Instrumentation
 
         protected virtual void Dispose(bool disposing) {
             if (disposing) {
-                pg();
+                FreeInstInfo();
             }
         }
 
@@ -225,7 +225,7 @@ namespace Instrumentation
         /// Frees the copy of the device information; the calibration blocks are freed by the model
         /// class that allocated them.
         /// </summary>
-        private unsafe void pg()
+        private unsafe void FreeInstInfo()
         {
             Module1.delete(dinstinfo);
             dinstinfo = null;

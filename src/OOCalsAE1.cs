@@ -159,7 +159,7 @@ namespace Instrumentation {
         /// <summary>
         /// Frees both calibration records and clears the base class's view of them.
         /// </summary>
-        private unsafe void oq() {
+        private unsafe void FreeCalibration() {
             mem.free(pcal);
             mem.free(pcalOrg);
             pcal = null;
@@ -171,8 +171,8 @@ namespace Instrumentation {
         protected override unsafe void Dispose(Boolean f) {
             if(f) {
                 try {
-                    // The finally block makes base.Dispose run even if oq throws.
-                    oq();
+                    // The finally block makes base.Dispose run even if FreeCalibration throws.
+                    FreeCalibration();
                 } finally {
                     base.Dispose(true);
                 }

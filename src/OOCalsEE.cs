@@ -155,7 +155,7 @@ namespace Instrumentation
         /// <summary>
         /// Frees both calibration blocks and clears the base class's view of them.
         /// </summary>
-        private unsafe void ph()
+        private unsafe void FreeCalibration()
         {
             Module1.delete(pcal);
             Module1.delete(pcalOrg);
@@ -172,7 +172,7 @@ namespace Instrumentation
                 try
                 {
                     // Base disposal runs in finally, so it still happens when this call throws.
-                    this.ph();
+                    this.FreeCalibration();
                 }
                 finally
                 {

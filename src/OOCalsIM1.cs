@@ -79,7 +79,7 @@ namespace Instrumentation
         /// <summary>
         /// Frees both calibration blocks and clears the base class's view of them.
         /// </summary>
-        private unsafe void pj()
+        private unsafe void FreeCalibration()
         {
             Module1.delete(pcal);
             Module1.delete(pcalOrg);
@@ -97,7 +97,7 @@ namespace Instrumentation
                 {
                     // Runs before base disposal; the finally makes sure base disposal still
                     // happens.
-                    this.pj();
+                    this.FreeCalibration();
                 }
                 finally
                 {

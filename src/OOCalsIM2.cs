@@ -145,7 +145,7 @@ namespace Instrumentation
         /// <summary>
         /// Frees both calibration blocks and clears the base class's view of them.
         /// </summary>
-        private unsafe void pk()
+        private unsafe void FreeCalibration()
         {
             Module1.delete(pcal);
             Module1.delete(pcalOrg);
@@ -162,7 +162,7 @@ namespace Instrumentation
                 try
                 {
                     // Base disposal runs in finally even if this call throws.
-                    this.pk();
+                    this.FreeCalibration();
                 }
                 finally
                 {

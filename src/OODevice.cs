@@ -254,16 +254,16 @@ namespace Instrumentation {
         } /* OODevice.this */
 
         /* -------------------------------------------------------- */
-        private void pv() {
+        private void UnhookDevice() {
             // The same delegate instance that the constructor attached is detached.
             OOControl.EventDevice -= this.pEventDevice;
-        } /* OODevice.pv */
+        } /* OODevice.UnhookDevice */
 
         /* -------------------------------------------------------- */
         private void DisposeCore(bool a) {
             if (a) {
                 try {
-                    pv();
+                    UnhookDevice();
                 } finally {
                     base.Dispose(true);
                 } // finally

@@ -39,7 +39,7 @@ namespace Instrumentation
         /// <summary>
         /// Unhooks and frees the pins still in the group, and drops the bus format.
         /// </summary>
-        private void go()
+        private void ReleasePins()
         {
             if (Pins != null)
             {

@@ -931,11 +931,11 @@ namespace Instrumentation
         {
             if (a)
             {
-                // The cleanup in go() runs first, and the finally block makes sure base disposal
+                // The cleanup in ReleasePins() runs first, and the finally block makes sure base disposal
                 // happens even if that cleanup throws.
                 try
                 {
-                    go();
+                    ReleasePins();
                 }
                 finally
                 {

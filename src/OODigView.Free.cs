@@ -8,7 +8,7 @@ namespace Instrumentation
         /// Drops the listeners and the link to the channels; the channels belong to the
         /// instrument.
         /// </summary>
-        private void ja()
+        private void DropListeners()
         {
             this.EventHighLight = null;
             this.EventZoom = null;

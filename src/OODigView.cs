@@ -252,7 +252,7 @@ namespace Instrumentation
         {
             if (a)
             {
-                this.ja();
+                this.DropListeners();
             }
         }
 

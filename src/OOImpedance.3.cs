@@ -448,7 +448,7 @@ namespace Instrumentation{
 		/// Releases what the constructor took: the timer, the device and master events, the blocks
 		/// and the capture buffer.
 		/// </summary>
-		private unsafe void pb() {
+		private unsafe void ReleaseResources() {
 			if(tmrRun != null){
 				Stop();
 				tmrRun.Tick -= new EventHandler(OnTimer);

@@ -614,7 +614,7 @@ namespace Instrumentation{
 				return;
 			}
 			try{
-				pb();
+				ReleaseResources();
 			}finally{
 				base.Dispose(true);
 			}

@@ -96,7 +96,7 @@ namespace Instrumentation {
                 CloseTab(i);
         }
 
-        void tm() {
+        void UnhookValue() {
             if (pValue == null) return;
             pValue.pDatCfgPages.EventPreset -= pEventPreset;
             pValue.pDatCfgPages.EventPresetAdd -= pEventPresetAdd;

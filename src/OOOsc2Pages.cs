@@ -47,7 +47,7 @@ namespace Instrumentation {
         protected override void Dispose(bool disposing) {
             if (disposing) {
                 try {
-                    tm();
+                    UnhookValue();
                 }
                 finally {
                     base.Dispose(disposing);

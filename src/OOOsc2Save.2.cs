@@ -265,7 +265,7 @@ namespace Instrumentation
             frmRecord.Activate();
         }
 
-        void aar()
+        void ReleaseDialogs()
         {
             if (tmrExport != null)
             {

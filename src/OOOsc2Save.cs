@@ -69,7 +69,7 @@ namespace Instrumentation
         {
             if (disposing)
             {
-                aar();
+                ReleaseDialogs();
                 return;
             }
         }

@@ -167,7 +167,7 @@ namespace Instrumentation {
             btnDigTrig.Font = f;
         }
 
-        void tk() {
+        void ReleaseModel() {
             if (pModel == null) return;
             pModel.pChannels.DrawStyle.EventStyle -= pEventDrawStyle;
             pModel.DatCfgBuffers.EventEnabled -= pEventEnabled;

@@ -187,7 +187,7 @@ namespace Instrumentation {
             if (disposing) {
                 // Cleanup runs in try so base disposal still happens if it throws.
                 try {
-                    tk();
+                    ReleaseModel();
 		        }
                 finally {
                     base.Dispose(disposing);

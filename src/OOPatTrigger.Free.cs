@@ -8,7 +8,7 @@ namespace Instrumentation
         /// Frees the trigger values. Repeat and Mode listen to Run, so they are unhooked from it
         /// before any of them goes.
         /// </summary>
-        void hv()
+        void FreeValues()
         {
             if (Run != null)
             {

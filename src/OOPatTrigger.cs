@@ -188,7 +188,7 @@ namespace Instrumentation
         {
             if (disposing) {
                 try {
-                    hv();
+                    FreeValues();
                 }
                 finally {
                     base.Dispose(true);

@@ -253,7 +253,7 @@ namespace Instrumentation {
 		/// Stops the timers, gives VP+/VP- back and leaves the device events. The pstspwr block
 		/// stays: the OOPwrRead readings point into it.
 		/// </summary>
-		private void xxDispose() {
+		private void ReleaseResources() {
 			if(tmrAcq != null) {
 				tmrAcq.Stop();
 				tmrAcq.Dispose();

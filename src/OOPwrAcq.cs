@@ -40,7 +40,7 @@ namespace Instrumentation {
 
 			// This stays true until the last step succeeds, so any exception during construction
 			// reaches base.Dispose(true) in the finally block. Only the base disposal runs there,
-			// not xxDispose.
+			// not ReleaseResources.
 			bool fThrowing = true;
 
 			Color cl, cl2, cl3;
@@ -442,8 +442,8 @@ namespace Instrumentation {
 		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool fDispose) {
 
 			if(fDispose) {
-				// xxDispose runs first, and base.Dispose(true) still runs if it throws.
-				try { xxDispose(); }
+				// ReleaseResources runs first, and base.Dispose(true) still runs if it throws.
+				try { ReleaseResources(); }
 				finally { base.Dispose(true); }
 			}
 			else {

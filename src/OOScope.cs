@@ -727,7 +727,7 @@ namespace Instrumentation
         {
             if (disposing) {
                 try {
-                    this.jm();
+                    this.ReleaseValues();
                 }
                 finally {
                     base.Dispose(true);

@@ -16,7 +16,7 @@ namespace Instrumentation
         /// Undoes what the constructor and InitEventConfig hooked up, and frees the values and
         /// pens this channel created. Range and Offset belong to the subclass that created them.
         /// </summary>
-        private unsafe void jm()
+        private unsafe void ReleaseValues()
         {
             if (this.DrawText != null) {
                 this.DrawText.EventColor -= new SimpleEvent(this.DoEventColor);

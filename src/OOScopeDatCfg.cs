@@ -61,8 +61,8 @@ namespace Instrumentation
                 *(int*)((byte*)this.pCfg + 4) = 2;
             };
             // A null pCfgCur makes this object own its current configuration: it allocates pCfgCur
-            // itself, and pLogCfgCur points at pLogCfg instead of a separate block. fk deletes
-            // pCfgCur only in this case, so a block passed in by the caller stays with the caller.
+            // itself, and pLogCfgCur points at pLogCfg instead of a separate block. FreeBlocks
+            // deletes pCfgCur only in this case, so a block passed in by the caller stays with the caller.
             fMyCfgCur = pCfgCur == null;
             if (fMyCfgCur)
             {
@@ -95,7 +95,7 @@ namespace Instrumentation
         /// Config runs while every block is still allocated; the blocks are deleted after it. Each
         /// pointer is set to null after delete, so a later pass skips that block.
         /// </summary>
-        void fk()
+        void FreeBlocks()
         {
             Config(0, 0, 0, 0);
             if (pDat != null)
@@ -542,7 +542,7 @@ namespace Instrumentation
         protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
             if (disposing)
-                fk();
+                FreeBlocks();
         }
         public void Dispose()
         {

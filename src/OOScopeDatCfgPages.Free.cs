@@ -8,7 +8,7 @@ namespace Instrumentation
         /// Unhooks from the live buffer and disposes every kept capture; the presets are left to
         /// the base.
         /// </summary>
-        private void lu()
+        private void ReleaseCaptures()
         {
             if (this.Buffer != null)
             {

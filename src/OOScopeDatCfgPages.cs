@@ -392,8 +392,8 @@ namespace Instrumentation
         }
 
         /// <summary>
-        /// Dispose(true) runs lu() first; the finally block ensures the base class is still
-        /// disposed if lu() throws.
+        /// Dispose(true) runs ReleaseCaptures() first; the finally block ensures the base class is
+        /// still disposed if ReleaseCaptures() throws.
         /// </summary>
         protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool a)
         {
@@ -401,7 +401,7 @@ namespace Instrumentation
             {
                 try
                 {
-                    this.lu();
+                    this.ReleaseCaptures();
                 }
                 finally
                 {

@@ -31,7 +31,7 @@ namespace Instrumentation
 		/// Frees every channel of the list without the remove events, which are for channels
 		/// leaving a list that lives on.
 		/// </summary>
-		private void js()
+		private void DisposeChannels()
 		{
 			if (rgChannel == null)
 			{

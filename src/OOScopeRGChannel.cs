@@ -523,7 +523,7 @@ namespace Instrumentation
 		{
 			if (disposing)
 			{
-				js();
+				DisposeChannels();
 			}
 		}
 

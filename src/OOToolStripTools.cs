@@ -107,7 +107,7 @@ namespace Instrumentation
             Utils.Helper.Add(btnHelp, "Show help (F1).");
             btnHelp.Click += OnHelp;
  		}
-        void tl() {
+        void DisposeItems() {
             // Items[0] is disposed each pass, which removes it from the collection; the cap of 100
             // ends the loop if an item stays in Items after Dispose.
             for (int a = 0; Items.Count != 0 && a < 100; a++) {
@@ -157,7 +157,7 @@ namespace Instrumentation
         protected override void Dispose(bool disposing) {
             if (disposing) {
                 try {
-					tl();
+					DisposeItems();
 		        }
                 finally {
                     base.Dispose(disposing);

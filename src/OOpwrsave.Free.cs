@@ -5,7 +5,7 @@ namespace Instrumentation {
 		/// <summary>
 		/// Leaves the plots' save event and disposes the export dialog.
 		/// </summary>
-		void aax() {
+		void ReleaseDialog() {
 			if (PwrMag != null) {
 				PwrMag.EventSave -= new SimpleEventObject (DoEventSave);
 				PwrMag = null;

@@ -38,7 +38,7 @@ namespace Instrumentation {
 
 		}
 		protected virtual void Dispose (bool disposing) {
-			if (disposing) {aax();
+			if (disposing) {ReleaseDialog();
 			}
 		}
 		public void Dispose () {

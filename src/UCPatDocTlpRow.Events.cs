@@ -39,7 +39,7 @@ namespace Instrumentation
 		/// Unhooks the row from the channel, the column flags and its own boxes, and unbinds the
 		/// boxes from the channel's values.
 		/// </summary>
-		void vg()
+		void UnhookRow()
 		{
 			if (pEventType != null)
 			{

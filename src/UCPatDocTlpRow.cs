@@ -104,7 +104,7 @@ namespace Instrumentation
 				try
 				{
 					// Runs before the base disposal, even if the base disposal would throw.
-					vg();
+					UnhookRow();
 				}
 				finally
 				{

@@ -304,7 +304,7 @@ namespace Instrumentation
 		/// <summary>
 		/// Unhooks and disposes the three values this object created.
 		/// </summary>
-		private void gx()
+		private void ReleaseValues()
 		{
 			if (Maximum != null)
 			{
@@ -332,7 +332,7 @@ namespace Instrumentation
 			{
 				try
 				{
-					gx();
+					ReleaseValues();
 				}
 				finally
 				{
