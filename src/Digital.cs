@@ -44,13 +44,13 @@ namespace Instrumentation
 
             // Config and status records are 16 native bytes each, zeroed, then stamped with their
             // size at offset 0 and the value 2 at offset 4 before any field is used.
-            this.pcfg = (_CFGSIO*)Utils.Instance.@new(16);
-            Utils.Instance.memset(this.pcfg, 0, 16);
+            this.pcfg = (_CFGSIO*)Module1.@new(16);
+            Module1.memset(this.pcfg, 0, 16);
             *(int*)this.pcfg = 16;
             *(int*)((byte*)this.pcfg + 4) = 2;
 
-            this.psts = (_STSSIO*)Utils.Instance.@new(16);
-            Utils.Instance.memset(this.psts, 0, 16);
+            this.psts = (_STSSIO*)Module1.@new(16);
+            Module1.memset(this.psts, 0, 16);
             *(int*)this.psts = 16;
             *(int*)((byte*)this.psts + 4) = 2;
 

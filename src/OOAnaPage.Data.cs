@@ -17,7 +17,7 @@ namespace Instrumentation
 			if ((*(byte*)((nint)pdat + 16) & 1) != 0)
 				c *= 2;
 			field = (nint)pdat + 53;
-			*(int*)field = (c > 0) ? (int)(nint)CRuntime.@new((long)c * 4) : 0;
+			*(int*)field = (c > 0) ? (int)(nint)Module1.@new((long)c * 4) : 0;
 		}
 
 		/// <summary>
@@ -27,8 +27,8 @@ namespace Instrumentation
 		{
 			if (pdat == null)
 				return;
-			CRuntime.delete((void*)*(uint*)((nint)pdat + 53));
-			CRuntime.delete(pdat);
+			Module1.delete((void*)*(uint*)((nint)pdat + 53));
+			Module1.delete(pdat);
 			pdat = null;
 		}
 	}

@@ -15,15 +15,15 @@ namespace Instrumentation
 		{
 			_DATLOG* buffer;
 			nint field;
-			pdat = (_DATLOG*)CRuntime.@new(57u);
+			pdat = (_DATLOG*)Module1.@new(57u);
 			buffer = pdat;
-			CRuntime.memset(buffer, 0, 57u);
+			Module1.memset(buffer, 0, 57u);
 			*(int*)pdat = 57;
 			field = (nint)pdat + 4;
 			*(int*)field = 2;
 			if (pd != null)
 			{
-				CRuntime.memcpy(pdat, pd, 57u);
+				Module1.memcpy(pdat, pd, 57u);
 				// Clears the copied buffer pointer so this page does not start out sharing pd's
 				// buffer.
 				field = (nint)pdat + 53;
@@ -32,7 +32,7 @@ namespace Instrumentation
 				if (*(int*)((nint)pd + 53) != 0)
 				{
 					// Byte count is the int at offset 49 times 4; 100 yields 400 bytes.
-					CRuntime.memcpy((void*)*(int*)((nint)pdat + 53), (void*)*(int*)((nint)pd + 53), (uint)(*(int*)((nint)pdat + 49) * 4));
+					Module1.memcpy((void*)*(int*)((nint)pdat + 53), (void*)*(int*)((nint)pd + 53), (uint)(*(int*)((nint)pdat + 49) * 4));
 				}
 			}
 		}

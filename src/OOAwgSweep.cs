@@ -35,15 +35,15 @@ namespace Instrumentation
 
                 // The native block is 228 bytes and is zeroed before use, so any field not set
                 // below reads as zero. cbSize and idxver tell the device which layout to expect.
-                pcfgawg = (_CFGAWG*)AppExtern.@new(228);
-                AppExtern.memset(pcfgawg, 0, 228);
+                pcfgawg = (_CFGAWG*)Module1.@new(228);
+                Module1.memset(pcfgawg, 0, 228);
                 pcfgawg->cbSize = 228;
                 pcfgawg->idxver = 2;
                 // The carrier node is always on; the sweep and damp nodes follow their switches.
                 *(int*)((byte*)pcfgawg + 61) = 1;
                 // This is a sweep sample buffer of 65536 doubles (8 bytes each). Only
                 // cSweepSamples = 1 is declared here.
-                var buffsweep = (double*)AppExtern.@new((1 << 16) * sizeof(double)); // 512kB
+                var buffsweep = (double*)Module1.@new((1 << 16) * sizeof(double)); // 512kB
                 pcfgawg->rgSweept = (int)buffsweep;
                 pcfgawg->cSweepSamples = 1;
                 pcfgawg->nSweepDir = 0;

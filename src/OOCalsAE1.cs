@@ -25,16 +25,16 @@ namespace Instrumentation {
 
                 // Both records are allocated before any entry is built, because every entry stores
                 // a raw pointer into pcal.
-                pcalOrg = (_CALIBAE1*)mem.malloc((UInt32)sizeof(_CALIBAE1));
+                pcalOrg = (_CALIBAE1*)Module1.malloc((UInt32)sizeof(_CALIBAE1));
                 // vcalOrg and vcal give the base class the same two pointers, so the base and this
                 // class see one pair of records.
                 vcalOrg = pcalOrg;
-                pcal = (_CALIBAE1*)mem.malloc((UInt32)sizeof(_CALIBAE1));
+                pcal = (_CALIBAE1*)Module1.malloc((UInt32)sizeof(_CALIBAE1));
                 vcal = pcal;
                 // Zeroing both records makes every field read as zero until real calibration data
                 // is loaded.
-                mem.memset(pcalOrg, 0, (UInt32)cbcal);
-                mem.memset(pcal, 0, (UInt32)cbcal);
+                Module1.memset(pcalOrg, 0, (UInt32)cbcal);
+                Module1.memset(pcal, 0, (UInt32)cbcal);
 
                 //Voltage Power Supplies
                 PwrV = new OOCalsRVGOs[3];
@@ -160,8 +160,8 @@ namespace Instrumentation {
         /// Frees both calibration records and clears the base class's view of them.
         /// </summary>
         private unsafe void FreeCalibration() {
-            mem.free(pcal);
-            mem.free(pcalOrg);
+            Module1.free(pcal);
+            Module1.free(pcalOrg);
             pcal = null;
             pcalOrg = null;
             vcal = null;

@@ -435,7 +435,7 @@ namespace Instrumentation
 			{
 				// A zero return from the status read is reported as status 8, which shows as
 				// "Error".
-				if (Api.FDinstNumSts(1, psts) == 0)
+				if (Module1.FDinstNumSts(1, psts) == 0)
 					psts->bStatus = 8;
 
 				if (Channels.SioPins != (uint)psts->prgIOstate[(uint)OODIO.trigOut & 1])

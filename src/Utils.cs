@@ -685,23 +685,5 @@ namespace Instrumentation
         {
             Module1.memcpy(pDst, pSrc, cb);
         }
-
-        /// <summary>
-        /// The native allocator as an object, for code that calls it through an instance.
-        /// </summary>
-        public sealed unsafe class NativeMemory
-        {
-            public void* @new(int cb)
-            {
-                return (void*)Module1.@new(cb);
-            }
-
-            public void memset(void* p, int v, int cb)
-            {
-                Module1.memset(p, v, cb);
-            }
-        }
-
-        public static readonly NativeMemory Instance = new NativeMemory();
     }
 }

@@ -1,8 +1,7 @@
 // Stand-in for the device's native engine library and its C runtime helpers (Module1: @new, delete,
-// malloc, memset, memcpy, SetForegroundWindow and the FDinst* entry points), and for the other
-// native memory hosts the code calls (Dll, CRuntime, AppExtern, mem, Api).
+// malloc, memset, memcpy, SetForegroundWindow and the FDinst* entry points).
 //
-// All of them share one allocator, LowHeap: it hands out ZEROED memory below 2 GB, because the
+// They share one allocator, LowHeap: it hands out ZEROED memory below 2 GB, because the
 // program keeps block addresses in 4-byte slots of the native blocks (see DeviceBlocks.cs). On
 // x86-64 Linux it maps memory with MAP_32BIT; elsewhere (arm64) it maps with address hints below
 // 2 GB and checks the result. Small blocks come from 16-byte size classes carved out of 4 MB chunks.
@@ -218,43 +217,5 @@ namespace Instrumentation
 			else if (Environment.OSVersion.Platform == PlatformID.Win32NT) VirtualFree(p, UIntPtr.Zero, 0x8000);
 			else munmap(p, (UIntPtr)(ulong)cb);
 		}
-	}
-
-	/* ------------------------------------------------------------ */
-	// Other names the code uses for the same C runtime.
-	public static unsafe class Dll
-	{
-		public static void* @new(long cb) { return LowHeap.Alloc(cb); }
-		public static void delete(void* p) { LowHeap.Free(p); }
-		public static void* memset(void* p, int v, long cb) { return Module1.memset(p, v, cb); }
-		public static void* memcpy(void* pDst, void* pSrc, long cb) { return Module1.memcpy(pDst, pSrc, cb); }
-	}
-
-	public static unsafe class CRuntime
-	{
-		public static void* @new(long cb) { return LowHeap.Alloc(cb); }
-		public static void delete(void* p) { LowHeap.Free(p); }
-		public static void* memset(void* p, int v, long cb) { return Module1.memset(p, v, cb); }
-		public static void* memcpy(void* pDst, void* pSrc, long cb) { return Module1.memcpy(pDst, pSrc, cb); }
-	}
-
-	public static unsafe class AppExtern
-	{
-		public static void* @new(long cb) { return LowHeap.Alloc(cb); }
-		public static void delete(void* p) { LowHeap.Free(p); }
-		public static void* memset(void* p, int v, long cb) { return Module1.memset(p, v, cb); }
-	}
-
-	public static unsafe class mem
-	{
-		public static void* malloc(long cb) { return LowHeap.Alloc(cb); }
-		public static void free(void* p) { LowHeap.Free(p); }
-		public static void* memset(void* p, int v, long cb) { return Module1.memset(p, v, cb); }
-	}
-
-	/// <summary>The engine entry points under the name the pattern generator uses.</summary>
-	public static unsafe class Api
-	{
-		public static int FDinstNumSts(int idev, _STSNUM* psts) { return Module1.FDinstNumSts(idev, psts); }
 	}
 }
