@@ -108,7 +108,7 @@ namespace Instrumentation
             Range.MinMax(Att * maxRange, amplifierScale * Att * OOControl.instinfo->RangeMax);
             if (pDatCfg != null && pDatCfg.pCfgCur != null)
             {
-                ((CON*)pDatCfg.pCfgCur)->C[iCh].vAttenuant = Att;
+                pDatCfg.pCfgCur->rgdc[iCh].vAttenuant = Att;
             }
             raise_EventConfig();
         }
@@ -117,19 +117,19 @@ namespace Instrumentation
             this.pDatCfg = pDatCfg;
             if (pDatCfg != null && pDatCfg.pCfgCur != null && pDatCfg.pDat != null)
             {
-                cData = ((HDWFDAT*)pDatCfg.pDat)->cData;
-                rgData = ((HDWFDAT*)pDatCfg.pDat)->C[iCh].rgData;
-                rgMin = ((HDWFDAT*)pDatCfg.pDat)->C[iCh].rgMin;
-                rgMax = ((HDWFDAT*)pDatCfg.pDat)->C[iCh].rgMax;
-                Precision = ((HDWFDAT*)pDatCfg.pDat)->C[iCh].discoveryPrecision;
+                cData = pDatCfg.pDat->cSamples;
+                rgData = pDatCfg.pDat->rgdc[iCh].rgData;
+                rgMin = pDatCfg.pDat->rgdc[iCh].rgMin;
+                rgMax = pDatCfg.pDat->rgdc[iCh].rgMax;
+                Precision = pDatCfg.pDat->rgdc[iCh].discoveryPrecision;
                 // The filter is taken from the configuration, so the hardware state overrides the
                 // constructor default.
-                AcqFilter = (TAcqFilter)((CON*)pDatCfg.pCfgCur)->C[iCh].eFilt;
+                AcqFilter = (TAcqFilter)pDatCfg.pCfgCur->rgdc[iCh].eFilt;
             }
             else { cData = 0; rgData = rgMin = rgMax = null; }
             double vOffset = double.NaN;
             if (pDatCfg != null && pDatCfg.pCfgCur != null && iCh >= 0)
-                vOffset = ((CON*)pDatCfg.pCfgCur)->C[iCh].vOffset;
+                vOffset = pDatCfg.pCfgCur->rgdc[iCh].vOffset;
             // Offset and range must receive the new configuration before the offset value is
             // assigned to them.
             if (Offset != null) Offset.SetDatCfg(pDatCfg);
@@ -143,7 +143,7 @@ namespace Instrumentation
             bool f;
             if (pDatCfg != null)
             {
-                f = pDatCfg.pCfgCur != null && ((CON*)pDatCfg.pCfgCur)->C[iCh].fEn != 0;
+                f = pDatCfg.pCfgCur != null && pDatCfg.pCfgCur->rgdc[iCh].fEn != 0;
                 // With no current configuration the channel counts as disabled. When no
                 // configuration holder is attached at all, the enabled state is left unchanged.
                 Enabled = (bool)f;
@@ -154,7 +154,7 @@ namespace Instrumentation
             set
             {
                 if (pDatCfg != null && pDatCfg.pCfgCur != null)
-                    ((CON*)pDatCfg.pCfgCur)->C[iCh].fEn = (byte)(value ? 0x01 : 0x00);
+                    pDatCfg.pCfgCur->rgdc[iCh].fEn = (byte)(value ? 0x01 : 0x00);
                 base.Enabled = value;
             }
         }
@@ -162,10 +162,10 @@ namespace Instrumentation
         {
             if (pDatCfg != null && pDatCfg.pCfgCur != null)
             {
-                ((CON*)pDatCfg.pCfgCur)->C[iCh].bDemoType = unchecked((sbyte)DemoType.Index);
-                ((CON*)pDatCfg.pCfgCur)->C[iCh].dDemoFreq = DemoFreq.Value;
-                ((CON*)pDatCfg.pCfgCur)->C[iCh].dDemoNoisePercent = DemoNoise.Value;
-                ((CON*)pDatCfg.pCfgCur)->C[iCh].dDemoAmp = DemoAmp.Value;
+                pDatCfg.pCfgCur->rgdc[iCh].bDemoType = unchecked((sbyte)DemoType.Index);
+                pDatCfg.pCfgCur->rgdc[iCh].dDemoFreq = DemoFreq.Value;
+                pDatCfg.pCfgCur->rgdc[iCh].dDemoNoisePercent = DemoNoise.Value;
+                pDatCfg.pCfgCur->rgdc[iCh].dDemoAmp = DemoAmp.Value;
                 raise_EventConfig();
             }
         }
@@ -175,7 +175,7 @@ namespace Instrumentation
             // raised in every case.
             if (pDatCfg != null && pDatCfg.pCfgCur != null && iCh >= 0 && iCh < 4)
             {
-                ((CON*)pDatCfg.pCfgCur)->C[iCh].eFilt = SampleMode.Index;
+                pDatCfg.pCfgCur->rgdc[iCh].eFilt = SampleMode.Index;
             }
             raise_EventConfig();
         }
@@ -188,7 +188,7 @@ namespace Instrumentation
                 {
                     // This reads pCfg, unlike the setters, which write pCfgCur. When pCfg is
                     // missing it falls back to the locally held filter.
-                    Filter = (TAcqFilter)((CON*)pDatCfg.pCfg)->C[iCh].eFilt;
+                    Filter = (TAcqFilter)pDatCfg.pCfg->rgdc[iCh].eFilt;
                 }
                 else
                 {

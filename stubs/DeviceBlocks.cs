@@ -142,14 +142,6 @@ namespace Instrumentation
 		public _CFGOSCCH* rgdc { get { fixed (byte* p = _rgdc) return (_CFGOSCCH*)p; } }
 	}
 
-	/// <summary>Second name over a _CFGOSC block (426 bytes); C[i] are the channel records.</summary>
-	[StructLayout(LayoutKind.Explicit, Size = 426)]
-	public unsafe struct CON {
-		[FieldOffset(8)] public fixed byte _C[4 * 69];
-
-		public _CFGOSCCH* C { get { fixed (byte* p = _C) return (_CFGOSCCH*)p; } }
-	}
-
 	/* ------------------------------------------------------------ */
 	// Oscilloscope data: 268 bytes, four 52-byte channel records from @60. The buffers belong to the
 	// program; their addresses sit in 4-byte slots.
@@ -191,15 +183,6 @@ namespace Instrumentation
 		[FieldOffset(60)] public fixed byte _rgdc[4 * 52];
 
 		public _DATOSCCH* rgdc { get { fixed (byte* p = _rgdc) return (_DATOSCCH*)p; } }
-	}
-
-	/// <summary>Second name over a _DATOSC block (268 bytes).</summary>
-	[StructLayout(LayoutKind.Explicit, Size = 268)]
-	public unsafe struct HDWFDAT {
-		[FieldOffset(8)] public int cData;
-		[FieldOffset(60)] public fixed byte _C[4 * 52];
-
-		public _DATOSCCH* C { get { fixed (byte* p = _C) return (_DATOSCCH*)p; } }
 	}
 
 	/* ------------------------------------------------------------ */
