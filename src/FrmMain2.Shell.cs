@@ -391,7 +391,7 @@ namespace Instrumentation
         }
 
         /* ---------------------------------------------------------------- */
-        /* handlers whose jobs come with their own issues                   */
+        /* system button: no action of its own                              */
         /* ---------------------------------------------------------------- */
 
         private void btnSys_Click(object sender, EventArgs e)

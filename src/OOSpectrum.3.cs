@@ -1,5 +1,4 @@
 using System;
-using Ini = System.Collections.Generic;
 
 using System.Drawing;
 using System.ComponentModel;
