@@ -16,12 +16,12 @@ namespace Instrumentation
             if (fUpdate || pdat == null || Index < 0 || Index > Max)
                 return;
             string szKey = "ana" + InstIdx + ".buffer" + ((iFirst + Index) % Count);
-            byte[] rgb = new byte[57];
+            byte[] rgb = new byte[sizeof(_DATLOG)];
             if (!cfgTemp.GetBin(szKey, rgb))
                 return;
             int cAlloc = pdat->cdwDataAlloc;
             uint* rgdw = pdat->rgdwData;
-            Marshal.Copy(rgb, 0, (IntPtr)pdat, 57);
+            Marshal.Copy(rgb, 0, (IntPtr)pdat, sizeof(_DATLOG));
             if (rgdw == null)
             {
                 cAlloc = pdat->cdwDataAlloc;
@@ -64,11 +64,11 @@ namespace Instrumentation
                     return;
                 }
                 string szR = "ana" + Buffers.InstIdx + ".page" + rgID[Index];
-                byte[] rgb = new byte[57];
+                byte[] rgb = new byte[sizeof(_DATLOG)];
                 if (!Buffers.cfgTemp.GetBin(szR, rgb))
                     return;
                 Module1.delete(pdat->data);
-                Marshal.Copy(rgb, 0, (IntPtr)pdat, 57);
+                Marshal.Copy(rgb, 0, (IntPtr)pdat, sizeof(_DATLOG));
                 int cb = pdat->npoints * 4 * ((pdat->fmask & 1) != 0 ? 2 : 1);
                 pdat->data = (cb > 0) ? (byte*)Module1.@new((long)cb) : null;
                 byte[] rgData = new byte[Math.Max(0, cb)];

@@ -32,10 +32,10 @@ namespace Instrumentation
 		{
 			if (pcfgawg == null)
 				return -1;
-			byte* cfg = (byte*)pcfgawg;
 			for (int i = 0; i < 3; i++)
 			{
-				if (*(int*)(cfg + 61 + 53 * i) != 0 && cfg[65 + 53 * i] == 31)
+				_CFGAWGNODE* pn = &pcfgawg->pcfgawgnOut + i;
+				if (pn->fEnabled != 0 && pn->rgbType[0] == (byte)FUNCAWG.Play)
 					return i;
 			}
 			return -1;
@@ -52,14 +52,14 @@ namespace Instrumentation
 		/// </summary>
 		void FillPlayNode(int node)
 		{
-			byte* pn = (byte*)pcfgawg + 61 + 53 * node;
-			double* pd = (double*)(long)*(uint*)(pn + 49);
+			_CFGAWGNODE* pn = &pcfgawg->pcfgawgnOut + node;
+			double* pd = pn->pdataCustom;
 			if (pd == null || rgPlayData == null)
 				return;
 			int c = Math.Min(rgPlayData.Length, PLAY_MAX);
 			for (int i = 0; i < c; i++)
 				pd[i] = rgPlayData[i];
-			*(int*)(pn + 45) = c;
+			pn->cCustom = c;
 		}
 
 		/// <summary>
@@ -178,8 +178,8 @@ namespace Instrumentation
 			}
 			else
 			{
-				*(int*)pstsawg = 49;
-				*(int*)((byte*)pstsawg + 4) = 2;
+				pstsawg->cb = sizeof(_STSAWG);
+				pstsawg->ver = 2;
 				if (Module1.FDinstAwgSts(1, (uint)Channel, pstsawg) == 0)
 					*psts = 8;
 				if (Running && (*psts == 0 || *psts == 2 || *psts == 5 || *psts == 8 || *psts == 10))

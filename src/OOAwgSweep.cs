@@ -40,7 +40,7 @@ namespace Instrumentation
                 pcfgawg->cbSize = 228;
                 pcfgawg->idxver = 2;
                 // The carrier node is always on; the sweep and damp nodes follow their switches.
-                *(int*)((byte*)pcfgawg + 61) = 1;
+                pcfgawg->pcfgawgnOut.fEnabled = 1;
                 // This is a sweep sample buffer of 65536 doubles (8 bytes each). Only
                 // cSweepSamples = 1 is declared here.
                 var buffsweep = (double*)Module1.@new((1 << 16) * sizeof(double)); // 512kB

@@ -42,9 +42,9 @@ namespace Instrumentation
         abstract public OOCalsRVGOs[] List { get; }
         public unsafe OOCals()
         {
-            this.dinstinfo = (_DINSTINFO*)Module1.@new(24396u);
+            this.dinstinfo = (_DINSTINFO*)Module1.@new(sizeof(_DINSTINFO));
             // A copy of the connected device's information, read by the model's List.
-            Module1.memcpy(this.dinstinfo, OOControl.dinstinfo, 24396u);
+            Module1.memcpy(this.dinstinfo, OOControl.dinstinfo, sizeof(_DINSTINFO));
         }
 
         public OOCalsRVGO[] CalibList

@@ -27,10 +27,10 @@ namespace Instrumentation
                 tmrAcq = new Timer();
                 tmrAcq.Interval = iAcqInterval;
                 tmrAcq.Tick += new EventHandler(OnTimerAcq);
-                pstspwr = (_STSPWR*)Module1.@new(2061);
-                Module1.memset(pstspwr, 0, 2061);
-                *(int*)pstspwr = 2061;
-                *(int*)((byte*)pstspwr + 4) = 2;
+                pstspwr = (_STSPWR*)Module1.@new(sizeof(_STSPWR));
+                Module1.memset(pstspwr, 0, sizeof(_STSPWR));
+                pstspwr->cb = sizeof(_STSPWR);
+                pstspwr->ver = 2;
             }
             rgChannel.Clear();
             dgv.Rows.Clear();
