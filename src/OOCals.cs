@@ -42,9 +42,9 @@ namespace Instrumentation
         abstract public OOCalsRVGOs[] List { get; }
         public unsafe OOCals()
         {
-            this.dinstinfo = (_DINSTINFO*)Module1.@new(24396u);
+            this.dinstinfo = (_DINSTINFO*)Module1.@new(sizeof(_DINSTINFO));
             // A copy of the connected device's information, read by the model's List.
-            Module1.memcpy(this.dinstinfo, OOControl.dinstinfo, 24396u);
+            Module1.memcpy(this.dinstinfo, OOControl.dinstinfo, sizeof(_DINSTINFO));
         }
 
         public OOCalsRVGO[] CalibList
@@ -217,7 +217,7 @@ namespace Instrumentation
 
         protected virtual void Dispose(bool disposing) {
             if (disposing) {
-                pg();
+                FreeInstInfo();
             }
         }
 
@@ -225,7 +225,7 @@ namespace Instrumentation
         /// Frees the copy of the device information; the calibration blocks are freed by the model
         /// class that allocated them.
         /// </summary>
-        private unsafe void pg()
+        private unsafe void FreeInstInfo()
         {
             Module1.delete(dinstinfo);
             dinstinfo = null;
