@@ -241,10 +241,10 @@ namespace Instrumentation
 			nHorizontalSide = nVerticalSide = 3;
 			Point sp = Cursor.Position;
 			int n;
-			if ((move & MoveDir.E & MoveDir.S) !=0 && (n =  Math.Min(rgpCorner[0][2].X - sp.X, rgpCorner[0][2].Y - sp.Y)) < nCornerSide) nHorizontalSide = nVerticalSide = n;
-			if ((move & MoveDir.E & MoveDir.N) !=0 && (n =  Math.Min(rgpCorner[1][1].X - sp.X, sp.Y - rgpCorner[1][1].Y)) < nCornerSide) nHorizontalSide = nVerticalSide = n;
-			if ((move & MoveDir.W & MoveDir.N) !=0 && (n =  Math.Min(sp.X - rgpCorner[2][0].X, sp.Y - rgpCorner[2][0].Y)) < nCornerSide) nHorizontalSide = nVerticalSide = n;
-			if ((move & MoveDir.W & MoveDir.S) !=0 && (n =  Math.Min(sp.X - rgpCorner[3][1].X, rgpCorner[3][1].Y - sp.Y)) < nCornerSide) nHorizontalSide = nVerticalSide = n;
+			if (IsMove(MoveDir.E) && IsMove(MoveDir.S) && (n =  Math.Min(rgpCorner[0][2].X - sp.X, rgpCorner[0][2].Y - sp.Y)) < nCornerSide) nHorizontalSide = nVerticalSide = n;
+			if (IsMove(MoveDir.E) && IsMove(MoveDir.N) && (n =  Math.Min(rgpCorner[1][1].X - sp.X, sp.Y - rgpCorner[1][1].Y)) < nCornerSide) nHorizontalSide = nVerticalSide = n;
+			if (IsMove(MoveDir.W) && IsMove(MoveDir.N) && (n =  Math.Min(sp.X - rgpCorner[2][0].X, sp.Y - rgpCorner[2][0].Y)) < nCornerSide) nHorizontalSide = nVerticalSide = n;
+			if (IsMove(MoveDir.W) && IsMove(MoveDir.S) && (n =  Math.Min(sp.X - rgpCorner[3][1].X, rgpCorner[3][1].Y - sp.Y)) < nCornerSide) nHorizontalSide = nVerticalSide = n;
 
 			nHorizontalSide = Math.Max(nHorizontalSide, 3);
 			nVerticalSide = Math.Max(nVerticalSide, 3);

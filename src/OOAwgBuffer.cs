@@ -170,7 +170,7 @@ namespace Instrumentation
             {
                 // Picks the nearest lower source sample using integer division, e.g. Size 1000, ns
                 // 250 makes n=3 read Data[12].
-                c.Data[n] = Data[n * Size / ns];
+                c.Data[n] = Data[(long)n * Size / ns];
                 n++;
             }
             OOAwgBuffer ret = c;

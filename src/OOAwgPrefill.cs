@@ -328,7 +328,7 @@ namespace Instrumentation
 			//wide rand() for noise
 			case 5:
 				// p/m are position and length in samples
-				for (int i = 0; i <= m; i++)
+				for (int i = 0; i < m; i++)
 				{
 					*((double*)Buffer.Data + (p + i) % Size) = (rnd.NextDouble()*2.0-1.0) * Ampl + Offs;
 				}
@@ -336,7 +336,7 @@ namespace Instrumentation
 
 			case 6:
 				// p/m are position and length in samples
-				for (int i = 0; i <= m; i++)
+				for (int i = 0; i < m; i++)
 				{
 					*((double*)Buffer.Data + (p + i) % Size) = Offs;
 				}

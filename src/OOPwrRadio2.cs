@@ -81,7 +81,7 @@ namespace Instrumentation
         protected void OnEventClick(object o, EventArgs e)
         {
             // Toggles Logic only when the click should change its state. Example: with fNegate
-            // true and Logic.Checked true, clicking the On radio calls Check(); clicking it again
+            // true and Logic.Checked true, clicking the Off radio calls Check(); clicking it again
             // after the state changes does nothing.
             if ((!fUseNegate) || (fNegate && Logic.Checked) || ((!fNegate) && (!Logic.Checked)))
             {

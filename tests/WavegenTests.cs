@@ -227,6 +227,7 @@ public unsafe class WavegenTests : IClassFixture<ScopeFixture>
     {
         string sz = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
         string szBad = sz + ".bad.csv";
+        string szLong = sz + ".long.csv";
         // a quarter at the top, the rest at the bottom
         File.WriteAllLines(sz, new[] { "Time,Value" }.Concat(Enumerable.Range(0, 100).Select(i => (i * 1e-5) + "," + (i < 25 ? 3 : -1))));
         File.WriteAllLines(szBad, new[] { "1", "2", "three" });
@@ -254,6 +255,18 @@ public unsafe class WavegenTests : IClassFixture<ScopeFixture>
             Assert.InRange(rg.Min(), -2.05, -1.95);
             Assert.InRange(rg.Count(v => v > 0) / (double)rg.Length, 0.23, 0.27);
             Assert.InRange(Periods(rg, 0, hz).Average(), 0.00099, 0.00101);
+
+            // a long file is shortened to the buffer's size with the same shape
+            File.WriteAllLines(szLong, Enumerable.Range(0, 600000).Select(i => i < 150000 ? "3" : "-1"));
+            App.Ui(() =>
+            {
+                OOValueAwg cu = c.Basic.Custom;
+                Assert.Null(cu.PresetAddFile(szLong));
+                OOAwgBuffer b = cu.Buffer[cu.Buffer.Count - 1];
+                int n = 0;
+                for (int i = 0; i < b.Size; i++) if (b.Data[i] > 0) n++;
+                Assert.Equal(b.Size / 4, n);
+            });
         }
         finally
         {
@@ -261,7 +274,35 @@ public unsafe class WavegenTests : IClassFixture<ScopeFixture>
             Close(frm);
             File.Delete(sz);
             File.Delete(szBad);
+            File.Delete(szLong);
         }
+    }
+
+    [Fact]
+    public void EditorFillWritesOnlyTheChosenRange()
+    {
+        OOAwgControl c;
+        FrmAwg frm = Open(out c);
+        try
+        {
+            App.Ui(() =>
+            {
+                OOAwgPrefill p = c.Prefill;
+                using (OOAwgBuffer b = new OOAwgBuffer(c.Basic.Custom.Size))
+                {
+                    b.Data[0] = -1;
+                    p.Type.Text = "Constant";
+                    p.Start.Value = 50;
+                    p.Length.Value = 50;
+                    p.Offset.Value = 50;
+                    p.Generate(b);
+                    Assert.Equal(-1, b.Data[0]);
+                    Assert.Equal(0.5, b.Data[b.Size / 2]);
+                    Assert.Equal(0.5, b.Data[b.Size - 1]);
+                }
+            });
+        }
+        finally { Close(frm); }
     }
 
     [Fact]
